@@ -1,0 +1,22 @@
+using System;
+using System.Collections.Generic;
+
+namespace TalroVel.ElroVel.Server.Exceptions
+{
+
+	[Serializable()]
+	public class MissingPropertiesException : ServerException
+	{
+		private List<string> _errorMessages = new List<string>();
+		public List<string> ErrorMessages
+		{
+			get { return _errorMessages; }
+			set { _errorMessages = value; }
+		}
+
+		public MissingPropertiesException(string message, Exception innerException)
+			: base(message, innerException)
+		{
+		}
+	}
+}
