@@ -548,14 +548,14 @@ namespace TalroVel.MiForms.Storage.Database
 		}
 
 		/// <summary>
-		/// Names with no matching property are ignored. Types not listed, such as float, are never
-		/// restored from the file. Any priority other than High or Normal, case-insensitive, reads
-		/// as Low.
+		/// Names with no matching property, and read-only ones such as MessageXMLFormatted, are
+		/// ignored. Types not listed, such as float, are never restored from the file. Any priority
+		/// other than High or Normal, case-insensitive, reads as Low.
 		/// </summary>
 		internal void SetValue(string strName, string strValue)
 		{
 			PropertyInfo pi = this.GetType().GetProperty(strName);
-			if(pi == null)
+			if(pi == null || !pi.CanWrite)
 				return;
 
 			if(pi.PropertyType == typeof(double))

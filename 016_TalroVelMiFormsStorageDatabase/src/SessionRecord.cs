@@ -69,6 +69,7 @@ namespace TalroVel.MiForms.Storage.Database
 		private string _strFormID				="";
 		private string _strFormName			="";
 		private string _strFormVersion		="";
+		private int _iFormRevision;
 		private string _strFormDescription	="";
 		private string _strThumbnailFileName= "";
 
