@@ -37,7 +37,7 @@ namespace TalroVel.CalreTo.DataReplication.ClientApi.Internal.DAL {
         /// <summary>
         /// UserName must not be null here, and Read replaces stored nulls with an empty string.
         /// </summary>
-        public void Create(Agent agent, SQLiteTransaction tran) {
+        public void Create(Agent agent, SQLiteTransaction tran = null) {
             if(agent.UserName == null)
                 throw new ArgumentNullException("UserName");
             db.Execute(INSERT, agent, tran);
@@ -76,13 +76,13 @@ namespace TalroVel.CalreTo.DataReplication.ClientApi.Internal.DAL {
             return Read(@"[Id] = @id", new { id = id}).FirstOrDefault();
         }
 
-        public void Update(Agent agent, SQLiteTransaction tran) {
+        public void Update(Agent agent, SQLiteTransaction tran = null) {
             if (agent.UserName == null)
                 throw new ArgumentNullException("UserName");
             db.Execute(UPDATE, agent, tran);
         }
 
-        public void Delete(Agent agent, SQLiteTransaction tran) {
+        public void Delete(Agent agent, SQLiteTransaction tran = null) {
             db.Execute(DELETE, agent, tran);
         }
     }

@@ -78,7 +78,7 @@ namespace TalroVel.CalreTo.DataReplication.ClientApi.Internal.DAL
         /// </summary>
         /// <param name="res">The resource instance to insert into the database</param>
         /// <param name="tran">The database transaction used for the insert</param>
-        public void Create(Cache res, SQLiteTransaction tran)
+        public void Create(Cache res, SQLiteTransaction tran = null)
         {
             // LastInsertRowId is read from the connection, so the insert and this read must not
             // interleave with another insert on it.
@@ -163,7 +163,7 @@ namespace TalroVel.CalreTo.DataReplication.ClientApi.Internal.DAL
         /// </summary>
         /// <param name="meta">The resource to update, with the new values</param>
         /// <param name="tran">The database transaction used for the update</param>
-        public void Update(Cache meta, SQLiteTransaction tran)
+        public void Update(Cache meta, SQLiteTransaction tran = null)
         {
             // Matches on Id, so the resource must already carry the id assigned by Create.
             db.Execute(UPDATE, meta, tran);
@@ -174,7 +174,7 @@ namespace TalroVel.CalreTo.DataReplication.ClientApi.Internal.DAL
         /// </summary>
         /// <param name="meta">The resource to delete</param>
         /// <param name="tran">The database transaction used for the delete</param>
-        public void Delete(Cache meta, SQLiteTransaction tran)
+        public void Delete(Cache meta, SQLiteTransaction tran = null)
         {
             // Only the Resources row is removed here; child tables are left to the database.
             db.Execute(DELETE, meta, tran);

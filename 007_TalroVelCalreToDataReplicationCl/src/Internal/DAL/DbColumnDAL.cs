@@ -25,7 +25,7 @@ namespace TalroVel.CalreTo.DataReplication.ClientApi.Internal.DAL
             this.db = db;
         }
 
-        public void Create(DbColumn column, SQLiteTransaction tran)
+        public void Create(DbColumn column, SQLiteTransaction tran = null)
         {
             db.Execute(INSERT, column, tran);
             // LastInsertRowId is per connection, so it must be read right after the insert on this
@@ -33,7 +33,7 @@ namespace TalroVel.CalreTo.DataReplication.ClientApi.Internal.DAL
             column.Id = db.LastInsertRowId;
         }
 
-        public void Delete(DbColumn column, SQLiteTransaction tran)
+        public void Delete(DbColumn column, SQLiteTransaction tran = null)
         {
             // Only the Id is used to delete.
             db.Execute(DELETE, column, tran);

@@ -23,14 +23,14 @@ namespace TalroVel.CalreTo.DataReplication.ClientApi.Internal.DAL
             this.db = db;
         }
 
-        public void Create(DbTable table, SQLiteTransaction tran)
+        public void Create(DbTable table, SQLiteTransaction tran = null)
         {
             db.Execute(INSERT, table, tran);
             // Copies the new row id back into the model, so a later Delete can find the row.
             table.Id = db.LastInsertRowId;
         }
 
-        public void Delete(DbTable table, SQLiteTransaction tran)
+        public void Delete(DbTable table, SQLiteTransaction tran = null)
         {
             db.Execute(DELETE, table, tran);
         }

@@ -31,19 +31,19 @@ namespace TalroVel.CalreTo.DataReplication.ClientApi.Internal.DAL {
         /// LastInsertRowId belongs to the connection, so reading it right after the insert returns
         /// this row's Id unless another insert runs on the same connection in between.
         /// </summary>
-        public void Create(Registration reg, SQLiteTransaction tran) {
+        public void Create(Registration reg, SQLiteTransaction tran = null) {
             db.Execute(INSERT, reg, tran);
             reg.Id = db.LastInsertRowId;
         }
 
-        public void Delete(Registration reg, SQLiteTransaction tran) {
+        public void Delete(Registration reg, SQLiteTransaction tran = null) {
             db.Execute(DELETE, reg, tran);
         }
 
         /// <summary>
         /// Only Poll is rewritten; ResourceId and Registree stay as first inserted.
         /// </summary>
-        public void Update(Registration reg, SQLiteTransaction tran) {
+        public void Update(Registration reg, SQLiteTransaction tran = null) {
             db.Execute(UPDATE, reg, tran);
         }
     }

@@ -62,7 +62,7 @@ namespace TalroVel.CalreTo.DataReplication.ClientApi.Internal.DAL {
         /// Sets Id from the connection's last insert, so no other insert may run on this connection
         /// in between.
         /// </summary>
-        public void Create(Response update, SQLiteTransaction tran) {
+        public void Create(Response update, SQLiteTransaction tran = null) {
             db.Execute(INSERT, update, tran);            
             update.Id = db.LastInsertRowId;                
         }        
@@ -70,11 +70,11 @@ namespace TalroVel.CalreTo.DataReplication.ClientApi.Internal.DAL {
         /// <summary>
         /// Only Status and Content change; every other column keeps its insert-time value.
         /// </summary>
-        public void Update(Response update, SQLiteTransaction tran) {
+        public void Update(Response update, SQLiteTransaction tran = null) {
             db.Execute(UPDATE, update, tran);
         }
 
-        public void Delete(Response update, SQLiteTransaction tran) {
+        public void Delete(Response update, SQLiteTransaction tran = null) {
             db.Execute(DELETE, update, tran);
         }
     }

@@ -43,7 +43,7 @@ namespace TalroVel.CalreTo.DataReplication.ClientApi.Internal.Services
                     }
                     FileManager.DiscardPreservedDataFile(oldFilePath);
 
-                    return (hasContent) ? DataResponseStatus.Updated : DataResponseStatus.New;
+                    return (hasContent) ? DataResponseStatus.FullUpdate : DataResponseStatus.Create;
                 }
                 catch (Exception)
                 {

@@ -102,7 +102,7 @@ namespace TalroVel.CalreTo.DataReplication.ClientApi.Internal.Services
         }
 
         /// <summary>
-        /// Applies an incremental change set in order, so a later delete can undo an earlier create
+        /// Applies an incremental change set in order, so a later delete can undo an earlier upsert
         /// in the same delta.
         /// </summary>
         public void Merge(Cache cache, SQLiteConnection db, ResourceDelta delta, SQLiteTransaction trans = null,
@@ -114,8 +114,8 @@ namespace TalroVel.CalreTo.DataReplication.ClientApi.Internal.Services
             {
                 foreach (var row in delta.Rows)
                 {
-                    // Any command other than Create is handled through the delete commands.
-                    var cmds = row.Command == RowCommand.Create ? upsertCmds : deleteCmds;
+                    // Any command other than Upsert is handled through the delete commands.
+                    var cmds = row.Command == RowCommand.Upsert ? upsertCmds : deleteCmds;
                     var cmd = cmds[row.Table];
                     if (row.Data.Length != cmd.Parameters.Count)
                     {
@@ -141,9 +141,9 @@ namespace TalroVel.CalreTo.DataReplication.ClientApi.Internal.Services
 
         private Dictionary<string, SQLiteCommand> generateUpsertCommands(Cache cache, IEnumerable<RowImage> rows, SQLiteConnection db, SQLiteTransaction trans = null)
         {
-            // Only tables that actually appear in Create rows get an upsert command; the join
+            // Only tables that actually appear in Upsert rows get an upsert command; the join
             // drops tables missing from the cache.
-            var cmds = from g in rows.Where(r => r.Command == RowCommand.Create).GroupBy(r => r.Table)
+            var cmds = from g in rows.Where(r => r.Command == RowCommand.Upsert).GroupBy(r => r.Table)
                        join t in cache.Tables on g.Key equals t.Name
                        select new { g, t }
                        into a

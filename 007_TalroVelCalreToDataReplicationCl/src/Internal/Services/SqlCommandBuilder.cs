@@ -16,11 +16,11 @@ namespace TalroVel.CalreTo.DataReplication.ClientApi.Internal.Services
     {
         private static Dictionary<Messages.ColumnSchemaType, string> columnTypes = new Dictionary<Messages.ColumnSchemaType, string>()
         {
-            { BOOL, "BOOL"},
-            { THROUGH, "TEXT"},
-            { FLOAT, "REAL"},
-            { INTEGER, "INTEGER"},
-            { STRING, "TEXT"}
+            { Messages.ColumnSchemaType.Boolean, "BOOL"},
+            { Messages.ColumnSchemaType.DateTime, "TEXT"},
+            { Messages.ColumnSchemaType.Float, "REAL"},
+            { Messages.ColumnSchemaType.Integer, "INTEGER"},
+            { Messages.ColumnSchemaType.String, "TEXT"}
         };
 
         public SQLiteCommand InitializeDatabase(Cache cache, SQLiteConnection db, SQLiteTransaction trans)
