@@ -24,8 +24,6 @@ namespace TalroVel.MiForms
     using TalroVel.MiForms.Canvas;
     using TalroVel.MiForms.Paintables;
     using DirectShowLib;
-    [Serializable()]
-    [Designer(typeof(MiFormsComponent.UserDesigner))]
     public partial class MiFormsComponent : System.Windows.Forms.UserControl
     {
         #region Protected Members
@@ -137,7 +135,7 @@ namespace TalroVel.MiForms
             m_xFreeformRecoTimer = new System.Threading.Timer(new System.Threading.TimerCallback(HandleFreeformRecoTimer), null, Timeout.Infinite, Timeout.Infinite);
             _xBarcodeTimer = new System.Threading.Timer(new System.Threading.TimerCallback(HandleBarcodeTimer), null, Timeout.Infinite, Timeout.Infinite);
 
-            CurrentPen = new TalroVel.MiForms.Paintables.Pen();
+            CurrentPen = new Pen();
 
             Globals.IsTabletPC();
             InkEnabled = true;
@@ -542,7 +540,6 @@ namespace TalroVel.MiForms
         [NonSerialized()]
         private System.Threading.Mutex _DeleteStrokeMutex = new System.Threading.Mutex();
 
-        private delegate void RefreshVisualDelegate(MiFormsComponent xComponent);
         /// <summary>
         /// Delegate that allows Forms and other components to Refresh the Visual
         /// </summary>
@@ -552,31 +549,22 @@ namespace TalroVel.MiForms
         //save the old PictureBox Size here to determine when to reaspect (crop or size up)
         private System.Drawing.Size _pbOldSize = new Size(0, 0);
 
-        private delegate void CTextFieldRecoDelegate(bool bForceReco);
         private CTextFieldRecoDelegate ctextfieldReco = new CTextFieldRecoDelegate(CTextFieldReco);
 
-        private delegate void FreeformRecoDelegate(bool bForceReco);
         private FreeformRecoDelegate freeformReco = new FreeformRecoDelegate(FreeformReco);
 
-        private delegate void ChangeAllFieldsDelegate(UCValidation xValUC, TalroVel.MiForms.Form xForm);
         private ChangeAllFieldsDelegate changeAllFields = new ChangeAllFieldsDelegate(ChangeAllFields);
-        private delegate void AddValidationsDelegate(UCValidation xValUC, TalroVel.MiForms.Form xForm);
         private AddValidationsDelegate addValidations = new AddValidationsDelegate(AddValidations);
-        private delegate void UpdateLowConfDelegate(UCValidation xValUC, FormControl xControl);
         private UpdateLowConfDelegate updateLowConf = new UpdateLowConfDelegate(UpdateLowConf);
-        private delegate void UpdateAllLowConfDelegate(UCValidation xValUC, TalroVel.MiForms.Form xForm);
         private UpdateAllLowConfDelegate updateAllLowConf = new UpdateAllLowConfDelegate(UpdateAllLowConf);
 
-        private delegate void UpdateVerificationDelegate(UCVerification xVerUC, FormControl xControl, bool bFormClose);
         private UpdateVerificationDelegate updateVerification = new UpdateVerificationDelegate(UpdateVerification);
 
-        private delegate void RedrawControlDelegate(Paintable xPaintable);
         private RedrawControlDelegate redrawControl = new RedrawControlDelegate(RedrawControl);
         ///<summary>This is the list of controls that have had any ink removed,
         ///this is used in order to correct the vadliation tree</summary>
         protected ArrayList _ErasedControls = new ArrayList();
 
-        delegate void EndUpdateDelegate();
         EndUpdateDelegate endUpdate = new EndUpdateDelegate(EndUpdateHandler);
         #endregion
 
@@ -605,7 +593,7 @@ namespace TalroVel.MiForms
                     xRemove.Add(lf);
                 }
             }
-            foreach (MiFormsComponent.LoadedForm lf in xRemove)
+            foreach (LoadedForm lf in xRemove)
             {
                 CloseForm(lf);
             }

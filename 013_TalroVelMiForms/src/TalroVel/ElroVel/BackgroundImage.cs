@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 
-namespace TalroVel.ElroVel
+namespace TalroVel.MiForms
 {
     /// <summary>
     /// Inbuilt object that represents a new background image for a form page.

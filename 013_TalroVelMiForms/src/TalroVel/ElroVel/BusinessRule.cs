@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 
-namespace TalroVel.ElroVel
+namespace TalroVel.MiForms
 {
 	/// <summary>
 	/// Represents a business rule that applies to the form's data.

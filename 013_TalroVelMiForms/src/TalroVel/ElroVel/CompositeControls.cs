@@ -4,7 +4,7 @@ using TalroVel.CalreTo.Server.ServerInterface;
 
 
 
-namespace TalroVel.ElroVel
+namespace TalroVel.MiForms
 {
 	///<summary>
 	///GPS control (primarily mobile only, no magic string support) 

@@ -1,4 +1,4 @@
-namespace TalroVel.ElroVel
+namespace TalroVel.MiForms
 {
 	using System;
 	using System.ComponentModel;

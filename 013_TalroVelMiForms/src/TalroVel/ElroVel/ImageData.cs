@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 
-namespace TalroVel.ElroVel
+namespace TalroVel.MiForms
 {
     /// <summary>
     /// Inbuilt object that represents an attachment.

@@ -10,7 +10,7 @@ using System.Drawing;
 
 
 
-namespace TalroVel.ElroVel
+namespace TalroVel.MiForms
 {
 #region Region
 

@@ -1,4 +1,4 @@
-namespace TalroVel.ElroVel
+namespace TalroVel.MiForms
 {
     public class ScriptJS : FormObject
     {

@@ -12,12 +12,12 @@ using System.Threading;
 using System.Net;
 using System.Windows.Threading;
 
-namespace TalroVel.ElroVel
+namespace TalroVel.MiForms
 {
 	/// <summary>
 	/// UserControl for hosting, manipulating and capturing data from Form X documents
 	/// </summary>
-	public partial class SolvoTo : UserControl
+	public partial class MiFormsComponent : UserControl
 	{
 		/// <summary>
 		/// Loads a Form X (.mff + .xml) document from a local or network file
@@ -196,7 +196,7 @@ namespace TalroVel.ElroVel
 		{
 			if (xLoadedForm.Form == null) return;
 
-			TalroVel.ElroVel.Scripting.BeforeCloseEventArgs xEvtArgs = new Scripting.BeforeCloseEventArgs();
+			TalroVel.MiForms.Scripting.BeforeCloseEventArgs xEvtArgs = new Scripting.BeforeCloseEventArgs();
 			// BeforeClose handlers can cancel the close. If they do, nothing below runs, so
 			// subforms, handlers and the form list are left unchanged.
 			xLoadedForm.EvtDispatcher.FireEvent(Scripting.ScriptEvent.BeforeClose, Scripting.ScriptEventClass.Form, "", xEvtArgs);
@@ -559,7 +559,7 @@ namespace TalroVel.ElroVel
 
         public bool SignalFormPrint(LoadedForm xForm, int nFromPage, int nToPage, RenderType xRenderType)
         {
-            TalroVel.ElroVel.Scripting.BeforePrintEventArgs args = new Scripting.BeforePrintEventArgs();
+            TalroVel.MiForms.Scripting.BeforePrintEventArgs args = new Scripting.BeforePrintEventArgs();
             args._nFromPage = nFromPage;
             args._nToPage = nToPage;
             args._RenderType = xRenderType;
@@ -575,7 +575,7 @@ namespace TalroVel.ElroVel
 
         public bool SignalFormPrint(LoadedForm xForm, int nFromPage, int nToPage, RenderSettings xSettings)
         {
-            TalroVel.ElroVel.Scripting.BeforePrintEventArgs args = new Scripting.BeforePrintEventArgs();
+            TalroVel.MiForms.Scripting.BeforePrintEventArgs args = new Scripting.BeforePrintEventArgs();
             args._nFromPage = nFromPage;
             args._nToPage = nToPage;
             args._RenderSettings = xSettings;
@@ -593,7 +593,7 @@ namespace TalroVel.ElroVel
         {
             // nPage is 1-based. Page 1 reads Pages[0].
             FormPage xPage = (FormPage)xForm.Form.Pages[nPage - 1];
-            TalroVel.ElroVel.Scripting.BeforePrintEventArgs args = new Scripting.BeforePrintEventArgs();
+            TalroVel.MiForms.Scripting.BeforePrintEventArgs args = new Scripting.BeforePrintEventArgs();
             args._nFromPage = nPage;
             args._nToPage = nPage;
             args._RenderSettings = xSettings;
@@ -610,7 +610,7 @@ namespace TalroVel.ElroVel
         public bool SignalPagePrint(LoadedForm xForm, int nPage, RenderType xRenderType)
         {
             FormPage xPage = (FormPage)xForm.Form.Pages[nPage - 1];
-            TalroVel.ElroVel.Scripting.BeforePrintEventArgs args = new Scripting.BeforePrintEventArgs();
+            TalroVel.MiForms.Scripting.BeforePrintEventArgs args = new Scripting.BeforePrintEventArgs();
             args._nFromPage = nPage;
             args._nToPage = nPage;
             args._RenderType = xRenderType;
@@ -632,7 +632,7 @@ namespace TalroVel.ElroVel
 		/// <param name="xForm">LoadedForm instance to fire event for.</param>
 		public bool SignalDataPathsRun(LoadedForm xForm)
 		{
-			Scripting.AfterDataPathsRunEventArgs xEvtArgs = new ElroVel.Scripting.AfterDataPathsRunEventArgs();
+			Scripting.AfterDataPathsRunEventArgs xEvtArgs = new Scripting.AfterDataPathsRunEventArgs();
 			xForm.EvtDispatcher.FireEvent(Scripting.ScriptEvent.AfterDataPathsRun, Scripting.ScriptEventClass.Form, "", xEvtArgs);
 
 			return !xEvtArgs.CustomExportFailure;
@@ -648,7 +648,7 @@ namespace TalroVel.ElroVel
 		{
             try
             {
-                Scripting.AfterDataPathsRunEventArgs xEvtArgs = new ElroVel.Scripting.AfterDataPathsRunEventArgs(scope);
+                Scripting.AfterDataPathsRunEventArgs xEvtArgs = new Scripting.AfterDataPathsRunEventArgs(scope);
                 xForm.EvtDispatcher.FireEvent(Scripting.ScriptEvent.AfterDataPathsRun, Scripting.ScriptEventClass.Form, "", xEvtArgs);
                 CustomExportDetails = xEvtArgs.CustomExportDetails;
                 WaitToProcessUntil = xEvtArgs.WaitToProcessUntil;

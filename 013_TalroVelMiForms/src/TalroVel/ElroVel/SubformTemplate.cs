@@ -1,6 +1,6 @@
 using System;
 
-namespace TalroVel.ElroVel
+namespace TalroVel.MiForms
 {
     /// <summary>
     /// Inbuilt class for linking to sub-forms.
