@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Runtime.Serialization;
 using System.IO.Compression;
 using TalroVel.CalreTo.Server.Error;
-using global::TalroVel.CalreTo.DataReplication.Models;
 
 namespace TalroVel.CalreTo.Server
 {

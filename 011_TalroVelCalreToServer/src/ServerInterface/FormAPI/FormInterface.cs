@@ -236,7 +236,7 @@ namespace TalroVel.CalreTo.Server.ServerInterface.FormAPI
 		}
 
 		/// <summary>
-		/// Builds the reply used when no mail handler is attached: empty strings and null members.
+		/// Builds the reply used when no mail handler is attached: not a success, with an ExpectedError.
 		/// </summary>
 		private ServerResponse HandleNotConfigured()
 		{
@@ -244,6 +244,7 @@ namespace TalroVel.CalreTo.Server.ServerInterface.FormAPI
 
 			Error.ExpectedError e = new Error.ExpectedError();
 			e.Details = "Server is not configured to handle mail";
+			response.Error = e;
 
 			return response;
 		}

@@ -1,3 +1,5 @@
+using TalroVel.CalreTo.DataReplication;
+
 namespace TalroVel.ElroVel.Server
 {
 	public class Encryption
