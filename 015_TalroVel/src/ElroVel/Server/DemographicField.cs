@@ -1,4 +1,4 @@
-namespace TalroVel.ElroVel.Server
+namespace TalroVel.MiForms.Server
 {
 	public class DemographicField
 	{

@@ -1,6 +1,6 @@
 using TalroVel.CalreTo.DataReplication;
 
-namespace TalroVel.ElroVel.Server
+namespace TalroVel.MiForms.Server
 {
 	public class Encryption
 	{

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace TalroVel.ElroVel.Server
+namespace TalroVel.MiForms.Server
 {
 	/// Defines a FormTemplateDescription object which provides information about a form
 	/// template.

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace TalroVel.ElroVel.Server.Exceptions
+namespace TalroVel.MiForms.Server.Exceptions
 {
 
 	[Serializable()]
