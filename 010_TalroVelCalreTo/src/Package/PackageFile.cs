@@ -9,6 +9,7 @@ using System.Collections.ObjectModel;
 using System.Security.Cryptography;
 using TalroVel.CalreTo.Package;
 using TalroVel.CalreTo.Exceptions;
+using TalroVel.CalreTo.Server.ServerInterface.FormAPI;
 
 namespace TalroVel.CalreTo.Package
 {
@@ -983,7 +984,7 @@ namespace TalroVel.CalreTo.Package
 
                 XmlElement dateValidatedNode = xmlDoc.CreateElement("dateValidated");
                 fileNode.AppendChild(dateValidatedNode);
-                dateValidatedNode.InnerText = DateUtils.ToISO8601(DateTime.Now);
+                dateValidatedNode.InnerText = FormInterface.ToISO8601(DateTime.Now);
             }
 
             //

@@ -1,0 +1,9 @@
+using System;
+
+namespace TalroVel.CalreTo.Exceptions
+{
+    public class AppIconException : Exception
+    {
+        internal AppIconException(string message) : base(message) { }
+    }
+}
