@@ -2,6 +2,7 @@ using TalroVel.CalreTo.DataReplication.ClientApi.Interfaces;
 using TalroVel.CalreTo.DataReplication.ClientApi.Internal.DAL;
 using TalroVel.CalreTo.DataReplication.ClientApi.Internal.Facades;
 using TalroVel.CalreTo.DataReplication.ClientApi.Internal.Interfaces;
+using TalroVel.CalreTo.DataReplication.ClientApi.Internal.Models;
 using TalroVel.CalreTo.DataReplication.ClientApi.Internal.Services;
 using TalroVel.CalreTo.DataReplication.Messages;
 using System;
@@ -28,6 +29,7 @@ namespace TalroVel.CalreTo.DataReplication.ClientApi
         private readonly RegistrationService RegistrationService;
         private readonly Requestor Requestor;
         private readonly CacheFileManager FileManager;
+        private readonly SyncBackgroundRunner SyncBackgroundRunner;
 
         /// <summary>
         /// Using this constructor will use the default data folder for your application type. This is the preferred constructor.
@@ -76,6 +78,10 @@ namespace TalroVel.CalreTo.DataReplication.ClientApi
             Requestor = new Requestor(authenticators, responseProcessor);
 
             RegistrationService = new RegistrationService(Config, authenticators, FileManager);
+
+            // Registered caches are polled in the background at their interval.
+            SyncBackgroundRunner = new SyncBackgroundRunner(Config, DBMS, new SyncService(new SyncScheduler(), Requestor));
+            SyncBackgroundRunner.Run(new UpdateContext { Background = true });
         }
 
         /// <summary>

@@ -21,7 +21,7 @@ namespace TalroVel.CalreTo.DataReplication.ClientApi.Interfaces
         /// A null registree removes only the registration whose registree is null, or the whole
         /// cache if that was its only one.
         /// </summary>
-        void Deregister(string name, string registree = null);
+        void Deregister(string name, string registree = "");
         IDataCache Cache(string name);
         IEnumerable<IDataCache> Caches();
         void Destroy();

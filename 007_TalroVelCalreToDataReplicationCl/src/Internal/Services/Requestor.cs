@@ -55,7 +55,7 @@ namespace TalroVel.CalreTo.DataReplication.ClientApi.Internal.Services {
             // Set the accept header.
             if (cache.DataType == DataType.Database) {
                 // Request a sqlite .db file.
-                request.Headers.Accept.Add(new MediaTypeWithQualityHeaderValue("x-ixtabex/full+schema"));
+                request.Headers.Accept.Add(new MediaTypeWithQualityHeaderValue(ResourceDataPlusSchema.MIME_TYPE));
             }
 
             // Set the if-modified-since header.
@@ -68,8 +68,8 @@ namespace TalroVel.CalreTo.DataReplication.ClientApi.Internal.Services {
                 // alongside the full-schema type, so the server may send either kind of update.
                 if (cache.DataType == DataType.Database) {
                     // Request an incremental update to the db file.
-                    request.Headers.Accept.Add(new MediaTypeWithQualityHeaderValue("x-ixtabex/full"));
-                    request.Headers.Accept.Add(new MediaTypeWithQualityHeaderValue("x-ixtabex/incremental"));
+                    request.Headers.Accept.Add(new MediaTypeWithQualityHeaderValue(ResourceData.MIME_TYPE));
+                    request.Headers.Accept.Add(new MediaTypeWithQualityHeaderValue(ResourceDelta.MIME_TYPE));
                 }
             }
 
