@@ -10,8 +10,6 @@ using System.Windows.Media.Imaging;
 using System.IO;
 using System.Runtime.InteropServices;
 using DirectShowLib;
-using WPFMediaKit;
-using WPFMediaKit.DirectShow;
 using WPFMediaKit.DirectShow.Controls;
 
 namespace TalroVel.MiForms.Canvas
