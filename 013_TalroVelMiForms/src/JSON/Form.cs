@@ -22,7 +22,7 @@ namespace TalroVel.MiForms.JSON
   {
     /// <summary>
     /// Ink stroke widths are multiplied by this factor on the way to JSON. For example, a desktop
-    /// width of 40 becomes 2.0. The reverse conversion in UpdateInkData does not apply this factor.
+    /// width of 40 becomes 2.0. UpdateInkData divides by it on the way back.
     /// </summary>
     private const double iStrokeWidthConversionFactor = 0.05;
 
@@ -153,7 +153,7 @@ namespace TalroVel.MiForms.JSON
         else if (d is MiForms.CSVDataPath)
         {
           dp = new CSVDataPath {Type = DataPathType.CSV};
-          ((CSVDataPath)dp).IncludeHeaders = ((MiForms.CSVDataPath)d).IncludeCSVHeaders;
+          ((CSVDataPath)dp).IncludeHeaders = ((MiForms.CSVDataPath)d).IncludeHeaders;
           ((CSVDataPath)dp).IncludeAllFields = ((MiForms.CSVDataPath)d).IncludeAllFields;
           ((CSVDataPath) dp).DataBaseName = ((MiForms.CSVDataPath)d).DataBaseName;
         }
@@ -288,7 +288,7 @@ namespace TalroVel.MiForms.JSON
         dp.Complete           = d.Complete;
         // The base DataBaseName is set after the subclass fields, so this value replaces any
         // DataBaseName that the CSV or XML branch assigned above.
-        dp.DataBaseName       = d.DatabaseName;
+        dp.DataBaseName       = d.DataBaseName;
         dp.AdvancedPathName   = d.AdvancedPathName;
         dp.AdvancedFileName   = d.AdvancedFileName;
         dp.ImpersonationDomain= d.ImpersonationDomain;
@@ -1105,6 +1105,10 @@ namespace TalroVel.MiForms.JSON
             freeform.Lexicon = msFreeform.Lexicon;
             freeform.FontFace = msFreeform.RenderFont.Name;
             freeform.FontSize = msFreeform.RenderFont.Size;
+            freeform.Bold = msFreeform.RenderFont.Bold;
+            freeform.Italic = msFreeform.RenderFont.Italic;
+            freeform.Underline = msFreeform.RenderFont.Underline;
+            freeform.Strikeout = msFreeform.RenderFont.Strikeout;
             // The freeform font color is always exported as black, whatever the render settings
             // are.
             freeform.FontColor = Utils.ColorToHex(System.Drawing.Color.Black);
@@ -1911,6 +1915,7 @@ namespace TalroVel.MiForms.JSON
         MiForms.Stroke s      = new MiForms.Stroke
         {
           Color         = Utils.ColorFromHex(stroke.Color),
+          Width         = stroke.Width / iStrokeWidthConversionFactor,
           Transparency  = (uint)Utils.TransparencyFromOpacity(stroke.Opacity),
           Deleted       = stroke.Deleted,
           DeletingUser  = stroke.DeletedUser,
@@ -2663,8 +2668,8 @@ namespace TalroVel.MiForms.JSON
                                                 Enum.Parse(msLabel.HorizontalAlignment.GetType(),
                                                            jsonLabel.HorizontalAlignment);
                 }
-                // Only Hide survives. Every other caption setting is stored as Show.
-                msLabel.WebLayout.CaptionDisplay = jsonLabel.WebLayout.CaptionDisplay == WebLayout.CaptionDisplayValue.Hide ? WebLayout.CaptionDisplayValue.Hide : WebLayout.CaptionDisplayValue.Show;
+                // Only Hide survives. Every other caption setting is stored as Display.
+                msLabel.WebLayout.CaptionDisplay = jsonLabel.WebLayout.CaptionDisplay == WebLayout.CaptionDisplayValue.Hide ? WebLayout.CaptionDisplayValue.Hide : WebLayout.CaptionDisplayValue.Display;
                 msLabel.IsStaticText           = jsonLabel.IsStaticText;
                 UpdateData(control, field, updateFromCreate);
               }
@@ -2965,8 +2970,10 @@ namespace TalroVel.MiForms.JSON
     MiForms.DataPath       CreateDatapath(MiForms.Form miForm, DataPath jDataPath)
     {
       MiForms.DataPath dp = new MiForms.DataPath();
-      // The attribute table must exist before a subclass constructor copies from dp.
+      // The attribute table must exist before a subclass constructor copies from dp. As in
+      // parsing, the subclasses read their file name and read-only settings from it.
       dp._AttributeHash = new System.Collections.Hashtable();
+      dp._AttributeHash["DATABASENAME"] = jDataPath.DataBaseName ?? "";
 
       switch (jDataPath.Type)
       {
@@ -2987,7 +2994,15 @@ namespace TalroVel.MiForms.JSON
           dp = new MiForms.InkMLDataPath(dp);
           break;
         case DataPathType.MiFormsExport:
+          dp._AttributeHash["INCLUDE_BACKGROUND_IMAGES"] = XMLBuilder.BoolToYesNo(((SessionExportDataPath)jDataPath).IncludeBackgroundImages);
           dp = new MiForms.SessionExportDataPath(dp);
+          break;
+        case DataPathType.WorkplaceForms:
+          dp._AttributeHash["ATTACHMENT_ID"] = ((WorkplaceFormsDataPath)jDataPath).AttachmentID ?? "";
+          dp = new MiForms.WorkplaceFormsDataPath(dp);
+          break;
+        case DataPathType.XPath:
+          dp = new MiForms.XPathDataPath(dp);
           break;
         case DataPathType.MSJet:
           dp = new MiForms.MSJetDataPath(dp);
@@ -3052,6 +3067,7 @@ namespace TalroVel.MiForms.JSON
       dp.Complete                                           = jDataPath.Complete;
       dp.AdvancedPathName                                   = jDataPath.AdvancedPathName;
       dp.AdvancedFileName                                   = jDataPath.AdvancedFileName;
+      dp.DataBaseName                                       = jDataPath.DataBaseName ?? "";
       dp.ImpersonationDomain                                = jDataPath.ImpersonationDomain;
       dp.ImpersonationPassword                              = jDataPath.ImpersonationPassword;
       dp.ImpersonationUsername                              = jDataPath.ImpersonationUser;
