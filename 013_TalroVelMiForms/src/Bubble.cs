@@ -7,7 +7,6 @@ using System.Drawing.Imaging;
 using System.Timers;
 
 
-using TalroVel.CalreTo.Server.Utilities;
 
 namespace TalroVel.MiForms
 {

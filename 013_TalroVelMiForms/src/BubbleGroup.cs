@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using System.Drawing.Imaging;
 using System.Timers;
 
-using TalroVel.CalreTo.Server.Utilities;
 
 namespace TalroVel.MiForms
 {

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 
 
-using TalroVel.CalreTo.Server.Utilities;
  
 namespace TalroVel.MiForms
 {

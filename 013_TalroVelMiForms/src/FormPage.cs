@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Collections.Generic;
-using TalroVel.MiForms.Misc;
 using System.Collections.ObjectModel;
 
 

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Forms;
 using System.Windows.Controls;
 using System.IO;
-using TalroVel.MiForms.Xml;
 
 namespace TalroVel.MiForms
 {

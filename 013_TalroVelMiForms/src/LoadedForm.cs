@@ -1,4 +1,5 @@
 using System;
+using TalroVel.MiForms.Scripting;
 
 namespace TalroVel.MiForms
 {

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;
-using Microsoft.Ink;
 using System.Resources;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;

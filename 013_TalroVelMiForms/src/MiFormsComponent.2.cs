@@ -136,7 +136,7 @@ namespace TalroVel.MiForms
     protected void HandleStroke(PendingStroke xPendingStroke)
     {
       Stroke xctlStroke = xPendingStroke.Stroke;
-      if (xPendingStroke.Type == Globals.StrokeType.Ink)
+      if (xPendingStroke.Type == PendingStroke.PendingStrokeType.Ink)
       {
         //check for a form control
         FormControl xctlHit = null;

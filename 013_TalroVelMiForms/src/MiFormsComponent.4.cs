@@ -15,26 +15,12 @@ using System.Xml;
 using AxEPADINKLib;
 using ICSharpCode.SharpZipLib.Zip;
 using Microsoft.Ink;
-using TalroVel.CalreTo.Common;
-using TalroVel.CalreTo.XFA;
 using TalroVel.MiForms.Canvas;
-using TalroVel.MiForms.InformationRights;
-using TalroVel.MiForms.Reporting;
 using TalroVel.MiForms.Scripting;
-using TalroVel.MiForms.SystemMessages;
-using TalroVel.MiForms.UI;
-using TalroVel.MiForms.Xfa;
-using TalroVel.MiForms.Imaging;
-using TalroVel.CalreTo.Server.ServerInterface.ServerInterfaceWS;
-using TalroVel.CalreTo.Security.Internal;
 using TalroVel.CalreTo.Server.ServerInterface;
-using TalroVel.CalreTo.ServerInterface;
-using TalroVel.MiCodeEntry.AnyOS;
 
 namespace TalroVel.MiForms
 {
-    using TalroVel.Common;
-    using Documents = Reporting.Documents;
     public partial class MiFormsComponent : UserControl
     {
         #region Fields

@@ -20,9 +20,7 @@ using System.Reflection.Emit;
 #endregion
 namespace TalroVel.MiForms
 {
-    using TalroVel.MiForms.Data;
     using TalroVel.MiForms.Canvas;
-    using TalroVel.MiForms.Paintables;
     using DirectShowLib;
     public partial class MiFormsComponent : System.Windows.Forms.UserControl
     {

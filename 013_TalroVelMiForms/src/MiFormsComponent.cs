@@ -9,7 +9,6 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
 
-using TalroVel.MiCapture;
 using TalroVel.MiForms.Scripting;
 
 namespace TalroVel.MiForms

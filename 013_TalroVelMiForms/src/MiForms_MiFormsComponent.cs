@@ -5,12 +5,6 @@ using System.Data;
 using System.Drawing;
 using System.Text;
 using System.Windows.Forms;
-using TalroVel.InteropServices;
-using TalroVel.MiInterface;
-using TalroVel.MiInterface.UpdaterAPI;
-using TalroVel.MiCaptureForms;
-using TalroVel.MiCaptureForms.Validations;
-using TalroVel.MiCaptureForms.Verifications;
 using ICSharpCode.SharpZipLib.Zip;
 using TalroVel.CalreTo.DataReplication;
 

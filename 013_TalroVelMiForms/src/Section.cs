@@ -1,4 +1,3 @@
-using TalroVel.CalreTo.Data;
 
 namespace TalroVel.MiForms
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Xml;
-using ServerInterfaceMF;
 using System.Security.AccessControl;
 using System.Security.Principal;
 #if MF_FRAMEWORK_VERSION_V4_1

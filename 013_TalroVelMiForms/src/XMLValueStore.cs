@@ -3,12 +3,12 @@ using System.Collections.Specialized;
 using System.IO;
 using System.Xml;
 
-namespace TalroVel.MiForms.Agent
+namespace TalroVel.MiForms
 {
 	/// <summary>
 	/// Stores name/value preferences in an XML file.
 	/// </summary>
-	internal class XMLValueStore
+	public class XMLValueStore
 	{
 		string _strFile = "";
 		string _strVersion = "";
@@ -18,7 +18,7 @@ namespace TalroVel.MiForms.Agent
 		string _strEntry = "pref";
 		bool _bAutoCommit = true;
 
-		internal bool AutoCommit
+		public bool AutoCommit
 		{
 			get
 			{
@@ -29,12 +29,12 @@ namespace TalroVel.MiForms.Agent
 				_bAutoCommit = value;
 			}
 		}
-		internal XMLValueStore(string strFile)
+		public XMLValueStore(string strFile)
 		{
 			_strFile = strFile;
 			ReadPrefsFile();
 		}
-		internal XMLValueStore(string strFile, string strHeader, string strEntry)
+		public XMLValueStore(string strFile, string strHeader, string strEntry)
 		{
 			_strFile = strFile;
 			_strHeader = strHeader;
@@ -61,7 +61,7 @@ namespace TalroVel.MiForms.Agent
 				}
 				catch (Exception ex)
 				{
-					AgentLogger.Log.Debug("Error reading prefs file: " + ex.Message);
+					Globals.LogException(ex, "Error reading prefs file");
 					return;
 				}
 				try
@@ -111,7 +111,7 @@ namespace TalroVel.MiForms.Agent
 				}
 				catch (Exception e)
 				{
-					AgentLogger.Log.Debug("Error reading prefs file: " + e.Message);
+					Globals.LogException(e, "Error reading prefs file");
 				}
 				finally
 				{
@@ -149,7 +149,7 @@ namespace TalroVel.MiForms.Agent
 			}
 			catch (Exception e)
 			{
-				AgentLogger.Log.Debug("Error writing prefs file: " + e.Message);
+				Globals.LogException(e, "Error writing prefs file");
 				return;
 			}
 			{
@@ -168,7 +168,7 @@ namespace TalroVel.MiForms.Agent
 				}
 				catch (Exception e)
 				{
-					AgentLogger.Log.Debug("Error writing prefs file: " + e.Message);
+					Globals.LogException(e, "Error writing prefs file");
 					if(sw != null)
 						sw.Close();
 				}
@@ -179,7 +179,7 @@ namespace TalroVel.MiForms.Agent
 		/// Dates and doubles go through Culture so GetDate and parsing read them back. A null value
 		/// throws.
 		/// </summary>
-		internal void Set(string strName, object strValue)
+		public void Set(string strName, object strValue)
 		{
 			if (strValue is DateTime)
 				this._Prefs.Set(strName, Culture.DateTimeToString((DateTime)strValue));
@@ -193,11 +193,11 @@ namespace TalroVel.MiForms.Agent
 				WritePrefsFile();
 		}
 
-		internal void Commit() {
+		public void Commit() {
 			WritePrefsFile();
 		}
 
-		internal string Get(string strName)
+		public string Get(string strName)
 		{
 			string strValue = this._Prefs.Get(strName);
 			if (strValue == null)
@@ -207,14 +207,14 @@ namespace TalroVel.MiForms.Agent
 		/// <summary>
 		/// An empty stored value counts as missing.
 		/// </summary>
-		internal string Get(string strName, string strDefaultValue)
+		public string Get(string strName, string strDefaultValue)
 		{
 			string strValue = this.Get(strName);
 			if (String.IsNullOrEmpty(strValue))
 				strValue = strDefaultValue;
 			return strValue;
 		}
-		internal int GetNumber(string strName, int nDefaultValue)
+		public int GetNumber(string strName, int nDefaultValue)
 		{
 			string strValue;
 			int nRetValue = 0;
@@ -233,7 +233,7 @@ namespace TalroVel.MiForms.Agent
 			}
 			return nRetValue;
 		}
-		internal int GetNumber(string strName)
+		public int GetNumber(string strName)
 		{
 			string strValue;
 			int nRetValue = 0;
@@ -249,7 +249,7 @@ namespace TalroVel.MiForms.Agent
 			}
 			return nRetValue;
 		}
-		internal bool GetBool(string strName, bool bDefaultValue)
+		public bool GetBool(string strName, bool bDefaultValue)
 		{
 			string strValue = this.Get(strName);
 			// Only "True" or "False", as bool.ToString writes them, match; "true" gives the
@@ -260,7 +260,7 @@ namespace TalroVel.MiForms.Agent
 				return false;
 			return bDefaultValue;
 		}
-		internal bool GetBool(string strName)
+		public bool GetBool(string strName)
 		{
 			string strValue;
 			strValue = this.Get(strName);
@@ -270,7 +270,7 @@ namespace TalroVel.MiForms.Agent
 				return false;
 		}
 
-		internal DateTime GetDate(string strName, DateTime defaultValue)
+		public DateTime GetDate(string strName, DateTime defaultValue)
 		{
 			string dtString = Get(strName);
 			if (!String.IsNullOrEmpty(dtString))
@@ -278,7 +278,7 @@ namespace TalroVel.MiForms.Agent
 			return defaultValue;
 		}
 
-		internal DateTime GetDate(string strName)
+		public DateTime GetDate(string strName)
 		{
 			string dtString = Get(strName);
 			if (!String.IsNullOrEmpty(dtString))

@@ -8,7 +8,6 @@ using System.Windows.Ink;
 using System.ComponentModel;
 
 
-using TalroVel.TabletSDK;
 
 namespace TalroVel.MiForms.Canvas
 {

@@ -9,7 +9,7 @@ using System.Windows.Ink;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using Stroke = TalroVel.MiForms.Canvas.Stroke;
+using Stroke = TalroVel.MiForms.Stroke;
 
 namespace TalroVel.MiForms.Canvas
 {

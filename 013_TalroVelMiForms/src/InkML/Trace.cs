@@ -30,7 +30,7 @@ namespace TalroVel.MiForms.InkML
 		}
 
 
-		internal TalroVel.MiForms.InkML.Stroke Stroke{
+		internal TalroVel.MiForms.Stroke Stroke{
 			get {return m_xStroke;}
 			set {m_xStroke = value;}
 		}
@@ -39,7 +39,7 @@ namespace TalroVel.MiForms.InkML
 		private DateTime m_xStartTime = new DateTime();
 		private string m_strBrushRef = "";
 		
-		private TalroVel.MiForms.InkML.Stroke m_xStroke = null;
+		private TalroVel.MiForms.Stroke m_xStroke = null;
 
 		internal bool Deleted { get; set; } = false;
 		internal DateTime DeletedDate { get; set; }

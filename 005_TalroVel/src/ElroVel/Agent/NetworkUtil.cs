@@ -3,6 +3,7 @@ using System.IO;
 using TalroVel.ElroVel.Client;
 using TalroVel.ElroVel.Server;
 using TalroVel.ElroVel.POD;
+using TalroVel.MiForms;
 
 namespace TalroVel.ElroVel.Agent
 {

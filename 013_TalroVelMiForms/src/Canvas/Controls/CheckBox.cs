@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
-using TalroVel.MiForms.Canvas.Menu;
 
 namespace TalroVel.MiForms.Canvas.Controls
 {
