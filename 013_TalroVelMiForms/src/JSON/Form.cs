@@ -134,8 +134,8 @@ namespace TalroVel.MiForms.JSON
     /// <summary>
     /// Converts desktop data paths to JSON data paths. The concrete subclass is chosen by runtime
     /// type, and its Type tag is set to match so that CreateDatapath can later pick the same
-    /// subclass. Any type not listed here falls back to a plain DataPath with no specific fields
-    /// and an unset Type.
+    /// subclass. Any type not listed here, such as the Outlook paths, falls back to a plain
+    /// DataPath with no specific fields that keeps the form model's Type.
     /// </summary>
     private List<DataPath>     HandleDataPaths(System.Collections.ArrayList DataPaths)
     {
@@ -237,7 +237,7 @@ namespace TalroVel.MiForms.JSON
         }
         else
         {
-          dp = new DataPath();
+          dp = new DataPath {Type = d.Type};
         }
 
         // Data maps and image maps are always emitted as lists, empty when the source has none.
