@@ -1,0 +1,96 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+
+namespace TalroVel.MiForms.Canvas.Controls
+{
+    /// <summary>
+    /// Canvas view of an ink edit field: an InkEditWPF text box over the field that takes typed text
+    /// and, in pen mode, handwriting sent to the recognizer. Text changes are recorded as the
+    /// field's data.
+    /// </summary>
+    class InkEdit : CanvasFormControl
+    {
+        private InkEditWPF _Edit;
+
+        internal override void Redraw()
+        {
+            if (AllowRedraw())
+            {
+                TalroVel.MiForms.InkEdit control = (TalroVel.MiForms.InkEdit)FormControl;
+                System.Windows.Point loc = new System.Windows.Point(FormControl.Position.X * CanvasItem.WidthRatio, FormControl.Position.Y * CanvasItem.HeightRatio);
+                System.Windows.Point size = new System.Windows.Point(FormControl.Size.Width * CanvasItem.WidthRatio, FormControl.Size.Height * CanvasItem.HeightRatio);
+                if (_Edit == null)
+                {
+                    _Edit = new InkEditWPF();
+                    _Edit.InkEdit = control;
+                    _Edit.Component = control.ParentForm.LoadedForm.Component;
+                    _Edit.RecognitionResourcePath = _Edit.Component.RecognitionResourcePath;
+                    _Edit.TextValue = control.Value;
+                    _Edit.textBox.TextChanged += new TextChangedEventHandler(textBox_TextChanged);
+                    _Edit.textBox.GotFocus += new RoutedEventHandler(textBox_GotFocus);
+                    CanvasItem.ParentCanvas.AddControlElement(_Edit);
+                }
+                _Edit.Margin = new Thickness(loc.X + CanvasItem.ParentCanvas.icPage.Margin.Left, loc.Y + CanvasItem.ParentCanvas.icPage.Margin.Top, 0, 0);
+                _Edit.Width = Math.Max(Math.Min(size.X, CanvasItem.ParentCanvas.imgPage.Width - loc.X), 0);
+                _Edit.Height = Math.Max(Math.Min(size.Y, CanvasItem.ParentCanvas.imgPage.Height - loc.Y), 0);
+                _Edit.textBox.Background = new SolidColorBrush(Canvas.DrawingColorToMediaColor(control.BackColor));
+                _Edit.textBox.Foreground = new SolidColorBrush(Canvas.DrawingColorToMediaColor(control.ForeColor));
+                SetMediaFontFromDrawingFont(_Edit.textBox, control.Font, CanvasItem.WidthRatio * 2.54 / 72);
+                _Edit.textBox.AcceptsReturn = !control.SingleLine;
+                _Edit.textBox.TextWrapping = control.SingleLine ? TextWrapping.NoWrap : TextWrapping.Wrap;
+                _Edit.IsEnabled = !control.Locked;
+                // Pen writing goes to the recognizer only while the field is not inking on the
+                // page itself.
+                System.Windows.Controls.InkCanvasEditingMode xMode = control.InkEnabled ? System.Windows.Controls.InkCanvasEditingMode.Ink : System.Windows.Controls.InkCanvasEditingMode.None;
+                if (_Edit.InkingMode != xMode)
+                    _Edit.InkingMode = xMode;
+                // Only a different value is pushed back, so the caret stays where the user types.
+                if (_Edit.TextValue != control.Value)
+                    _Edit.TextValue = control.Value;
+            }
+            base.Redraw();
+        }
+
+        void textBox_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            TalroVel.MiForms.InkEdit control = (TalroVel.MiForms.InkEdit)FormControl;
+            if (_Edit.TextValue != control.Value)
+            {
+                Data xData = control.ParentForm.CreateData();
+                xData.Value = _Edit.TextValue;
+                xData.EntryMode = DataEntryMode.Keyboard;
+                control.SetCurrentData(xData);
+            }
+        }
+
+        void textBox_GotFocus(object sender, RoutedEventArgs e)
+        {
+            if (CanvasItem.ParentCanvas.IgnoreInkEditTextBoxFocus)
+                return;
+            if (!ReferenceEquals(FormControl.ParentForm.LoadedForm.FocusControl, FormControl))
+            {
+                FormControl.ParentForm.LoadedForm.Component.ShowFocus = true;
+                FormControl.ParentForm.LoadedForm.Component.SetFocus(FormControl);
+            }
+        }
+
+        internal override bool Focused()
+        {
+            if (_Edit != null)
+                _Edit.FocusTextbox();
+            return true;
+        }
+
+        internal override void RemoveDrawingElements()
+        {
+            if (_Edit != null)
+            {
+                CanvasItem.ParentCanvas.RemoveControlElement(_Edit);
+                _Edit = null;
+            }
+            base.RemoveDrawingElements();
+        }
+    }
+}
