@@ -187,7 +187,21 @@ namespace FormsServer
 			string local = ctx.Request.Url.AbsolutePath.Substring(_Path.Length + 1).Trim('/');
 			if (ctx.Request.HttpMethod == "GET" && local.StartsWith("client/", StringComparison.OrdinalIgnoreCase))
 			{
-				byte[] file = _Server.ClientDownload(local.Substring(7), ctx.Request.QueryString["CustomerName"], ctx.Request.QueryString["Username"], ctx.Request.QueryString["Password"]);
+				// The client puts the Base64 password into the query unescaped, so '+' must stay '+'.
+				Dictionary<string, string> query = new Dictionary<string, string>();
+				foreach (string pair in ctx.Request.Url.Query.TrimStart('?').Split('&'))
+				{
+					int eq = pair.IndexOf('=');
+					if (eq > 0)
+					{
+						query[Uri.UnescapeDataString(pair.Substring(0, eq))] = Uri.UnescapeDataString(pair.Substring(eq + 1));
+					}
+				}
+				string customer, user, password;
+				query.TryGetValue("CustomerName", out customer);
+				query.TryGetValue("Username", out user);
+				query.TryGetValue("Password", out password);
+				byte[] file = _Server.ClientDownload(local.Substring(7), customer, user, password);
 				if (file == null)
 				{
 					ctx.Response.StatusCode = 403;

@@ -192,6 +192,23 @@ namespace TalroVel.Tests.Server
 		}
 
 		[Fact]
+		public void ClientUpdate_OnlyWhenAClientIsPlaced_DownloadsIt()
+		{
+			WebserviceInterfaceEx ws = Anna();
+			Assert.False(ws.ClientUpdate_Supported().BoolData);
+
+			Directory.CreateDirectory(Path.Combine(_Fx.Folder, "client"));
+			File.WriteAllText(Path.Combine(_Fx.Folder, "client", "9.1.0.exe"), "new client");
+			Assert.True(ws.ClientUpdate_Supported().BoolData);
+			Assert.Equal("9.1.0", ws.ClientUpdate_Version().StringData);
+			string file = Path.Combine(_Fx.Folder, "downloaded.exe");
+			Assert.True(ws.ClientUpdate_GetClient(file).Success);
+			Assert.Equal("new client", File.ReadAllText(file));
+			Assert.False(_Fx.Client<WebserviceInterfaceEx>("anna", "wrong", false).ClientUpdate_GetClient(file + "2").Success);
+			Directory.Delete(Path.Combine(_Fx.Folder, "client"), true);
+		}
+
+		[Fact]
 		public void POD_EnabledPrefillAndDocksOfASession()
 		{
 			PODWebserviceInterfaceEx pod = _Fx.Client<PODWebserviceInterfaceEx>("anna", "secret", true);
