@@ -209,7 +209,7 @@ namespace FormsServer
 		}
 
 		/// <summary>
-		/// Reads the form's identity from the attributes of the session's root element, stores the
+		/// Reads the form's identity from the attributes of the session's MI-FORM element (FORM_ID, REVISION, DESCRIPTOR), stores the
 		/// session unconfirmed and answers its new ID in StringData.
 		/// </summary>
 		private ServerResponse Upload(User user, string sessionXML)
@@ -230,7 +230,7 @@ namespace FormsServer
 			{
 				return Fail<ServerResponse>(new ExpectedError(), "The session is not well-formed XML: " + ex.Message);
 			}
-			string formID = Attr(attrs, "FORM_ID", "ID");
+			string formID = Attr(attrs, "FORM_ID");
 			Template t = FindTemplate(user, formID);
 			if (t == null)
 			{
@@ -249,8 +249,8 @@ namespace FormsServer
 			s.FormID = t.FormID;
 			s.FormName = t.Name;
 			int rev;
-			s.FormRevision = int.TryParse(Attr(attrs, "FORM_REVISION", "REVISION"), NumberStyles.Integer, CultureInfo.InvariantCulture, out rev) ? rev : t.Revision;
-			s.Descriptor = Attr(attrs, "DESCRIPTOR", "SESSION_DESCRIPTOR");
+			s.FormRevision = int.TryParse(Attr(attrs, "REVISION"), NumberStyles.Integer, CultureInfo.InvariantCulture, out rev) ? rev : t.Revision;
+			s.Descriptor = Attr(attrs, "DESCRIPTOR");
 			if (s.Descriptor.Length == 0)
 			{
 				s.Descriptor = t.Name + " " + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
@@ -263,17 +263,10 @@ namespace FormsServer
 			return sr;
 		}
 
-		private static string Attr(Dictionary<string, string> attrs, params string[] names)
+		private static string Attr(Dictionary<string, string> attrs, string name)
 		{
-			foreach (string n in names)
-			{
-				string v;
-				if (attrs.TryGetValue(n, out v))
-				{
-					return v;
-				}
-			}
-			return "";
+			string v;
+			return attrs.TryGetValue(name, out v) ? v : "";
 		}
 
 		/// <summary>

@@ -21,7 +21,7 @@ namespace TalroVel.Tests.Server
 	{
 		public readonly string Folder = Path.Combine(Path.GetTempPath(), "formsserver-" + Guid.NewGuid().ToString("N"));
 		public readonly SoapListener Server;
-		public const string Template = "<MI-FORM FORM_ID=\"F1\" FORM_REVISION=\"2\"><PAGE>Prüfung ✓</PAGE></MI-FORM>";
+		public const string Template = "<MI-FORM FORM_ID=\"F1\" REVISION=\"2\"><PAGE>Prüfung ✓</PAGE></MI-FORM>";
 		public readonly byte[] Page, Related = Encoding.UTF8.GetBytes("related ✓");
 
 		public FormsServerFixture()
@@ -134,7 +134,7 @@ namespace TalroVel.Tests.Server
 			Assert.Equal(FormsServerFixture.Template, ws.GetFormTemplateRevision("F1", 2).StringData);
 			Assert.Equal(_Fx.Page, ws.GetFormTemplatePageBackgroundImage("F1", 2, 1, 150).BinaryData);
 			Assert.Equal(_Fx.Related, ws.GetRelatedFile(form.RelatedFiles[0].ID).BinaryData);
-			Assert.Equal("<PAGE>", ws.GetFormTemplateRevisionChunk("F1", 2, 40, 6).StringData);
+			Assert.Equal("<PAGE>", ws.GetFormTemplateRevisionChunk("F1", 2, 35, 6).StringData);
 
 			ServerResponse old = ws.GetFormTemplateRevision("F1", 1);
 			Assert.False(old.Success);
@@ -146,7 +146,7 @@ namespace TalroVel.Tests.Server
 		public void UploadedSession_IsConfirmedSharedAndLocked()
 		{
 			WebserviceInterfaceEx anna = Anna(true), bob = _Fx.Client<WebserviceInterfaceEx>("bob", "hunter2", false);
-			string xml = "<MI-FORM FORM_ID=\"F1\" FORM_REVISION=\"2\" DESCRIPTOR=\"Inspection of pump ✓\"><DATA/></MI-FORM>";
+			string xml = "<MI-FORM FORM_ID=\"F1\" REVISION=\"2\" DESCRIPTOR=\"Inspection of pump ✓\"><DATA/></MI-FORM>";
 			ServerResponse up = anna.UploadSession(xml);
 			Assert.True(up.Success);
 			string id = up.StringData;
