@@ -16,8 +16,8 @@ namespace TalroVel.MiForms.Canvas.Controls
         /// <summary>
         /// Shared by every field; the component sets them for all forms at once.
         /// </summary>
-        internal static Color HighConfidenceCTextColor = Colors.Black;
-        internal static Color LowConfidenceCTextColor = Colors.Red;
+        internal static System.Windows.Media.Color HighConfidenceCTextColor = Colors.Black;
+        internal static System.Windows.Media.Color LowConfidenceCTextColor = Colors.Red;
 
         private readonly List<TextBlock> _Texts = new List<TextBlock>();
 
