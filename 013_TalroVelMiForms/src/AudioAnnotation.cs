@@ -150,7 +150,7 @@ namespace TalroVel.MiForms
             }
         }
 
-        public override Color HighlightColor
+        public override System.Drawing.Color HighlightColor
         {
             get
             {
@@ -169,7 +169,7 @@ namespace TalroVel.MiForms
             }
         }
 
-        public override Color HighlightRectangleColor
+        public override System.Drawing.Color HighlightRectangleColor
         {
             get
             {
@@ -285,13 +285,13 @@ namespace TalroVel.MiForms
         }
 
         protected ExpandableTextFieldWebLayout _WebLayout = new ExpandableTextFieldWebLayout();
-        private Color _BackColor = SystemColors.Window;
-        private Color _ForeColor = SystemColors.WindowText;
+        private System.Drawing.Color _BackColor = SystemColors.Window;
+        private System.Drawing.Color _ForeColor = SystemColors.WindowText;
         private Font _Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F);
         private Font _RenderFont = new System.Drawing.Font("Microsoft Sans Serif", 8.25F);
-        private Color _RenderColor = SystemColors.WindowText;
+        private System.Drawing.Color _RenderColor = SystemColors.WindowText;
 
-        public Color BackColor
+        public System.Drawing.Color BackColor
         {
             get
             {
@@ -305,7 +305,7 @@ namespace TalroVel.MiForms
             }
         }
 
-        public Color ForeColor
+        public System.Drawing.Color ForeColor
         {
             get
             {
@@ -349,7 +349,7 @@ namespace TalroVel.MiForms
             }
         }
 
-        public Color RenderColor
+        public System.Drawing.Color RenderColor
         {
             get
             {

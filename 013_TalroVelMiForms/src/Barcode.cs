@@ -45,7 +45,7 @@ namespace TalroVel.MiForms
 			}
 		}
 
-		public override Color HighlightColor
+		public override System.Drawing.Color HighlightColor
 		{
 			get
 			{
@@ -67,7 +67,7 @@ namespace TalroVel.MiForms
 			}
 		}
 
-		public override Color HighlightRectangleColor
+		public override System.Drawing.Color HighlightRectangleColor
 		{
 			get
 			{
@@ -171,15 +171,15 @@ namespace TalroVel.MiForms
 
 
 
-		private Color _BackColor = SystemColors.Window;
-		private Color _ForeColor = SystemColors.WindowText;
+		private System.Drawing.Color _BackColor = SystemColors.Window;
+		private System.Drawing.Color _ForeColor = SystemColors.WindowText;
 
 		private System.Drawing.Font _Font = new System.Drawing.Font("Microsoft Sans Serif",10);
 
-		private Color _InkColor = Color.Black;
+		private System.Drawing.Color _InkColor = System.Drawing.Color.Black;
 		private float _InkWidth = 53;
 
-		public Color BackColor
+		public System.Drawing.Color BackColor
 		{
 			get
 			{
@@ -194,7 +194,7 @@ namespace TalroVel.MiForms
 			}
 		}
 
-		public Color ForeColor
+		public System.Drawing.Color ForeColor
 		{
 			get
 			{
@@ -235,7 +235,7 @@ namespace TalroVel.MiForms
 			}
 		}
 
-		public Color InkColor
+		public System.Drawing.Color InkColor
 		{
 			get
 			{
@@ -277,7 +277,7 @@ namespace TalroVel.MiForms
 			}
 		}
 
-		public Color RenderColor
+		public System.Drawing.Color RenderColor
 		{
 			get
 			{
@@ -290,7 +290,7 @@ namespace TalroVel.MiForms
 		}
 
 		private System.Drawing.Font _RenderFont = new System.Drawing.Font("Microsoft Sans Serif",10);
-		private Color _RenderColor = SystemColors.WindowText;
+		private System.Drawing.Color _RenderColor = SystemColors.WindowText;
 
 		protected ExpandableTextFieldWebLayout _WebLayout = new ExpandableTextFieldWebLayout();
 

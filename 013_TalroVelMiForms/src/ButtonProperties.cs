@@ -14,12 +14,12 @@ namespace TalroVel.MiForms
 	{
 		public event System.EventHandler PropertyChanged;
 
-		private Color _BackColor = SystemColors.Control;
-		private Color _ForeColor = SystemColors.ControlText;
+		private System.Drawing.Color _BackColor = SystemColors.Control;
+		private System.Drawing.Color _ForeColor = SystemColors.ControlText;
 
 		private System.Drawing.Font _Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25f);
 
-		public Color BackColor
+		public System.Drawing.Color BackColor
 		{
 			get
 			{
@@ -33,7 +33,7 @@ namespace TalroVel.MiForms
 			}
 		}
 
-		public Color ForeColor
+		public System.Drawing.Color ForeColor
 		{
 			get
 			{

@@ -314,7 +314,7 @@ namespace TalroVel.MiForms
 
             // A clone is stored, so later changes to the caller's Data do not affect this box's
             // history.
-            SetBoxData(Data.Clone(xData));
+            SetBoxData(TalroVel.MiForms.Data.Clone(xData));
 
             DataChangedEventArgs dataEventArgs = new DataChangedEventArgs();
             dataEventArgs.Data = xData;

@@ -47,7 +47,7 @@ namespace TalroVel.MiForms
 			}
 		}
 
-		public override Color HighlightColor
+		public override System.Drawing.Color HighlightColor
 		{
 			get { return base.HighlightColor; }
 			set
@@ -65,7 +65,7 @@ namespace TalroVel.MiForms
 			}
 		}
 
-		public override Color HighlightRectangleColor
+		public override System.Drawing.Color HighlightRectangleColor
 		{
 			get { return base.HighlightRectangleColor; }
 			set

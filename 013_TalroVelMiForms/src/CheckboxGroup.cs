@@ -613,7 +613,7 @@ namespace TalroVel.MiForms
 			}
 		}
 
-		public override Color HighlightColor
+		public override System.Drawing.Color HighlightColor
 		{
 			get
 			{
@@ -638,7 +638,7 @@ namespace TalroVel.MiForms
 
 		}
 
-		public override Color HighlightRectangleColor
+		public override System.Drawing.Color HighlightRectangleColor
 		{
 			get
 			{

@@ -316,7 +316,7 @@ namespace TalroVel.MiForms
             // appended.
             if (!KeepAuditTrail) m_xData.Clear();
             // A clone is stored so later changes to the caller's object do not change the history.
-            m_xData.Add(Data.Clone(xData));
+            m_xData.Add(TalroVel.MiForms.Data.Clone(xData));
 
            
                 // Redraw is always requested, even when the value is the same.

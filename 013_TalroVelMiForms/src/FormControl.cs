@@ -473,14 +473,14 @@ namespace TalroVel.MiForms
 			}
 		}
 
-		protected Color			_HighlightColor = Color.FromArgb(64, 255, 255, 0);
-		protected Color			_HighlightRectangleColor = Color.FromArgb(160,255,255,0);
+		protected System.Drawing.Color			_HighlightColor = System.Drawing.Color.FromArgb(64, 255, 255, 0);
+		protected System.Drawing.Color			_HighlightRectangleColor = System.Drawing.Color.FromArgb(160,255,255,0);
 		
 		/// <summary>
 		/// Events fire only when an ARGB channel actually changes and highlighting is on. A change
 		/// made while highlighting is off is stored silently.
 		/// </summary>
-		public virtual Color HighlightColor
+		public virtual System.Drawing.Color HighlightColor
 		{
 			get {return _HighlightColor;}
 			set
@@ -514,7 +514,7 @@ namespace TalroVel.MiForms
 			}
 		}
 		
-		public virtual Color HighlightRectangleColor
+		public virtual System.Drawing.Color HighlightRectangleColor
 		{
 			get { return _HighlightRectangleColor; }
 			set 

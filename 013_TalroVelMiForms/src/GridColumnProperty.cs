@@ -276,12 +276,12 @@ namespace TalroVel.MiForms
         /// callers change entries through the list itself.
         /// </summary>
         private List<string> _PicklistItems = new List<string>();
-        private Color _HeaderTextColor = System.Drawing.SystemColors.WindowText;
+        private System.Drawing.Color _HeaderTextColor = System.Drawing.SystemColors.WindowText;
         private string _HeaderFontFace = "Arial";
         private double _HeaderFontSize = 10;
         private bool _HeaderFontBold = false;
         private bool _HeaderFontItalic = false;
-        private Color _BackgroundColor = System.Drawing.SystemColors.AppWorkspace;
+        private System.Drawing.Color _BackgroundColor = System.Drawing.SystemColors.AppWorkspace;
         private bool _Editable = false;
         private GridColumnType _Type;
         private DataType _DataType;

@@ -224,7 +224,7 @@ namespace TalroVel.MiForms
             }
         }
 
-        internal override System.Windows.Rect HighlightRectangle
+        internal override Rect HighlightRectangle
         {
             get
             {
@@ -628,7 +628,7 @@ namespace TalroVel.MiForms
                 {
                     foreach (var ink in img.InkData)
                     {
-                        foreach(var stroke in ink.Strokes)
+                        foreach(Stroke stroke in ink.Strokes)
                         {
                             stroke.Deleted = true;
                             stroke.DeletedDate = DateTime.Now;

@@ -462,7 +462,7 @@ namespace TalroVel.MiForms
         }
 
         //Note that we only update the values from the box text if we are in full lexicon mode
-        if (m_xRecoGroup.Lexicon == GlobalVariables.LexiconMode.Full)
+        if (m_xRecoGroup.Lexicon == Lexicon.Free)
         {
           try
           {

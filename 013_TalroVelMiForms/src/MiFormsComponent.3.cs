@@ -17,7 +17,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.IO;
 
-using AxInterop.EpadInkLib;
 using TalroVel.CalreTo.Server.ServerInterface.FormAPI;
 using TalroVel.MiForms.Scripting;
 using TalroVel.MiForms.Canvas;
@@ -303,11 +302,11 @@ namespace TalroVel.MiForms
                         // corner reopens at the default place.
                         if (x != 0 || y != 0)
                         {
-                            _FloatingValidationWindow.Location = new Point(x, y);
+                            _FloatingValidationWindow.Location = new System.Drawing.Point(x, y);
                             _FloatingValidationWindow.StartPosition = FormStartPosition.Manual;
                         }
 
-                        _FloatingValidationWindow.Size = new Size(width, height);
+                        _FloatingValidationWindow.Size = new System.Drawing.Size(width, height);
 
                         // The Closing handler saves the size and position and clears the show
                         // flag. That keeps the property in step when the user closes the window
@@ -691,7 +690,7 @@ namespace TalroVel.MiForms
             }
         }
 
-        private void SetScollPanelHandler(Point p)
+        private void SetScollPanelHandler(System.Drawing.Point p)
         {
             panel1.AutoScrollPosition = p;
         }
@@ -789,7 +788,7 @@ namespace TalroVel.MiForms
 
                     // The panel scroll position is set through Invoke so that it runs on the
                     // control's thread.
-                    Invoke(xdelegate, new object[] { new Point(0, 0) });
+                    Invoke(xdelegate, new object[] { new System.Drawing.Point(0, 0) });
 
                     formCanvas.ScrollToTop();
                     formCanvas.ScrollToLeft();
@@ -1160,7 +1159,7 @@ namespace TalroVel.MiForms
 
                 foreach (CustomLexicon cl in xForm.CustomLexica)
                 {
-                    cl.Reco = this._RecognizerMS;
+                    cl.Reco = _RecognizerMS;
                 }
 
                 // The form is listed before its pages are processed, so it is already in Forms

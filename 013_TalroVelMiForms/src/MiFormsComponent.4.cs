@@ -12,7 +12,6 @@ using System.Windows.Forms;
 using System.Windows.Forms.Design;
 using System.Windows.Input;
 using System.Xml;
-using AxEPADINKLib;
 using ICSharpCode.SharpZipLib.Zip;
 using Microsoft.Ink;
 using TalroVel.MiForms.Canvas;
@@ -431,7 +430,7 @@ namespace TalroVel.MiForms
             // with the component is turned on; before that, size changes are ignored.
             if (_bOnLoadComplete && _bSizeCanvasWithComponent)
             {
-                canvasHost.Size = new Size(panel1.Width, panel1.Height);
+                canvasHost.Size = new System.Drawing.Size(panel1.Width, panel1.Height);
             }
         }
         #endregion End MiFormsComponent Event Handlers

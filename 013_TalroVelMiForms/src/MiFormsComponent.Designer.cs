@@ -491,7 +491,7 @@ namespace TalroVel.MiForms
         private bool _bShowFocus = true;
         private bool _showCTextCursor = true;
         
-        private Color _xFocusColor = Color.Blue;
+        private System.Drawing.Color _xFocusColor = System.Drawing.Color.Blue;
 
         private bool _bSizeCanvasWithComponent = true;
         private bool _ShowPageButtons = true;
@@ -545,7 +545,7 @@ namespace TalroVel.MiForms
         //current reference point for mouse move vs control movement
         protected Point RVFF_PrevRefPoint = new Point();
         //save the old PictureBox Size here to determine when to reaspect (crop or size up)
-        private System.Drawing.Size _pbOldSize = new Size(0, 0);
+        private System.Drawing.Size _pbOldSize = new System.Drawing.Size(0, 0);
 
         private CTextFieldRecoDelegate ctextfieldReco = new CTextFieldRecoDelegate(CTextFieldReco);
 

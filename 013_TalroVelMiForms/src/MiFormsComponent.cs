@@ -235,12 +235,12 @@ namespace TalroVel.MiForms
 				formCanvas.Redraw();
 			}
 		}
-		internal Color CTextInkReviewBG
+		internal System.Drawing.Color CTextInkReviewBG
 		{
 			get { return _xCTextInkReviewBG; }
 			set { _xCTextInkReviewBG = value; }
 		}
-		internal Color CTextInkReviewBorder
+		internal System.Drawing.Color CTextInkReviewBorder
 		{
 			get { return _xCTextInkReviewBorder; }
 			set { _xCTextInkReviewBorder = value; }
@@ -283,7 +283,7 @@ namespace TalroVel.MiForms
 			set { Canvas.Canvas.FocusWidth = value; }
 		}
 
-		public Color FocusColor
+		public System.Drawing.Color FocusColor
 		{
 			get { return Canvas.Canvas.DrawingColorFromMediaColor(Canvas.Canvas.FocusColor); }
 			set { Canvas.Canvas.FocusColor = Canvas.Canvas.DrawingColorToMediaColor(value); }
@@ -334,7 +334,7 @@ namespace TalroVel.MiForms
 
 		// This property does not work with native resolution mode because it actually changes
 		// the size of the canvas. This is ok because the embedded canvas is now part of the component.
-		public Size CanvasSize { get { return canvasHost.Size; } set { canvasHost.Size = value; } }
+		public System.Drawing.Size CanvasSize { get { return canvasHost.Size; } set { canvasHost.Size = value; } }
 
 		public TouchParameters TouchBehavior
 		{

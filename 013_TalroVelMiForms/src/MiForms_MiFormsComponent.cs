@@ -92,7 +92,7 @@ namespace TalroVel.MiForms
 
     private delegate void EndUpdateDelegate(MiFormsComponent xComponent);
 
-    private delegate void SetPanelScrollDelegate(Point p);
+    private delegate void SetPanelScrollDelegate(System.Drawing.Point p);
 
     private delegate void SetPictureBoxFocusedDelegate(MiFormsComponent xComponent);
 

@@ -29,9 +29,9 @@ namespace TalroVel.MiForms
     private RenderType _OldStyleRenderType;
 
     private Font _TextFont = new Font("Arial", 10);
-    private Color _TextColor = Color.Black;
-    private Color _LowConfTextColor = Color.Red;
-    private Color _CheckboxHighlightColor = Color.Blue;
+    private System.Drawing.Color _TextColor = System.Drawing.Color.Black;
+    private System.Drawing.Color _LowConfTextColor = System.Drawing.Color.Red;
+    private System.Drawing.Color _CheckboxHighlightColor = System.Drawing.Color.Blue;
     private Boolean _bUseRecoConfidence = false;
     private Boolean _bRenderInkWithCurves = false;
     private Boolean _bBackground = true;
@@ -39,7 +39,7 @@ namespace TalroVel.MiForms
     private Boolean _bRenderAudioAnnotations = true;
     private Boolean _bRenderWindowsControls = true;
     private Boolean _bShowPendingValues = false;
-    private Color _PendingTextColor = Color.Gray;
+    private System.Drawing.Color _PendingTextColor = System.Drawing.Color.Gray;
     private Bitmap _BareBitmap = null;
     private Boolean _bNoStrokes = false;
 
@@ -92,9 +92,9 @@ namespace TalroVel.MiForms
     public RenderType Type { get { return _OldStyleRenderType; } set { _OldStyleRenderType = value; _RenderSettings = new RenderSettings(value); } }
     [Obsolete("This property is deprecated")]
     public Font TextFont { get { return _TextFont; } set { if (value != null) { _TextFont = value; } } }
-    public Color TextColor { get { return _TextColor; } set { _TextColor = value; } }
-    public Color LowConfTextColor { get { return _LowConfTextColor; } set { _LowConfTextColor = value; } }
-    public Color CheckboxHighlightColor { get { return _CheckboxHighlightColor; } set { _CheckboxHighlightColor = value; } }
+    public System.Drawing.Color TextColor { get { return _TextColor; } set { _TextColor = value; } }
+    public System.Drawing.Color LowConfTextColor { get { return _LowConfTextColor; } set { _LowConfTextColor = value; } }
+    public System.Drawing.Color CheckboxHighlightColor { get { return _CheckboxHighlightColor; } set { _CheckboxHighlightColor = value; } }
     public Boolean UseRecoConfidence { get { return _bUseRecoConfidence; } set { _bUseRecoConfidence = value; } }
     public Boolean RenderInkWithCurves { get { return _bRenderInkWithCurves; } set { _bRenderInkWithCurves = value; } }
     public Boolean RenderBackground { get { return _bBackground; } set { _bBackground = value; } }
@@ -102,7 +102,7 @@ namespace TalroVel.MiForms
     public Boolean RenderAudioAnnotations { get { return _bRenderAudioAnnotations; } set { _bRenderAudioAnnotations = value; } }
     internal Boolean RenderWindowsControls { get { return _bRenderWindowsControls; } set { _bRenderWindowsControls = value; } }
     internal Boolean ShowPendingValues { get { return _bShowPendingValues; } set { _bShowPendingValues = value; } }
-    internal Color PendingTextColor { get { return _PendingTextColor; } set { _PendingTextColor = value; } }
+    internal System.Drawing.Color PendingTextColor { get { return _PendingTextColor; } set { _PendingTextColor = value; } }
     internal Bitmap BareBitmap { get { return _BareBitmap; } set { _BareBitmap = value; } }
     internal Boolean NoStrokes { get { return _bNoStrokes; } set { _bNoStrokes = value; } }
 
@@ -119,7 +119,7 @@ namespace TalroVel.MiForms
         _TextRenderScaledGraphics = Graphics.FromImage(_TextRenderScaledBitmap);
       }
 
-      _SolidWhiteBrush = new SolidBrush(Color.White);
+      _SolidWhiteBrush = new SolidBrush(System.Drawing.Color.White);
     }
 
     /// <summary>
@@ -278,8 +278,8 @@ namespace TalroVel.MiForms
         _Graphics.SmoothingMode = SmoothingMode.AntiAlias;
 
         // Transparency is subtracted from full opacity, so 0 draws opaque and 255 draws invisible.
-        Color xPenColor = Color.FromArgb(255 - (int)xStroke.Transparency, (int)xStroke.Color.Red, (int)xStroke.Color.Green, (int)xStroke.Color.Blue);
-        Pen xPen = new Pen(xPenColor, (float)xStroke.Width / 100.0F);
+        System.Drawing.Color xPenColor = System.Drawing.Color.FromArgb(255 - (int)xStroke.Transparency, (int)xStroke.Color.Red, (int)xStroke.Color.Green, (int)xStroke.Color.Blue);
+        System.Drawing.Pen xPen = new System.Drawing.Pen(xPenColor, (float)xStroke.Width / 100.0F);
         xPen.StartCap = LineCap.Round;
         xPen.LineJoin = LineJoin.Round;
         xPen.EndCap = LineCap.Round;
@@ -341,8 +341,8 @@ namespace TalroVel.MiForms
         _Graphics.PageUnit = GraphicsUnit.Pixel;
         _Graphics.SmoothingMode = SmoothingMode.AntiAlias;
 
-        Color xPenColor = Color.FromArgb(255 - (int)xStroke.Transparency, (int)xStroke.Color.Red, (int)xStroke.Color.Green, (int)xStroke.Color.Blue);
-        Pen xPen = new Pen(xPenColor, (float)xStroke.Width / 100.0F);
+        System.Drawing.Color xPenColor = System.Drawing.Color.FromArgb(255 - (int)xStroke.Transparency, (int)xStroke.Color.Red, (int)xStroke.Color.Green, (int)xStroke.Color.Blue);
+        System.Drawing.Pen xPen = new System.Drawing.Pen(xPenColor, (float)xStroke.Width / 100.0F);
         xPen.StartCap = LineCap.Round;
         xPen.LineJoin = LineJoin.Round;
         xPen.EndCap = LineCap.Round;
@@ -449,7 +449,7 @@ namespace TalroVel.MiForms
       return strBuilder.ToString();
     }
 
-    private void RenderText(FormControl xControl, Font xFont, Color xColor, String strText, bool bWrap)
+    private void RenderText(FormControl xControl, Font xFont, System.Drawing.Color xColor, String strText, bool bWrap)
     {
       // Device context dependent renderer
 
@@ -541,7 +541,7 @@ namespace TalroVel.MiForms
           }
 
           DummyGraphics = Graphics.FromImage(_TextRenderMainBitmap);
-          DummyGraphics.Clear(Color.Transparent);
+          DummyGraphics.Clear(System.Drawing.Color.Transparent);
 
           DummyGraphics.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAlias;
 
@@ -582,7 +582,7 @@ namespace TalroVel.MiForms
           _TextRenderScaledBitmap = new Bitmap(Math.Max(widthCurrent, widthNeeded), Math.Max(heightCurrent, heightNeeded));
           _TextRenderScaledBitmap.SetResolution(Math.Min(_Graphics.DpiX * 2, 150), Math.Min(_Graphics.DpiY * 2, 150));
           _TextRenderScaledGraphics = Graphics.FromImage(_TextRenderScaledBitmap);
-          _TextRenderScaledGraphics.Clear(Color.Transparent);
+          _TextRenderScaledGraphics.Clear(System.Drawing.Color.Transparent);
 
           _TextRenderScaledGraphics.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
           _TextRenderScaledGraphics.DrawImage(_TextRenderMainBitmap, 0, 0, widthNeeded, heightNeeded);
@@ -639,9 +639,9 @@ namespace TalroVel.MiForms
       // Restore from Bare Bitmap
       RestoreFromBareBitmap(xControl, xPage, xBitmapPixelSize);
 
-      // The field area has already been restored from the bare bitmap, so the Null setting leaves
-      // the checkboxes blank.
-      if (_RenderSettings.CheckboxRenderType == CheckboxRenderType.Null)
+      // The field area has already been restored from the bare bitmap, so the NoRender setting
+      // leaves the checkboxes blank.
+      if (_RenderSettings.CheckboxRenderType == CheckboxRenderType.NoRender)
       {
         return;
       }
@@ -659,7 +659,7 @@ namespace TalroVel.MiForms
             _Graphics.PageUnit = GraphicsUnit.Pixel;
 
             GraphicsPath xPath = new GraphicsPath();
-            Pen cloudBorderPen = new Pen(_CheckboxHighlightColor);
+            System.Drawing.Pen cloudBorderPen = new System.Drawing.Pen(_CheckboxHighlightColor);
 
             Point xRealOffset = xCheckbox.Position;
             Size xRealSize = xCheckbox.Size;
@@ -675,9 +675,9 @@ namespace TalroVel.MiForms
             PathGradientBrush fillEllBrush = new PathGradientBrush(ellPath);
             // Radial fill that is mostly opaque at the centre and fades to nearly clear at the
             // edge of the box's ellipse.
-            fillEllBrush.CenterColor = Color.FromArgb(192, _CheckboxHighlightColor);
-            Color[] SColors = new Color[1];
-            SColors[0] = Color.FromArgb(25, _CheckboxHighlightColor);
+            fillEllBrush.CenterColor = System.Drawing.Color.FromArgb(192, _CheckboxHighlightColor);
+            System.Drawing.Color[] SColors = new System.Drawing.Color[1];
+            SColors[0] = System.Drawing.Color.FromArgb(25, _CheckboxHighlightColor);
             fillEllBrush.SurroundColors = SColors;
             _Graphics.FillEllipse(fillEllBrush, (int)Math.Round(xDrawingOrigin.X), (int)Math.Round(xDrawingOrigin.Y), (int)Math.Round(xDrawingSize.X - xDrawingOrigin.X), (int)Math.Round(xDrawingSize.Y - xDrawingOrigin.Y));
 
@@ -812,11 +812,11 @@ namespace TalroVel.MiForms
               curSize *= 0.6;
               Font fontCtr = new Font("Mi-Forms", (float)(curSize), System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Pixel);
 
-              float lft = xUpperLeft.X;
+              float lft = (float)xUpperLeft.X;
               // Centres the line vertically in the box, then moves it down 1 pixel.
               float top = (float)(1.0 + (xUpperLeft.Y + ((xLowerRight.Y - xUpperLeft.Y) - fontCtr.GetHeight(_Graphics)) / 2.0));
-              float wdt = xLowerRight.X - xUpperLeft.X;
-              float hgt = xLowerRight.Y - xUpperLeft.Y;
+              float wdt = (float)(xLowerRight.X - xUpperLeft.X);
+              float hgt = (float)(xLowerRight.Y - xUpperLeft.Y);
               RectangleF stringCtrRectangle = new RectangleF(lft, top, wdt, hgt);
 
               _Graphics.DrawString(drawString,
@@ -1207,7 +1207,7 @@ namespace TalroVel.MiForms
                     (float)(Math.Round(xTextPixelDrawing1.Y)),
                     (float)(Math.Round(xTextPixelDrawing2.X)),
                     (float)(Math.Round(xTextPixelDrawing2.Y)));
-            Pen xPen = new Pen(xRegionControl.HighlightRectangleColor, 2);
+            System.Drawing.Pen xPen = new System.Drawing.Pen(xRegionControl.HighlightRectangleColor, 2);
             _Graphics.DrawRectangle(xPen,
                         (float)(Math.Round(xTextPixelDrawing1.X)),
                         (float)(Math.Round(xTextPixelDrawing1.Y)),
@@ -1272,7 +1272,7 @@ namespace TalroVel.MiForms
                                 (float)(Math.Round(xTextPixelDrawing2.X)),
                                 (float)(Math.Round(xTextPixelDrawing2.Y)));
 
-        Pen xPen = new Pen(xControl.HighlightRectangleColor, 2);
+        System.Drawing.Pen xPen = new System.Drawing.Pen(xControl.HighlightRectangleColor, 2);
         _Graphics.DrawRectangle(xPen,
                                 (float)(Math.Round(xTextPixelDrawing1.X)),
                                 (float)(Math.Round(xTextPixelDrawing1.Y)),
@@ -1308,7 +1308,7 @@ namespace TalroVel.MiForms
                                       (float)(Math.Round(xTextPixelDrawing2.X)),
                                       (float)(Math.Round(xTextPixelDrawing2.Y)));
 
-              Pen xPen = new Pen(xBox.HighlightRectangleColor, 2);
+              System.Drawing.Pen xPen = new System.Drawing.Pen(xBox.HighlightRectangleColor, 2);
               _Graphics.DrawRectangle(xPen,
                                       (float)(Math.Round(xTextPixelDrawing1.X)),
                                       (float)(Math.Round(xTextPixelDrawing1.Y)),
@@ -1343,7 +1343,7 @@ namespace TalroVel.MiForms
                                       (float)(Math.Round(xTextPixelDrawing2.X)),
                                       (float)(Math.Round(xTextPixelDrawing2.Y)));
 
-              Pen xPen = new Pen(xBox.HighlightRectangleColor, 2);
+              System.Drawing.Pen xPen = new System.Drawing.Pen(xBox.HighlightRectangleColor, 2);
               _Graphics.DrawRectangle(xPen,
                                       (float)(Math.Round(xTextPixelDrawing1.X)),
                                       (float)(Math.Round(xTextPixelDrawing1.Y)),
@@ -1605,7 +1605,7 @@ namespace TalroVel.MiForms
             }
           }
 
-          if (_RenderSettings.PageRenderType != PageRenderType.Null)
+          if (_RenderSettings.PageRenderType != PageRenderType.NoRender)
           {
             // Render page ink
             foreach (InkData xDrawInk in xPage.InkData)

@@ -19,6 +19,10 @@ namespace TalroVel.MiForms
         /// <summary>
         /// Render the complete form, all ink, filled with all the data.
         /// </summary> 
-		AllInk = 2
+		AllInk = 2,
+        /// <summary>
+        /// Render the ink as it was written, without the field data (the canvas default).
+        /// </summary>
+        RawInk = 3
     }
 }

@@ -34,12 +34,12 @@ namespace TalroVel.MiForms
 		#endregion
 
 
-		internal static Color ARGBStringToColor(string argb)
+		internal static System.Drawing.Color ARGBStringToColor(string argb)
 		{
 			string[] args = argb.Split(',');
 			// Expects "R,G,B,A" as written by ColorToRGBA: "10,20,30,128" gives A=128, R=10, G=20,
 			// B=30. Fewer than four parts, non-numeric parts or values outside 0-255 throw.
-			return Color.FromArgb(Convert.ToInt32(args[3]), Convert.ToInt32(args[0]), Convert.ToInt32(args[1]), Convert.ToInt32(args[2]));
+			return System.Drawing.Color.FromArgb(Convert.ToInt32(args[3]), Convert.ToInt32(args[0]), Convert.ToInt32(args[1]), Convert.ToInt32(args[2]));
 		}
 
 		#region Parse() methods

@@ -30,7 +30,7 @@ namespace TalroVel.MiForms.Canvas
         {
             RenderOptions.SetBitmapScalingMode(settingImage, BitmapScalingMode.HighQuality);
 
-            foreach (var att in ImageAnnotation.ParentForm.Attachments)
+            foreach (AttachmentData att in ImageAnnotation.ParentForm.Attachments)
             {
                 if (string.Compare(att.ID, imgData.AttachmentID, StringComparison.Ordinal) == 0)
                 {

@@ -6,12 +6,16 @@ namespace TalroVel.MiForms.Canvas
     internal enum TouchMode
     {
         /// <summary>
-        /// No explicit values, so members number 0 to 3 in declaration order and reordering changes
+        /// No explicit values, so members number 0 to 4 in declaration order and reordering changes
         /// them.
         /// </summary>
         Point,
         Mouse,
         Ink,
-        Eraser
+        Eraser,
+        /// <summary>
+        /// Touch pans and zooms the page instead of inking.
+        /// </summary>
+        Manipulate
     }
 }

@@ -414,7 +414,7 @@ namespace TalroVel.MiForms.JSON
           inkData.Strokes.Add(stroke);
           // Transparency becomes the alpha channel of the color. The colour is then split into a
           // hex RGB string and a separate opacity value.
-          Color color = Color.FromArgb((int)s.Transparency, (int)s.Color.Red, (int)s.Color.Green, (int)s.Color.Blue);
+          System.Drawing.Color color = System.Drawing.Color.FromArgb((int)s.Transparency, (int)s.Color.Red, (int)s.Color.Green, (int)s.Color.Blue);
           stroke.Color = Utils.ColorToHex3(color);
           stroke.Opacity = Utils.ColorOpacity(color);
           stroke.Width = s.Width * iStrokeWidthConversionFactor;
@@ -458,7 +458,7 @@ namespace TalroVel.MiForms.JSON
         {
           Stroke stroke = new Stroke();
           inkData.Strokes.Add(stroke);
-          Color color = Color.FromArgb((int)s.Transparency, (int)s.Color.Red, (int)s.Color.Green, (int)s.Color.Blue);
+          System.Drawing.Color color = System.Drawing.Color.FromArgb((int)s.Transparency, (int)s.Color.Red, (int)s.Color.Green, (int)s.Color.Blue);
           stroke.Color = Utils.ColorToHex3(color);
           stroke.Opacity = Utils.ColorOpacity(color);
           stroke.Width = s.Width * iStrokeWidthConversionFactor;
@@ -1007,7 +1007,7 @@ namespace TalroVel.MiForms.JSON
             newField                            = new PenPropertiesHotspot();
             PenPropertiesHotspot ppHotspot      = (PenPropertiesHotspot)newField;
             // The pen color keeps its transparency as alpha before it is converted to hex.
-            Color penColor                      = Color.FromArgb(((MiForms.PenPropertiesHotspot)k).PenTransparency,
+            System.Drawing.Color penColor                      = System.Drawing.Color.FromArgb(((MiForms.PenPropertiesHotspot)k).PenTransparency,
                                                                  (int)((MiForms.PenPropertiesHotspot)k).PenColor.Red,
                                                                  (int)((MiForms.PenPropertiesHotspot)k).PenColor.Green,
                                                                  (int)((MiForms.PenPropertiesHotspot)k).PenColor.Blue);

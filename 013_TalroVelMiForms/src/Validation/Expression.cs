@@ -56,7 +56,7 @@ namespace TalroVel.MiForms.Validation
 				{
 					foreach (SubExp xse in _xSubExps)
 					{
-						if (xse.CompOp.Comparison == ComparisonOperator.ComparisonType.Assignment)
+						if (xse.CompOp.Comparison == ComparisonEnum.SetTo)
 						{
 							return true;
 						}

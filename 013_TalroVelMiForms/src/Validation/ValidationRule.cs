@@ -109,7 +109,7 @@ namespace TalroVel.MiForms.Validation
         /// <summary>
         /// Yellow is used when neither colour property is set.
         /// </summary>
-        private Color _xHighlightColor = Color.Yellow;
+        private System.Drawing.Color _xHighlightColor = System.Drawing.Color.Yellow;
 
         // for deserializing old files
         public int HighlightColorInt
@@ -120,7 +120,7 @@ namespace TalroVel.MiForms.Validation
             }
             set
             {
-                _xHighlightColor = Color.FromArgb(value);
+                _xHighlightColor = System.Drawing.Color.FromArgb(value);
             }
         }
 		

@@ -46,13 +46,13 @@ namespace TalroVel.MiForms.Canvas.Controls
             }
         }
 
-        private static Size _DisplaySize;
+        private static System.Windows.Size _DisplaySize;
 
         /// <summary>
         /// Setting the display size also recalculates the ratios, so the page and display size may
         /// be set in either order.
         /// </summary>
-        internal static Size DisplaySize
+        internal static System.Windows.Size DisplaySize
         {
             get { return _DisplaySize; }
             set { _DisplaySize = value; CalculateRatios(); }
@@ -320,9 +320,9 @@ namespace TalroVel.MiForms.Canvas.Controls
                     _HighlightRectangle.Margin = new Thickness(FormControl.Position.X * CanvasItem.WidthRatio - 1, FormControl.Position.Y * CanvasItem.HeightRatio - 1, 0, 0);
                     _HighlightRectangle.Width = (FormControl.Size.Width * CanvasItem.WidthRatio) + 2;
                     _HighlightRectangle.Height = (FormControl.Size.Height * CanvasItem.HeightRatio) + 2;
-                    _HighlightRectangle.Stroke = new SolidColorBrush(TalroVel.MiForms.Canvas.Controls.Canvas .DrawingColorToMediaColor( FormControl.HighlightRectangleColor));
+                    _HighlightRectangle.Stroke = new SolidColorBrush(TalroVel.MiForms.Canvas.Canvas.DrawingColorToMediaColor( FormControl.HighlightRectangleColor));
                     _HighlightRectangle.StrokeThickness = 2;
-                    _HighlightRectangle.Fill = new SolidColorBrush(TalroVel.MiForms.Canvas.Controls.Canvas.DrawingColorToMediaColor(FormControl.HighlightColor));
+                    _HighlightRectangle.Fill = new SolidColorBrush(TalroVel.MiForms.Canvas.Canvas.DrawingColorToMediaColor(FormControl.HighlightColor));
 
 
                 }

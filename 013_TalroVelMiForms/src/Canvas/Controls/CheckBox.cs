@@ -17,8 +17,8 @@ namespace TalroVel.MiForms.Canvas.Controls
         /// redraw.
         /// </summary>
         internal static Brush CheckboxBrush;
-        private static Color _CheckboxColor = Colors.Blue;
-        internal static Color CheckboxColor
+        private static System.Windows.Media.Color _CheckboxColor = Colors.Blue;
+        internal static System.Windows.Media.Color CheckboxColor
         {
             get { return _CheckboxColor; }
             // Rebuilding the brush alone does not repaint ellipses already filled with the old
@@ -35,9 +35,9 @@ namespace TalroVel.MiForms.Canvas.Controls
         /// </summary>
         private static void SetupCheckboxBrush()
         {
-            CheckboxBrush = new RadialGradientBrush() { GradientOrigin = new Point(0.5, 0.5), Center = new Point(0.5, 0.5), RadiusX = 0.5, RadiusY = 0.5 };
-            ((RadialGradientBrush)CheckboxBrush).GradientStops.Add(new GradientStop(Color.FromArgb(191, _CheckboxColor.R, _CheckboxColor.G, _CheckboxColor.B), 0));
-            ((RadialGradientBrush)CheckboxBrush).GradientStops.Add(new GradientStop(Color.FromArgb(32, _CheckboxColor.R, _CheckboxColor.G, _CheckboxColor.B), 1));
+            CheckboxBrush = new RadialGradientBrush() { GradientOrigin = new System.Windows.Point(0.5, 0.5), Center = new System.Windows.Point(0.5, 0.5), RadiusX = 0.5, RadiusY = 0.5 };
+            ((RadialGradientBrush)CheckboxBrush).GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromArgb(191, _CheckboxColor.R, _CheckboxColor.G, _CheckboxColor.B), 0));
+            ((RadialGradientBrush)CheckboxBrush).GradientStops.Add(new GradientStop(System.Windows.Media.Color.FromArgb(32, _CheckboxColor.R, _CheckboxColor.G, _CheckboxColor.B), 1));
         }
 
         internal CheckBoxGroup()
@@ -136,7 +136,7 @@ namespace TalroVel.MiForms.Canvas.Controls
                             if (mBox.CurrentData.EntryMode == DataEntryMode.Ink && mBox.InkData.Count > 0)
                             {
                                 InkData _Ink = (InkData)mBox.InkData[mBox.InkData.Count - 1];
-                                foreach (var mStroke in _Ink.Strokes)
+                                foreach (Stroke mStroke in _Ink.Strokes)
                                 {
                                     CanvasInkStroke mCanvasStroke = new CanvasInkStroke();
                                     mCanvasStroke.MFStroke = mStroke;
@@ -163,7 +163,7 @@ namespace TalroVel.MiForms.Canvas.Controls
                         {
                             foreach (InkData mData in mBox.InkData)
                             {
-                                    foreach (var mStroke in mData.Strokes)
+                                    foreach (Stroke mStroke in mData.Strokes)
                                     {
                                         CanvasInkStroke mCanvasStroke = new CanvasInkStroke();
                                         mCanvasStroke.MFStroke = mStroke;
@@ -177,7 +177,7 @@ namespace TalroVel.MiForms.Canvas.Controls
                         // Every ink entry is drawn whether or not the box is ticked.
                         foreach (InkData mData in mBox.InkData)
                         {
-                            foreach (var mStroke in mData.Strokes)
+                            foreach (Stroke mStroke in mData.Strokes)
                             {
                                 CanvasInkStroke mCanvasStroke = new CanvasInkStroke();
                                 mCanvasStroke.MFStroke = mStroke;

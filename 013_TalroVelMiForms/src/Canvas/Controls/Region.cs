@@ -41,16 +41,16 @@ namespace TalroVel.MiForms.Canvas.Controls
 
                         // The rectangle is added to the canvas once and reused on later redraws;
                         // only its geometry and brushes are refreshed.
-                        this.CanvasItem.ParentCanvas.AddControlElement(this._Rect);
+                        CanvasItem.ParentCanvas.AddControlElement(this._Rect);
                     }
 
-                    this._Rect.Margin = new Thickness(this.FormControl.Position.X * this.CanvasItem.WidthRatio + this.CanvasItem.ParentCanvas.icPage.Margin.Left,
-                                                    this.FormControl.Position.Y * this.CanvasItem.HeightRatio + this.CanvasItem.ParentCanvas.icPage.Margin.Top,
+                    this._Rect.Margin = new Thickness(this.FormControl.Position.X * CanvasItem.WidthRatio + CanvasItem.ParentCanvas.icPage.Margin.Left,
+                                                    this.FormControl.Position.Y * CanvasItem.HeightRatio + CanvasItem.ParentCanvas.icPage.Margin.Top,
                                                     0, 0);
                     // Width is clipped at the right edge of the page image and never negative, so
                     // a region running off the page ends at the border.
-                    this._Rect.Width = Math.Max(Math.Min(this.FormControl.Size.Width * this.CanvasItem.WidthRatio, this.CanvasItem.ParentCanvas.imgPage.Width - this.FormControl.Position.X * this.CanvasItem.WidthRatio), 0);
-                    this._Rect.Height = Math.Max(Math.Min(this.FormControl.Size.Height * this.CanvasItem.HeightRatio, this.CanvasItem.ParentCanvas.imgPage.Height - this.FormControl.Position.Y * this.CanvasItem.HeightRatio), 0);
+                    this._Rect.Width = Math.Max(Math.Min(this.FormControl.Size.Width * CanvasItem.WidthRatio, CanvasItem.ParentCanvas.imgPage.Width - this.FormControl.Position.X * CanvasItem.WidthRatio), 0);
+                    this._Rect.Height = Math.Max(Math.Min(this.FormControl.Size.Height * CanvasItem.HeightRatio, CanvasItem.ParentCanvas.imgPage.Height - this.FormControl.Position.Y * CanvasItem.HeightRatio), 0);
                     this._Rect.Stroke = new Media.SolidColorBrush(Canvas.DrawingColorToMediaColor(this.FormControl.HighlightRectangleColor));
                     this._Rect.Fill = new Media.SolidColorBrush(Canvas.DrawingColorToMediaColor(this.FormControl.HighlightColor));
                     // The overlay must not take clicks itself; the controls beneath are blocked by
@@ -58,9 +58,9 @@ namespace TalroVel.MiForms.Canvas.Controls
                     _Rect.IsHitTestVisible = false;
 
                     // Index 0 is skipped, so the first control element is never disabled.
-                    for (int i = 1; i < this.CanvasItem.ParentCanvas.ControlElements().Count; i++)
+                    for (int i = 1; i < CanvasItem.ParentCanvas.ControlElements().Count; i++)
                     {
-                        var control = (FrameworkElement)this.CanvasItem.ParentCanvas.ControlElements()[i];
+                        var control = (FrameworkElement)CanvasItem.ParentCanvas.ControlElements()[i];
 
                         //intersect the two rectangles.
                         //if intersecting it'll return the intersecting rectangle, if not intersecting it'll return an empty rectangle
@@ -95,7 +95,7 @@ namespace TalroVel.MiForms.Canvas.Controls
                 {
                     if (this._Rect != null)
                     {
-                        this.CanvasItem.ParentCanvas.RemoveControlElement(this._Rect);
+                        CanvasItem.ParentCanvas.RemoveControlElement(this._Rect);
                         this._Rect = null;
                     }
                     // The list is not cleared after re-enabling, so every later hide re-enables
@@ -116,7 +116,7 @@ namespace TalroVel.MiForms.Canvas.Controls
         {
             if (this._Rect != null)
             {
-                this.CanvasItem.ParentCanvas.RemoveControlElement(this._Rect);
+                CanvasItem.ParentCanvas.RemoveControlElement(this._Rect);
                 this._Rect = null;
             }
         }

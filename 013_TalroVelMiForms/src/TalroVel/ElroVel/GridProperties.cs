@@ -17,15 +17,15 @@ namespace TalroVel.MiForms
 		#region MEMBERS
 		double m_nButtonHeight = 1.25;
 		bool _Editable;
-		Color _SelectedRowBackgroundColor = Color.FromArgb(51, 153, 255);
+		System.Drawing.Color _SelectedRowBackgroundColor = System.Drawing.Color.FromArgb(51, 153, 255);
 		bool _Sortable = true;
-		Color _BackgroundColor = SystemColors.AppWorkspace;
+		System.Drawing.Color _BackgroundColor = SystemColors.AppWorkspace;
 		List<GridColumnProperty> _GridColumnProperties = new List<GridColumnProperty>();
 
 		bool _AllowAdd;
 		bool _AllowDelete;
-		Color _RowBackgroundColor = Color.White;
-		Color _RowTextColor = SystemColors.WindowText;
+		System.Drawing.Color _RowBackgroundColor = System.Drawing.Color.White;
+		System.Drawing.Color _RowTextColor = SystemColors.WindowText;
 		string _RowFontFace = "Arial";
 		double _RowFontSize = 10;
 		bool _RowFontBold;
@@ -34,8 +34,8 @@ namespace TalroVel.MiForms
 		bool _AltRowFontBold;
 		bool _AltRowFontItalic;
 
-		Color _AltRowBackgroundColor = Color.White;
-		Color _AltRowTextColor = SystemColors.WindowText;
+		System.Drawing.Color _AltRowBackgroundColor = System.Drawing.Color.White;
+		System.Drawing.Color _AltRowTextColor = SystemColors.WindowText;
 		string _AltRowFontFace = "Arial";
 		double _AltRowFontSize = 10;
 
@@ -96,7 +96,7 @@ namespace TalroVel.MiForms
 				this.OnPropertyChanged("Editable");
 			}
 		}
-		public Color SelectedRowBackgroundColor
+		public System.Drawing.Color SelectedRowBackgroundColor
 		{
 			get
 			{
@@ -120,7 +120,7 @@ namespace TalroVel.MiForms
 				this.OnPropertyChanged("Sortable");
 			}
 		}
-		public Color BackgroundColor
+		public System.Drawing.Color BackgroundColor
 		{
 			get
 			{
@@ -157,7 +157,7 @@ namespace TalroVel.MiForms
 				this.OnPropertyChanged("AllowDelete");
 			}
 		}
-		public Color RowBackgroundColor
+		public System.Drawing.Color RowBackgroundColor
 		{
 			get
 			{
@@ -169,7 +169,7 @@ namespace TalroVel.MiForms
 				this.OnPropertyChanged("RowBackgroundColor");
 			}
 		}
-		public Color RowTextColor
+		public System.Drawing.Color RowTextColor
 		{
 			get
 			{
@@ -255,7 +255,7 @@ namespace TalroVel.MiForms
 			get;
 			set;
 		}
-		public Color AltRowBackgroundColor
+		public System.Drawing.Color AltRowBackgroundColor
 		{
 			get
 			{
@@ -267,7 +267,7 @@ namespace TalroVel.MiForms
 				this.OnPropertyChanged("AltRowBackgroundColor");
 			}
 		}
-		public Color AltRowTextColor
+		public System.Drawing.Color AltRowTextColor
 		{
 			get
 			{

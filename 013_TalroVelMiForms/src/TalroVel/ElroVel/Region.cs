@@ -149,7 +149,7 @@ namespace TalroVel.MiForms
                 {
                     // Throws FormatException on a value that is not an integer, and
                     // OverflowException on one outside the Int32 range.
-                    _HideColor = Color.FromArgb(Convert.ToInt32(strValue));
+                    _HideColor = System.Drawing.Color.FromArgb(Convert.ToInt32(strValue));
                 }
                 else
                 {
@@ -203,8 +203,8 @@ namespace TalroVel.MiForms
             }
         }
 
-        private Color _HideColor = Color.White;
-        public Color HideColor
+        private System.Drawing.Color _HideColor = System.Drawing.Color.White;
+        public System.Drawing.Color HideColor
         {
             get { return _HideColor; }
             set
