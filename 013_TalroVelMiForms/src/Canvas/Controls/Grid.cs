@@ -54,6 +54,7 @@ namespace TalroVel.MiForms.Canvas.Controls
                     _DataGrid.Background = new SolidColorBrush(Canvas.DrawingColorToMediaColor(xProps.BackgroundColor));
                     _DataGrid.RowBackground = new SolidColorBrush(Canvas.DrawingColorToMediaColor(xProps.RowBackgroundColor));
                     _DataGrid.Foreground = new SolidColorBrush(Canvas.DrawingColorToMediaColor(xProps.RowTextColor));
+                    _DataGrid.Resources[SystemColors.HighlightBrushKey] = new SolidColorBrush(Canvas.DrawingColorToMediaColor(xProps.SelectedRowBackgroundColor));
                     if (xProps.UseAltRows)
                     {
                         _DataGrid.AlternationCount = 2;
