@@ -41,11 +41,8 @@ namespace TalroVel.MiForms.Canvas.Controls
                 _Edit.textBox.AcceptsReturn = !control.SingleLine;
                 _Edit.textBox.TextWrapping = control.SingleLine ? TextWrapping.NoWrap : TextWrapping.Wrap;
                 _Edit.IsEnabled = !control.Locked;
-                // Pen writing goes to the recognizer only while the field is not inking on the
-                // page itself.
-                System.Windows.Controls.InkCanvasEditingMode xMode = control.InkEnabled ? System.Windows.Controls.InkCanvasEditingMode.Ink : System.Windows.Controls.InkCanvasEditingMode.None;
-                if (_Edit.InkingMode != xMode)
-                    _Edit.InkingMode = xMode;
+                // The pen toggle follows the field: ink enabled shows it unchecked (pen writing).
+                _Edit.InkingMode = control.InkEnabled ? InkCanvasEditingMode.Ink : InkCanvasEditingMode.None;
                 // Only a different value is pushed back, so the caret stays where the user types.
                 if (_Edit.TextValue != control.Value)
                     _Edit.TextValue = control.Value;
