@@ -528,8 +528,8 @@ namespace TalroVel.MiForms
         // The splitter position is saved only while the panel is shown, so the automatic layout
         // used while no form is open never overwrites the saved preference.
         Globals.Prefs.Set("VerificationHeight", spltVerification.SplitPosition);
-        if (ValidationSplitterEvent != null)
-          ValidationSplitterEvent(this, null);
+        if (_VerificationWindowSizeChanged != null)
+          _VerificationWindowSizeChanged(this, null);
       }
     }
 
@@ -541,8 +541,8 @@ namespace TalroVel.MiForms
       {
         Globals.Prefs.Set("ValidationWidth", spltValidation.SplitPosition);
         //send a hook for auto resize callback
-        if (FormCutoffEvent != null)
-          FormCutoffEvent(this, null);
+        if (_ValidationWindowSizeChanged != null)
+          _ValidationWindowSizeChanged(this, null);
 
       }
     }
@@ -704,11 +704,11 @@ namespace TalroVel.MiForms
         UpdateValidationRules();
 
       // Fire FormValidated event
-      if (FormValidatedEvent != null)
+      if (_Validated != null)
       {
         FormValidatedEventArgs FormValidatedEventArgs = new FormValidatedEventArgs();
         FormValidatedEventArgs._Form = xForm;
-        FormValidatedEvent(this, FormValidatedEventArgs);
+        _Validated(this, FormValidatedEventArgs);
         FormValidatedEventArgs._Form = null;
         FormValidatedEventArgs = null;
       }
@@ -726,12 +726,12 @@ namespace TalroVel.MiForms
         Scripting.ValidationRuleViolatedEventArgs evtArgs = new Scripting.ValidationRuleViolatedEventArgs(valRuleID);
         xForm.LoadedForm.EvtDispatcher.FireEvent((int)ScriptEvent.InvalidationDetected, ScriptEventClass.Form, "", evtArgs);
         // Fire ValidationRuleViolated event
-        if (ValidationRuleViolatedEvent != null)
+        if (_ValidationRuleViolated != null)
         {
           ValidationRuleViolatedEventArgs ValidationRuleViolatedEventArgs = new ValidationRuleViolatedEventArgs();
           ValidationRuleViolatedEventArgs._Form = xForm;
           ValidationRuleViolatedEventArgs._ValidationRuleID = valRuleID;
-          ValidationRuleViolatedEvent(this, ValidationRuleViolatedEventArgs);
+          _ValidationRuleViolated(this, ValidationRuleViolatedEventArgs);
         }
       }
       // Fire ValidationDetected event
@@ -740,20 +740,20 @@ namespace TalroVel.MiForms
         Scripting.ValidationRuleSatisfiedEventArgs evtArgs = new Scripting.ValidationRuleSatisfiedEventArgs(valRuleID);
         xForm.LoadedForm.EvtDispatcher.FireEvent((int)ScriptEvent.ValidationDetected, ScriptEventClass.Form, "", evtArgs);
         // Fire ValidationRuleSatisfied event
-        if (ValidationRuleSatisfiedEvent != null)
+        if (_ValidationRuleSatisfied != null)
         {
           ValidationRuleSatisfiedEventArgs ValidationRuleSatisfiedEventArgs = new ValidationRuleSatisfiedEventArgs();
           ValidationRuleSatisfiedEventArgs._Form = xForm;
           ValidationRuleSatisfiedEventArgs._ValidationRuleID = valRuleID;
-          ValidationRuleSatisfiedEvent(this, ValidationRuleSatisfiedEventArgs);
+          _ValidationRuleSatisfied(this, ValidationRuleSatisfiedEventArgs);
         }
       }
       // Fire FormValidated event
-      if (FormValidatedEvent != null)
+      if (_Validated != null)
       {
         FormValidatedEventArgs FormValidatedEventArgs = new FormValidatedEventArgs();
         FormValidatedEventArgs._Form = xForm;
-        FormValidatedEvent(this, FormValidatedEventArgs);
+        _Validated(this, FormValidatedEventArgs);
       }
     }
 
@@ -788,13 +788,13 @@ namespace TalroVel.MiForms
       if (xControl.ParentForm is not null)
       {
         Validate(xControl.ParentForm, xControl);
-        if (xControl.ParentForm is not null && !xControl.ParentForm.LoadedForm.EvtDispatcher.Disabled && FormInkAddedEvent != null)
+        if (xControl.ParentForm is not null && !xControl.ParentForm.LoadedForm.EvtDispatcher.Disabled && _InkAdded != null)
         {
           FormInkAddedEventArgs FormInkAddedEventArgs = new FormInkAddedEventArgs();
           FormInkAddedEventArgs._Form = xControl.ParentForm;
           FormInkAddedEventArgs._Page = xControl.ParentPage;
           FormInkAddedEventArgs._Control = xControl;
-          FormInkAddedEvent(this, FormInkAddedEventArgs);
+          _InkAdded(this, FormInkAddedEventArgs);
         }
       }
     }
@@ -825,13 +825,13 @@ namespace TalroVel.MiForms
       if (xControl.ParentForm is not null)
       {
         Validate(xControl.ParentForm, xControl);
-        if (!xControl.ParentForm.LoadedForm.EvtDispatcher.Disabled && FormInkRemovedEvent != null)
+        if (!xControl.ParentForm.LoadedForm.EvtDispatcher.Disabled && _InkRemoved != null)
         {
           FormInkRemovedEventArgs FormInkRemovedEventArgs = new FormInkRemovedEventArgs();
           FormInkRemovedEventArgs._Form = xControl.ParentForm;
           FormInkRemovedEventArgs._Page = xControl.ParentPage;
           FormInkRemovedEventArgs._Control = xControl;
-          FormInkRemovedEvent(this, FormInkRemovedEventArgs);
+          _InkRemoved(this, FormInkRemovedEventArgs);
           FormInkRemovedEventArgs._Form = null;
           FormInkRemovedEventArgs._Page = null;
           FormInkRemovedEventArgs._Control = null;
@@ -892,12 +892,12 @@ namespace TalroVel.MiForms
       if (xPage.ParentForm is not null)
       {
         Validate(xPage.ParentForm, null);
-        if (!xPage.ParentForm.LoadedForm.EvtDispatcher.Disabled && FormInkAddedEvent != null)
+        if (!xPage.ParentForm.LoadedForm.EvtDispatcher.Disabled && _InkAdded != null)
         {
           FormInkAddedEventArgs FormInkAddedEventArgs = new FormInkAddedEventArgs();
           FormInkAddedEventArgs._Form = (Form)xPage.Parent;
           FormInkAddedEventArgs._Page = xPage;
-          FormInkAddedEvent(this, FormInkAddedEventArgs);
+          _InkAdded(this, FormInkAddedEventArgs);
           FormInkAddedEventArgs._Form = null;
           FormInkAddedEventArgs._Page = null;
           FormInkAddedEventArgs = null;
@@ -948,13 +948,13 @@ namespace TalroVel.MiForms
         }
 
 
-        if (!xControl.ParentForm.LoadedForm.EvtDispatcher.Disabled && FormDataChangedEvent != null)
+        if (!xControl.ParentForm.LoadedForm.EvtDispatcher.Disabled && _DataChanged != null)
         {
           FormDataChangedEventArgs FormDataChangedEventArgs = new FormDataChangedEventArgs();
           FormDataChangedEventArgs._Form = xControl.ParentForm;
           FormDataChangedEventArgs._Page = xControl.ParentPage;
           FormDataChangedEventArgs._Control = xControl;
-          FormDataChangedEvent(this, FormDataChangedEventArgs);
+          _DataChanged(this, FormDataChangedEventArgs);
         }
       }
     }
@@ -964,12 +964,12 @@ namespace TalroVel.MiForms
     {
       FormControl xControl = (FormControl)sender;
       // Fire FormHighlightChanged event
-      if (!xControl.ParentForm.LoadedForm.EvtDispatcher.Disabled && FormHighlightChangedEvent != null)
+      if (!xControl.ParentForm.LoadedForm.EvtDispatcher.Disabled && _HighlightChanged != null)
       {
         FormHighlightChangedEventArgs FormHighlightChangedEventArgs = new FormHighlightChangedEventArgs();
         FormHighlightChangedEventArgs._Form = xControl.ParentForm;
         FormHighlightChangedEventArgs._Control = xControl;
-        FormHighlightChangedEvent(this, FormHighlightChangedEventArgs);
+        _HighlightChanged(this, FormHighlightChangedEventArgs);
       }
     }
 
@@ -977,12 +977,12 @@ namespace TalroVel.MiForms
     {
       FormControl xControl = (FormControl)sender;
       // Fire FormLockChanged event
-      if (!xControl.ParentForm.LoadedForm.EvtDispatcher.Disabled && FormLockChangedEvent != null)
+      if (!xControl.ParentForm.LoadedForm.EvtDispatcher.Disabled && _LockChanged != null)
       {
         FormLockChangedEventArgs FormLockChangedEventArgs = new FormLockChangedEventArgs();
         FormLockChangedEventArgs._Form = xControl.ParentForm;
         FormLockChangedEventArgs._Control = xControl;
-        FormLockChangedEvent(this, FormLockChangedEventArgs);
+        _LockChanged(this, FormLockChangedEventArgs);
       }
     }
 
@@ -990,12 +990,12 @@ namespace TalroVel.MiForms
     {
       Picklist xPicklist = (Picklist)sender;
       // Fire FormPicklistChanged event
-      if (!xPicklist.ParentForm.LoadedForm.EvtDispatcher.Disabled && PicklistItemsChangedEvent != null)
+      if (!xPicklist.ParentForm.LoadedForm.EvtDispatcher.Disabled && _PicklistItemsChanged != null)
       {
         PicklistItemsChangedEventArgs PicklistItemsChangedEventArgs = new PicklistItemsChangedEventArgs();
         PicklistItemsChangedEventArgs._Form = xPicklist.ParentForm;
         PicklistItemsChangedEventArgs._Picklist = xPicklist;
-        PicklistItemsChangedEvent(this, PicklistItemsChangedEventArgs);
+        _PicklistItemsChanged(this, PicklistItemsChangedEventArgs);
       }
     }
 
@@ -1005,24 +1005,24 @@ namespace TalroVel.MiForms
       {
         Picklist xPicklist = (Picklist)sender;
         // Fire FormPropertyChanged event
-        if (!xPicklist.ParentForm.LoadedForm.EvtDispatcher.Disabled && PicklistFontChangedEvent != null)
+        if (!xPicklist.ParentForm.LoadedForm.EvtDispatcher.Disabled && _PicklistFontChanged != null)
         {
           PicklistFontChangedEventArgs PicklistFontChangedEventArgs = new PicklistFontChangedEventArgs();
           PicklistFontChangedEventArgs._Form = xPicklist.ParentForm;
           PicklistFontChangedEventArgs._Picklist = xPicklist;
-          PicklistFontChangedEvent(this, PicklistFontChangedEventArgs);
+          _PicklistFontChanged(this, PicklistFontChangedEventArgs);
         }
       }
       else if (sender is InkEdit)
       {
         var xInk = (InkEdit)sender;
         // Fire FormPropertyChanged event
-        if (!xInk.ParentForm.LoadedForm.EvtDispatcher.Disabled && InkEditFontChangedEvent != null)
+        if (!xInk.ParentForm.LoadedForm.EvtDispatcher.Disabled && _InkEditFontChanged != null)
         {
           InkEditFontChangedEventArgs InkEditFontChangedEventArgs = new InkEditFontChangedEventArgs();
           InkEditFontChangedEventArgs._Form = xInk.ParentForm;
           InkEditFontChangedEventArgs._InkEdit = xInk;
-          InkEditFontChangedEvent(this, InkEditFontChangedEventArgs);
+          _InkEditFontChanged(this, InkEditFontChangedEventArgs);
         }
       }
     }
@@ -1031,12 +1031,12 @@ namespace TalroVel.MiForms
     {
       Grid xGrid = (Grid)sender;
       // Fire RowSelectionChanged event
-      if (!xGrid.ParentForm.LoadedForm.EvtDispatcher.Disabled && GridRowSelectionChangedEvent != null)
+      if (!xGrid.ParentForm.LoadedForm.EvtDispatcher.Disabled && _GridRowSelectionChanged != null)
       {
         GridRowSelectionChangedEventArgs GridRowSelectionChangedEventArgs = new GridRowSelectionChangedEventArgs();
         GridRowSelectionChangedEventArgs._Form = xGrid.ParentForm;
         GridRowSelectionChangedEventArgs._Grid = xGrid;
-        GridRowSelectionChangedEvent(this, GridRowSelectionChangedEventArgs);
+        _GridRowSelectionChanged(this, GridRowSelectionChangedEventArgs);
       }
     }
 
@@ -1045,12 +1045,12 @@ namespace TalroVel.MiForms
       GridProperties xProps = (GridProperties)sender;
       Grid xGrid = (Grid)xProps.Parent;
       // Fire GridPropertiesChanged event
-      if (!xGrid.ParentForm.LoadedForm.EvtDispatcher.Disabled && GridPropertiesChangedEvent != null)
+      if (!xGrid.ParentForm.LoadedForm.EvtDispatcher.Disabled && _GridPropertiesChanged != null)
       {
         GridPropertiesChangedEventArgs GridPropertiesChangedEventArgs = new GridPropertiesChangedEventArgs();
         GridPropertiesChangedEventArgs._Form = xGrid.ParentForm;
         GridPropertiesChangedEventArgs._Grid = xGrid;
-        GridPropertiesChangedEvent(this, GridPropertiesChangedEventArgs);
+        _GridPropertiesChanged(this, GridPropertiesChangedEventArgs);
       }
     }
 

@@ -802,15 +802,15 @@ namespace TalroVel.MiForms
                 strPageName = ((FormPage)xform.Form.Pages[xform.CurrentPage - 1]).Name;
 
                 // Events fire in this order: AfterLeave, AfterEnter, AfterPageChange, then the
-                // host's PageChanged.
+                // host's AfterPageChange.
                 xform.EvtDispatcher.FireEvent(ScriptEvent.AfterEnter, ScriptEventClass.Page, strPageName,
                     new AfterEnterEventArgs(nLeaveFormPage, nPage));
 
                 xform.EvtDispatcher.FireEvent(ScriptEvent.AfterPageChange, ScriptEventClass.Form, "",
                     new Scripting.AfterPageChangeEventArgs(nLeaveFormPage, nPage));
 
-                if (PageChanged != null)
-                    PageChanged(this, new AfterPageChangeEventArgs(xform.Form, nLeaveFormPage, nPage));
+                if (_AfterPageChange != null)
+                    _AfterPageChange(this, new AfterPageChangeEventArgs(xform.Form, nLeaveFormPage, nPage));
 
                 // update validation window
                 if (_bShowValidationWindow)
@@ -1242,11 +1242,11 @@ namespace TalroVel.MiForms
                         new OnValidateEventArgs(null));
 
                     // callback
-                    if (!xED.Disabled && FormsReady != null)
+                    if (!xED.Disabled && _Open != null)
                     {
                         FormOpenEventArgs e = new FormOpenEventArgs();
                         e._Form = xLoadedForm.Form;
-                        FormsReady(this, e);
+                        _Open(this, e);
                     }
                 }
             }

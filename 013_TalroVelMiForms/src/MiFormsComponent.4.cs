@@ -922,7 +922,7 @@ namespace TalroVel.MiForms
                 ServerProcessingCostEventArgs e = new ServerProcessingCostEventArgs();
                 e.RequiredUserLevel = form.Form.Cost.ProcessLevel;
                 e.TokenCost = form.Form.Cost.ProcessCost;
-                form.EvtDispatcher.FireEvent((int)FormScriptEventType.GetServerProcessingCost, ScriptEventClass.Form, "", e);
+                form.EvtDispatcher.FireEvent((int)FormScriptEventType.ServerProcessingCost, ScriptEventClass.Form, "", e);
                 return e;
             }
             // Returns null for a form that does not belong to this component.
@@ -965,7 +965,7 @@ namespace TalroVel.MiForms
             if (m_xForms.Contains(form))
             {
                 ServerQueuingEventArgs e = new ServerQueuingEventArgs(users, groups, groupmembers, queues, previousQueues, triggeringUser, serverSessionID);
-                form.EvtDispatcher.FireEvent((int)FormScriptEventType.QueueChange, ScriptEventClass.Form, "", e);
+                form.EvtDispatcher.FireEvent((int)FormScriptEventType.ServerQueuing, ScriptEventClass.Form, "", e);
                 details = e.NewQueueDetails;
                 waitToProcessUntil = e.WaitToProcessUntil;
                 return e.NewQueue;
@@ -999,9 +999,9 @@ namespace TalroVel.MiForms
         {
             // The handler is copied to a local before the check, which avoids a race with
             // unsubscribe; the args are null.
-            if(fe != null)
+            if(_FloatingValidationWindowClosed != null)
             {
-                fe(this, null);
+                _FloatingValidationWindowClosed(this, null);
             }
         }
 

@@ -214,9 +214,9 @@ namespace TalroVel.MiForms
 			}
 
 			/// Remove subform management event handlers
-			xLoadedForm.Form.SubformLoaded -= new _SubformLoadedEventHandler(_SubformLoadedEH);
-			xLoadedForm.Form.SubformRemoved -= new _SubformRemovedEventHandler(_SubformRemovedEH);
-			xLoadedForm.Form.RecognitionThresholdChanged -= new _RecognitionThresholdChangedEventHandler(_RecognitionThresholdChangedEH);
+			xLoadedForm.Form.SubformLoaded -= _SubformLoadedEH;
+			xLoadedForm.Form.SubformRemoved -= _SubformRemovedEH;
+			xLoadedForm.Form.RecognitionThresholdChanged -= _RecognitionThresholdChangedEH;
 
 			/// Check for reco controls assocaited with being closed...
 			if (m_xRecoFreeform != null && m_xRecoFreeform.ParentForm == xLoadedForm.Form) m_xRecoFreeform = null;
@@ -225,7 +225,7 @@ namespace TalroVel.MiForms
 			/// remove event handlers management of form...
 			foreach (FormPage xPage in xLoadedForm.Form.Pages)
 			{
-				xPage.InkAdded -= new _PageInkAddedEventHandler(_PageInkAddedEH);
+				xPage.InkAdded -= _PageInkAddedEH;
 				foreach (FormControl xControl in xPage.Controls)
 				{
 					// The exact type is compared here, so subclasses of these control types do not
@@ -237,50 +237,50 @@ namespace TalroVel.MiForms
 						CTextField xTextField = (CTextField) xControl;
 						foreach (CTextBox xTextBox in xTextField.Boxes)
                         {
-							xTextBox.ControlNeedsRedraw -= new _ControlNeedsRedrawEventHandler(_ControlNeedsRedrawEH);
+							xTextBox.ControlNeedsRedraw -= _ControlNeedsRedrawEH;
 						}
-						xTextField.DateTimeValidationResults -= new _DateTimeValidationEventHandler(_DateTimeValidationEH);
+						xTextField.DateTimeValidationResults -= _DateTimeValidationEH;
 					}
 					else if (xControl.GetType() == typeof(CheckboxGroup))
 					{
 						CheckboxGroup xCheckboxGroup = (CheckboxGroup) xControl;
 						foreach (Checkbox xCheckbox in xCheckboxGroup.Boxes)
 						{
-							xCheckbox.DataChanged -= new _DataChangedEventHandler(_DataChangedEH);
-							xCheckbox.LockChanged -= new _LockChangedEventHandler(_LockChangedEH);
-							xCheckbox.HighlightChanged -= new _HighlightChangedEventHandler(_HighlightChangedEH);
-							xCheckbox.ControlNeedsRedraw -= new _ControlNeedsRedrawEventHandler(_ControlNeedsRedrawEH);
+							xCheckbox.DataChanged -= _DataChangedEH;
+							xCheckbox.LockChanged -= _LockChangedEH;
+							xCheckbox.HighlightChanged -= _HighlightChangedEH;
+							xCheckbox.ControlNeedsRedraw -= _ControlNeedsRedrawEH;
 						}
 					}
 					else if (xControl.GetType().IsSubclassOf(typeof(Hotspot)))
 					{
 						Hotspot xHotspot = (Hotspot) xControl;
-						xHotspot.HotspotEvent -= new _HotspotEventHandler(_HotspotEH);
+						xHotspot.HotspotEvent -= _HotspotEH;
 					}
 					else if (xControl.GetType() == typeof(Grid))
 					{
 						Grid xGrid = (Grid) xControl;
-						xGrid.RowSelectionChangedEvent -= new _RowSelectionChangedEventHandler(_RowSelectionChangedEH);
+						xGrid.RowSelectionChangedEvent -= _RowSelectionChangedEH;
 					}
 					else if (xControl.GetType() == typeof(Picklist))
 					{
 						Picklist xPicklist = (Picklist) xControl;
-						xPicklist.ItemsChanged -= new _ItemsChanged(_PicklistItemsChangedEH);
-						xPicklist.PropertyChanged -= new _PropertyChanged(_PropertyChangedEH);
+						xPicklist.ItemsChanged -= _PicklistItemsChangedEH;
+						xPicklist.PropertyChanged -= _PropertyChangedEH;
 					}
                     else if (xControl.GetType() == typeof(InkEdit))
                     {
 						InkEdit xInkEdit = (InkEdit) xControl;
-						xInkEdit.PropertyChanged -= new _PropertyChanged(_PropertyChangedEH);
+						xInkEdit.PropertyChanged -= _PropertyChangedEH;
 					}
 
 					/// Last, so we can clean up field event hanlders first...
-					xControl.DataChanged -= new _DataChangedEventHandler(_DataChangedEH);
-					xControl.LockChanged -= new _LockChangedEventHandler(_LockChangedEH);
-					xControl.HighlightChanged -= new _HighlightChangedEventHandler(_HighlightChangedEH);
-					xControl.InkAdded -= new _InkAddedEventHandler(_InkAddedEH);
-					xControl.InkRemoved -= new _InkRemovedEventHandler(_InkRemovedEH);
-					xControl.ControlNeedsRedraw -= new _ControlNeedsRedrawEventHandler(_ControlNeedsRedrawEH);
+					xControl.DataChanged -= _DataChangedEH;
+					xControl.LockChanged -= _LockChangedEH;
+					xControl.HighlightChanged -= _HighlightChangedEH;
+					xControl.InkAdded -= _InkAddedEH;
+					xControl.InkRemoved -= _InkRemovedEH;
+					xControl.ControlNeedsRedraw -= _ControlNeedsRedrawEH;
 				}
 			}
 
@@ -297,41 +297,41 @@ namespace TalroVel.MiForms
 			/// Remove page and control event handlers once more...
 			foreach (FormPage xPage in xLoadedForm.Form.Pages)
 			{
-				xPage.InkAdded -= new _PageInkAddedEventHandler(_PageInkAddedEH);
+				xPage.InkAdded -= _PageInkAddedEH;
 				foreach (FormControl xControl in xPage.Controls)
 				{
 					if (xControl.GetType() == typeof(CTextField))
 					{
 						CTextField xTextField = (CTextField) xControl;
-						xTextField.DateTimeValidationResults -= new _DateTimeValidationEventHandler(_DateTimeValidationEH);
+						xTextField.DateTimeValidationResults -= _DateTimeValidationEH;
 					}
 					else if (xControl.GetType() == typeof(CheckboxGroup))
 					{
 						CheckboxGroup xCheckboxGroup = (CheckboxGroup) xControl;
 						foreach (Checkbox xCheckbox in xCheckboxGroup.Boxes)
 						{
-							xCheckbox.DataChanged -= new _DataChangedEventHandler(_DataChangedEH);
-							xCheckbox.LockChanged -= new _LockChangedEventHandler(_LockChangedEH);
-							xCheckbox.HighlightChanged -= new _HighlightChangedEventHandler(_HighlightChangedEH);
-							xCheckbox.ControlNeedsRedraw -= new _ControlNeedsRedrawEventHandler(_ControlNeedsRedrawEH);
+							xCheckbox.DataChanged -= _DataChangedEH;
+							xCheckbox.LockChanged -= _LockChangedEH;
+							xCheckbox.HighlightChanged -= _HighlightChangedEH;
+							xCheckbox.ControlNeedsRedraw -= _ControlNeedsRedrawEH;
 						}
 					}
 					else if (xControl.GetType().IsSubclassOf(typeof(Hotspot)))
 					{
 						Hotspot xHotspot = (Hotspot) xControl;
-						xHotspot.HotspotEvent -= new _HotspotEventHandler(_HotspotEH);
+						xHotspot.HotspotEvent -= _HotspotEH;
 					}
 					else if (xControl.GetType() == typeof(Picklist))
 					{
 						Picklist xPicklist = (Picklist) xControl;
-						xPicklist.ItemsChanged -= new _ItemsChanged(_PicklistItemsChangedEH);
+						xPicklist.ItemsChanged -= _PicklistItemsChangedEH;
 					}
 
-					xControl.DataChanged -= new _DataChangedEventHandler(_DataChangedEH);
-					xControl.LockChanged -= new _LockChangedEventHandler(_LockChangedEH);
-					xControl.HighlightChanged -= new _HighlightChangedEventHandler(_HighlightChangedEH);
-					xControl.InkAdded -= new _InkAddedEventHandler(_InkAddedEH);
-					xControl.ControlNeedsRedraw -= new _ControlNeedsRedrawEventHandler(_ControlNeedsRedrawEH);
+					xControl.DataChanged -= _DataChangedEH;
+					xControl.LockChanged -= _LockChangedEH;
+					xControl.HighlightChanged -= _HighlightChangedEH;
+					xControl.InkAdded -= _InkAddedEH;
+					xControl.ControlNeedsRedraw -= _ControlNeedsRedrawEH;
 				}
 			}
 
@@ -339,11 +339,11 @@ namespace TalroVel.MiForms
 			xLoadedForm.EvtDispatcher.Cleanup();
 
 			// Forms opened with events disabled never raise FormClose to the host.
-			if (!xLoadedForm.EvtDispatcher.Disabled && FormClose != null) 
+			if (!xLoadedForm.EvtDispatcher.Disabled && _Close != null) 
 			{
 				FormCloseEventArgs e = new FormCloseEventArgs();
 				e._Form = xLoadedForm.Form;
-				FormClose(this, e);
+				_Close(this, e);
 			}
 
 			// Remove the form from the list before the count check, so closing the last form
@@ -382,8 +382,8 @@ namespace TalroVel.MiForms
             catch { bResult = false; }
 		    m_xPendingStrokeMutex.ReleaseMutex();
 
-		    // PendingStrokesAdded is raised even when the insert failed.
-		    PendingStrokesAdded(this, null);
+		    // StrokeAdded is raised even when the insert failed.
+		    StrokeAdded(this, null);
 
 		    return bResult;
 		}
@@ -531,12 +531,12 @@ namespace TalroVel.MiForms
 			{
                 xForm.EvtDispatcher.FireEvent(Scripting.ScriptEvent.BeforeSave, Scripting.ScriptEventClass.Form, "", new Scripting.BeforeSaveEventArgs());
 
-                if (!xForm.EvtDispatcher.Disabled && FormSave != null)
+                if (!xForm.EvtDispatcher.Disabled && _Save != null)
                 {
                     FormSaveEventArgs e = new FormSaveEventArgs();
                     e._Form = xForm.Form;
 
-				    FormSave(this, e);
+				    _Save(this, e);
 
 				    // Success is read only when a FormSave handler ran. With events disabled, or
 				    // with no handler attached, the save counts as successful.
@@ -712,11 +712,11 @@ namespace TalroVel.MiForms
                 if (xEvtArgs.Cancel)
                     return false; // else continue on with normal finishing code...
 
-                if (!xForm.EvtDispatcher.Disabled && FormFinish != null) 
+                if (!xForm.EvtDispatcher.Disabled && _Finish != null) 
                 {
                     FormFinishEventArgs e = new FormFinishEventArgs();
                     e._Form = xForm.Form;
-                    FormFinish(this, e);
+                    _Finish(this, e);
                 }
             }
 			return true;
@@ -764,12 +764,12 @@ namespace TalroVel.MiForms
 				}
 
                 // Raise component-level FormDiscard event.
-                if (xForm.EvtDispatcher != null && !xForm.EvtDispatcher.Disabled && FormDiscard != null) 
+                if (xForm.EvtDispatcher != null && !xForm.EvtDispatcher.Disabled && _Discard != null) 
                 {
                     FormDiscardEventArgs e = new FormDiscardEventArgs();
                     e._Form = xForm.Form;
 
-                    FormDiscard(this, e);
+                    _Discard(this, e);
                 }
             }
 		}
@@ -892,13 +892,5 @@ namespace TalroVel.MiForms
                 Globals.LogException(ex);
             }
         }
-
-        /// <summary>
-        /// Event fired when the mode changes.
-        /// </summary>
-        public event ModeChangeEventHandler ModeChange;
-		public event ValidationWindowSizeChangedHandler ValidationWindowSizeChanged;
-		public event VerificationWindowSizeChangedHandler VerificationWindowSizeChanged;
-		public event FloatingValidationWindowClosedHandler FloatingValidationWindowClosed;
 	}
 }
