@@ -321,8 +321,8 @@ namespace TalroVel.MiForms.Scripting
 			_Page = xPage;
 		}
 
-		public FormControl Control { get { return _Control; } }
-		public FormPage Page { get { return _Page; } }
+		public FormControl Control { get { return _Control; } internal set { _Control = value; } }
+		public FormPage Page { get { return _Page; } internal set { _Page = value; } }
 	}
 
 	public class AfterInkRemovedEventArgs : MarshalByRefObject
@@ -336,8 +336,8 @@ namespace TalroVel.MiForms.Scripting
 			_Page = xPage;
 		}
 
-		public FormControl Control { get { return _Control; } }
-		public FormPage Page { get { return _Page; } }
+		public FormControl Control { get { return _Control; } internal set { _Control = value; } }
+		public FormPage Page { get { return _Page; } internal set { _Page = value; } }
 	}
 
 	public class AfterSetDataEventArgs : MarshalByRefObject
@@ -349,7 +349,7 @@ namespace TalroVel.MiForms.Scripting
 			_Control = xControl;
 		}
 
-		public FormControl Control { get { return _Control; } }
+		public FormControl Control { get { return _Control; } internal set { _Control = value; } }
 	}
 
 	public class FocusChangedEventArgs : MarshalByRefObject
