@@ -506,7 +506,7 @@ namespace TalroVel.MiForms
 			}	
 			else if(String.Compare(strObjectType,"IMAGE_ANNOTATION",StringComparison.OrdinalIgnoreCase)==0)
 			{
-				return new ImageAnnotation();
+				return NewImageAnnotation();
 			}
 			else if (String.Compare(strObjectType, "FILE_ATTACHMENT", StringComparison.OrdinalIgnoreCase) == 0)
 			{
@@ -546,7 +546,7 @@ namespace TalroVel.MiForms
 			}
 			else if(String.Compare(strObjectType,"AUDIO_ANNOTATION",StringComparison.OrdinalIgnoreCase)==0)
 			{
-				return new AudioAnnotation();
+				return NewAudioAnnotation();
 			}
 			else if(String.Compare(strObjectType,"BARCODE",StringComparison.OrdinalIgnoreCase)==0)
 			{
@@ -575,6 +575,13 @@ namespace TalroVel.MiForms
 			return base.CreateChild (strObjectType);
 		}
 
+		// Controls with WPF fields are created in methods of their own: Mono, which has no WPF,
+		// then fails only on a page that holds one, not on every page.
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private static FormObject NewImageAnnotation() { return new ImageAnnotation(); }
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private static FormObject NewAudioAnnotation() { return new AudioAnnotation(); }
 		#endregion
 
 

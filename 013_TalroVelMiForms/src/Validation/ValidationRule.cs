@@ -385,6 +385,9 @@ namespace TalroVel.MiForms.Validation
 			using(MemoryStream stream = new MemoryStream(Encoding.UTF8.GetBytes(Contents)))
 			{
 				ValidationRule xrule = (ValidationRule)ser.ReadObject(stream);
+				// The serializer runs no initializers, so the flag is set here or the rule is
+				// never written back.
+				xrule._IncludeInXML = true;
 				return xrule;
 			}
 		}
