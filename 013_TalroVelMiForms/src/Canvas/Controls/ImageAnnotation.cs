@@ -80,8 +80,16 @@ namespace TalroVel.MiForms.Canvas.Controls
         /// </summary>
         private void ShowCurrentImage(TalroVel.MiForms.ImageAnnotation control, System.Windows.Point loc, double width, double height)
         {
+            // Without an image both elements are empty at the field's corner, with a real size
+            // for the canvas's overlap tests.
             _Image.Source = null;
+            _Image.Margin = new Thickness(loc.X, loc.Y, 0, 0);
+            _Image.Width = 0;
+            _Image.Height = 0;
             _InkPresenter.Strokes.Clear();
+            _InkPresenter.Margin = _Image.Margin;
+            _InkPresenter.Width = 0;
+            _InkPresenter.Height = 0;
             ImageData xCurrent = null;
             byte[] baImage = null;
             foreach (ImageData xImageData in control.ImageData)
