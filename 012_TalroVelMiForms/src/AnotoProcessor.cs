@@ -1740,7 +1740,7 @@ namespace TalroVel.MiForms
 				// and re-do their recognitions based on the recognition behavior
 				foreach(LoadedForm xInnerForm in xLoadedForms)
 				{
-					if(xInnerForm.Form.CTextFieldRecognitionBehavior == CTextFieldRecognitionBehavior.OnRequest)
+					if(xInnerForm.Form.CTextFieldRecognitionBehavior == CTextFieldRecognitionBehavior.DigitalPenBatched)
 					{
 						foreach(FormPage xPage in xInnerForm.Form.Pages)
 						{
@@ -1753,7 +1753,7 @@ namespace TalroVel.MiForms
 							}
 						}
 					}
-					if(xInnerForm.Form.FreeformRecognitionBehavior == FreeformRecognitionBehavior.OnRequest)
+					if(xInnerForm.Form.FreeformRecognitionBehavior == FreeformRecognitionBehavior.DigitalPenBatched)
 					{
 						foreach(FormPage xPage in xInnerForm.Form.Pages)
 						{

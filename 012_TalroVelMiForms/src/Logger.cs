@@ -3,21 +3,26 @@ using System.IO;
 
 namespace TalroVel.MiForms
 {
-    class Logger
+    public class Logger
     {
         internal string _strLogFileName = "";
         /// <summary>
         /// An empty or null name leaves _strLogFileName empty, which turns LogMessage and
         /// LogException into no-ops.
         /// </summary>
-        internal Logger(string strFileName) {
+        public Logger(string strFileName) {
             if (!string.IsNullOrEmpty(strFileName)) {
                 Directory.CreateDirectory(Path.GetDirectoryName(strFileName));
                 _strLogFileName = strFileName;
             }
         }
 
-	internal void LogMessage(string strMessage)
+        public string LogFile
+        {
+            get { return _strLogFileName; }
+        }
+
+	public void LogMessage(string strMessage)
 	{
 		if (string.IsNullOrEmpty(_strLogFileName))
 			return;
