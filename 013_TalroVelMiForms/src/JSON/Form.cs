@@ -288,7 +288,7 @@ namespace TalroVel.MiForms.JSON
         dp.Complete           = d.Complete;
         // The base DataBaseName is set after the subclass fields, so this value replaces any
         // DataBaseName that the CSV or XML branch assigned above.
-        dp.DataBaseName       = d.DataBaseName;
+        dp.DataBaseName       = d.DatabaseName;
         dp.AdvancedPathName   = d.AdvancedPathName;
         dp.AdvancedFileName   = d.AdvancedFileName;
         dp.ImpersonationDomain= d.ImpersonationDomain;
@@ -407,34 +407,47 @@ namespace TalroVel.MiForms.JSON
         inkData.Timestamp = Utils.DateToString((DateTime?)data.Timestamp);
         inkData.Type = data.Type;
         inkData.User = data.User;
-        inkData.Strokes = new List<Stroke>();
-        foreach (MiForms.Stroke s in data.Strokes)
+        inkData.Strokes = HandleStrokes(data.Strokes, formControl.Position);
+      }
+    }
+
+
+    /// <summary>
+    /// Exports strokes with every point less the offset: the control position for field ink, a
+    /// zero point for image ink. MiForms.Stroke holds a WPF field, so it is used only in this
+    /// method, which runs only for ink that exists (Mono has no WPF).
+    /// </summary>
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    private List<Stroke>   HandleStrokes(System.Collections.ArrayList inkStrokes, MiForms.Point inkOffset)
+    {
+      List<Stroke> strokes = new List<Stroke>();
+      foreach (MiForms.Stroke s in inkStrokes)
+      {
+        Stroke stroke = new Stroke();
+        strokes.Add(stroke);
+        // Transparency becomes the alpha channel of the color. The colour is then split into a
+        // hex RGB string and a separate opacity value.
+        System.Drawing.Color color = System.Drawing.Color.FromArgb((int)s.Transparency, (int)s.Color.Red, (int)s.Color.Green, (int)s.Color.Blue);
+        stroke.Color = Utils.ColorToHex3(color);
+        stroke.Opacity = Utils.ColorOpacity(color);
+        stroke.Width = s.Width * iStrokeWidthConversionFactor;
+        stroke.Deleted = s.Deleted;
+        stroke.DeletedDate = Utils.DateToString((DateTime?)s.DeletedDate);
+        stroke.DeletedUser = s.DeletingUser;
+        stroke.Timestamp = Utils.DateToString((DateTime?)s.Timestamp);
+        stroke.Points = new List<Point>();
+        foreach (MiForms.Point p in s.Points)
         {
-          Stroke stroke = new Stroke();
-          inkData.Strokes.Add(stroke);
-          // Transparency becomes the alpha channel of the color. The colour is then split into a
-          // hex RGB string and a separate opacity value.
-          System.Drawing.Color color = System.Drawing.Color.FromArgb((int)s.Transparency, (int)s.Color.Red, (int)s.Color.Green, (int)s.Color.Blue);
-          stroke.Color = Utils.ColorToHex3(color);
-          stroke.Opacity = Utils.ColorOpacity(color);
-          stroke.Width = s.Width * iStrokeWidthConversionFactor;
-          stroke.Deleted = s.Deleted;
-          stroke.DeletedDate = Utils.DateToString((DateTime?)s.DeletedDate);
-          stroke.DeletedUser = s.DeletingUser;
-          stroke.Timestamp = Utils.DateToString((DateTime?)s.Timestamp);
-          stroke.Points = new List<Point>();
-          foreach (MiForms.Point p in s.Points)
-          {
-            Point point = new Point();
-            stroke.Points.Add(point);
-            // For example, a point at X 12.345678 on a control at X 10 gives 2.3457. Rounding to
-            // four decimals keeps the JSON short and loses at most 0.00005 per coordinate.
-            point.X = Math.Round(p.X - formControl.Position.X, 4);
-            point.Y = Math.Round(p.Y - formControl.Position.Y, 4);
-            point.Pressure = p.Pressure;
-          }
+          Point point = new Point();
+          stroke.Points.Add(point);
+          // For example, a point at X 12.345678 with an offset of 10 gives 2.3457. Rounding to
+          // four decimals keeps the JSON short and loses at most 0.00005 per coordinate.
+          point.X = Math.Round(p.X - inkOffset.X, 4);
+          point.Y = Math.Round(p.Y - inkOffset.Y, 4);
+          point.Pressure = p.Pressure;
         }
       }
+      return strokes;
     }
 
 
@@ -453,29 +466,7 @@ namespace TalroVel.MiForms.JSON
         inkData.Timestamp = Utils.DateToString((DateTime?)data.Timestamp);
         inkData.Type = data.Type;
         inkData.User = data.User;
-        inkData.Strokes = new List<Stroke>();
-        foreach (MiForms.Stroke s in data.Strokes)
-        {
-          Stroke stroke = new Stroke();
-          inkData.Strokes.Add(stroke);
-          System.Drawing.Color color = System.Drawing.Color.FromArgb((int)s.Transparency, (int)s.Color.Red, (int)s.Color.Green, (int)s.Color.Blue);
-          stroke.Color = Utils.ColorToHex3(color);
-          stroke.Opacity = Utils.ColorOpacity(color);
-          stroke.Width = s.Width * iStrokeWidthConversionFactor;
-          stroke.Deleted = s.Deleted;
-          stroke.DeletedDate = Utils.DateToString((DateTime?)s.DeletedDate);
-          stroke.DeletedUser = s.DeletingUser;
-          stroke.Timestamp = Utils.DateToString((DateTime?)s.Timestamp);
-          stroke.Points = new List<Point>();
-          foreach (MiForms.Point p in s.Points)
-          {
-            Point point = new Point();
-            stroke.Points.Add(point);
-            point.X = Math.Round(p.X, 4);
-            point.Y = Math.Round(p.Y, 4);
-            point.Pressure = p.Pressure;
-          }
-        }
+        inkData.Strokes = HandleStrokes(data.Strokes, new MiForms.Point());
       }
     }
 
@@ -1154,87 +1145,6 @@ namespace TalroVel.MiForms.JSON
             newField                            = new Hidden();
           }
 
-          else if (k is MiForms.ImageAnnotation)
-          {
-            newField                            = new ImageAnnotation();
-            MiForms.ImageAnnotation msImageAnnotation = (MiForms.ImageAnnotation)k;
-            ImageAnnotation imageAnnotation     = (ImageAnnotation)newField;
-            imageAnnotation.ShowButtons         = msImageAnnotation.ShowButtons;
-            imageAnnotation.AllowsMultiple      = msImageAnnotation.AllowsMultipleImages;
-            imageAnnotation.SaveToPhotoAlbum    = msImageAnnotation.SaveToPhotoAlbum;
-            imageAnnotation.ImageData           = new List<ImageData>();
-            imageAnnotation.FilterTags          = new List<ImageTag>();
-            foreach (MiForms.ImageTag filterTag in msImageAnnotation.FilterTags)
-            {
-              ImageTag tag                      = new ImageTag
-              {
-                Date                            = Utils.DateToString((DateTime?)filterTag.Date),
-                Type                            = filterTag.Type,
-                User                            = filterTag.User,
-                Value                           = filterTag.Value
-              };
-              imageAnnotation.FilterTags.Add(tag);
-            }
-
-            //Load all the image data
-            foreach (MiForms.ImageData data in msImageAnnotation.ImageData)
-            {
-              ImageData img                     = new ImageData();
-              // Images with neither an attachment ID nor inline content are skipped entirely, so
-              // image indexes in JSON can differ from the desktop list.
-              if (data.AttachmentID != null || data.AttachmentContent != null)
-              {
-                imageAnnotation.ImageData.Add(img);
-                img.AttachmentID                = data.AttachmentID;
-                img.AttachmentContent           = data.AttachmentContent;
-                img.Current                     = data.Current;
-                img.AddedDate                   = Utils.DateToString((DateTime?)data.AddedTimestamp);
-                img.AddedUser                   = data.AddedUser;
-                // RemovedDate is left null unless a removal timestamp exists.
-                if (data.RemovedTimestamp.HasValue)
-                {
-                  img.RemovedDate               = Utils.DateToString((DateTime?)data.RemovedTimestamp.Value);
-                }
-                img.RemovedUser                 = data.RemovedUser;
-                img.InkData                     = new List<InkData>();
-                img.Rotation                    = data.Rotation;
-                img.Width                       = data.Width;
-                img.Height                      = data.Height;
-                img.Caption                     = data.Caption;
-                img.Tags                        = new List<ImageTag>();
-                foreach (MiForms.ImageTag tag in data.Tags)
-                {
-                  ImageTag imgTag               = new ImageTag
-                  {
-                    Date                        = Utils.DateToString((DateTime?)tag.Date),
-                    Type                        = tag.Type,
-                    User                        = tag.User,
-                    Value                       = tag.Value
-                  };
-                  img.Tags.Add(imgTag);
-                }
-
-                HandleInkData(img, data);
-              }
-            }
-
-            imageAnnotation.MaxWidth            = msImageAnnotation.MaxWidth;
-            imageAnnotation.MaxHeight           = msImageAnnotation.MaxHeight;
-            imageAnnotation.ButtonHeight        = msImageAnnotation.ButtonHeight;
-            imageAnnotation.AttachmentID        = msImageAnnotation.AttachmentID;
-
-            //Web layout
-            imageAnnotation.WebLayout                    = new ExpandableTextFieldWebLayout();
-            imageAnnotation.WebLayout.AutoCapitalization = msImageAnnotation.WebLayout.AutoCapitalization;
-            imageAnnotation.WebLayout.AutoCorrect        = msImageAnnotation.WebLayout.AutoCorrect;
-            imageAnnotation.WebLayout.AutoExpand         = msImageAnnotation.WebLayout.AutoExpand;
-            imageAnnotation.WebLayout.CaptionDisplay     = msImageAnnotation.WebLayout.CaptionDisplay;
-            imageAnnotation.WebLayout.DescriptionDisplay = msImageAnnotation.WebLayout.DescriptionDisplay;
-            imageAnnotation.WebLayout.DisplayTextBox     = msImageAnnotation.WebLayout.DisplayTextBox;
-            imageAnnotation.WebLayout.WebDescription     = msImageAnnotation.WebLayout.WebDescription;
-            imageAnnotation.WebLayout.WebGroup           = msImageAnnotation.WebLayout.WebGroup;
-          }
-
           else if (k is MiForms.FileAttachment)
           {
             newField                              = new FileAttachment();
@@ -1264,45 +1174,6 @@ namespace TalroVel.MiForms.JSON
             fileAttachment.WebLayout.DescriptionDisplay = msFileAttachment.WebLayout.DescriptionDisplay;
             fileAttachment.WebLayout.WebDescription  = msFileAttachment.WebLayout.WebDescription;
             fileAttachment.WebLayout.WebGroup       = msFileAttachment.WebLayout.WebGroup;
-          }
-
-          else if (k is MiForms.AudioAnnotation)
-          {
-            newField                               = new AudioAnnotation();
-            AudioAnnotation audio                  = (AudioAnnotation)newField;
-            MiForms.AudioAnnotation msAudio        = (MiForms.AudioAnnotation)k;
-            audio.ShowButtons                      = ((MiForms.AudioAnnotation)k).ShowButtons;
-            audio.AudioData                        = new List<AudioData>();
-            // Audio clips are found by matching each data value against form attachment IDs, using
-            // an ordinal, case-sensitive comparison. A value that matches several attachments
-            // yields several entries, and unmatched values yield none.
-            foreach (MiForms.Data data in k.Data)
-            {
-              foreach (AttachmentData attach in k.ParentForm.Attachments)
-              {
-                if (String.Compare(data.Value, attach.ID, StringComparison.Ordinal) == 0)
-                {
-                  AudioData a = new AudioData
-                  {
-                    AttachmentID                    = attach.ID,
-                    Date                            = Utils.DateToString((DateTime?)data.Timestamp),
-                    Length                          = Culture.DoubleToString(attach.Length)
-                  };
-                  audio.AudioData.Add(a);
-                }
-              }
-            }
-
-            //Web layout
-            audio.WebLayout                         = new ExpandableTextFieldWebLayout();
-            audio.WebLayout.AutoCapitalization      = msAudio.WebLayout.AutoCapitalization;
-            audio.WebLayout.AutoCorrect             = msAudio.WebLayout.AutoCorrect;
-            audio.WebLayout.AutoExpand              = msAudio.WebLayout.AutoExpand;
-            audio.WebLayout.CaptionDisplay          = msAudio.WebLayout.CaptionDisplay;
-            audio.WebLayout.DescriptionDisplay      = msAudio.WebLayout.DescriptionDisplay;
-            audio.WebLayout.DisplayTextBox          = msAudio.WebLayout.DisplayTextBox;
-            audio.WebLayout.WebDescription          = msAudio.WebLayout.WebDescription;
-            audio.WebLayout.WebGroup                = msAudio.WebLayout.WebGroup;
           }
 
           else if (k is MiForms.GPS)
@@ -1513,7 +1384,7 @@ namespace TalroVel.MiForms.JSON
           }
           else
           {
-            newField                                = new Field();
+            newField                                = LoadAnnotation(k) ?? new Field();
           }
 
           //Generic properties
@@ -1584,6 +1455,136 @@ namespace TalroVel.MiForms.JSON
       }
 
       HandleSubforms(miForm);
+    }
+
+
+    /// <summary>
+    /// Image and audio annotations hold WPF fields, so they are read in a method of their own that
+    /// runs only for controls no other type matched (Mono has no WPF). Any other control gives null.
+    /// </summary>
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    private Field          LoadAnnotation(MiForms.FormControl k)
+    {
+      Field newField                            = null;
+      if (k is MiForms.ImageAnnotation)
+      {
+        newField                            = new ImageAnnotation();
+        MiForms.ImageAnnotation msImageAnnotation = (MiForms.ImageAnnotation)k;
+        ImageAnnotation imageAnnotation     = (ImageAnnotation)newField;
+        imageAnnotation.ShowButtons         = msImageAnnotation.ShowButtons;
+        imageAnnotation.AllowsMultiple      = msImageAnnotation.AllowsMultipleImages;
+        imageAnnotation.SaveToPhotoAlbum    = msImageAnnotation.SaveToPhotoAlbum;
+        imageAnnotation.ImageData           = new List<ImageData>();
+        imageAnnotation.FilterTags          = new List<ImageTag>();
+        foreach (MiForms.ImageTag filterTag in msImageAnnotation.FilterTags)
+        {
+          ImageTag tag                      = new ImageTag
+          {
+            Date                            = Utils.DateToString((DateTime?)filterTag.Date),
+            Type                            = filterTag.Type,
+            User                            = filterTag.User,
+            Value                           = filterTag.Value
+          };
+          imageAnnotation.FilterTags.Add(tag);
+        }
+
+        //Load all the image data
+        foreach (MiForms.ImageData data in msImageAnnotation.ImageData)
+        {
+          ImageData img                     = new ImageData();
+          // Images with neither an attachment ID nor inline content are skipped entirely, so
+          // image indexes in JSON can differ from the desktop list.
+          if (data.AttachmentID != null || data.AttachmentContent != null)
+          {
+            imageAnnotation.ImageData.Add(img);
+            img.AttachmentID                = data.AttachmentID;
+            img.AttachmentContent           = data.AttachmentContent;
+            img.Current                     = data.Current;
+            img.AddedDate                   = Utils.DateToString((DateTime?)data.AddedTimestamp);
+            img.AddedUser                   = data.AddedUser;
+            // RemovedDate is left null unless a removal timestamp exists.
+            if (data.RemovedTimestamp.HasValue)
+            {
+              img.RemovedDate               = Utils.DateToString((DateTime?)data.RemovedTimestamp.Value);
+            }
+            img.RemovedUser                 = data.RemovedUser;
+            img.InkData                     = new List<InkData>();
+            img.Rotation                    = data.Rotation;
+            img.Width                       = data.Width;
+            img.Height                      = data.Height;
+            img.Caption                     = data.Caption;
+            img.Tags                        = new List<ImageTag>();
+            foreach (MiForms.ImageTag tag in data.Tags)
+            {
+              ImageTag imgTag               = new ImageTag
+              {
+                Date                        = Utils.DateToString((DateTime?)tag.Date),
+                Type                        = tag.Type,
+                User                        = tag.User,
+                Value                       = tag.Value
+              };
+              img.Tags.Add(imgTag);
+            }
+
+            HandleInkData(img, data);
+          }
+        }
+
+        imageAnnotation.MaxWidth            = msImageAnnotation.MaxWidth;
+        imageAnnotation.MaxHeight           = msImageAnnotation.MaxHeight;
+        imageAnnotation.ButtonHeight        = msImageAnnotation.ButtonHeight;
+        imageAnnotation.AttachmentID        = msImageAnnotation.AttachmentID;
+
+        //Web layout
+        imageAnnotation.WebLayout                    = new ExpandableTextFieldWebLayout();
+        imageAnnotation.WebLayout.AutoCapitalization = msImageAnnotation.WebLayout.AutoCapitalization;
+        imageAnnotation.WebLayout.AutoCorrect        = msImageAnnotation.WebLayout.AutoCorrect;
+        imageAnnotation.WebLayout.AutoExpand         = msImageAnnotation.WebLayout.AutoExpand;
+        imageAnnotation.WebLayout.CaptionDisplay     = msImageAnnotation.WebLayout.CaptionDisplay;
+        imageAnnotation.WebLayout.DescriptionDisplay = msImageAnnotation.WebLayout.DescriptionDisplay;
+        imageAnnotation.WebLayout.DisplayTextBox     = msImageAnnotation.WebLayout.DisplayTextBox;
+        imageAnnotation.WebLayout.WebDescription     = msImageAnnotation.WebLayout.WebDescription;
+        imageAnnotation.WebLayout.WebGroup           = msImageAnnotation.WebLayout.WebGroup;
+      }
+      else if (k is MiForms.AudioAnnotation)
+      {
+        newField                               = new AudioAnnotation();
+        AudioAnnotation audio                  = (AudioAnnotation)newField;
+        MiForms.AudioAnnotation msAudio        = (MiForms.AudioAnnotation)k;
+        audio.ShowButtons                      = ((MiForms.AudioAnnotation)k).ShowButtons;
+        audio.AudioData                        = new List<AudioData>();
+        // Audio clips are found by matching each data value against form attachment IDs, using
+        // an ordinal, case-sensitive comparison. A value that matches several attachments
+        // yields several entries, and unmatched values yield none.
+        foreach (MiForms.Data data in k.Data)
+        {
+          foreach (AttachmentData attach in k.ParentForm.Attachments)
+          {
+            if (String.Compare(data.Value, attach.ID, StringComparison.Ordinal) == 0)
+            {
+              AudioData a = new AudioData
+              {
+                AttachmentID                    = attach.ID,
+                Date                            = Utils.DateToString((DateTime?)data.Timestamp),
+                Length                          = Culture.DoubleToString(attach.Length)
+              };
+              audio.AudioData.Add(a);
+            }
+          }
+        }
+
+        //Web layout
+        audio.WebLayout                         = new ExpandableTextFieldWebLayout();
+        audio.WebLayout.AutoCapitalization      = msAudio.WebLayout.AutoCapitalization;
+        audio.WebLayout.AutoCorrect             = msAudio.WebLayout.AutoCorrect;
+        audio.WebLayout.AutoExpand              = msAudio.WebLayout.AutoExpand;
+        audio.WebLayout.CaptionDisplay          = msAudio.WebLayout.CaptionDisplay;
+        audio.WebLayout.DescriptionDisplay      = msAudio.WebLayout.DescriptionDisplay;
+        audio.WebLayout.DisplayTextBox          = msAudio.WebLayout.DisplayTextBox;
+        audio.WebLayout.WebDescription          = msAudio.WebLayout.WebDescription;
+        audio.WebLayout.WebGroup                = msAudio.WebLayout.WebGroup;
+      }
+      return newField;
     }
 
 
@@ -2675,72 +2676,8 @@ namespace TalroVel.MiForms.JSON
               }
               else if (field is ImageAnnotation)
               {
-                MiForms.ImageAnnotation msImageAnnotation = (MiForms.ImageAnnotation)control;
-                ImageAnnotation imageAnnotation           = (ImageAnnotation)field;
-                msImageAnnotation.ShowButtons             = imageAnnotation.ShowButtons;
-                msImageAnnotation.AllowsMultipleImages    = imageAnnotation.AllowsMultiple;
-                msImageAnnotation.SaveToPhotoAlbum        = imageAnnotation.SaveToPhotoAlbum;
-                msImageAnnotation.MaxWidth                = imageAnnotation.MaxWidth;
-                msImageAnnotation.MaxHeight               = imageAnnotation.MaxHeight;
-                msImageAnnotation.ButtonHeight            = imageAnnotation.ButtonHeight;
-                msImageAnnotation.WebLayout               = imageAnnotation.WebLayout;
-
-                if (imageAnnotation.FilterTags != null)
-                {
-                  foreach (ImageTag tag in imageAnnotation.FilterTags)
-                  {
-                    MiForms.ImageTag imgTag               = new MiForms.ImageTag
-                    {
-                      Date                                = (DateTime) Utils.StringToDate(tag.Date),
-                      Type                                = tag.Type,
-                      User                                = tag.User,
-                      Value                               = tag.Value
-                    };
-                    // Filter tags are appended to the existing list, not replaced.
-                    msImageAnnotation.FilterTagsRW.Add(imgTag);
-                  }
-                }
-
-                msImageAnnotation.ImageData_RW.Clear();
-                foreach (ImageData data in imageAnnotation.ImageData)
-                {
-                  MiForms.ImageData imgData           = new MiForms.ImageData
-                  {
-                    AddedTimestamp                      = (DateTime) Utils.StringToDate(data.AddedDate),
-                    AddedUser                           = data.AddedUser,
-                    AttachmentID                        = data.AttachmentID,
-                    AttachmentContent                   = data.AttachmentContent,
-                    Current                             = data.Current,
-                    RemovedTimestamp                    = Utils.StringToDate(data.RemovedDate),
-                    RemovedUser                         = data.RemovedUser,
-                    Rotation                            = data.Rotation,
-                    Width                               = data.Width,
-                    Height                              = data.Height,
-                    Caption                             = data.Caption
-                  };
-                  if (data.Tags != null)
-                  {
-                    foreach (ImageTag imgAnnoTag in data.Tags)
-                    {
-                      MiForms.ImageTag imgTag           = new MiForms.ImageTag
-                      {
-                        Date                            = (DateTime) Utils.StringToDate(imgAnnoTag.Date),
-                        Type                            = imgAnnoTag.Type,
-                        User                            = imgAnnoTag.User,
-                        Value                           = imgAnnoTag.Value
-                      };
-                      imgData.TagsRW.Add(imgTag);
-                    }
-                  }
-                  foreach (InkData inkData in data.InkData)
-                  {
-                    // Image ink uses a zero offset because LoadForm exported these points
-                    // unshifted.
-                    MiForms.InkData d                 = UpdateInkData(inkData, new MiForms.Point());
-                    imgData.InkDataRW.Add(d);
-                  }
-                  msImageAnnotation.ImageData_RW.Add(imgData);
-                }
+                // Image and audio annotations hold WPF fields; see LoadAnnotation.
+                UpdateImageAnnotation(control, field);
               }
               else if (field is FileAttachment)
               {
@@ -2768,11 +2705,7 @@ namespace TalroVel.MiForms.JSON
               }
               else if (field is AudioAnnotation)
               {
-                // Audio entries are not read back; only display settings change.
-                MiForms.AudioAnnotation msAudio           = (MiForms.AudioAnnotation)control;
-                AudioAnnotation audio                     = (AudioAnnotation)field;
-                msAudio.ShowButtons                       = audio.ShowButtons;
-                msAudio.WebLayout                         = audio.WebLayout;
+                UpdateAudioAnnotation(control, field);
               }
               else if (field is GPS)
               {
@@ -2909,6 +2842,89 @@ namespace TalroVel.MiForms.JSON
           }
         }
       }
+    }
+
+
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    void                   UpdateImageAnnotation(FormControl control, Field field)
+    {
+      MiForms.ImageAnnotation msImageAnnotation = (MiForms.ImageAnnotation)control;
+      ImageAnnotation imageAnnotation           = (ImageAnnotation)field;
+      msImageAnnotation.ShowButtons             = imageAnnotation.ShowButtons;
+      msImageAnnotation.AllowsMultipleImages    = imageAnnotation.AllowsMultiple;
+      msImageAnnotation.SaveToPhotoAlbum        = imageAnnotation.SaveToPhotoAlbum;
+      msImageAnnotation.MaxWidth                = imageAnnotation.MaxWidth;
+      msImageAnnotation.MaxHeight               = imageAnnotation.MaxHeight;
+      msImageAnnotation.ButtonHeight            = imageAnnotation.ButtonHeight;
+      msImageAnnotation.WebLayout               = imageAnnotation.WebLayout;
+
+      if (imageAnnotation.FilterTags != null)
+      {
+        foreach (ImageTag tag in imageAnnotation.FilterTags)
+        {
+          MiForms.ImageTag imgTag               = new MiForms.ImageTag
+          {
+            Date                                = (DateTime) Utils.StringToDate(tag.Date),
+            Type                                = tag.Type,
+            User                                = tag.User,
+            Value                               = tag.Value
+          };
+          // Filter tags are appended to the existing list, not replaced.
+          msImageAnnotation.FilterTagsRW.Add(imgTag);
+        }
+      }
+
+      msImageAnnotation.ImageData_RW.Clear();
+      foreach (ImageData data in imageAnnotation.ImageData)
+      {
+        MiForms.ImageData imgData           = new MiForms.ImageData
+        {
+          AddedTimestamp                      = (DateTime) Utils.StringToDate(data.AddedDate),
+          AddedUser                           = data.AddedUser,
+          AttachmentID                        = data.AttachmentID,
+          AttachmentContent                   = data.AttachmentContent,
+          Current                             = data.Current,
+          RemovedTimestamp                    = Utils.StringToDate(data.RemovedDate),
+          RemovedUser                         = data.RemovedUser,
+          Rotation                            = data.Rotation,
+          Width                               = data.Width,
+          Height                              = data.Height,
+          Caption                             = data.Caption
+        };
+        if (data.Tags != null)
+        {
+          foreach (ImageTag imgAnnoTag in data.Tags)
+          {
+            MiForms.ImageTag imgTag           = new MiForms.ImageTag
+            {
+              Date                            = (DateTime) Utils.StringToDate(imgAnnoTag.Date),
+              Type                            = imgAnnoTag.Type,
+              User                            = imgAnnoTag.User,
+              Value                           = imgAnnoTag.Value
+            };
+            imgData.TagsRW.Add(imgTag);
+          }
+        }
+        foreach (InkData inkData in data.InkData)
+        {
+          // Image ink uses a zero offset because LoadForm exported these points
+          // unshifted.
+          MiForms.InkData d                 = UpdateInkData(inkData, new MiForms.Point());
+          imgData.InkDataRW.Add(d);
+        }
+        msImageAnnotation.ImageData_RW.Add(imgData);
+      }
+    }
+
+
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    void                   UpdateAudioAnnotation(FormControl control, Field field)
+    {
+      // Audio entries are not read back; only display settings change.
+      MiForms.AudioAnnotation msAudio           = (MiForms.AudioAnnotation)control;
+      AudioAnnotation audio                     = (AudioAnnotation)field;
+      msAudio.ShowButtons                       = audio.ShowButtons;
+      msAudio.WebLayout                         = audio.WebLayout;
     }
 
 
@@ -3374,6 +3390,14 @@ namespace TalroVel.MiForms.JSON
     }
 
 
+    // Controls with WPF fields are created in methods of their own (see LoadAnnotation).
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    static FormControl     NewImageAnnotation() { return new MiForms.ImageAnnotation(); }
+
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    static FormControl     NewAudioAnnotation() { return new MiForms.AudioAnnotation(); }
+
+
     /// <summary>
     /// Fills one desktop page from its JSON page. The controls are only created and named here;
     /// UpdateForm later sets their properties by name.
@@ -3485,7 +3509,7 @@ namespace TalroVel.MiForms.JSON
         }
         else if (jField is ImageAnnotation)
         {
-          control                         = new MiForms.ImageAnnotation();
+          control                         = NewImageAnnotation();
         }
         else if (jField is FileAttachment)
         {
@@ -3493,7 +3517,7 @@ namespace TalroVel.MiForms.JSON
         }
         else if (jField is AudioAnnotation)
         {
-          control                         = new MiForms.AudioAnnotation();
+          control                         = NewAudioAnnotation();
         }
         else if (jField is GPS)
         {
