@@ -36,6 +36,8 @@ namespace TalroVel.Tests.Scripting
 				"  [MiControl(\"Name\")] public FormControl NameField;\n" +
 				"  [MiCode(FormScriptEventType.BeforeSave)]\n" +
 				"  public void Form_BeforeSave(object sender, BeforeSaveEventArgs e) { e.Cancel = true; NameField.Locked = true; }\n" +
+				"  [MiCode(ControlScriptEventType.AfterLostFocus, \"Name\")]\n" +
+				"  public void Name_AfterLostFocus(object sender, AfterLostFocusEventArgs e) { e.ControlFrom.Locked = false; }\n" +
 				"}", "");
 			EventDispatcher xED = Open(xForm);
 			try
@@ -47,6 +49,13 @@ namespace TalroVel.Tests.Scripting
 				Assert.True(xED.FireEvent(ScriptEvent.BeforeSave, ScriptEventClass.Form, "", xArgs));
 				Assert.True(xArgs.Cancel);
 				Assert.True(xForm.GetFormControlByName("Name").Locked);
+
+				// Control events go to the handler of the named control only.
+				FormControl xName = xForm.GetFormControlByName("Name");
+				Assert.True(xED.FireEvent((int)ControlScriptEvent.AfterLostFocus, ScriptEventClass.Control, "Other", new AfterLostFocusEventArgs(xName, null)));
+				Assert.True(xName.Locked);
+				Assert.True(xED.FireEvent((int)ControlScriptEvent.AfterLostFocus, ScriptEventClass.Control, "Name", new AfterLostFocusEventArgs(xName, null)));
+				Assert.False(xName.Locked);
 
 				// An event the script has no handler for is not cancelled.
 				BeforeCloseEventArgs xClose = new BeforeCloseEventArgs();
