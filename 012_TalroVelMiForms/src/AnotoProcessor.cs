@@ -533,7 +533,8 @@ namespace TalroVel.MiForms
 			if(xFiles.Length > 0)
 			{
 				string strSessionID = xFiles[0].Substring(0,xFiles[0].IndexOf(".xml"));
-				strSessionID = strSessionID.Substring(strSessionID.LastIndexOf("\\")+1);
+				// GetFiles joins with the platform's separator (Mono: '/')
+				strSessionID = System.IO.Path.GetFileName(strSessionID);
 				return strSessionID;
 			}
 			return "";
@@ -736,7 +737,8 @@ namespace TalroVel.MiForms
 			try
 			{
 				string strBase = System.IO.Path.GetFullPath(strFolder);
-				if(!strBase.EndsWith("\\")) strBase += "\\";
+				// GetFullPath ends a folder with the platform's separator (Mono: '/')
+				if(!strBase.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString())) strBase += System.IO.Path.DirectorySeparatorChar;
 				string strFull = System.IO.Path.GetFullPath(strFile);
 				return strFull.StartsWith(strBase, StringComparison.OrdinalIgnoreCase);
 			}
