@@ -11,10 +11,10 @@ namespace TalroVel.MiForms.Scripting
 	/// <summary>
 	/// Hosts the script of one loaded form. The script is compiled from its source with the CodeDom
 	/// provider of its language, or taken from its compiled contents or from a given assembly file;
-	/// its FormBehavior subclass runs in an AppDomain of its own when the form is displayed. FireEvent calls the [MiCode]
-	/// handler of an event as handler(form, args). A form without a script has nothing to
-	/// dispatch; a script that cannot be built or started disables the dispatcher and says why in
-	/// the form's script log.
+	/// its FormBehavior subclass runs in an AppDomain of its own when the form is displayed.
+	/// FireEvent calls the [MiCode] handler of an event as handler(form, args). A form without a
+	/// script has nothing to dispatch; a script that cannot be built or started disables the
+	/// dispatcher and says why in the form's script log.
 	/// </summary>
 	public class EventDispatcher : MarshalByRefObject
 	{
