@@ -267,6 +267,10 @@ namespace TalroVel.MiForms
                     case DataPathType.InkML: return ((InkMLDataPath)this).FileName;
                     case DataPathType.MiFormsExport: return ((SessionExportDataPath)this).FileName;
                     case DataPathType.PDF: return ((PDFDataPath)this).FileName;
+                    case DataPathType.XPath: return ((XPathDataPath)this).FileName;
+                    case DataPathType.CDISC: return ((CDISC_ODMDataPath)this).FileName;
+                    case DataPathType.WorkplaceForms: return ((WorkplaceFormsDataPath)this).FileName;
+                    case DataPathType.SQL: return ((SQLDataPath)this).FileName;
                     default: return "";
                 }
             }
