@@ -22,6 +22,8 @@ namespace TalroVel.MiForms
 	   Enterprise,
 	   Professional,
 	   Basic,
-	   Department
+	   Department,
+	   // The roaming tier, which the agent and client read as "no session encryption".
+	   LICENSE_ROAMING
 	}
 }

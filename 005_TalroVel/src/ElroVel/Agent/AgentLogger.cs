@@ -7,7 +7,7 @@ using log4net.Layout;
 using log4net.Config;
 using log4net.Filter;
 
-namespace TalroVel.ElroVel.Agent
+namespace TalroVel.MiForms.Agent
 {
     /// <summary>
     /// Summary description for AgentLogger.

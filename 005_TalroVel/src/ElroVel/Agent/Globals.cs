@@ -1,8 +1,8 @@
 using System.Windows.Forms;
 
-using TalroVel.ElroVel.Client;
+using TalroVel.MiForms.Client;
 
-namespace TalroVel.ElroVel.Agent
+namespace TalroVel.MiForms.Agent
 {
 	/// <summary>
 	/// Globals for the ElroVel Client.

@@ -1,8 +1,8 @@
 using System.Windows.Forms;
 
-using TalroVel.ElroVel.Client.Resources;
+using TalroVel.MiForms.Client.Resources;
 
-namespace TalroVel.ElroVel.Agent
+namespace TalroVel.MiForms.Agent
 {
 	/// <summary>
 	/// Used to display messages to the user.
@@ -25,7 +25,7 @@ namespace TalroVel.ElroVel.Agent
         /// Null parent is allowed: the caption falls back to the branded product name and the box
         /// has no owner.
         /// </summary>
-        internal static DialogResult ShowAlert( Form xParentForm, string strMessage )
+        internal static DialogResult ShowAlert( System.Windows.Forms.Form xParentForm, string strMessage )
         {
             string	strCaption = null;
 
@@ -53,7 +53,7 @@ namespace TalroVel.ElroVel.Agent
         /// <summary>
         /// Caption follows the parent form's title, or the product name when the parent is null.
         /// </summary>
-        internal static DialogResult ShowInfo( Form xParentForm, string strMessage )
+        internal static DialogResult ShowInfo( System.Windows.Forms.Form xParentForm, string strMessage )
         {
             string strCaption = null;
 
@@ -100,7 +100,7 @@ namespace TalroVel.ElroVel.Agent
 		/// <summary>
 		/// Yes is the default, so pressing Enter answers Yes.
 		/// </summary>
-		internal static DialogResult ShowYesNoQuestion( Form xParentForm, string strMessage )
+		internal static DialogResult ShowYesNoQuestion( System.Windows.Forms.Form xParentForm, string strMessage )
 		{
 			string strCaption = null;
 			if( xParentForm != null )
@@ -135,7 +135,7 @@ namespace TalroVel.ElroVel.Agent
 		/// Cancel is only returned when the user cancels or closes the box; Yes is the default
 		/// button.
 		/// </summary>
-		internal static DialogResult ShowYesNoCancelQuestion( Form xParentForm, string strMessage )
+		internal static DialogResult ShowYesNoCancelQuestion( System.Windows.Forms.Form xParentForm, string strMessage )
 		{
 			string strCaption = null;
 			if( xParentForm != null )

@@ -1,11 +1,11 @@
 using System.IO;
 
-using TalroVel.ElroVel.Client;
-using TalroVel.ElroVel.Server;
-using TalroVel.ElroVel.POD;
+using TalroVel.MiForms.Client;
+using TalroVel.MiForms.Server;
+using TalroVel.MiForms.POD;
 using TalroVel.MiForms;
 
-namespace TalroVel.ElroVel.Agent
+namespace TalroVel.MiForms.Agent
 {
     /// <summary>
     /// Summary description for NetworkUtil.

@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Threading;
 
-using TalroVel.ElroVel.Client.Resources;
+using TalroVel.MiForms.Client.Resources;
 
-namespace TalroVel.ElroVel.Agent
+namespace TalroVel.MiForms.Agent
 {
     /// <summary>
     /// Summary description for Notifications.

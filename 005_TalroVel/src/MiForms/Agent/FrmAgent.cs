@@ -8,7 +8,6 @@ using System.Threading;
 using System.Diagnostics;
 using System.Reflection;
 using System.Runtime.InteropServices;
-using CollectorNS;
 using TalroVel.MiForms.Server;
 using TalroVel.MiForms.Storage.Database;
 using Microsoft.Win32;
@@ -91,7 +90,7 @@ namespace TalroVel.MiForms.Agent
         [DllImport("user32.dll", CharSet = CharSet.Auto, SetLastError = true)]
         static extern uint RegisterWindowMessage(string lpString);
 
-        private uint _CloseMsg;
+        private uint _CloseMsg = uint.MaxValue;
         /// <summary>
         /// RegisterWindowMessage returns the same message id to every process that registers this
         /// exact string, which is how another process can ask the agent to close.
@@ -156,7 +155,16 @@ namespace TalroVel.MiForms.Agent
 
         private void FrmMain_Load(object sender, System.EventArgs e)
         {
-            _CloseMsg = RegisterWindowMessage(_CloseMsgString);
+            // user32 is missing under Mono on Linux: no other process can send the close message
+            // there, and the sentinel matches no message number.
+            try
+            {
+                _CloseMsg = RegisterWindowMessage(_CloseMsgString);
+            }
+            catch( DllNotFoundException )
+            {
+                _CloseMsg = uint.MaxValue;
+            }
 
             _LicenseDir = License.DefaultLicensePath();
 			Directory.CreateDirectory(_LicenseDir);
@@ -166,7 +174,7 @@ namespace TalroVel.MiForms.Agent
 
 			mifc.LicensePath = _LicenseDir;
 			// The licence level is taken only when Init succeeds. Cleanup runs either way.
-			success = mifc.Init (false, false, Scope.USER );
+			success = mifc.Init (false, false, Scope.Agent );
 
 			if( success )
 			{
@@ -298,6 +306,7 @@ namespace TalroVel.MiForms.Agent
 			// Start up the worker thread
 			_Worker= new Worker();
 			_Worker.Notification += new System.EventHandler(this._Worker_Notification );
+			_Worker.LoggedMessage += new System.EventHandler(this._Worker_LoggedMessage );
 			_Worker.AgentSettings = _AgentSettings;
 			_Worker.ServerConfigUpdate += new System.EventHandler(this._Worker_ServerConfigUpdate);
 			_Worker.BaseDir = _BaseDir;
@@ -1859,7 +1868,7 @@ namespace TalroVel.MiForms.Agent
                 bool top = this.TopMost;
                 this.TopMost = false;
 
-                FrmChangePassword frmChangePassword = new FrmChangePassword();
+                TalroVel.MiForms.Client.Dialogs.FrmChangePassword frmChangePassword = new TalroVel.MiForms.Client.Dialogs.FrmChangePassword();
 				frmChangePassword._BaseDir = _BaseDir;
 				frmChangePassword._User = user;
                 frmChangePassword.ShowDialog();
