@@ -607,7 +607,8 @@ namespace TalroVel.MiForms.Agent
 
                 int minutes = s.Days*1440 + s.Hours * 60 + s.Minutes;
 
-                if( minutes > 30 )
+                // A notice switched off above stays off.
+                if( display && minutes > 30 )
                 {
                     display = true;
                     _LastClientUpdateNotification = System.DateTime.Now;
