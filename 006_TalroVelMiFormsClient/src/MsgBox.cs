@@ -10,7 +10,7 @@ namespace TalroVel.MiForms.Client
 		private MsgBox() {}
 
 		// implementation for showing network question on screen
-		internal static DialogResult ShowNetworkQuestion(Form xParentForm, bool bForceQuestion)
+		internal static DialogResult ShowNetworkQuestion(System.Windows.Forms.Form xParentForm, bool bForceQuestion)
 		{
 			// if the system default says don't ask, don't ask
 			//   unless the force question flag is specified - in which
@@ -108,7 +108,7 @@ namespace TalroVel.MiForms.Client
 				MessageBoxIcon.Error);
 		}
 
-		internal static DialogResult ShowError(Form xParentForm, String strMessage)
+		internal static DialogResult ShowError(System.Windows.Forms.Form xParentForm, String strMessage)
 		{
 			String strCaption;
 			if (xParentForm != null)
@@ -169,7 +169,7 @@ namespace TalroVel.MiForms.Client
 				MessageBoxIcon.Information);
 		}
 
-		internal static DialogResult ShowInfo(Form xParentForm, String strMessage)
+		internal static DialogResult ShowInfo(System.Windows.Forms.Form xParentForm, String strMessage)
 		{
 			String strCaption;
 			if (xParentForm != null)

@@ -138,7 +138,7 @@ namespace TalroVel.MiForms.Client
 		// method to call the network interface for a dynamic call
 
 		// GENERIC NETWORK CALLING METHOD ....  PLEASE USE THIS
-		internal static ServerResponse NetworkRequest(Method funcCall, Form form, string errorString, bool showError, bool useErrorInsteadOfAlert, params object [] paramArray)
+		internal static ServerResponse NetworkRequest(Method funcCall, System.Windows.Forms.Form form, string errorString, bool showError, bool useErrorInsteadOfAlert, params object [] paramArray)
 		{
 			bool keepAsking = true;
 			ServerResponse response = null;
@@ -223,7 +223,7 @@ namespace TalroVel.MiForms.Client
 			return response;
 		}
 
-		internal static void ShowNetworkErrorMessage(Form form, string errorString, bool error, ServerResponse serverResponse) {
+		internal static void ShowNetworkErrorMessage(System.Windows.Forms.Form form, string errorString, bool error, ServerResponse serverResponse) {
 
 			NetworkError netErr = serverResponse.Error as NetworkError;
 			String netErrDetails = "";
