@@ -262,7 +262,7 @@ namespace TalroVel.MiForms.Agent
 
 					if( File.Exists(file) )
 					{
-						response = ws.UploadSession(File.ReadAllText(file));
+						response = ws.UploadSession(ReadSessionFile(file, user));
 
 						if( response.Success )
 							response = ws.ConfirmUploadedSession(response.StringData);
@@ -314,6 +314,16 @@ namespace TalroVel.MiForms.Agent
 				outbox.Close();
 				outbox.ReleaseLock();
 			}
+		}
+
+		/// <summary>
+		/// The client writes a session encrypted for its user (.mfse) or plain (.mfs).
+		/// </summary>
+		private static string ReadSessionFile(string file, string user)
+		{
+			if( file.EndsWith(".mfse", StringComparison.OrdinalIgnoreCase) )
+				return new TalroVel.MiForms.Storage.Encryption(null, user).ReadStringFromFile(file);
+			return File.ReadAllText(file);
 		}
 
 		private static void FinishSessionFile(string file)
@@ -474,9 +484,10 @@ namespace TalroVel.MiForms.Agent
 				if( rec.NotifiedDate != DateTime.MinValue )
 					continue;
 
+				// The group-queue option also covers the user's own queue, as the window shows it.
 				bool mine = string.Compare(sd.Queue, user, StringComparison.OrdinalIgnoreCase) == 0;
-				if( !_AgentSettings.GetBool(mine ? "Notification_MyQueue" : "Notification_GroupQueues") &&
-					!_AgentSettings.GetBool(mine ? "Notification_MyQueueDownload" : "Notification_GroupQueuesDownload") )
+				bool download = _AgentSettings.GetBool(mine ? "Notification_MyQueueDownload" : "Notification_GroupQueuesDownload");
+				if( !download && !_AgentSettings.GetBool("Notification_GroupQueues") && !(mine && _AgentSettings.GetBool("Notification_MyQueue")) )
 					continue;
 
 				rec.NotifiedDate = DateTime.Now;
@@ -487,7 +498,7 @@ namespace TalroVel.MiForms.Agent
 				evt.Queue = sd.Queue;
 				evt.NotificationType = mine ? Notifications.NotificationType.SessionInMyQueue : Notifications.NotificationType.SessionInGroupQueue;
 
-				if( _AgentSettings.GetBool(mine ? "Notification_MyQueueDownload" : "Notification_GroupQueuesDownload") )
+				if( download )
 				{
 					if( DownloadSession(ws, user, sd, rec) )
 						evt.NotificationType = Notifications.NotificationType.SessionDownloaded;
@@ -518,9 +529,15 @@ namespace TalroVel.MiForms.Agent
 			rec.LockDate = DateTime.Now;
 
 			string userDir = Path.Combine(_BaseDir, user);
-			string fileName = Guid.NewGuid().ToString() + ".mfs";
+			// Stored as the client stores its sessions: encrypted (.mfse) unless the licence tier
+			// turns encryption off.
+			string fileName = Guid.NewGuid().ToString() + (Globals.AllowEncryption ? ".mfse" : ".mfs");
+			string file = Path.Combine(Path.Combine(userDir, "Sessions"), fileName);
 			Directory.CreateDirectory(Path.Combine(userDir, "Sessions"));
-			File.WriteAllText(Path.Combine(Path.Combine(userDir, "Sessions"), fileName), response.StringData);
+			if( Globals.AllowEncryption )
+				new TalroVel.MiForms.Storage.Encryption(null, user).WriteStringToFile(file, response.StringData);
+			else
+				File.WriteAllText(file, response.StringData);
 
 			SessionDatabase sessions = new SessionDatabase("Session", Path.Combine(userDir, "session.xml"));
 			sessions.GetLock();

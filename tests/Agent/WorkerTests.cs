@@ -1,0 +1,285 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using FormsServer;
+using TalroVel.MiForms;
+using TalroVel.MiForms.Agent;
+using TalroVel.MiForms.Server;
+using TalroVel.MiForms.Storage.Database;
+using Xunit;
+
+namespace TalroVel.Tests.Agent
+{
+	/// <summary>
+	/// The agent's worker against the forms-server replacement on 127.0.0.1: customer acme with anna
+	/// (template F1 revision 2, "Inspection"), and an agent base folder whose prefs.xml points at the
+	/// server, as the agent's Server tab writes it. The window's start (licence check) is not run.
+	/// </summary>
+	public class WorkerTests : IDisposable
+	{
+		private readonly string _ServerDir = Path.Combine(Path.GetTempPath(), "agentserver-" + Guid.NewGuid().ToString("N"));
+		private readonly string _BaseDir = Path.Combine(Path.GetTempPath(), "agentbase-" + Guid.NewGuid().ToString("N"));
+		private readonly SoapListener _Server;
+		private readonly List<Worker.NotificationEventArgs> _Notes = new List<Worker.NotificationEventArgs>();
+		private readonly Worker _Worker = new Worker();
+		private readonly XMLValueStore _Settings;
+
+		public WorkerTests()
+		{
+			AgentLogger.Log = log4net.LogManager.GetLogger("AgentLog");
+			Directory.CreateDirectory(Path.Combine(_ServerDir, "templates", "F1", "2"));
+			File.WriteAllText(Path.Combine(_ServerDir, "users.xml"), "<Users><User Customer='acme' Name='anna' Password='secret'/></Users>");
+			File.WriteAllText(Path.Combine(_ServerDir, "templates.xml"), "<Templates><Template FormID='F1' Name='Inspection' Revision='2' Customer='acme'/></Templates>");
+			File.WriteAllText(Path.Combine(_ServerDir, "templates", "F1", "2", "template.xml"), "<MI-FORM FORM_ID=\"F1\" REVISION=\"2\"/>");
+			_Server = new SoapListener(_ServerDir, 0, "MFS");
+
+			XMLValueStore prefs = new XMLValueStore(Path.Combine(_BaseDir, "prefs.xml"));
+			prefs.Set("Network_HostName", "127.0.0.1");
+			prefs.Set("Network_Port", _Server.Port);
+			prefs.Set("Network_CustomerName", "acme");
+			_Settings = new XMLValueStore(Path.Combine(_BaseDir, "agent.xml"));
+
+			_Worker.AgentSettings = _Settings;
+			_Worker.BaseDir = _BaseDir;
+			_Worker.LicenseDir = Path.Combine(_BaseDir, "Licenses");
+			_Worker.Notification += delegate(object sender, EventArgs e) { lock (_Notes) _Notes.Add((Worker.NotificationEventArgs)e); };
+			SetUser("secret");
+		}
+
+		public void Dispose()
+		{
+			_Server.Dispose();
+			Directory.Delete(_ServerDir, true);
+			Directory.Delete(_BaseDir, true);
+		}
+
+		private void SetUser(string password)
+		{
+			File.Delete(Path.Combine(_BaseDir, "users.xml"));
+			UserDatabase users = new UserDatabase("User", Path.Combine(_BaseDir, "users.xml"));
+			UserRecord ur = new UserRecord();
+			ur.UserName = "anna";
+			ur.Password = password;
+			ur.ServerUser = true;
+			users.AddRecord(ur);
+			_Worker.UserDB = users;
+			_Worker.Logs["anna"] = new AgentLogDatabaseWriteOnly(Path.Combine(_BaseDir, "anna", "agentlog.xml"));
+		}
+
+		/// <summary>
+		/// Puts a session into anna's outbox as the client does, its file plain or encrypted for her.
+		/// </summary>
+		private void AddToOutbox(string formID, string descriptor, bool encrypted = false)
+		{
+			string file = Guid.NewGuid().ToString("N") + (encrypted ? ".mfse" : ".mfs");
+			string xml = "<MI-FORM FORM_ID=\"" + formID + "\" REVISION=\"2\" DESCRIPTOR=\"" + descriptor + "\"/>";
+			Directory.CreateDirectory(Path.Combine(_BaseDir, "anna", "Sessions"));
+			if (encrypted)
+				new TalroVel.MiForms.Storage.Encryption(null, "anna").WriteStringToFile(Path.Combine(_BaseDir, "anna", "Sessions", file), xml);
+			else
+				File.WriteAllText(Path.Combine(_BaseDir, "anna", "Sessions", file), xml);
+			SessionDatabase outbox = new SessionDatabase("Session", Path.Combine(_BaseDir, "anna", "outbox.xml"));
+			SessionRecord sr = new SessionRecord();
+			sr.FileName = file;
+			sr.Descriptor = descriptor;
+			sr.OutboxInitialDate = DateTime.Now;
+			outbox.AddRecord(sr);
+		}
+
+		private SessionRecord[] Outbox()
+		{
+			SessionDatabase outbox = new SessionDatabase("Session", Path.Combine(_BaseDir, "anna", "outbox.xml"));
+			SessionRecord[] records = new SessionRecord[outbox.NumRecords];
+			for (int i = 0; i < records.Length; i++)
+			{
+				records[i] = (SessionRecord)outbox.GetRecord(i);
+			}
+			return records;
+		}
+
+		private WebserviceInterfaceEx Anna()
+		{
+			WebserviceInterfaceEx ws = new WebserviceInterfaceEx();
+			ws.NetworkSettings.Server = "127.0.0.1";
+			ws.NetworkSettings.Port = _Server.Port;
+			ws.Credentials.CustomerName = "acme";
+			ws.Credentials.User = "anna";
+			ws.Credentials.Password = Encryption.EncryptPassword("secret");
+			return ws;
+		}
+
+		private Notifications.NotificationType[] Types()
+		{
+			lock (_Notes) return _Notes.ConvertAll(n => n.NotificationType).ToArray();
+		}
+
+		private AgentLogRecord LastLog()
+		{
+			AgentLogDatabaseWriteOnly log = (AgentLogDatabaseWriteOnly)_Worker.Logs["anna"];
+			return (AgentLogRecord)log.GetRecord(log.NumRecords - 1);
+		}
+
+		[Fact]
+		public void RunningWorker_UploadsAndConfirmsOutboxSession_LogsAndNotifies()
+		{
+			AddToOutbox("F1", "Visit 1", true);
+			_Settings.Set("Check_Templates", false);
+			_Worker.Start();
+			for (int i = 0; i < 300 && Array.IndexOf(Types(), Notifications.NotificationType.OutboxEmpty) < 0; i++)
+			{
+				Thread.Sleep(100);
+			}
+			_Worker.Stop();
+
+			Assert.Equal(new[] { Notifications.NotificationType.SessionUpload, Notifications.NotificationType.OutboxEmpty }, Types());
+			Assert.Equal("Visit 1", _Notes[0].Message);
+			Assert.Empty(Outbox());
+			Assert.Empty(Directory.GetFiles(Path.Combine(_BaseDir, "anna", "Sessions")));
+			SessionDescription sent = Assert.Single(Anna().GetActiveSessionsForUser().Sessions);
+			Assert.Equal("Visit 1", sent.Descriptor);
+			Assert.Equal("Session Upload", LastLog().EventType);
+			Assert.True(LastLog().Success);
+			// Stop saved the log.
+			AgentLogDatabase saved = new AgentLogDatabase("AgentLog", Path.Combine(_BaseDir, "anna", "agentlog.xml"));
+			Assert.Equal("Session Upload", ((AgentLogRecord)saved.GetRecord(saved.NumRecords - 1)).EventType);
+		}
+
+		[Fact]
+		public void RefusedUpload_StaysInOutbox_CountsEachAttempt()
+		{
+			AddToOutbox("NOFORM", "Visit 2");
+			_Settings.Set("Check_Templates", false);
+			_Worker.CheckServer();
+			_Worker.CheckServer();
+
+			Assert.Equal(new[] { Notifications.NotificationType.SessionUploadFail, Notifications.NotificationType.SessionUploadFail }, Types());
+			Assert.Equal(2, _Notes[1].Attempts);
+			Assert.Equal("Visit 2", _Notes[1].Descriptor);
+			SessionRecord kept = Assert.Single(Outbox());
+			Assert.Equal(2, kept.OutboxAttempts);
+			Assert.NotEqual(DateTime.MinValue, kept.OutboxLastDate);
+			Assert.False(LastLog().Success);
+			Assert.Equal(AgentLogRecord.LogPriority.High, LastLog().Priority);
+		}
+
+		[Fact]
+		public void NewTemplate_IsNotifiedOnce()
+		{
+			_Worker.CheckServer();
+			_Worker.CheckServer();
+
+			Assert.Equal(new[] { Notifications.NotificationType.NewTemplate }, Types());
+			Assert.Equal("Inspection", _Notes[0].Message);
+		}
+
+		[Fact]
+		public void TemplateList_OlderRevisionIsRevised_DownloadedTemplateGoneIsRemoved_ImportedOneIsNot()
+		{
+			TemplateDatabase local = new TemplateDatabase("Template", Path.Combine(_BaseDir, "anna", "template.xml"));
+			foreach (string id in new[] { "F1", "OLD", "IMPORTED" })
+			{
+				TemplateRecord tr = new TemplateRecord();
+				tr.FormID = id;
+				tr.FormName = id + " form";
+				tr.FormRevision = 1;
+				tr.DownloadDate = id == "IMPORTED" ? 0 : DateTime.Now.Ticks;
+				local.AddRecord(tr);
+			}
+			_Worker.CheckServer();
+
+			Assert.Equal(new[] { Notifications.NotificationType.RevisedTemplate, Notifications.NotificationType.RemovedTemplate }, Types());
+			Assert.Equal("OLD form", _Notes[1].Message);
+		}
+
+		[Fact]
+		public void WrongPassword_GivesAuthenticationNotification_AndNothingElseIsTried()
+		{
+			SetUser("wrong");
+			AddToOutbox("F1", "Visit 3");
+			_Worker.CheckServer();
+
+			Assert.Equal(new[] { Notifications.NotificationType.AuthenticationFailure }, Types());
+			Assert.Equal("anna", _Notes[0].User);
+			Assert.Equal("Login", LastLog().EventType);
+			Assert.False(LastLog().Success);
+			Assert.Single(Outbox());
+		}
+
+		[Fact]
+		public void ClientUpdate_IsDownloadedToClientUpdateExe_AndNotifiedWithItsVersion()
+		{
+			Directory.CreateDirectory(Path.Combine(_ServerDir, "client"));
+			File.WriteAllText(Path.Combine(_ServerDir, "client", "6.2.0.exe"), "new client");
+			_Settings.Set("Check_Templates", false);
+			_Worker.CheckServer();
+
+			Assert.Equal(new[] { Notifications.NotificationType.ClientUpdate }, Types());
+			Assert.Equal("6.2.0", _Notes[0].Message);
+			Assert.Equal("new client", File.ReadAllText(Path.Combine(_BaseDir, "ClientUpdate.exe")));
+		}
+
+		[Fact]
+		public void SessionInMyQueue_IsNotifiedOnce_WithDownloadItIsLockedAndStoredForTheClient()
+		{
+			AddToOutbox("F1", "Queued");
+			_Settings.Set("Check_Templates", false);
+			_Worker.CheckServer();
+			_Notes.Clear();
+			_Settings.Set("Notification_MyQueue", true);
+			_Worker.CheckServer();
+			_Worker.CheckServer();
+
+			Worker.NotificationEventArgs note = Assert.Single(_Notes);
+			Assert.Equal(Notifications.NotificationType.SessionInMyQueue, note.NotificationType);
+			Assert.Equal("Queued", note.Descriptor);
+			Assert.Equal("anna", note.Queue);
+
+			// A further session, with download on.
+			AddToOutbox("F1", "Fetched");
+			_Settings.Set("Notification_MyQueueDownload", true);
+			_Worker.CheckServer();
+			Assert.Equal(Notifications.NotificationType.SessionDownloaded, _Notes[_Notes.Count - 1].NotificationType);
+			SessionDatabase sessions = new SessionDatabase("Session", Path.Combine(_BaseDir, "anna", "session.xml"));
+			SessionRecord sr = (SessionRecord)Assert.Single(new[] { sessions.GetRecord(0) });
+			Assert.Equal(1, sessions.NumRecords);
+			Assert.Equal("Fetched", sr.Descriptor);
+			// Encrypted for anna, as the client stores its sessions.
+			Assert.EndsWith(".mfse", sr.FileName);
+			Assert.Contains("Fetched", new TalroVel.MiForms.Storage.Encryption(null, "anna").ReadStringFromFile(Path.Combine(_BaseDir, "anna", "Sessions", sr.FileName)));
+			Assert.Contains(Anna().GetActiveSessionsForUser().Sessions, s => s.Descriptor == "Fetched" && s.LockUser == "anna");
+		}
+		[Fact]
+		public void AgentWindow_ShowsOneLoginNoticeInTenMinutes_KeepsOfferedClientVersionWithItsNoticeOff()
+		{
+			FrmAgent frm = new FrmAgent();
+			Notifications notifications = new Notifications();
+			SetField(frm, "_AgentSettings", _Settings);
+			SetField(frm, "_Notifications", notifications);
+			MethodInfo handler = typeof(FrmAgent).GetMethod("_Worker_Notification", BindingFlags.Instance | BindingFlags.NonPublic);
+			_Worker.Notification += (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), frm, handler);
+			_Settings.Set("Check_Templates", false);
+			_Settings.Set("Notification_ClientUpdates", false);
+			Directory.CreateDirectory(Path.Combine(_ServerDir, "client"));
+			File.WriteAllText(Path.Combine(_ServerDir, "client", "6.2.0.exe"), "new client");
+
+			SetUser("wrong");
+			_Worker.CheckServer();
+			_Worker.CheckServer();
+			SetUser("secret");
+			_Worker.CheckServer();
+
+			IList queued = (IList)typeof(Notifications).GetField("_NotificationQueue", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(notifications);
+			Notifications.Notification shown = (Notifications.Notification)Assert.Single(queued);
+			Assert.Equal(Notifications.NotificationType.AuthenticationFailure, shown.NotificationType);
+			Assert.Equal("6.2.0", _Settings.Get("UpdateVersion"));
+		}
+
+		private static void SetField(object target, string name, object value)
+		{
+			target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+		}
+	}
+}
