@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Threading;
 using System.Windows.Forms;
-using TalroVel.MiForms.AnotoProcessor;
+using static TalroVel.MiForms.AnotoProcessor;
 using TalroVel.MiForms.Client.Resources;
 using TalroVel.MiForms.Storage;
 using TalroVel.MiForms.Storage.Database;
@@ -13,7 +13,7 @@ namespace TalroVel.MiForms.Client
 	/// <summary>
 	/// Summary description for FrmImportTemplate.
 	/// </summary>
-	internal class FrmImportTemplate : Form
+	internal class FrmImportTemplate : System.Windows.Forms.Form
 	{
 		private Label lblMain;
 		private ProgressBar pbMain;

@@ -24,7 +24,7 @@ namespace TalroVel.MiForms.Client
         /// Unzips an .mfl archive into a temporary folder and imports each prefill file in turn.
         /// Returns false if the archive is missing or any import fails.
         /// </summary>
-        internal bool ImportMFLZ(MainWindow winForm)
+        internal bool ImportMFLZ(object winForm)
         {
             var worked = true;
             if (!File.Exists(this._Args.MFLZFileName))
@@ -77,7 +77,7 @@ namespace TalroVel.MiForms.Client
         /// Reads an XFDF prefill file, finds its form ID, and fills the matching local template.
         /// The form is then either left open or saved as a session. Returns false on any failure.
         /// </summary>
-        internal bool ImportMFL(MainWindow winForm)
+        internal bool ImportMFL(object winForm)
         {
             var worked = true;
             if (!File.Exists(this._Args.MFLFileName))

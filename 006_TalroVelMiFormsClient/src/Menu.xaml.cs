@@ -14,7 +14,7 @@ using Microsoft.Win32;
 using System.Runtime.InteropServices;
 
 using System.Threading;
-using TalroVel.MiForms.MiFormsComponent;
+using static TalroVel.MiForms.MiFormsComponent;
 
 using TalroVel.MiForms.Client.Resources;
 

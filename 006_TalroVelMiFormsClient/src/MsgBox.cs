@@ -46,6 +46,14 @@ namespace TalroVel.MiForms.Client
 				MessageBoxIcon.Warning);
 		}
 
+		// The importers are handed either main window, WinForms or WPF.
+		internal static DialogResult ShowAlert(object xParentForm, String strMessage)
+		{
+			if (xParentForm is System.Windows.Window)
+				return ShowAlert((System.Windows.Window)xParentForm, strMessage);
+			return ShowAlert((System.Windows.Forms.Form)xParentForm, strMessage);
+		}
+
 		internal static DialogResult ShowAlert(System.Windows.Window xParentForm, String strMessage)
 		{
 			String strCaption;

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using TD.SandBar;
 using System.Drawing;
-using TalroVelPackage;
 using TalroVel.MiForms.Client.Resources;
 
 namespace TalroVel.MiForms.Client.Controls
@@ -85,7 +84,7 @@ namespace TalroVel.MiForms.Client.Controls
 		private ToolBarContainer rightSandBarDock;
 		private ToolBarContainer bottomSandBarDock;
 		private ToolBarContainer topSandBarDock;
-		private ToolBar toolBar1;
+		private TD.SandBar.ToolBar toolBar1;
 		private MenuButtonItem mbiPenRed;
 		private MenuButtonItem mbiPenBlue;
 		private MenuButtonItem mbiPenBlack;
@@ -135,7 +134,7 @@ namespace TalroVel.MiForms.Client.Controls
 			this.rightSandBarDock = new ToolBarContainer();
 			this.bottomSandBarDock = new ToolBarContainer();
 			this.topSandBarDock = new ToolBarContainer();
-			this.toolBar1 = new ToolBar();
+			this.toolBar1 = new TD.SandBar.ToolBar();
 			this.biOpen = new ButtonItem();
 			this.biSave = new ButtonItem();
 			this.biPrint = new ButtonItem();
@@ -220,7 +219,7 @@ namespace TalroVel.MiForms.Client.Controls
 			this.toolBar1.Name = "toolBar1";
 			this.toolBar1.Tearable = false;
 			this.toolBar1.TextAlign = ToolBarTextAlign.Right;
-			this.toolBar1.ButtonClick += new ToolBar.ButtonClickEventHandler(this.toolBar1_ButtonClick);
+			this.toolBar1.ButtonClick += new TD.SandBar.ToolBar.ButtonClickEventHandler(this.toolBar1_ButtonClick);
 			this.toolBar1.Resize += new System.EventHandler(this.toolBar1_Resize);
 			// 
 			// biOpen

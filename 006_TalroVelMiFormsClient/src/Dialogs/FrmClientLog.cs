@@ -7,7 +7,7 @@ using System.IO;
 
 namespace TalroVel.MiForms.Client.Dialogs
 {
-    public class FrmClientLog : Form
+    public class FrmClientLog : System.Windows.Forms.Form
     {
         #region Fields
 

@@ -7,7 +7,7 @@ using System.Windows.Forms;
 
 namespace TalroVel.MiForms.Client.Dialogs
 {
-    public class FrmDownloadSessionList : Form
+    public class FrmDownloadSessionList : System.Windows.Forms.Form
     {
         #region Fields
         /// <summary>

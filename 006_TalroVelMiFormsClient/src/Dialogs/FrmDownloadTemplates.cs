@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Collections;
 using TalroVel.MiForms.Server;
 using TalroVel.CalreTo.Server.ServerInterface;
-using TalroVel.Encryption;
 using System.IO;
 using ICSharpCode.SharpZipLib.Zip;
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using TalroVel.MiForms.AnotoProcessor;
+using static TalroVel.MiForms.AnotoProcessor;
 using TalroVel.MiForms.Client.Resources;
 using TalroVel.MiForms.DataPaths;
 using TalroVel.MiForms.POD;
@@ -17,7 +17,7 @@ namespace TalroVel.MiForms.Client.Dialogs
 	/// <summary>
 	/// Summary description for FrmFinishSession.
 	/// </summary>
-	internal class FrmFinishSession : Form
+	internal class FrmFinishSession : System.Windows.Forms.Form
 	{
 		private Label lblMain;
 		private ProgressBar pbMain;

@@ -3,26 +3,11 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
 using TalroVel.MiForms.Client.Resources;
-using TalroVel.MiForms.MiFormsComponent.Menus;
 using TD.SandBar;
-using TalroVel.MiForms.Client.CustomControls;
-using TalroVel.MiForms.MiFormsComponent;
-using TalroVel.MiForms.HostExposers;
+using static TalroVel.MiForms.MiFormsComponent;
 using TalroVel.MiForms.Storage;
-using TalroVel.MiForms.SessionCollection;
-using TalroVel.MiForms.Definition;
-using TalroVel.MiForms.MiFormsComponent.DataObjects;
 using Microsoft.Ink;
-using TalroVel.MiForms.DocumentMerge;
-using TalroVel.MiForms.Print;
-using TalroVel.MiForms.Classes;
-using TalroVel.MiForms.DocumentTypes;
-using TalroVel.MiForms.Variables;
-using TalroVel.MiForms.ResultSendEngine.Service;
-using TalroVel.MiForms.Upload;
-using TalroVel.MiForms.ICR;
 using TalroVel.MiForms.Client.Dialogs;
-using TalroVel.MiForms.Client.PopUpHelps;
 using System.Collections.Generic;
 
 

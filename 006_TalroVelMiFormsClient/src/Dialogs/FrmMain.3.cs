@@ -19,7 +19,7 @@ using TalroVel.CalreTo.Package;
 using TalroVel.MiForms.Client.Resources;
 using TalroVel.MiForms.Storage;
 using TalroVel.MiForms.Storage.Database;
-using TalroVel.MiForms.MiFormsComponent;
+using static TalroVel.MiForms.MiFormsComponent;
 
 namespace TalroVel.MiForms.Client.Dialogs
 {

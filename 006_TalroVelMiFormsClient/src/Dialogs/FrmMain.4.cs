@@ -8,32 +8,18 @@ using System.Threading;
 using System.Windows.Forms;
 using MsHtmHstInterop;
 using Microsoft.Ink;
-using TalroVel.MiForms.AnotoProcessor;
-using TalroVel.MiForms.Client.Bars;
+using static TalroVel.MiForms.AnotoProcessor;
 using TalroVel.MiForms.Client.Controls;
 using TalroVel.MiForms.Client.Dialogs;
-using TalroVel.MiForms.Client.Logos;
 using TalroVel.MiForms.Client.Resources;
-using TalroVel.MiForms.Client.Anoto;
-using TalroVel.MiForms.CalreTo.Client;
-using TalroVel.MiForms.CalreTo.Command;
-using TalroVel.MiForms.CalreTo.Server;
-using TalroVel.MiForms.MiFormsComponent;
-using TalroVel.MiForms.MiFormsComponent.Compression;
+using static TalroVel.MiForms.MiFormsComponent;
 using TalroVel.MiForms.Storage;
 using TalroVel.MiForms.Storage.Database;
-using TalroVel.MiForms.Storage.Package;
-using TalroVel.MiForms.Storage.ServerInterface;
-using TalroVel.MiForms.Client.Controls.XPListview;
 using TD.SandBar;
-using TD.SandBar.ContextMenu;
-using TD.SandBar.MenuBar;
-using TD.SandBar.Toolbar;
-using IWshRuntimeLibrary;
 
 namespace TalroVel.MiForms.Client.Dialogs
 {
-    partial class FrmMain : Form, IDocHostUIHandler
+    partial class FrmMain : System.Windows.Forms.Form, IDocHostUIHandler
     {
         #region APP_STARTUP_CODE
 

@@ -13,29 +13,20 @@ using MsHtmHstInterop;
 using TD.SandBar;
 using System.Resources;
 
-using MiFormsComponent;
-using TalroVel.MiForms.Client.Peripherals.Signature;
-using TalroVel.MiForms.Client.Peripherals.Anoto;
-using TalroVel.MiForms.Client.Peripherals.Business_Card_Scanner;
+using static TalroVel.MiForms.MiFormsComponent;
 using Microsoft.Ink;
 
-using Microsoft.Win32.TaskScheduler;
 
 using TalroVel.MiForms.Client.Controls;
 using TalroVel.CalreTo.Server.ServerInterface;
-using TalroVel.MiForms.Server.ServerInterface;
-using TalroVel.MiForms.Peripherals.POD;
 using System.Net.NetworkInformation;
 using System.Drawing.Imaging;
 using TalroVel.MiForms.Client.XPListview;
-using DPBMSnapShotInterface;
-using DPBMSnapShotApplication;
 
-using TalroVel.CalreTo.Server.Encryption;
 
 namespace TalroVel.MiForms.Client.Dialogs
 {
-    partial class FrmMain : Form , IDocHostUIHandler
+    partial class FrmMain : System.Windows.Forms.Form , IDocHostUIHandler
     {
 
 

@@ -8,7 +8,7 @@ using System.Collections;
 using System.Threading;
 using System.Media;
 using TalroVel.MiForms.Storage;
-using TalroVel.MiForms.MiFormsComponent;
+using static TalroVel.MiForms.MiFormsComponent;
 using TalroVel.MiForms.Client.Dialogs;
 using TD.SandBar;
 using TalroVel.CalreTo.Server;
@@ -20,13 +20,12 @@ using ICSharpCode.SharpZipLib.Zip;
 using System.Windows;
 using System.Collections.Generic;
 using System.Xml.XPath;
-using TalroVel.CalreTo.Server.Encryption;
 
 namespace TalroVel.MiForms.Client.Dialogs {
 	/// <summary>
 	/// Main GUI window.
 	/// </summary>
-	internal partial class FrmMain : Form, MsHtmHstInterop.IDocHostUIHandler
+	internal partial class FrmMain : System.Windows.Forms.Form, MsHtmHstInterop.IDocHostUIHandler
 	{
 		private void ScriptLogDialog_FormClosed( object sender, FormClosedEventArgs e )
 		{
@@ -572,7 +571,7 @@ namespace TalroVel.MiForms.Client.Dialogs {
 					Globals.Logger.LogMessage("Running MFL via command line: " + xArgs.MFLFileName);
 					Importers importers = new Importers();
 					importers.Args = xArgs;
-					importers.RunMFL(this);
+					importers.ImportMFL(this);
 					Cursor.Current = System.Windows.Forms.Cursors.Default;
 				}
 			}
@@ -587,7 +586,7 @@ namespace TalroVel.MiForms.Client.Dialogs {
 					Globals.Logger.LogMessage("Running MFLZ via command line: " + xArgs.MFLZFileName);
 					Importers importers = new Importers();
 					importers.Args = xArgs;
-					importers.RunMFLZ(this);
+					importers.ImportMFLZ(this);
 					Cursor.Current = System.Windows.Forms.Cursors.Default;
 				}
 			}

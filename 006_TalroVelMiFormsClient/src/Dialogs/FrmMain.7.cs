@@ -8,11 +8,10 @@ using System.Threading;
 using TalroVel.MiForms.Client.Controls;
 using TalroVel.MiForms.Client.Resources;
 using TalroVel.MiForms.Client.Dialogs;
-using TalroVel.MiForms.MiFormsComponent;
-using TalroVel.MiForms.Server.ServerInterface;
+using static TalroVel.MiForms.MiFormsComponent;
 using TalroVel.MiForms.Storage;
 using TalroVel.MiForms.Storage.Database;
-using TalroVel.MiForms.AnotoProcessor;
+using static TalroVel.MiForms.AnotoProcessor;
 using TD.SandBar;
 
 namespace TalroVel.MiForms.Client.Dialogs

@@ -1,4 +1,4 @@
-using TalroVel.MiForms.AnotoProcessor;
+using static TalroVel.MiForms.AnotoProcessor;
 using System;
 using System.Collections;
 using System.ComponentModel;
@@ -21,7 +21,7 @@ using System.Threading;
 using System.Runtime.InteropServices;
 
 
-using TalroVel.MiForms.MiFormsComponent;
+using static TalroVel.MiForms.MiFormsComponent;
 
 using TalroVel.MiForms.Storage.Database;
 using TalroVel.MiForms.POD;

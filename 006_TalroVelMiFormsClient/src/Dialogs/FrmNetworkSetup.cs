@@ -10,7 +10,7 @@ using TalroVel.MiForms.Client.Resources;
 
 namespace TalroVel.MiForms.Client.Dialogs
 {
-	internal class FrmNetworkSetup : Form
+	internal class FrmNetworkSetup : System.Windows.Forms.Form
 	{
 		private Button btnCancel;
 		private Button btnOK;

@@ -13,7 +13,7 @@ namespace TalroVel.MiForms.Client.Dialogs {
     /// Dialog that edits an ink pen's colour, tip width and highlighter flag, plus a set of sixteen
     /// saved colour swatches. The chosen colour is always the colour of the active swatch.
     /// </summary>
-    internal class FrmPenProperties : Form {
+    internal class FrmPenProperties : System.Windows.Forms.Form {
         #region Private Declarations
 
         /// <summary>

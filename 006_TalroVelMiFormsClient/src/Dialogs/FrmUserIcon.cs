@@ -11,7 +11,7 @@ namespace TalroVel.MiForms.Client.Dialogs
     /// Lets the user pick an account icon. OK writes the chosen image index into
     /// UserRecord.IconNum, so UserRecord must be set before OK is pressed.
     /// </summary>
-    internal class FrmUserIcon : Form
+    internal class FrmUserIcon : System.Windows.Forms.Form
     {
         #region Form Locals
 

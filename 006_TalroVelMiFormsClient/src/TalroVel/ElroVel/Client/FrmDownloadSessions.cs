@@ -2,20 +2,20 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Windows.Forms;
-using TalroVel.ElroVel.Server;
-using TalroVel.ElroVel.Storage;
-using TalroVel.ElroVel.Storage.Database;
+using TalroVel.MiForms.Server;
+using TalroVel.MiForms.Storage;
+using TalroVel.MiForms.Storage.Database;
 using System.IO;
 using System.Threading.Tasks;
-using Resources = TalroVel.ElroVel.Client.Resources;
+using Resources = TalroVel.MiForms.Client.Resources;
 
-namespace TalroVel.ElroVel.Client
+namespace TalroVel.MiForms.Client
 {
     /// <summary>
     /// Progress dialog that downloads the sessions in Sessions one at a time, one second after it
     /// loads, and closes itself when the loop ends.
     /// </summary>
-    internal class FrmDownloadSessions : Form
+    internal class FrmDownloadSessions : System.Windows.Forms.Form
     {
         #region private vars
 

@@ -1,9 +1,9 @@
 using System;
 using System.IO;
-using TalroVel.ElroVel.Storage;
-using TalroVel.ElroVel.Storage.Database;
+using TalroVel.MiForms.Storage;
+using TalroVel.MiForms.Storage.Database;
 
-namespace TalroVel.ElroVel.Client
+namespace TalroVel.MiForms.Client
 {
 	/// <summary>
 	/// Polls the template database and imports each scheduled template whose release time has

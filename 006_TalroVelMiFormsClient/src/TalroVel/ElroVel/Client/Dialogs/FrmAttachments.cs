@@ -5,11 +5,11 @@ using System.Drawing;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
-using TalroVel.ElroVel.Client.Resources;
+using TalroVel.MiForms.Client.Resources;
 
-namespace TalroVel.ElroVel.Client.Dialogs
+namespace TalroVel.MiForms.Client.Dialogs
 {
-	internal class FrmAttachments : Form
+	internal class FrmAttachments : System.Windows.Forms.Form
 	{
 		private System.Windows.Forms.Button btnOK;
 		private XPListview.XPListView xplvAttachments;

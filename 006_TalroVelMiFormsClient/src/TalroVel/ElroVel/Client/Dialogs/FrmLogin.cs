@@ -2,11 +2,11 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using TalroVel.ElroVel.Storage.Database;
-using TalroVel.ElroVel.Client.Resources;
-using TalroVel.ElroVel.Client;
+using TalroVel.MiForms.Storage.Database;
+using TalroVel.MiForms.Client.Resources;
+using TalroVel.MiForms.Client;
 
-namespace TalroVel.ElroVel.Client.Dialogs
+namespace TalroVel.MiForms.Client.Dialogs
 {
     /// <summary>
     /// Lists the users, lets one be picked, added, hidden or shown, and ends with OK and ChosenUser
