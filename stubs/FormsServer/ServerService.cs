@@ -523,6 +523,22 @@ namespace FormsServer
 					}
 					sr.StringData = req.Method == "ClientUpdate_Version" ? Path.GetFileNameWithoutExtension(text) : "client/" + Path.GetFileName(text);
 					return sr;
+				case "AgentConfig_Date":
+				case "AgentConfig_Get":
+					text = _State.PathOf("agentconfig.xml");
+					if (!File.Exists(text))
+					{
+						return Fail<ServerResponse>(new ExpectedError(), "No agent configuration");
+					}
+					if (req.Method == "AgentConfig_Date")
+					{
+						sr.DateTimeData = File.GetLastWriteTime(text);
+					}
+					else
+					{
+						sr.StringData = File.ReadAllText(text);
+					}
+					return sr;
 			}
 			return null;
 		}

@@ -10,6 +10,7 @@
 //                     <Page Number= Pattern= /><Field Name= Value= /></Allocation>
 //                     <Dock Name= Pen= Machine= InkFile=><Pattern>..</Pattern></Dock></POD>
 //   client/<version>.<ext>                                      a client for ClientUpdate (the newest one counts)
+//   agentconfig.xml                                             the agents' configuration (an agent.xml), dated by its file time
 using System;
 using System.Collections.Generic;
 using System.IO;

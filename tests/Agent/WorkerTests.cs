@@ -254,12 +254,8 @@ namespace TalroVel.Tests.Agent
 		[Fact]
 		public void AgentWindow_ShowsOneLoginNoticeInTenMinutes_KeepsOfferedClientVersionWithItsNoticeOff()
 		{
-			FrmAgent frm = new FrmAgent();
 			Notifications notifications = new Notifications();
-			SetField(frm, "_AgentSettings", _Settings);
-			SetField(frm, "_Notifications", notifications);
-			MethodInfo handler = typeof(FrmAgent).GetMethod("_Worker_Notification", BindingFlags.Instance | BindingFlags.NonPublic);
-			_Worker.Notification += (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), frm, handler);
+			Window(notifications);
 			_Settings.Set("Check_Templates", false);
 			_Settings.Set("Notification_ClientUpdates", false);
 			Directory.CreateDirectory(Path.Combine(_ServerDir, "client"));
@@ -275,6 +271,44 @@ namespace TalroVel.Tests.Agent
 			Notifications.Notification shown = (Notifications.Notification)Assert.Single(queued);
 			Assert.Equal(Notifications.NotificationType.AuthenticationFailure, shown.NotificationType);
 			Assert.Equal("6.2.0", _Settings.Get("UpdateVersion"));
+		}
+
+		[Fact]
+		public void ChangedAgentConfiguration_ReplacesAgentXml_AndIsFetchedOnce()
+		{
+			File.WriteAllText(Path.Combine(_ServerDir, "agentconfig.xml"), "<prefs><pref name='Check_Templates' value='False'/><pref name='ConnectionInterval' value='120'/></prefs>");
+			int updates = 0;
+			_Worker.ServerConfigUpdate += delegate { updates++; };
+			Window(new Notifications());
+			_Worker.CheckServer();
+			_Worker.CheckServer();
+
+			Assert.Equal(1, updates);
+			XMLValueStore agent = new XMLValueStore(Path.Combine(_BaseDir, "agent.xml"));
+			Assert.Equal("120", agent.Get("ConnectionInterval"));
+			Assert.NotEqual("", agent.Get("Server_Config_Date"));
+			// The new options hold at once: no template check, so no new-template notice.
+			Assert.Empty(_Notes);
+		}
+
+		/// <summary>
+		/// The agent's window with the state its Load handler sets up behind the licence check, joined
+		/// to the worker as Load joins them.
+		/// </summary>
+		private FrmAgent Window(Notifications notifications)
+		{
+			FrmAgent frm = new FrmAgent();
+			IntPtr handle = frm.Handle;
+			SetField(frm, "_AgentSettings", _Settings);
+			SetField(frm, "_Notifications", notifications);
+			SetField(frm, "_BaseDir", _BaseDir);
+			SetField(frm, "_Worker", _Worker);
+			foreach (string name in new[] { "Notification", "ServerConfigUpdate" })
+			{
+				MethodInfo handler = typeof(FrmAgent).GetMethod("_Worker_" + name, BindingFlags.Instance | BindingFlags.NonPublic);
+				typeof(Worker).GetEvent(name).AddEventHandler(_Worker, Delegate.CreateDelegate(typeof(EventHandler), frm, handler));
+			}
+			return frm;
 		}
 
 		private static void SetField(object target, string name, object value)
