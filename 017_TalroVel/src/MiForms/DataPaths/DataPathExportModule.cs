@@ -142,10 +142,10 @@ namespace TalroVel.MiForms.DataPaths
 			foreach (DataPath xDataPath in xForm.Form.DataPaths)
 			{
 				//Skip client-side data paths if not exporting them
-				if ((xDataPath.Scope == DataPathScope.ClientOnly) && (!bExportClientSide))
+				if ((xDataPath.Scope == DataPathScope.Client) && (!bExportClientSide))
 					continue;
 				//Skip server-side data paths if not exporting them
-				if ((xDataPath.Scope == DataPathScope.ServerOnly) && (!bExportServerSide))
+				if ((xDataPath.Scope == DataPathScope.Server) && (!bExportServerSide))
 					continue;
 
 				if ((xDataPath.Complete) && (!bReExportCompleted))

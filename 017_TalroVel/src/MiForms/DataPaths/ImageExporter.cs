@@ -39,7 +39,7 @@ namespace TalroVel.MiForms.DataPaths
                 }
 
                 xRender.RenderBackground = true;
-                xRender.Type = RenderType.BackLayer;
+                xRender.Type = RenderType.AllInk;
                 // Renders at the highest resolution among the page's background images, or 0 when
                 // the page has none.
                 double dResolution = 0;

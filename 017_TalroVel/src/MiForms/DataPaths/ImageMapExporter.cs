@@ -48,12 +48,12 @@ namespace TalroVel.MiForms.DataPaths
 			//Determine the view modes to use
 			RenderEngine xEngine = new RenderEngine();
 			xEngine.RenderBackground = xImageMap.Background;
-			if (xImageMap.ViewMode == ImageMapViewMode.Data) //Show data only.
-				xEngine.Type = RenderType.FrontLayer;
-			if (xImageMap.ViewMode == ImageMapViewMode.BackgroundOnly) //Show background only.
-				xEngine.Type = RenderType.BackLayer;
-			if (xImageMap.ViewMode == ImageMapViewMode.Both) //Show background and data, both if possible.
-				xEngine.Type = RenderType.BothLayers;
+			if (xImageMap.ViewMode == ImageMapViewMode.FieldValues) //Show data only.
+				xEngine.Type = RenderType.FieldValues;
+			if (xImageMap.ViewMode == ImageMapViewMode.CleanInk)
+				xEngine.Type = RenderType.CleanInk;
+			if (xImageMap.ViewMode == ImageMapViewMode.AllInk)
+				xEngine.Type = RenderType.AllInk;
 			double dResolution = xImageMap.Resolution;
 
 			//Render the base image
@@ -65,7 +65,7 @@ namespace TalroVel.MiForms.DataPaths
 				case ImageMapType.Field:
 					xPage = _Form.GetFormControlByName(xImageMap.MiField).ParentPage;
 					break;
-				case ImageMapType.PageNumber:
+				case ImageMapType.Page:
 				case ImageMapType.Region:
 					xPage =  (FormPage)_Form.Pages[((int)xImageMap.PageNumber) - 1];
 					break;
@@ -139,7 +139,7 @@ namespace TalroVel.MiForms.DataPaths
 			{
 				strImagePath = ExpandPath(xForm, xDataPath.AdvancedPathName, xDataPath.AdvancedFileName, xImageMap.ImagePath, ref xResult);
             }
-			else if (xImageMap.OutputType == ImageMapOutputType.File) { //Generate a file name/path.
+			else if (xImageMap.OutputType == ImageMapOutputType.Filename) { //Generate a file name/path.
 
 				//base it on the data file's name
 				if (xDataPath is MSJetDataPath)
@@ -216,22 +216,22 @@ namespace TalroVel.MiForms.DataPaths
 			// An unlisted format leaves the extension empty while the encoder stays PNG.
 			switch (xImageMap.Format)
 			{
-				case ImageMapFormat.Bitmap:
+				case ImageMapFormat.BMP:
 					strExt = strExt + "bmp";
 					xFormat = ImageFormat.Bmp;
 					break;
-				case ImageMapFormat.Gif:
+				case ImageMapFormat.GIF:
 					strExt = strExt + "gif";
 					xFormat = ImageFormat.Gif;
 					break;
-				case ImageMapFormat.JPeg:
+				case ImageMapFormat.JPEG:
 					strExt = strExt + "jpg";
 					xFormat = ImageFormat.Jpeg;
 					break;
-				case ImageMapFormat.Png:
+				case ImageMapFormat.PNG:
 					strExt = strExt + "png";
 					break;
-				case ImageMapFormat.Tiff:
+				case ImageMapFormat.TIFF:
 					strExt = strExt + "tiff";
 					xFormat = ImageFormat.Tiff;
 					break;
@@ -247,7 +247,7 @@ namespace TalroVel.MiForms.DataPaths
 				xBitmap.Save(fi, xFormat);
 				// File output returns SaveFile's value and Binary returns the image as Base64. Any
 				// other output type returns an empty string.
-				if (xImageMap.OutputType == ImageMapOutputType.File)
+				if (xImageMap.OutputType == ImageMapOutputType.Filename)
 					strReturnValue = SaveFile(strImagePath, xForm, strExt, strFileName, fi.ToArray(), "");
 				else if (xImageMap.OutputType == ImageMapOutputType.Binary)
 					strReturnValue = Convert.ToBase64String(fi.ToArray());

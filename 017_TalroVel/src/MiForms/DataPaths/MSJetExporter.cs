@@ -5,13 +5,8 @@ using System.Text;
 using System.Collections.Generic;
 using System.Data.OleDb;
 
-using TalroVel.MiForms.UI;
-using TalroVel.MiForms.Messaging;
 
 //New XML model classes
-using TalroVel.MiForms.FormModel;
-using TalroVel.MiForms.ViewModel;
-using TalroVel.MiForms.Codedom;
 
 namespace TalroVel.MiForms.DataPaths
 {
@@ -165,15 +160,15 @@ namespace TalroVel.MiForms.DataPaths
 
                     switch (dm.FieldType)
                     {
-                        case DataMapFieldType.BOOLEAN:
+                        case DataMapFieldType.Bit:
                             sSQL += "bit";
                             break;
 
-                        case DataMapFieldType.INTEGER:
+                        case DataMapFieldType.Integer:
                             sSQL += "integer";
                             break;
 
-                        case DataMapFieldType.STRING:
+                        case DataMapFieldType.Text:
                             sSQL += "text";
                             break;
 

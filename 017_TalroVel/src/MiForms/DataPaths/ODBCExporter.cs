@@ -5,13 +5,8 @@ using System.Data;
 using System.Data.Odbc;
 using System.Data.OleDb;
 
-using TalroVel.MiForms.UI;
-using TalroVel.MiForms.Messaging;
 
 //New XML model classes
-using TalroVel.MiForms.FormModel;
-using TalroVel.MiForms.ViewModel;
-using TalroVel.MiForms.Codedom;
 
 namespace TalroVel.MiForms.DataPaths
 {

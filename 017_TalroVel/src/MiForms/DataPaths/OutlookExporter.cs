@@ -8,6 +8,7 @@ using TalroVel.MiForms;
 using System.Runtime.InteropServices;
 using System.Threading;
 using TalroVel.MiForms.DataPaths;
+using Outlook = Microsoft.Office.Interop.Outlook;
 
 namespace TalroVel.MiForms.DataPaths
 {
@@ -87,7 +88,7 @@ namespace TalroVel.MiForms.DataPaths
                             sTempFileName = sTempFileName + ".gif";
                             imgFormat = ImageFormat.Gif;
                             break;
-                        case ImageMapFormat.JPG:
+                        case ImageMapFormat.JPEG:
                             sTempFileName = sTempFileName + ".jpg";
                             imgFormat = ImageFormat.Jpeg;
                             break;
@@ -95,7 +96,7 @@ namespace TalroVel.MiForms.DataPaths
                             sTempFileName = sTempFileName + ".png";
                             imgFormat = ImageFormat.Png;
                             break;
-                        case ImageMapFormat.TIF:
+                        case ImageMapFormat.TIFF:
                             sTempFileName = sTempFileName + ".tif";
                             imgFormat = ImageFormat.Tiff;
                             break;

@@ -22,11 +22,11 @@ using iTextSharp;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 
-using Color = System.Drawing.Color;
 
 
 namespace TalroVel.MiForms.DataPaths
 {
+	using Color = System.Drawing.Color;
 	internal class PDFExporter : FileExporter
 	{
 		static FontResolver _xFontResolver;
@@ -68,7 +68,7 @@ namespace TalroVel.MiForms.DataPaths
 						cb.SetLineJoin(PdfContentByte.LINE_JOIN_ROUND);
 						PdfGState gs1 = new PdfGState();
 						Color col = Color.FromArgb((Int32)xs.Color.Red, (Int32)xs.Color.Green, (Int32)xs.Color.Blue);
-						cb.SetColorStroke(new iTextSharp.text.Color(col));
+						cb.SetColorStroke(new BaseColor(col));
 						// Transparency 0 is fully opaque and 255 fully clear; it is inverted into
 						// PDF stroke opacity in the 0..1 range.
 						gs1.StrokeOpacity = (float)(255 - xs.Transparency) / 255;
@@ -179,7 +179,7 @@ namespace TalroVel.MiForms.DataPaths
 				InkEdit xie = (InkEdit)xctl;
 				fontsize = xie.RenderFont.SizeInPoints;
 				fontcolor = xie.RenderColor;
-				pdffont = FontFactory.GetFont(xie.RenderFont.Name, "Cp1252", true, fontsize, iTextSharp.text.Font.NORMAL, new iTextSharp.text.Color(fontcolor));
+				pdffont = FontFactory.GetFont(xie.RenderFont.Name, "Cp1252", true, fontsize, iTextSharp.text.Font.NORMAL, new BaseColor(fontcolor));
 				renderfont = xie.RenderFont;
 			}
 			else if (xctl.GetType() == typeof(Picklist))
@@ -187,7 +187,7 @@ namespace TalroVel.MiForms.DataPaths
 				Picklist xpl = (Picklist)xctl;
 				fontsize = xpl.RenderFont.SizeInPoints;
 				fontcolor = xpl.RenderColor;
-				pdffont = FontFactory.GetFont(xpl.RenderFont.Name, "Cp1252", true, fontsize, iTextSharp.text.Font.NORMAL, new iTextSharp.text.Color(fontcolor));
+				pdffont = FontFactory.GetFont(xpl.RenderFont.Name, "Cp1252", true, fontsize, iTextSharp.text.Font.NORMAL, new BaseColor(fontcolor));
 				renderfont = xpl.RenderFont;
 			}
 			else if (xctl.GetType() == typeof(Barcode))
@@ -195,7 +195,7 @@ namespace TalroVel.MiForms.DataPaths
 				Barcode xbc = (Barcode)xctl;
 				fontsize = xbc.RenderFont.SizeInPoints;
 				fontcolor = xbc.RenderColor;
-				pdffont = FontFactory.GetFont(xbc.RenderFont.Name, "Cp1252", true, fontsize, iTextSharp.text.Font.NORMAL, new iTextSharp.text.Color(fontcolor));
+				pdffont = FontFactory.GetFont(xbc.RenderFont.Name, "Cp1252", true, fontsize, iTextSharp.text.Font.NORMAL, new BaseColor(fontcolor));
 				renderfont = xbc.RenderFont;
 			}
 			else if (xctl.GetType() == typeof(DynamicLabel))
@@ -207,14 +207,14 @@ namespace TalroVel.MiForms.DataPaths
 				}
 				fontsize = xdl.RenderFont.SizeInPoints;
 				fontcolor = xdl.RenderColor;
-				pdffont = FontFactory.GetFont(xdl.RenderFont.Name, "Cp1252", true, fontsize, iTextSharp.text.Font.NORMAL, new iTextSharp.text.Color(fontcolor));
+				pdffont = FontFactory.GetFont(xdl.RenderFont.Name, "Cp1252", true, fontsize, iTextSharp.text.Font.NORMAL, new BaseColor(fontcolor));
 				renderfont = xdl.RenderFont;
 			}
 			else
 			{
 				// Unknown control type, fall back to a default font.
 				BaseFont bf = BaseFont.CreateFont(BaseFont.HELVETICA, BaseFont.CP1252, BaseFont.NOT_EMBEDDED);
-				pdffont = new iTextSharp.text.Font(bf, 10f, iTextSharp.text.Font.NORMAL, new iTextSharp.text.Color(Color.Black));
+				pdffont = new iTextSharp.text.Font(bf, 10f, iTextSharp.text.Font.NORMAL, new BaseColor(Color.Black));
 				renderfont = new System.Drawing.Font("Arial", 10f, GraphicsUnit.Point);
 				ownsfont = true;
 			}
@@ -294,7 +294,7 @@ namespace TalroVel.MiForms.DataPaths
 					{
 						if (!string.IsNullOrEmpty(xchk.Value))
 						{
-							if (xrs.CheckboxRenderType == CheckboxRenderType.cbpdCheck || xrs.CheckboxRenderType == CheckboxRenderType.cbpdBoth || xrs.CheckboxRenderType == CheckboxRenderType.cbpdCross)
+							if (xrs.CheckboxRenderType == CheckboxRenderType.Symbol || xrs.CheckboxRenderType == CheckboxRenderType.SymbolAndCleanInk || xrs.CheckboxRenderType == CheckboxRenderType.SymbolAndAllInk)
 							{
 								// The cross is inset 10% on each side of the checkbox, covering
 								// the middle 80%.
@@ -309,7 +309,7 @@ namespace TalroVel.MiForms.DataPaths
 								cb.LineTo(x1,  y2);
 								cb.Stroke();
 							}
-							if (xrs.CheckboxRenderType == CheckboxRenderType.cbpdBoth || xrs.CheckboxRenderType == CheckboxRenderType.cbpdInk)
+							if (xrs.CheckboxRenderType == CheckboxRenderType.SymbolAndCleanInk || xrs.CheckboxRenderType == CheckboxRenderType.CleanInk)
 							{
 								ArrayList inklist = new ArrayList();
 								// Only the most recent InkData of a checked box is drawn in these
@@ -320,7 +320,7 @@ namespace TalroVel.MiForms.DataPaths
 						}
 						// This check sits outside the value test, so ink is drawn for unchecked
 						// boxes too. Cross mode therefore draws both the cross and all of the ink.
-						if (xrs.CheckboxRenderType == CheckboxRenderType.cbpdCross || xrs.CheckboxRenderType == CheckboxRenderType.cbpdCheckInk)
+						if (xrs.CheckboxRenderType == CheckboxRenderType.SymbolAndAllInk || xrs.CheckboxRenderType == CheckboxRenderType.AllInk)
 						{
 							DrawInkData(cb, xchk.InkData, xpage);
 						}
@@ -334,7 +334,7 @@ namespace TalroVel.MiForms.DataPaths
 						foreach(CTextBox xb in ((CTextField)xctl).Boxes)
                         {
 
-							if (xrs.CTextRenderType == CTextRenderType.ctrtClean)
+							if (xrs.CTextRenderType == CTextRenderType.FieldValues)
 							{
 
 								cb.BeginText();
@@ -346,11 +346,11 @@ namespace TalroVel.MiForms.DataPaths
 									(float)((xpage.Size.Height - xb.Position.Y - 0.8 * xb.Size.Height) / 2.54 * 72), 0);
                                 cb.EndText();
                             }
-							else if (xrs.CTextRenderType == CTextRenderType.ctrtInk)
+							else if (xrs.CTextRenderType == CTextRenderType.AllInk)
 							{
 								DrawInkData(cb, xb.InkData, xpage);
 							}
-							else if (xrs.CTextRenderType == CTextRenderType.ctrtCleanInk)
+							else if (xrs.CTextRenderType == CTextRenderType.CleanInk)
 							{
 								DrawInkData(cb, xb.CleanInkData, xpage);
 								
@@ -362,11 +362,11 @@ namespace TalroVel.MiForms.DataPaths
 				else if(typeof(Freeform) == xctl.GetType())
 				{
 					// In Both mode, filled freeform fields render as text and empty ones as ink.
-					if (xrs.FreeformRenderType == FreeformRenderType.ffrtStyled || (xrs.FreeformRenderType == FreeformRenderType.ffrtBoth && !string.IsNullOrEmpty(xctl.Value)))
+					if (xrs.FreeformRenderType == FreeformRenderType.FieldValues || (xrs.FreeformRenderType == FreeformRenderType.InkIfNoText && !string.IsNullOrEmpty(xctl.Value)))
 					{
 						DrawBoxedText(xpage, xctl, cb);
 					}
-					else if (xrs.FreeformRenderType == FreeformRenderType.ffrtInk || xrs.FreeformRenderType == FreeformRenderType.ffrtBoth && string.IsNullOrEmpty(xctl.Value))
+					else if (xrs.FreeformRenderType == FreeformRenderType.Ink || xrs.FreeformRenderType == FreeformRenderType.InkIfNoText && string.IsNullOrEmpty(xctl.Value))
 					{
 						DrawInkData(cb, xctl.InkData, xpage);
 					}
@@ -415,7 +415,7 @@ namespace TalroVel.MiForms.DataPaths
 			}
 			// Regions are drawn after all other controls, so blanked-out areas cover ink and text
 			// beneath them.
-			if (xrs.RegionRenderType == RegionRenderType.RegionAsBox)
+			if (xrs.RegionRenderType == RegionRenderType.Render)
 			{
 				foreach (FormControl xctl in xpage.Controls)
 				{
@@ -430,7 +430,7 @@ namespace TalroVel.MiForms.DataPaths
 				}
 				
 			}
-			if(xrs.PageRenderType == PageRenderType.prtAsInk)
+			if(xrs.PageRenderType == PageRenderType.Ink)
             {
 				DrawInkData(cb, xpage.InkData, xpage);
             }
@@ -455,7 +455,7 @@ namespace TalroVel.MiForms.DataPaths
 								cb.SetLineJoin(PdfContentByte.LINE_JOIN_ROUND);
 								PdfGState gs1 = new PdfGState();
 								Color col = Color.FromArgb((Int32)xs.Color.Red, (Int32)xs.Color.Green, (Int32)xs.Color.Blue);
-								cb.SetColorStroke(new iTextSharp.text.Color(col));
+								cb.SetColorStroke(new BaseColor(col));
 								gs1.StrokeOpacity = (float)(255 - xs.Transparency) / 255;
 								cb.SetGState(gs1);
 								if (xs.Points.Count < 1)
@@ -631,7 +631,7 @@ namespace TalroVel.MiForms.DataPaths
 								cb.SetLineJoin(PdfContentByte.LINE_JOIN_ROUND);
 								PdfGState gs1 = new PdfGState();
 								Color col = Color.FromArgb((Int32)xs.Color.Red, (Int32)xs.Color.Green, (Int32)xs.Color.Blue);
-								cb.SetColorStroke(new iTextSharp.text.Color(col));
+								cb.SetColorStroke(new BaseColor(col));
 								gs1.StrokeOpacity = (float)(255 - xs.Transparency) / 255;
 								cb.SetGState(gs1);
 								if (xs.Points.Count < 1)
@@ -920,7 +920,7 @@ namespace TalroVel.MiForms.DataPaths
 				{
 					itsDoc = new Document(new iTextSharp.text.Rectangle((float)(maxPageSize.Width/2.54*72), (float)(maxPageSize.Height/2.54*72))
 					{
-						BackgroundColor = new iTextSharp.text.Color(System.Drawing.Color.White)
+						BackgroundColor = new BaseColor(System.Drawing.Color.White)
 					});
 					PdfWriter itsWriter = PdfWriter.GetInstance(itsDoc, ms2);
 					itsDoc.AddTitle(xForm.Name);
@@ -968,7 +968,9 @@ namespace TalroVel.MiForms.DataPaths
 							g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
 							g.DrawImage(xb, 0, 0, xb.Width, xb.Height);
 
-							iTextSharp.text.Image itsImage = iTextSharp.text.Image.GetInstance(bm, ImageFormat.Png);
+							MemoryStream pngStream = new MemoryStream();
+							bm.Save(pngStream, ImageFormat.Png);
+							iTextSharp.text.Image itsImage = iTextSharp.text.Image.GetInstance(pngStream.ToArray());
 							// 300 dpi down to 72 points per inch
 							itsImage.ScalePercent(24f, 24f);
 							itsImage.SetAbsolutePosition(0f, 0f);
@@ -1027,10 +1029,10 @@ namespace TalroVel.MiForms.DataPaths
 
 			switch (xDataPath.PDFType)
 			{
-				case PDFType.BitmapPDF:
+				case PDFType.Bitmap:
 					xpdfe = ExportBitmapPDF(xForm, xDataPath);
 					break;
-				case PDFType.VectorPDF:
+				case PDFType.Vector:
 					AttachmentData xad = null;
 					if (!string.IsNullOrEmpty(xDataPath.PDFAttachmentID))
                     {

@@ -13,16 +13,18 @@ using org.pdfclown.documents.contents.composition;
 using org.pdfclown.documents.contents.entities;
 using org.pdfclown.documents.contents.fonts;
 using org.pdfclown.files;
-using TalroVel.MiForms.JSON;
-using Image = org.pdfclown.documents.contents.entities.Image;
-using Point = TalroVel.MiForms.JSON.Point;
-using Page = org.pdfclown.documents.Page;
-using Buffer = org.pdfclown.bytes.Buffer;
-using File = org.pdfclown.files.File;
 using System.Linq;
 
 namespace TalroVel.MiForms.DataPaths
 {
+    using TalroVel.MiForms.JSON;
+    using Image = org.pdfclown.documents.contents.entities.Image;
+    using Point = TalroVel.MiForms.JSON.Point;
+    using Page = org.pdfclown.documents.Page;
+    using Buffer = org.pdfclown.bytes.Buffer;
+    using File = org.pdfclown.files.File;
+    using Form = TalroVel.MiForms.Form;
+    using PDFDataPath = TalroVel.MiForms.PDFDataPath;
     class PDFCreator : FileExporter
     {
         private class PageLocation

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using IFS_COM_API;
 using TalroVel.MiForms;
-using TalroVel.MiForms.Editor;
 
 namespace TalroVel.MiForms.DataPaths
 {

@@ -537,19 +537,19 @@ namespace TalroVel.MiForms.DataPaths
                         AddAttribute(xImage, "TYPE", strMapCat);
                         switch (xImageMap.Format)
                         {
-                            case ImageMapFormat.Bmp:
+                            case ImageMapFormat.BMP:
                                 strMapCat = "image/bmp";
                                 break;
-                            case ImageMapFormat.Gif:
+                            case ImageMapFormat.GIF:
                                 strMapCat = "image/gif";
                                 break;
-                            case ImageMapFormat.Jpeg:
+                            case ImageMapFormat.JPEG:
                                 strMapCat = "image/jpeg";
                                 break;
-                            case ImageMapFormat.Png:
+                            case ImageMapFormat.PNG:
                                 strMapCat = "image/png";
                                 break;
-                            case ImageMapFormat.Tiff:
+                            case ImageMapFormat.TIFF:
                                 strMapCat = "image/tiff";
                                 break;
                         }

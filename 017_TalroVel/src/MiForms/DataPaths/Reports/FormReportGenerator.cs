@@ -13,7 +13,6 @@ using org.pdfclown.documents.contents.colorSpaces;
 using org.pdfclown.documents.contents.fonts;
 using System.Collections.Specialized;
 using org.pdfclown.documents.contents.entities;
-using org.pdfclown.util.math;
 using System.Drawing;
 using NReco.PdfGenerator;
 
@@ -80,14 +79,14 @@ namespace TalroVel.MiForms.DataPaths.Reports
                string text = dtGrid.Rows[binding.Row - 1][binding.Column - 1].ToString();
                switch (colProp.Type)
                {
-                  case GridColumnType.BOOLEAN:
+                  case GridColumnType.Checkbox:
                      if (text.ToLower() == "true")
                      {
                         //Checkmark character.
                         return "√";
                      }
                      break;
-                  case GridColumnType.BINARY:
+                  case GridColumnType.Image:
                      // Binary cells hold base64 image data and are drawn directly as an image; the
                      // method then returns an empty string so no text is written for the cell.
                      AddImage(pdfDoc, pdfPage, composer, binding, Convert.FromBase64String(text), 0);

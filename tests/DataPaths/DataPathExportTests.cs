@@ -1,0 +1,111 @@
+using System;
+using System.Collections;
+using System.IO;
+using TalroVel.MiForms;
+using TalroVel.MiForms.DataPaths;
+using Xunit;
+
+namespace TalroVel.Tests.DataPaths
+{
+	// The client's finish-session call: DataPathExportModule.ExportAllDataPaths over a parsed form
+	// (no ink: Mono cannot load the WPF type that strokes hold).
+	public class DataPathExportTests : IDisposable
+	{
+		readonly string m_strDir = Path.Combine(Path.GetTempPath(), "dp-" + Guid.NewGuid().ToString("N"));
+
+		public DataPathExportTests() { Directory.CreateDirectory(m_strDir); }
+
+		public void Dispose() { try { Directory.Delete(m_strDir, true); } catch { } }
+
+		LoadedForm Load(string strDataPaths, string strPageExtra = "")
+		{
+			string xml =
+				"<MI-FORM FORM_ID=\"F1\" NAME=\"Intake\" REVISION=\"1\" DESCRIPTOR=\"[Name]\">\n" +
+				"  <SESSION_DATA SESSION_ID=\"S-42\" />\n" + strDataPaths +
+				"  <PAGE SEQ_NUM=\"1\" NAME=\"P1\" SIZE=\"2,1\">\n" + strPageExtra +
+				"    <HIDDEN NAME=\"Name\" XPATH=\"/PATIENT/NAME\"><DATA>Ann \"A\" Lee</DATA></HIDDEN>\n" +
+				"    <HIDDEN NAME=\"City\" XPATH=\"/PATIENT/@city\"><DATA>Oslo</DATA></HIDDEN>\n" +
+				"  </PAGE>\n" +
+				"</MI-FORM>";
+			Form form = new Form();
+			Assert.True(form.Load(xml));
+			LoadedForm xLoaded = new LoadedForm(null, null);
+			xLoaded.SetForm = form;
+			return xLoaded;
+		}
+
+		string Csv(string strName, string strFile, string strScope = "CLIENT") =>
+			"  <DATAPATH NAME=\"" + strName + "\" TYPE=\"CSV\" SCOPE=\"" + strScope + "\" DATABASENAME=\"" + strFile + "\" INCLUDE_CSV_HEADERS=\"YES\">\n" +
+			"    <DATAMAP MI_FIELD=\"Name\" CUST_FIELD=\"NAME\" />\n" +
+			"    <DATAMAP MI_FIELD=\"MF:id_session\" CUST_FIELD=\"SID\" />\n" +
+			"  </DATAPATH>\n";
+
+		[Fact]
+		public void CsvPathWritesHeaderOnceThenOneRowPerExport()
+		{
+			string strFile = Path.Combine(m_strDir, "out.csv");
+			LoadedForm xLoaded = Load(Csv("csv", strFile));
+			DataPathExportModule dpm = new DataPathExportModule();
+			ArrayList aRun = new ArrayList();
+			dpm.BeforeDataPathRun += (s, e) => aRun.Add("before " + e.DataPath.Name);
+			dpm.AfterDataPathRun += (s, e) => aRun.Add("after " + e.Result.ID + " " + e.Result.Success);
+
+			ArrayList aResults = dpm.ExportAllDataPaths(xLoaded, false, false, true, false);
+
+			ExportResult xResult = Assert.IsType<ExportResult>(Assert.Single(aResults));
+			Assert.True(xResult.Success, xResult.ResultMessage);
+			Assert.Equal(new[] { "before csv", "after csv True" }, aRun.ToArray());
+			Assert.Same(xResult, Assert.Single(xLoaded.Form.Validator.ExportResults));
+			Assert.True(((DataPath)xLoaded.Form.DataPaths[0]).Complete);
+			Assert.Equal(new[] { "\"NAME\",\"SID\"", "\"Ann \"\"A\"\" Lee\",\"S-42\"" }, File.ReadAllLines(strFile));
+
+			// A completed path runs again only when re-export is asked for; then the row is appended.
+			Assert.Empty(dpm.ExportAllDataPaths(xLoaded, false, false, true, false));
+			Assert.Single(dpm.ExportAllDataPaths(xLoaded, true, false, true, false));
+			Assert.Equal(3, File.ReadAllLines(strFile).Length);
+		}
+
+		[Fact]
+		public void ScopeFiltersCancelAndStopOnError()
+		{
+			string strClient = Path.Combine(m_strDir, "client.csv"), strServer = Path.Combine(m_strDir, "server.csv");
+			string strBad = "  <DATAPATH NAME=\"bad\" TYPE=\"CSV\" SCOPE=\"CLIENT\" DATABASENAME=\"" + Path.Combine(m_strDir, "bad.csv") + "\" />\n";
+			LoadedForm xLoaded = Load(strBad + Csv("client", strClient) + Csv("server", strServer, "SERVER"));
+			DataPathExportModule dpm = new DataPathExportModule();
+
+			// The path without maps fails with its message, recorded under its name; the run stops there.
+			ArrayList aResults = dpm.ExportAllDataPaths(xLoaded, true, true, true, true);
+			ExportResult xBad = (ExportResult)Assert.Single(aResults);
+			Assert.False(xBad.Success);
+			Assert.Equal("bad", xBad.ID);
+			Assert.Equal("No datamaps or imagemaps in datapath and all fields was not specified.", xBad.DescriptionShort);
+			Assert.False(File.Exists(strClient));
+
+			// Without stopping, only the client path runs when server paths are not asked for.
+			aResults = dpm.ExportAllDataPaths(xLoaded, true, false, true, false);
+			Assert.Equal(2, aResults.Count);
+			Assert.True(File.Exists(strClient));
+			Assert.False(File.Exists(strServer));
+
+			// A handler's cancel skips the path without a result.
+			dpm.BeforeDataPathRun += (s, e) => e.Cancel = e.DataPath.Name == "server";
+			Assert.Empty(dpm.ExportAllDataPaths(xLoaded, true, false, false, true));
+			Assert.False(File.Exists(strServer));
+		}
+
+		[Fact]
+		public void XPathPathWritesEachControlAtItsPathKeepingTheFilesOtherNodes()
+		{
+			string strFile = Path.Combine(m_strDir, "out.xml");
+			File.WriteAllText(strFile, "<PATIENT><ID>7</ID><NAME>old</NAME></PATIENT>");
+			LoadedForm xLoaded = Load("  <DATAPATH NAME=\"xpath\" TYPE=\"XPath\" SCOPE=\"CLIENT\" DATABASENAME=\"" + strFile + "\" />\n");
+
+			ExportResult xResult = (ExportResult)Assert.Single(new DataPathExportModule().ExportAllDataPaths(xLoaded, true, false, true, false));
+
+			Assert.True(xResult.Success, xResult.ResultMessage);
+			System.Xml.XmlDocument xDoc = new System.Xml.XmlDocument();
+			xDoc.Load(strFile);
+			Assert.Equal("<PATIENT city=\"Oslo\"><ID>7</ID><NAME>Ann \"A\" Lee</NAME></PATIENT>", xDoc.DocumentElement.OuterXml);
+		}
+	}
+}
