@@ -267,10 +267,27 @@ namespace TalroVel.Tests.Agent
 			SetUser("secret");
 			_Worker.CheckServer();
 
-			IList queued = (IList)typeof(Notifications).GetField("_NotificationQueue", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(notifications);
-			Notifications.Notification shown = (Notifications.Notification)Assert.Single(queued);
+			Notifications.Notification shown = (Notifications.Notification)Assert.Single(Queued(notifications));
 			Assert.Equal(Notifications.NotificationType.AuthenticationFailure, shown.NotificationType);
 			Assert.Equal("6.2.0", _Settings.Get("UpdateVersion"));
+		}
+
+		[Fact]
+		public void FailedUploadNotice_IsShownFromTheSetNumberOfAttempts()
+		{
+			Notifications notifications = new Notifications();
+			Window(notifications);
+			_Settings.Set("Check_Templates", false);
+			_Settings.Set("Notification_FailedSessionNumber", true);
+			_Settings.Set("Notification_FailedSessionNumber_Amount", 2);
+			AddToOutbox("NOFORM", "Visit 4");
+
+			_Worker.CheckServer();
+			Assert.Empty(Queued(notifications));
+			_Worker.CheckServer();
+			Notifications.Notification shown = (Notifications.Notification)Assert.Single(Queued(notifications));
+			Assert.Equal(Notifications.NotificationType.SessionUploadFail, shown.NotificationType);
+			Assert.Contains("Visit 4", shown.Message);
 		}
 
 		[Fact]
@@ -309,6 +326,11 @@ namespace TalroVel.Tests.Agent
 				typeof(Worker).GetEvent(name).AddEventHandler(_Worker, Delegate.CreateDelegate(typeof(EventHandler), frm, handler));
 			}
 			return frm;
+		}
+
+		private static IList Queued(Notifications notifications)
+		{
+			return (IList)typeof(Notifications).GetField("_NotificationQueue", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(notifications);
 		}
 
 		private static void SetField(object target, string name, object value)
