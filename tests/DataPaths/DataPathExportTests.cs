@@ -107,5 +107,49 @@ namespace TalroVel.Tests.DataPaths
 			xDoc.Load(strFile);
 			Assert.Equal("<PATIENT city=\"Oslo\"><ID>7</ID><NAME>Ann \"A\" Lee</NAME></PATIENT>", xDoc.DocumentElement.OuterXml);
 		}
+
+		[Fact]
+		public void CdiscPathWritesTheOdmClinicalDataOfItsGroups()
+		{
+			string strControls = "";
+			foreach (string strName in new[] { "FileOID", "Description_ODM", "StudyOID", "MetaDataVersionOID", "StudyEventOID", "FormOID" })
+				strControls += "    <HIDDEN NAME=\"" + strName + "\"><DATA>" + strName + "-1</DATA></HIDDEN>\n";
+			LoadedForm xLoaded = Load(
+				"  <DATAPATH NAME=\"odm\" TYPE=\"CDISC\" SCOPE=\"CLIENT\" DATABASENAME=\"" + m_strDir + "\">\n" +
+				"    <DATAMAP MI_FIELD=\"Name\" GROUP_ID=\"DEMOG\" />\n" +
+				"  </DATAPATH>\n", strControls);
+
+			ExportResult xResult = (ExportResult)Assert.Single(new DataPathExportModule().ExportAllDataPaths(xLoaded, true, false, true, false));
+
+			Assert.True(xResult.Success, xResult.ResultMessage);
+			System.Xml.XmlDocument xDoc = new System.Xml.XmlDocument();
+			xDoc.Load(Path.Combine(m_strDir, "Intake.xml"));
+			System.Xml.XmlNamespaceManager xNs = new System.Xml.XmlNamespaceManager(xDoc.NameTable);
+			xNs.AddNamespace("o", "http://www.cdisc.org/ns/odm/v1.2");
+			Assert.Equal("StudyOID-1", xDoc.SelectSingleNode("/o:ODM/o:ClinicalData/@StudyOID", xNs).Value);
+			System.Xml.XmlNode xItem = xDoc.SelectSingleNode("//o:FormData[@FormOID='FormOID-1']/o:ItemGroupData[@ItemGroupOID='DEMOG']/o:ItemData", xNs);
+			Assert.Equal("Name", xItem.Attributes["ItemOID"].Value);
+			Assert.Equal("Ann \"A\" Lee", xItem.Attributes["Value"].Value);
+		}
+
+		[Fact]
+		public void PicklistImportReadsMappedColumnsAndMarksShortRows()
+		{
+			string strFile = Path.Combine(m_strDir, "list.csv");
+			File.WriteAllLines(strFile, new[] { "Code,Name", "1,\"Lee, \"\"Ann\"\"\"", "2" });
+			LoadedForm xLoaded = Load(
+				"  <DATAPATH NAME=\"list\" TYPE=\"CSV\" SCOPE=\"CLIENT\" DATABASENAME=\"" + strFile + "\">\n" +
+				"    <DATAMAP MI_FIELD=\"Name\" CUST_FIELD=\"NAME\" />\n" +
+				"    <DATAMAP MI_FIELD=\"City\" CUST_FIELD=\"code\" />\n" +
+				"  </DATAPATH>\n");
+			bool bInvalid = false;
+
+			ArrayList aRows = new CSVImporter().ImportFromCSV(xLoaded.Form, (CSVDataPath)xLoaded.Form.DataPaths[0], ref bInvalid);
+
+			Assert.Equal(2, aRows.Count);
+			Assert.Equal(new object[] { "Lee, \"Ann\"", "1" }, ((ArrayList)aRows[0]).ToArray());
+			Assert.Equal(new object[] { "Picklist value is invalid - 3", "2" }, ((ArrayList)aRows[1]).ToArray());
+			Assert.True(bInvalid);
+		}
 	}
 }

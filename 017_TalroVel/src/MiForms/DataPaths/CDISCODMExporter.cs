@@ -447,10 +447,10 @@ namespace TalroVel.MiForms.DataPaths
             {
                 sw = new StringWriter();
                 myDoc.Save(sw); 
-                // The document is saved to a StringWriter, which declares UTF-16, then written out
-                // through an ASCII encoder. Characters outside ASCII become "?" in the file.
+                // The file is written through an ASCII encoder, and its declaration names that
+                // encoding.
                 StreamWriter sr_ASCII = new StreamWriter (FileName, false, System.Text.Encoding.ASCII);
-                sr_ASCII.Write(sw.ToString());
+                myDoc.Save(sr_ASCII);
                 sw.Close();
                 sr_ASCII.Close();
             }
