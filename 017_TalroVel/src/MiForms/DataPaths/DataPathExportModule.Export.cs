@@ -23,11 +23,12 @@ namespace TalroVel.MiForms.DataPaths
 				return null;
 
 			Form xForm = xLoadedForm.Form;
-			bool bImpersonating = !string.IsNullOrEmpty(xDataPath.ImpersonationUsername)
-				&& startImpersonation(xDataPath.ImpersonationUsername, xDataPath.ImpersonationDomain, xDataPath.ImpersonationPassword);
+			bool bImpersonating = false;
 			ExportResult xResult = null;
 			try
 			{
+				bImpersonating = !string.IsNullOrEmpty(xDataPath.ImpersonationUsername)
+					&& startImpersonation(xDataPath.ImpersonationUsername, xDataPath.ImpersonationDomain, xDataPath.ImpersonationPassword);
 				switch (xDataPath.Type)
 				{
 					case DataPathType.ODBC: xResult = new ODBCExporter().ExportODBC(xForm, (ODBCDataPath)xDataPath); break;
