@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Threading;
+using System.Windows.Forms;
 using FormsServer;
 using TalroVel.MiForms;
 using TalroVel.MiForms.Agent;
@@ -127,9 +128,12 @@ namespace TalroVel.Tests.Agent
 		{
 			AddToOutbox("F1", "Visit 1", true);
 			_Settings.Set("Check_Templates", false);
+			Window(new Notifications());
 			_Worker.Start();
 			for (int i = 0; i < 300 && Array.IndexOf(Types(), Notifications.NotificationType.OutboxEmpty) < 0; i++)
 			{
+				// The window's handlers Invoke onto this thread.
+				Application.DoEvents();
 				Thread.Sleep(100);
 			}
 			_Worker.Stop();
@@ -320,7 +324,8 @@ namespace TalroVel.Tests.Agent
 			SetField(frm, "_Notifications", notifications);
 			SetField(frm, "_BaseDir", _BaseDir);
 			SetField(frm, "_Worker", _Worker);
-			foreach (string name in new[] { "Notification", "ServerConfigUpdate" })
+			SetField(frm, "_Logs", _Worker.Logs);
+			foreach (string name in new[] { "Notification", "ServerConfigUpdate", "LoggedMessage" })
 			{
 				MethodInfo handler = typeof(FrmAgent).GetMethod("_Worker_" + name, BindingFlags.Instance | BindingFlags.NonPublic);
 				typeof(Worker).GetEvent(name).AddEventHandler(_Worker, Delegate.CreateDelegate(typeof(EventHandler), frm, handler));

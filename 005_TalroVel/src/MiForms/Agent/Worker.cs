@@ -115,7 +115,9 @@ namespace TalroVel.MiForms.Agent
 		}
 
 		/// <summary>
-		/// Blocks until the current pass has finished, then saves the agent logs.
+		/// Blocks until the current pass has finished, then saves the agent logs. The window's
+		/// handlers of the worker's events Invoke onto its thread, which calls Stop, so the wait
+		/// keeps that thread's messages going.
 		/// </summary>
 		public void Stop()
 		{
@@ -124,6 +126,7 @@ namespace TalroVel.MiForms.Agent
 			_Wake.Set();
 			while( _WorkerThread != null && _WorkerThread.IsAlive )
 			{
+				Application.DoEvents();
 				Thread.Sleep(100);
 			}
 
