@@ -17,6 +17,7 @@ using System.Drawing.Drawing2D;
 
 namespace TalroVel.MiForms.Client
 {
+	using Color = System.Drawing.Color;
 	/// <summary>
 	/// Dialog that allows the user to select a template to use or a session to load
 	/// </summary>

@@ -8,6 +8,8 @@ using TalroVel.MiForms.Client.Resources;
 
 namespace TalroVel.MiForms.Client.Controls
 {
+	using Point = System.Drawing.Point;
+	using Size = System.Drawing.Size;
 	
 	internal class TabStrip : UserControl
 	{

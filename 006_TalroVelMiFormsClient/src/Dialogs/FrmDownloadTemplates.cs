@@ -649,7 +649,7 @@ namespace TalroVel.MiForms.Client.Dialogs
 				// Deleting a record shifts the indexes, so the scan restarts.
 				for(int i = 0; i < Globals.TemplateDatabase.NumRecords; i++)
 				{
-					TalroVel.MiForms.Storage.Database.TemplateRecord xRec = Globals.TemplateDatabase.GetRecord(i);
+					TalroVel.MiForms.Storage.Database.TemplateRecord xRec = (TalroVel.MiForms.Storage.Database.TemplateRecord)Globals.TemplateDatabase.GetRecord(i);
 					bool bFound = false;
 					foreach(TalroVel.MiForms.Server.FormTemplateDescription form in templateList)
 					{
@@ -692,7 +692,7 @@ namespace TalroVel.MiForms.Client.Dialogs
 					bool bFoundLocal = false;
 					for(int i = 0; i < Globals.TemplateDatabase.NumRecords; i++)
 					{
-						TalroVel.MiForms.Storage.Database.TemplateRecord xRec = Globals.TemplateDatabase.GetRecord(i);
+						TalroVel.MiForms.Storage.Database.TemplateRecord xRec = (TalroVel.MiForms.Storage.Database.TemplateRecord)Globals.TemplateDatabase.GetRecord(i);
 						// A local record with the same FormID but another revision does not match.
 						// The listed revision is then downloaded, and the other one is kept
 						// because its FormID is still listed.

@@ -23,6 +23,8 @@ using static TalroVel.MiForms.MiFormsComponent;
 
 namespace TalroVel.MiForms.Client.Dialogs
 {
+	using Point = System.Drawing.Point;
+	using Size = System.Drawing.Size;
     /// <summary>
     /// Main window for the MiFormsClient application
     /// </summary>

@@ -16,6 +16,8 @@ using TD.SandBar;
 
 namespace TalroVel.MiForms.Client.Dialogs
 {
+	using Point = System.Drawing.Point;
+	using Size = System.Drawing.Size;
 	partial class FrmMain : System.Windows.Forms.Form, MsHtmHstInterop.IDocHostUIHandler
 	{
 		#region Form Setup

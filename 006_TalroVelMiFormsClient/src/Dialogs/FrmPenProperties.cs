@@ -9,6 +9,8 @@ using Microsoft.Ink;
 #endregion
 
 namespace TalroVel.MiForms.Client.Dialogs {
+	using Color = System.Drawing.Color;
+	using Pen = System.Drawing.Pen;
     /// <summary>
     /// Dialog that edits an ink pen's colour, tip width and highlighter flag, plus a set of sixteen
     /// saved colour swatches. The chosen colour is always the colour of the active swatch.
@@ -858,11 +860,11 @@ namespace TalroVel.MiForms.Client.Dialogs {
         /// <summary>
         /// Each read builds a new pen from the current colour, tip and highlighter settings.
         /// </summary>
-        internal Pen SelectedPen {
+        internal TalroVel.MiForms.Pen SelectedPen {
             get {
-                Pen pen = new Pen();
+                TalroVel.MiForms.Pen pen = new TalroVel.MiForms.Pen();
                                 
-                pen.Color = new Color( _red, _green, _blue );
+                pen.Color = new TalroVel.MiForms.Color( _red, _green, _blue );
                 // If no radio button is checked, this falls through to the broad width of 100.
                 if(rbFine.Checked) {
                     pen.Width = 30f;

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 
 namespace TalroVel.MiForms.Client.Utils {
+	using Color = System.Drawing.Color;
     /* From Wikipedia:
      * The YPbPr color model used in analog component video and its digital
      * version YCbCr used in digital video are more or less derived from it, and

@@ -9,6 +9,7 @@ using TalroVel.MiForms.Client.Resources;
 
 namespace TalroVel.MiForms.Client.Dialogs
 {
+	using Size = System.Drawing.Size;
 	internal class FrmAttachments : System.Windows.Forms.Form
 	{
 		private System.Windows.Forms.Button btnOK;
