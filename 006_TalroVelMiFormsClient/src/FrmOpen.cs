@@ -2266,8 +2266,8 @@ namespace TalroVel.MiForms.Client
 						var fm = new FormManager(Globals.Logger);
 						string data = string.Empty;
 						string tempFile = Globals.BaseDir + @"targetfile.mfs";
-						Encryption encryption = null;
-						encryption = new Encryption(Globals.Logger, Globals.Username);
+						TalroVel.MiForms.Storage.Encryption encryption = null;
+						encryption = new TalroVel.MiForms.Storage.Encryption(Globals.Logger, Globals.Username);
 						string encryptedFile = openFileDialogTemplates.FileName;
 						// The file is decrypted into targetfile.mfs under BaseDir. That file is
 						// overwritten on each import and deleted only after a successful one.

@@ -43,8 +43,11 @@ namespace TalroVel.MiForms.Client
 		// True while the registry's BaseDirectory names one shared folder for all users (its
 		// Templates, Sessions and Anoto folders are set in SetupBaseDir); the default folders set it false.
 		internal static bool _OverrideDir = true;
-		// Sessions and templates are written encrypted (.mfse) when set.
-		internal static bool AllowEncryption = false;
+		// Sessions are written encrypted (.mfse) unless the licence is of the roaming tier, as the agent does.
+		internal static bool AllowEncryption
+		{
+			get { return FeatureLevel != LicenseLevel.LICENSE_ROAMING; }
+		}
 
 		// Setup uses the processor before any user is chosen.
 		internal static AnotoProcessor AnotoProcessor = new AnotoProcessor();

@@ -261,8 +261,8 @@ namespace TalroVel.MiForms.Client
             {
                 worked = false;
 
-                if (winForm is Form)
-                    MsgBox.ShowAlert((Form)winForm, Messages.Get("MFSZ_Not_Found") + "\n\n" + this._Args.MFSZFileName);
+                if (winForm is System.Windows.Forms.Form)
+                    MsgBox.ShowAlert((System.Windows.Forms.Form)winForm, Messages.Get("MFSZ_Not_Found") + "\n\n" + this._Args.MFSZFileName);
             }
 
             var tempDir = "";
@@ -430,8 +430,8 @@ namespace TalroVel.MiForms.Client
 
                 if (!this._Args.Silent)
                 {
-                    if (winForm is Form)
-                        MsgBox.ShowAlert((Form)winForm,
+                    if (winForm is System.Windows.Forms.Form)
+                        MsgBox.ShowAlert((System.Windows.Forms.Form)winForm,
                             Messages.Get("Import_Session_Failure") + "\n\n" + this._Args.MFSFileName);
                     else
                         MsgBox.ShowAlert((System.Windows.Window)winForm,
@@ -456,8 +456,8 @@ namespace TalroVel.MiForms.Client
 
             string enc_xml = string.Empty;
             string BasePath = Globals.BaseDir + "targetfile.mfs";
-            Encryption encryptor = null;
-            encryptor = new Encryption(Globals.Logger, Globals.Username);
+            TalroVel.MiForms.Storage.Encryption encryptor = null;
+            encryptor = new TalroVel.MiForms.Storage.Encryption(Globals.Logger, Globals.Username);
             string strTempSessionFilePath = this._Args.MFSEFileName;
             enc_xml = encryptor.ReadStringFromFile(strTempSessionFilePath);
             // The decrypted XML is written as a plain session file in the base folder. Both the
@@ -485,8 +485,8 @@ namespace TalroVel.MiForms.Client
               SessionData currentSessionData = (SessionData)targetForm.Form.SessionData[targetForm.Form.SessionData.Count - 1];
                 if (String.Compare(currentSessionData.Credentials.CustomerID, Globals.SuperPrefs.Get("Network_CustomerName")) != 0)
                 {
-                    if (winForm is Form)
-                        MsgBox.ShowAlert((Form)winForm,
+                    if (winForm is System.Windows.Forms.Form)
+                        MsgBox.ShowAlert((System.Windows.Forms.Form)winForm,
                             Messages.Get("Import_Session_Failure") + "\n\n" + this._Args.MFSEFileName);
 
                     sessionRecord = null;
@@ -524,8 +524,8 @@ namespace TalroVel.MiForms.Client
 
                 if (!this._Args.Silent)
                 {
-                    if (winForm is Form)
-                        MsgBox.ShowAlert((Form)winForm,
+                    if (winForm is System.Windows.Forms.Form)
+                        MsgBox.ShowAlert((System.Windows.Forms.Form)winForm,
                             Messages.Get("Import_Session_Failure") + "\n\n" + this._Args.MFSEFileName);
                 }
 
@@ -539,11 +539,11 @@ namespace TalroVel.MiForms.Client
         /// </summary>
         internal void ImportMFT(object winForm, bool bCloseApp)
         {
-            if (winForm is Form)
+            if (winForm is System.Windows.Forms.Form)
             {
                 // A borderless window is used when the app is meant to close after the import.
                 if (bCloseApp)
-                    ((Form)winForm).FormBorderStyle = FormBorderStyle.None;
+                    ((System.Windows.Forms.Form)winForm).FormBorderStyle = FormBorderStyle.None;
             }
 
             if (this._Args.Silent)
@@ -594,8 +594,8 @@ namespace TalroVel.MiForms.Client
             {
                 worked = false;
 
-                if (winForm is Form)
-                    MsgBox.ShowAlert((Form)winForm, Messages.Get("MFTZ_Not_Found") + "\n\n" + this._Args.MFTZFileName);
+                if (winForm is System.Windows.Forms.Form)
+                    MsgBox.ShowAlert((System.Windows.Forms.Form)winForm, Messages.Get("MFTZ_Not_Found") + "\n\n" + this._Args.MFTZFileName);
             }
 
             var tempDir = "";

@@ -412,6 +412,44 @@ namespace TalroVel.MiForms
 		}
 
 		/// <summary>
+		/// Merges another session of this form into this one (the client's POD ink merge): each
+		/// page's ink and each control's data and ink, joined by name and sorted by time; with
+		/// bSessionData also the other form's session entries that this one lacks.
+		/// </summary>
+		public void Merge(Form xForm, bool bSessionData)
+		{
+			for (int i = 0; i < m_xPages.Count && i < xForm.Pages.Count; i++)
+				((FormPage)m_xPages[i]).MergeFrom((FormPage)xForm.Pages[i]);
+			xForm.BuildControlHash();
+			foreach (FormControl xControl in xForm.m_xControlHash.Values)
+			{
+				FormControl xMine = GetFormControlByName(xControl.Name);
+				if (xMine != null)
+					xMine.MergeFrom(xControl);
+			}
+			if (bSessionData)
+			{
+				foreach (SessionData xData in xForm.m_xSessionData)
+				{
+					bool bFound = false;
+					foreach (SessionData xMine in m_xSessionData)
+						bFound |= xMine.SessionID == xData.SessionID;
+					if (!bFound)
+						m_xSessionData.Add(xData);
+				}
+			}
+		}
+
+		public bool WriteXMLFile(string strFile)
+		{
+			string strXML = "";
+			if (!BuildXMLString(ref strXML))
+				return false;
+			System.IO.File.WriteAllText(strFile, strXML);
+			return true;
+		}
+
+		/// <summary>
 		/// Writes the form as MI-FORM XML. A form with a security hash gets a freshly computed
 		/// SECURITY_HASH as its last child (not in the mergeable version).
 		/// </summary>

@@ -24,6 +24,8 @@ namespace TalroVel.MiForms
 	   Basic,
 	   Department,
 	   // The roaming tier, which the agent and client read as "no session encryption".
-	   LICENSE_ROAMING
+	   LICENSE_ROAMING,
+	   // The tier for which the client's login dialog hides its network setup button.
+	   SoftwareBuilder
 	}
 }

@@ -318,14 +318,14 @@ namespace TalroVel.MiForms.Client.Dialogs
 					{
 						// If the datapath was run locally, notify the user and stop processing.
 						bool serverFailure = false;
-						foreach (TalroVel.MiForms.POD.DataPath dataPath in _ClientForm.LoadedForm.Form.DataPaths)
+						foreach (TalroVel.MiForms.DataPath dataPath in _ClientForm.LoadedForm.Form.DataPaths)
 						{
 						    // Result IDs are matched to datapath names ordinally. Only failures of
 						    // datapaths that are not server-scoped clear bOKToContinue; all
 						    // results are still handed to client for logging.
 						    if( 0 != String.Compare(result2.ID, dataPath.Name, StringComparison.Ordinal)) continue;
 
-						    if (dataPath.Scope != TalroVel.MiForms.POD.DataPathScope.Server) continue;
+						    if (dataPath.Scope != TalroVel.MiForms.DataPathScope.Server) continue;
 						    serverFailure = true;
 						    break;
 						}
@@ -629,14 +629,14 @@ namespace TalroVel.MiForms.Client.Dialogs
 					{
 						// If the datapath was run locally, notify the user and stop processing.
 						bool serverFailure = false;
-						foreach (TalroVel.MiForms.POD.DataPath dataPath in _ClientForm.LoadedForm.Form.DataPaths)
+						foreach (TalroVel.MiForms.DataPath dataPath in _ClientForm.LoadedForm.Form.DataPaths)
 						{
 						    // The no-server failure datapath is skipped here, so its result still
 						    // produces an alert even though that datapath has server scope.
 						    if( failedDatapath == dataPath ||
 						        0 != String.Compare(result.ID, dataPath.Name, StringComparison.Ordinal)) continue;
 
-						    if (dataPath.Scope != TalroVel.MiForms.POD.DataPathScope.Server) continue;
+						    if (dataPath.Scope != TalroVel.MiForms.DataPathScope.Server) continue;
 						    serverFailure = true;
 						    break;
 						}

@@ -492,7 +492,7 @@ namespace TalroVel.MiForms.Client.Dialogs
             /// STAThread on this entry point.
             /// </summary>
             [STAThread]
-            private static void MainOld(string[] args)
+            internal static void MainOld(string[] args)
             {
                     // force application to run on one proc for anoto reasons.
                     try
@@ -929,8 +929,8 @@ namespace TalroVel.MiForms.Client.Dialogs
                                             string strMFSFile = string.Empty;
                                             string strTempMFSFile = Globals.BaseDir + "targetfile.mfs";
 
-                                            Encryption et = null;
-                                            et = new Encryption(Globals.Logger, Globals.Username);
+                                            TalroVel.MiForms.Storage.Encryption et = null;
+                                            et = new TalroVel.MiForms.Storage.Encryption(Globals.Logger, Globals.Username);
 
                                             foreach (string strFile in Directory.GetFiles(Globals.SessionDir))
                                             {

@@ -46,29 +46,29 @@ namespace TalroVel.MiForms.Client.Dialogs
             // current setting unchanged.
             if (Globals.Prefs.GetNumber("VerificationTabBehavior") == 0)
             {
-                _mfc.VerificationTabBehavior = VerificationTabBehavior.Always;
+                _mfc.VerificationTabBehavior = VerificationTabBehavior.NextField;
             }
             else if (Globals.Prefs.GetNumber("VerificationTabBehavior") == 1)
             {
-                _mfc.VerificationTabBehavior = VerificationTabBehavior.AmpOnly;
+                _mfc.VerificationTabBehavior = VerificationTabBehavior.NextLowConfidenceField;
             }
             else if (Globals.Prefs.GetNumber("VerificationTabBehavior") == 2)
             {
-                _mfc.VerificationTabBehavior = VerificationTabBehavior.IndicateOnly;
+                _mfc.VerificationTabBehavior = VerificationTabBehavior.NextInkField;
             }
 
             // Uses the same 0/1/2 mapping as above. Any other value keeps the previous behaviour.
             if (Globals.Prefs.GetNumber("VerificationTabCTextBehavior") == 0)
             {
-                _mfc.VerificationTabCTextBehavior = VerificationTabCTextBehavior.Always;
+                _mfc.VerificationTabCTextBehavior = VerificationTabCTextBehavior.AdvanceToLowConfidence;
             }
             else if (Globals.Prefs.GetNumber("VerificationTabCTextBehavior") == 1)
             {
-                _mfc.VerificationTabCTextBehavior = VerificationTabCTextBehavior.AmpOnly;
+                _mfc.VerificationTabCTextBehavior = VerificationTabCTextBehavior.AdvancePastLowConfidence;
             }
             else if (Globals.Prefs.GetNumber("VerificationTabCTextBehavior") == 2)
             {
-                _mfc.VerificationTabCTextBehavior = VerificationTabCTextBehavior.IndicateOnly;
+                _mfc.VerificationTabCTextBehavior = VerificationTabCTextBehavior.AdvancePastField;
             }
             
             if (this._bDataReview == true)
@@ -452,7 +452,7 @@ namespace TalroVel.MiForms.Client.Dialogs
             this._mfc.LicensePath = Globals.LicenseDir;
             // If the component fails to start, the process exits. The alert is skipped in silent
             // mode.
-            bool bResult = this._mfc.Init(true, true, MiFormsComponent.Scope.Both); // True, True
+            bool bResult = this._mfc.Init(true, true, TalroVel.MiForms.Scope.Client); // True, True
             if (!bResult)
             {
                 if (!Globals.CommandLineArgs.Silent)

@@ -55,15 +55,15 @@ namespace TalroVel.MiForms.Client.Dialogs {
 					_mfc.ShowFocus = false;
 				else
 					_mfc.ShowFocus = true;
-                this._mfc.DisplayRenderType = RenderType.Normal;
+                this._mfc.DisplayRenderType = RenderType.AllInk;
 			}
 			else { // turn mode on
 				// Entering review mode restores the review panes from preferences. A display mode
 				// of 1 selects change tracking.
 				if (Globals.Prefs.GetNumber("VerificationDisplayMode") == 1)
-					_mfc.DisplayRenderType = RenderType.ChangeTracking;
+					_mfc.DisplayRenderType = RenderType.RawInk;
 				else
-					_mfc.DisplayRenderType = RenderType.Normal;
+					_mfc.DisplayRenderType = RenderType.AllInk;
 				_mfc.ShowVerificationWindow = Globals.Prefs.GetBool("DataReview_Verification");
 				_mfc.ShowValidationWindow = Globals.Prefs.GetBool("DataReview_Validation");
 				_mfc.ShowAllFieldsTree = Globals.Prefs.GetBool("DataReview_AllFields");
@@ -179,11 +179,11 @@ namespace TalroVel.MiForms.Client.Dialogs {
 					// PrintMode is mapped as 0 for change tracking and 1 for normal. Any other
 					// value selects verification.
 					if(Globals.Prefs.GetNumber("PrintMode")==0)
-						printOptions = RenderType.ChangeTracking;
+						printOptions = RenderType.RawInk;
 					else if(Globals.Prefs.GetNumber("PrintMode")==1)
-						printOptions = RenderType.Normal;
+						printOptions = RenderType.AllInk;
 					else
-						printOptions = RenderType.Verification;
+						printOptions = RenderType.FieldValues;
 
 					if(this._mfc.SignalFormPrint(this._ActiveForm.LoadedForm, this.printDialog.PrinterSettings.FromPage, this.printDialog.PrinterSettings.ToPage, printOptions)) {
 						// Printing starts from the FromPage chosen in the dialog.
@@ -222,11 +222,11 @@ namespace TalroVel.MiForms.Client.Dialogs {
             {
                 RenderType printOptions;
                 if (Globals.Prefs.GetNumber("PrintMode") == 0)
-                    printOptions = RenderType.ChangeTracking;
+                    printOptions = RenderType.RawInk;
                 else if (Globals.Prefs.GetNumber("PrintMode") == 1)
-                    printOptions = RenderType.Normal;
+                    printOptions = RenderType.AllInk;
                 else
-                    printOptions = RenderType.Verification;
+                    printOptions = RenderType.FieldValues;
 
                 if (this._mfc.SignalFormPrint(_ActiveForm.LoadedForm, 1, _ActiveForm.LoadedForm.Form.Pages.Count, printOptions))
                 {
@@ -595,7 +595,7 @@ namespace TalroVel.MiForms.Client.Dialogs {
 				//   have been loaded at the point this is invoked, just specify the
 				//   render mode in this case
 				if(Globals.Prefs.GetNumber("VerificationDisplayMode")==1)
-					this._mfc.DisplayRenderType = RenderType.ChangeTracking;
+					this._mfc.DisplayRenderType = RenderType.RawInk;
 				this._bDataReview  = true;
 			}
 			if(xArgs.ReloadTemplates) {
@@ -654,7 +654,7 @@ namespace TalroVel.MiForms.Client.Dialogs {
 
 					// now let's tell the user their license is expiring soon
 					if(!Globals.CommandLineArgs.Silent)
-						this.DisplayExpirationWarnings(xLicense);
+						DisplayExpirationWarnings(xLicense);
               
 					ProcessAnotoFiles(true);
 					// Dialogs stay suppressed until startup processing is finished.
@@ -775,11 +775,11 @@ namespace TalroVel.MiForms.Client.Dialogs {
 			} else {
 				RenderType printOptions;
 				if(Globals.Prefs.GetNumber("PrintMode")==0)
-					printOptions = RenderType.ChangeTracking;
+					printOptions = RenderType.RawInk;
 				else if(Globals.Prefs.GetNumber("PrintMode")==1)
-					printOptions = RenderType.Normal;
+					printOptions = RenderType.AllInk;
 				else
-					printOptions = RenderType.Verification;
+					printOptions = RenderType.FieldValues;
 
 				while(!this._mfc.SignalPagePrint(this._ActiveForm.LoadedForm, this._nPageToPrint, printOptions)
 					&& this._nPageToPrint <= _ActiveForm.LoadedForm.Form.Pages.Count) {
@@ -824,11 +824,11 @@ namespace TalroVel.MiForms.Client.Dialogs {
 			else
 			{
 				if(Globals.Prefs.GetNumber("PrintMode")==0)
-					xRender.Type = RenderType.ChangeTracking;
+					xRender.Type = RenderType.RawInk;
 				else if(Globals.Prefs.GetNumber("PrintMode")==1)
-					xRender.Type = RenderType.Normal;
+					xRender.Type = RenderType.AllInk;
 				else
-					xRender.Type = RenderType.Verification;
+					xRender.Type = RenderType.FieldValues;
 			}
 			Bitmap bmp;
 

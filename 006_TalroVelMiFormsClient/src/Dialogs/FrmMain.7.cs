@@ -40,7 +40,7 @@ namespace TalroVel.MiForms.Client.Dialogs
 			// Check the form security level
 			if (form != null)
 			{
-				if (form.SecurityLevel == Storage.SecurityLevel.Unverified)
+				if (form.SecurityLevel == TalroVel.MiForms.SecurityLevel.Unverified)
 				{
 					if (Globals.SuperPrefs.GetBool("Security_WarnUnverified"))
 					{
@@ -57,7 +57,7 @@ namespace TalroVel.MiForms.Client.Dialogs
 						}
 					}
 				}
-				else if (form.SecurityLevel == Storage.SecurityLevel.Invalid)
+				else if (form.SecurityLevel == TalroVel.MiForms.SecurityLevel.Invalid)
 				{
 					if (Globals.SuperPrefs.GetBool("Security_WarnInvalid"))
 					{
@@ -264,7 +264,7 @@ namespace TalroVel.MiForms.Client.Dialogs
 					}
 					else
 					{
-						SwitchForms(null);
+						SwitchForms((ClientForm)null);
 					}
 				}
 

@@ -1,0 +1,42 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace TalroVel.MiForms.Client
+{
+	[StructLayout(LayoutKind.Sequential, CharSet = CharSet.Auto)]
+	internal struct SHFILEINFO
+	{
+		public IntPtr hIcon;
+		public int iIcon;
+		public uint dwAttributes;
+		[MarshalAs(UnmanagedType.ByValTStr, SizeConst = 260)]
+		public string szDisplayName;
+		[MarshalAs(UnmanagedType.ByValTStr, SizeConst = 80)]
+		public string szTypeName;
+	}
+
+	/// <summary>
+	/// The Windows calls the client makes: messages between its instances and to the agent, and
+	/// file icons.
+	/// </summary>
+	internal static class Win32
+	{
+		public const uint SHGFI_ICON = 0x100;
+		public const uint SHGFI_LARGEICON = 0x0;
+
+		[DllImport("user32.dll")]
+		public static extern bool SetForegroundWindow(IntPtr hWnd);
+
+		[DllImport("user32.dll")]
+		public static extern int SendMessage(IntPtr hWnd, uint msg, int wParam, int lParam);
+
+		[DllImport("user32.dll")]
+		public static extern bool PostMessage(int hWnd, uint msg, IntPtr wParam, IntPtr lParam);
+
+		[DllImport("user32.dll", CharSet = CharSet.Auto)]
+		public static extern uint RegisterWindowMessage(string strMessage);
+
+		[DllImport("shell32.dll", CharSet = CharSet.Auto)]
+		public static extern IntPtr SHGetFileInfo(string pszPath, uint dwFileAttributes, ref SHFILEINFO psfi, uint cbFileInfo, uint uFlags);
+	}
+}
