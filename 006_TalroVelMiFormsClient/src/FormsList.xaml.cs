@@ -19,6 +19,7 @@ using System.Windows.Shell;
 
 namespace TalroVel.MiForms.Client
 {
+	using Grid = System.Windows.Controls.Grid;
     /// <summary>
     /// Interaktionslogik für FormsList.xaml
     /// </summary>
@@ -114,7 +115,7 @@ namespace TalroVel.MiForms.Client
             }
 
             // Generate Image - this is the expensive part
-            var pe = new Client.RenderEngine();
+            var pe = new TalroVel.MiForms.RenderEngine();
             // CurrentPage is 1-based, so page 1 is Pages[0].
             var page = (FormPage)addedForm.Form.Pages[addedForm.CurrentPage - 1];
             var bmp = pe.RenderPage(page, 100.0 / 2.54, null);

@@ -1785,7 +1785,7 @@ namespace TalroVel.MiForms.Client
 			header = xplvSessions.Columns[0];
 			Globals.Prefs.Set("FrmOpen_SessionList_DescriptorColumnWidth", header.Width);
 			header = xplvSessions.Columns[1];
-			Globals.Prefs.Set("FrmOpen_SessionList_FormNameColumnWidth", header.Width);
+			Globals.Prefs.Set("FrmOpen_SessionList_NameColumnWidth", header.Width);
 			header = xplvSessions.Columns[2];
 			Globals.Prefs.Set("FrmOpen_SessionList_DateColumnWidth", header.Width);
 			header = xplvSessions.Columns[3];

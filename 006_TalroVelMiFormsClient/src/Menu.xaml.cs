@@ -20,6 +20,8 @@ using TalroVel.MiForms.Client.Resources;
 
 namespace TalroVel.MiForms.Client
 {
+	using Canvas = System.Windows.Controls.Canvas;
+	using Point = System.Windows.Point;
     /// <summary>
     /// Interaction logic for Menu.xaml
     /// </summary>
@@ -353,7 +355,7 @@ namespace TalroVel.MiForms.Client
                         (_ExtraMenu as ExtraMenu).AddItem(Messages.Get("Show") + " " + Messages.Get("Data Review"), "Data Review", false, true);
                     }
 
-                    if (MFC.DisplayRenderType == RenderType.RenderAsInk)
+                    if (MFC.DisplayRenderType == RenderType.FieldValues)
                     {
                         (_ExtraMenu as ExtraMenu).AddItem(Messages.Get("Show") + " " + Messages.Get("Ink"), "ToggleInk", false, true);
                     }

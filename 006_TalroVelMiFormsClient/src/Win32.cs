@@ -3,18 +3,6 @@ using System.Runtime.InteropServices;
 
 namespace TalroVel.MiForms.Client
 {
-	[StructLayout(LayoutKind.Sequential, CharSet = CharSet.Auto)]
-	internal struct SHFILEINFO
-	{
-		public IntPtr hIcon;
-		public int iIcon;
-		public uint dwAttributes;
-		[MarshalAs(UnmanagedType.ByValTStr, SizeConst = 260)]
-		public string szDisplayName;
-		[MarshalAs(UnmanagedType.ByValTStr, SizeConst = 80)]
-		public string szTypeName;
-	}
-
 	/// <summary>
 	/// The Windows calls the client makes: messages between its instances and to the agent, and
 	/// file icons.

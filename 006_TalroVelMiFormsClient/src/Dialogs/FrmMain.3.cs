@@ -74,10 +74,11 @@ namespace TalroVel.MiForms.Client.Dialogs
                                     // form, not the start page, is shown next.
                                     _bShowLoadedForm = true;
                                     // create new command line arguments with just the user mfl
-                                    CommandLineArgs args = new CommandLineArgs(null);
+                                    CommandLineArgs args = new CommandLineArgs(new string[0]);
                                     args.MFLFileName = e.Url.ToString();
                                     Importers importer = new Importers();
                                     importer.Args = args;
+                                    importer.ImportMFL(this);
 
                                     // The navigation is cancelled so the browser does not show the
                                     // raw .mfl file itself.

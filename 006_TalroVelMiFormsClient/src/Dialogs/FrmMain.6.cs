@@ -546,10 +546,7 @@ namespace TalroVel.MiForms.Client.Dialogs {
                 Globals.Logger.LogMessage("Importing MFSZ via command line: " + xArgs.MFSZFileName);
                 Importers importers = new Importers();
                 importers.Args = xArgs;
-                List<TalroVel.MiForms.Storage.Database.SessionRecord> records = null;
-                // records is always null at this point, so the timer is never started here and an
-                // imported MFSZ is not opened.
-                if (importers.ImportMFSZ(this, out this._SessionLoaded) && !xArgs.DoNotOpen && records != null && records.Count > 0)
+                if (importers.ImportMFSZ(this, out this._SessionLoaded) && !xArgs.DoNotOpen)
                     this._MFSImportTimer.Change(500, -1);
                 Cursor.Current = System.Windows.Forms.Cursors.Default;
                 if (xArgs.DoNotOpen && xArgs.Exit == true)

@@ -319,7 +319,7 @@ namespace TalroVel.MiForms.Client
                             Globals.SessionDatabase,
                             Globals.SessionDir,
                             Globals.SessionThumbnailDir,
-                            "ElroVel User",
+                            "Mi-Forms User",
                             tempXMLFilename,
                             Globals.TemplateDatabase,
                             Globals.BackgroundImagesDir,
