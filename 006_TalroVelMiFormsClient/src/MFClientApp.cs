@@ -38,13 +38,4 @@ namespace TalroVel.MiForms.Client
 			set { _LicensePath = value; }
 		}
 	}
-
-	internal static class Program
-	{
-		[STAThread]
-		private static void Main(string[] args)
-		{
-			FrmMain.MainOld(args);
-		}
-	}
 }

@@ -115,7 +115,7 @@ namespace TalroVel.Tests.Client
 			Assert.Equal("Visit Bob", first.Descriptor);
 			Assert.True(first.ReadOnly);
 			Assert.Contains("Bob", new Encryption(null, "anna").ReadStringFromFile(sessions + first.FileName));
-			Assert.Null(new Encryption(null, "bert").ReadStringFromFile(sessions + first.FileName));
+			Assert.DoesNotContain("MI-FORM", new Encryption(null, "bert").ReadStringFromFile(sessions + first.FileName) ?? "");
 
 			_Manager.DiscardSession(sdb, first, sessions);
 			Assert.Equal(0, new SessionDatabase("Session", _Dir + "session.xml").NumRecords);

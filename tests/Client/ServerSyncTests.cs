@@ -13,6 +13,7 @@ namespace TalroVel.Tests.Client
 {
 	// Template sync with the server (FrmDownloadTemplates, through NetworkUtil and
 	// WebserviceInterfaceEx) against the forms-server replacement, with the client's own settings.
+	[Collection("Client windows")]
 	public class ServerSyncTests : IClassFixture<FormsServerFixture>, IDisposable
 	{
 		readonly FormsServerFixture _Fx;
@@ -38,6 +39,7 @@ namespace TalroVel.Tests.Client
 
 		public void Dispose()
 		{
+			Globals.Logger = null;
 			Directory.Delete(_Dir, true);
 		}
 

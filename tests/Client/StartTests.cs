@@ -3,13 +3,19 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
-using TalroVel.MiForms.Client.Dialogs;
 using Xunit;
 
 namespace TalroVel.Tests.Client
 {
-	// The client's start (Program.Main -> FrmMain.MainOld) with no licence in the licence folder
+	// Mono's WinForms draws on one thread at a time: the client's window tests run alone.
+	[CollectionDefinition("Client windows", DisableParallelization = true)]
+	public class ClientWindows
+	{
+	}
+
+	// The client's start (Program.Main, the exe's entry point) with no licence in the licence folder
 	// or the registry: it alerts and ends before the application is built.
+	[Collection("Client windows")]
 	public class StartTests
 	{
 		[Fact]
@@ -32,7 +38,7 @@ namespace TalroVel.Tests.Client
 						}
 					};
 					closer.Start();
-					FrmMain.MainOld(new string[0]);
+					typeof(TalroVel.MiForms.Client.Globals).Assembly.EntryPoint.Invoke(null, new object[] { new string[0] });
 					closer.Stop();
 				}
 				catch (Exception ex)
