@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
 using TalroVel.MiForms;
 using TalroVel.MiForms.Client;
 using TalroVel.MiForms.Client.Dialogs;
@@ -11,8 +13,8 @@ using Xunit;
 
 namespace TalroVel.Tests.Client
 {
-	// Template sync with the server (FrmDownloadTemplates, through NetworkUtil and
-	// WebserviceInterfaceEx) against the forms-server replacement, with the client's own settings.
+	// Network setup (FrmNetworkSetup) and template sync (FrmDownloadTemplates, through NetworkUtil
+	// and WebserviceInterfaceEx) against the forms-server replacement, with the client's own settings.
 	[Collection("Client windows")]
 	public class ServerSyncTests : IClassFixture<FormsServerFixture>, IDisposable
 	{
@@ -63,6 +65,38 @@ namespace TalroVel.Tests.Client
 			Assert.Equal(1, Globals.TemplateDatabase.NumRecords);
 			Assert.Equal("F1", kept.FormID);
 			Assert.False(File.Exists(Globals.TemplateDir + "OLD_1.mft"));
+		}
+
+		static T Field<T>(object form, string name)
+		{
+			return (T)form.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+		}
+
+		static void Call(object form, string name)
+		{
+			form.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { form, EventArgs.Empty });
+		}
+
+		[Fact]
+		public void NetworkSetup_ServerThatAnswers_IsSaved()
+		{
+			Globals.SuperPrefs.Set("Network_UseServer", "False");
+			Globals.SuperPrefs.Set("Network_HostName", "");
+			FrmNetworkSetup dlg = new FrmNetworkSetup();
+			Call(dlg, "FrmNetworkSetup_Load");
+			Field<CheckBox>(dlg, "cbUseServer").Checked = true;
+			Field<TextBox>(dlg, "ieServerHostname").Text = " 127.0.0.1 ";
+			Field<TextBox>(dlg, "iePort").Text = _Fx.Server.Port.ToString();
+			Field<TextBox>(dlg, "ieCustomerID").Text = "acme";
+
+			Call(dlg, "btnOK_Click");
+
+			Assert.Equal(DialogResult.OK, dlg.DialogResult);
+			XMLValueStore saved = new XMLValueStore(_Dir + "Prefs.xml");
+			Assert.True(saved.GetBool("Network_UseServer"));
+			Assert.Equal("127.0.0.1", saved.Get("Network_HostName"));
+			Assert.Equal(_Fx.Server.Port, saved.GetNumber("Network_Port"));
+			Assert.Equal("MFS", saved.Get("Network_Path"));
 		}
 	}
 }
