@@ -6,7 +6,7 @@ using TalroVel.MiForms.Client.Resources;
 namespace TalroVel.MiForms.Client.Dialogs
 {
 	/// <summary>
-	/// The product, its version and the component's licence.
+	/// The product, its version and the component's licence; the client log opens from here.
 	/// </summary>
 	internal class FrmAbout : System.Windows.Forms.Form
 	{
@@ -15,6 +15,7 @@ namespace TalroVel.MiForms.Client.Dialogs
 		private System.Windows.Forms.Label lblProduct;
 		private System.Windows.Forms.Label lblLicense;
 		private System.Windows.Forms.Button btnOK;
+		private System.Windows.Forms.Button btnClientLog;
 
 		public FrmAbout()
 		{
@@ -33,6 +34,7 @@ namespace TalroVel.MiForms.Client.Dialogs
 			this.lblProduct = new System.Windows.Forms.Label();
 			this.lblLicense = new System.Windows.Forms.Label();
 			this.btnOK = new System.Windows.Forms.Button();
+			this.btnClientLog = new System.Windows.Forms.Button();
 			this.SuspendLayout();
 			this.pbLogo.Location = new System.Drawing.Point(12, 12);
 			this.pbLogo.Size = new System.Drawing.Size(64, 64);
@@ -45,9 +47,13 @@ namespace TalroVel.MiForms.Client.Dialogs
 			this.btnOK.Location = new System.Drawing.Point(293, 160);
 			this.btnOK.Size = new System.Drawing.Size(75, 23);
 			this.btnOK.Text = "OK";
+			this.btnClientLog.Location = new System.Drawing.Point(12, 160);
+			this.btnClientLog.Size = new System.Drawing.Size(100, 23);
+			this.btnClientLog.Text = "Client Log";
+			this.btnClientLog.Click += new System.EventHandler(this.btnClientLog_Click);
 			this.AcceptButton = this.btnOK;
 			this.ClientSize = new System.Drawing.Size(380, 195);
-			this.Controls.AddRange(new System.Windows.Forms.Control[] { this.pbLogo, this.lblProduct, this.lblLicense, this.btnOK });
+			this.Controls.AddRange(new System.Windows.Forms.Control[] { this.pbLogo, this.lblProduct, this.lblLicense, this.btnOK, this.btnClientLog });
 			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
 			this.MaximizeBox = false;
 			this.MinimizeBox = false;
@@ -69,6 +75,12 @@ namespace TalroVel.MiForms.Client.Dialogs
 				this.lblLicense.Text = license.Licensee + "\n" + license.Level + "\n" +
 					(license.Expires ? license.Expiration.ToShortDateString() : Messages.Get("Never_Expires"));
 			}
+			this.btnClientLog.Enabled = Globals.Logger != null;
+		}
+
+		private void btnClientLog_Click(object sender, EventArgs e)
+		{
+			new FrmClientLog().ShowDialog(this);
 		}
 	}
 }

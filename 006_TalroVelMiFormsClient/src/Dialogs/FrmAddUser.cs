@@ -117,7 +117,7 @@ namespace TalroVel.MiForms.Client.Dialogs
 			record.FirstName = ieFirstName.Text.Trim();
 			record.LastName = ieLastName.Text.Trim();
 			record.ServerUser = Globals.SuperPrefs.GetBool("Network_UseServer");
-			record.IconNum = 1;
+			record.IconNum = 0;
 			Globals.UserDatabase.AddRecord(record);
 			Globals.UserDatabase.Commit();
 			_AddedUser = record;

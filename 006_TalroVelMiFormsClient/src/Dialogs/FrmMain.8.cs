@@ -12,7 +12,7 @@ namespace TalroVel.MiForms.Client.Dialogs
 	/// <summary>
 	/// FrmMain's handlers that the designer code, the tab strip and the component hook up:
 	/// autosave, fullscreen mode and its floating toolbar, the View menu's display modes, the
-	/// validation light, the data-review window sizes and the password change.
+	/// validation light, the data-review window sizes, the password change and the debug recognition.
 	/// </summary>
 	internal partial class FrmMain
 	{
@@ -69,7 +69,8 @@ namespace TalroVel.MiForms.Client.Dialogs
 		internal void ToggleFullscreenMode(bool bOn)
 		{
 			mbiViewFullscreenMode.Checked = bOn;
-			_xTabStrip.ToggleFullscreenButton(bOn);
+			if (_xTabStrip != null)
+				_xTabStrip.ToggleFullscreenButton(bOn);
 			SetFullScreenMaxSize(bOn, bOn);
 			topSandBarDock.Visible = !bOn;
 			bottomSandBarDock.Visible = !bOn;
@@ -208,10 +209,19 @@ namespace TalroVel.MiForms.Client.Dialogs
 			frm.ShowDialog(this);
 		}
 
-		// Handwriting recognition help (the recognizer's own topic).
+		// Debug: runs character recognition over every text field of the active form.
 		private void mbICR_Activate(object sender, EventArgs e)
 		{
-			Help.ShowHelp(this, Globals.HelpFile, HelpNavigator.Topic, "in_reco.htm");
+			if (_ActiveForm == null)
+				return;
+			foreach (FormPage page in _ActiveForm.LoadedForm.Form.Pages)
+			{
+				foreach (FormControl control in page.Controls)
+				{
+					if (control is CTextField)
+						_mfc.RecognizeCTextField((CTextField)control);
+				}
+			}
 		}
 	}
 }

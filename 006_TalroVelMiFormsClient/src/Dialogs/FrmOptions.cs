@@ -7,7 +7,7 @@ namespace TalroVel.MiForms.Client.Dialogs
 {
 	/// <summary>
 	/// The user's options: autosave and its interval, the task bar's place, the print mode and
-	/// maximized start; written to the user's preferences on OK.
+	/// maximized start, written to the user's preferences on OK; and the user's icon.
 	/// </summary>
 	internal class FrmOptions : System.Windows.Forms.Form
 	{
@@ -18,6 +18,7 @@ namespace TalroVel.MiForms.Client.Dialogs
 		private System.Windows.Forms.CheckBox cbFullScreen;
 		private System.Windows.Forms.ComboBox cbTaskbarLocation;
 		private System.Windows.Forms.ComboBox cbPrintMode;
+		private System.Windows.Forms.Button btnIcon;
 		private System.Windows.Forms.Button btnOK;
 		private System.Windows.Forms.Button btnCancel;
 
@@ -41,6 +42,7 @@ namespace TalroVel.MiForms.Client.Dialogs
 			this.cbFullScreen = new System.Windows.Forms.CheckBox();
 			this.cbTaskbarLocation = new System.Windows.Forms.ComboBox();
 			this.cbPrintMode = new System.Windows.Forms.ComboBox();
+			this.btnIcon = new System.Windows.Forms.Button();
 			this.btnOK = new System.Windows.Forms.Button();
 			this.btnCancel = new System.Windows.Forms.Button();
 			this.SuspendLayout();
@@ -62,6 +64,10 @@ namespace TalroVel.MiForms.Client.Dialogs
 			this.cbPrintMode.Items.AddRange(new object[] { "Print the ink as written", "Print the form with ink and values", "Print the field values" });
 			this.cbPrintMode.Location = new System.Drawing.Point(12, 97);
 			this.cbPrintMode.Size = new System.Drawing.Size(268, 21);
+			this.btnIcon.Location = new System.Drawing.Point(12, 130);
+			this.btnIcon.Size = new System.Drawing.Size(75, 23);
+			this.btnIcon.Text = Messages.Get("Icon") + "...";
+			this.btnIcon.Click += new System.EventHandler(this.btnIcon_Click);
 			this.btnOK.DialogResult = System.Windows.Forms.DialogResult.OK;
 			this.btnOK.Location = new System.Drawing.Point(124, 130);
 			this.btnOK.Size = new System.Drawing.Size(75, 23);
@@ -74,7 +80,7 @@ namespace TalroVel.MiForms.Client.Dialogs
 			this.AcceptButton = this.btnOK;
 			this.CancelButton = this.btnCancel;
 			this.ClientSize = new System.Drawing.Size(292, 165);
-			this.Controls.AddRange(new System.Windows.Forms.Control[] { this.cbAutoSave, this.nudAutoSaveInterval, this.cbFullScreen, this.cbTaskbarLocation, this.cbPrintMode, this.btnOK, this.btnCancel });
+			this.Controls.AddRange(new System.Windows.Forms.Control[] { this.cbAutoSave, this.nudAutoSaveInterval, this.cbFullScreen, this.cbTaskbarLocation, this.cbPrintMode, this.btnIcon, this.btnOK, this.btnCancel });
 			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
 			this.MaximizeBox = false;
 			this.MinimizeBox = false;
@@ -90,6 +96,15 @@ namespace TalroVel.MiForms.Client.Dialogs
 			cbFullScreen.Checked = Globals.Prefs.GetBool("FullScreen", true);
 			cbTaskbarLocation.SelectedIndex = Globals.Prefs.GetNumber("Taskbar_Location") == 0 ? 0 : 1;
 			cbPrintMode.SelectedIndex = Math.Max(0, Math.Min(2, Globals.Prefs.GetNumber("PrintMode")));
+		}
+
+		// The current user's icon in the login list.
+		private void btnIcon_Click(object sender, EventArgs e)
+		{
+			FrmUserIcon frm = new FrmUserIcon();
+			frm.UserRecord = Globals.CurrentUser;
+			if (frm.ShowDialog(this) == DialogResult.OK)
+				Globals.UserDatabase.Commit();
 		}
 
 		private void btnOK_Click(object sender, EventArgs e)
