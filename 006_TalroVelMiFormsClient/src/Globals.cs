@@ -208,27 +208,36 @@ namespace TalroVel.MiForms.Client
 			}
 		}
 
-		// The licence names what the user may do; the component holds it once Setup has run.
+		// Machine-wide switches under HKLM Software\<Registry_Key>\Client (as Debug and BaseDirectory): "0" turns
+		// network setup or automatic (single sign-on) login off; unset allows them.
 		internal static bool AllowNetworkSetup()
 		{
-			return LicenseAllows("AllowNetworkSetup");
+			return ClientSetting("AllowNetworkSetup") != "0";
 		}
 
 		internal static bool AllowAutoLogin()
 		{
-			return LicenseAllows("AllowAutoLogin");
+			return ClientSetting("AllowAutoLogin") != "0";
 		}
 
+		private static string ClientSetting(string strName)
+		{
+			using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software\\" + Resources.Branding.Get("Registry_Key") + "\\Client"))
+			{
+				object value = key != null ? key.GetValue(strName) : null;
+				return value != null ? value.ToString() : null;
+			}
+		}
+
+		/// <summary>
+		/// A server user may change the password when the server allows password changes.
+		/// </summary>
 		internal static bool AllowPasswordChange()
 		{
-			return SuperPrefs != null && SuperPrefs.GetBool("Network_UseServer") && CurrentUser != null && CurrentUser.ServerUser;
-		}
-
-		private static bool LicenseAllows(string strParameter)
-		{
-			if (Component == null || Component.License == null)
-				return true;
-			return Component.License.GetApplicationParameter(strParameter) != "0";
+			if (SuperPrefs == null || !SuperPrefs.GetBool("Network_UseServer") || CurrentUser == null || !CurrentUser.ServerUser)
+				return false;
+			Server.ServerResponse response = NetworkUtil.NetworkRequest(NetworkUtil.Method.AllowPasswordChanges, null, "", false, false);
+			return response.Success && response.BoolData;
 		}
 	}
 }
