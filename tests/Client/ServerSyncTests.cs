@@ -58,13 +58,14 @@ namespace TalroVel.Tests.Client
 		{
 			Import("F1", 2);
 			Import("OLD", 1);
+			string oldFile = Globals.TemplateDir + ((TemplateRecord)Globals.TemplateDatabase.GetRecord(1)).FileName;
 
 			Assert.True(new FrmDownloadTemplates().UpdateAllTemplates(false));
 
 			TemplateRecord kept = (TemplateRecord)Assert.Single(new[] { Globals.TemplateDatabase.GetRecord(0) });
 			Assert.Equal(1, Globals.TemplateDatabase.NumRecords);
 			Assert.Equal("F1", kept.FormID);
-			Assert.False(File.Exists(Globals.TemplateDir + "OLD_1.mft"));
+			Assert.False(File.Exists(oldFile));
 		}
 
 		static T Field<T>(object form, string name)

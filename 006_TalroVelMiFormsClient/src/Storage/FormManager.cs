@@ -10,10 +10,10 @@ namespace TalroVel.MiForms.Storage
 {
 	/// <summary>
 	/// Keeps the user's template and session files and their database records: imports
-	/// templates (.mft) and sessions (.mfs), saves and discards sessions, deletes templates and
-	/// loads a stored file into the component. Templates and sessions are stored as their whole
-	/// XML (background images inline); with encryption they are written through Encryption
-	/// (sessions as .mfse under the user's key).
+	/// templates (FormID_Revision_Ticks.mft) and sessions (SessionID.mfs), saves and discards
+	/// sessions, deletes templates and loads a stored file into the component. Templates and
+	/// sessions are stored as their whole XML (background images inline); with encryption they
+	/// are written through Encryption (sessions as .mfse under the user's key).
 	/// </summary>
 	public class FormManager
 	{
@@ -52,10 +52,10 @@ namespace TalroVel.MiForms.Storage
 		/// </summary>
 		public bool SaveSession(SessionDatabase sdb, ref SessionRecord record, LoadedForm lf, string strUser, string strSessionDir, string strThumbnailDir, bool bEncrypt)
 		{
-			return SaveSession(sdb, ref record, lf.Form, strUser, strSessionDir, bEncrypt);
+			return SaveSession(sdb, ref record, lf.Form, strUser, strSessionDir, strThumbnailDir, bEncrypt);
 		}
 
-		internal bool SaveSession(SessionDatabase sdb, ref SessionRecord record, Form form, string strUser, string strSessionDir, bool bEncrypt)
+		internal bool SaveSession(SessionDatabase sdb, ref SessionRecord record, Form form, string strUser, string strSessionDir, string strThumbnailDir, bool bEncrypt)
 		{
 			try
 			{
@@ -76,6 +76,8 @@ namespace TalroVel.MiForms.Storage
 					return false;
 
 				FillRecord(record, form);
+				record.ThumbnailFileName = Path.GetFileNameWithoutExtension(record.FileName) + ".png";
+				WriteThumbnail(form, strThumbnailDir + record.ThumbnailFileName);
 				record.SaveDate = DateTime.Now;
 				if (bNew)
 					sdb.AddRecord(record);
@@ -94,13 +96,13 @@ namespace TalroVel.MiForms.Storage
 		/// </summary>
 		public bool ImportSession(MiFormsComponent mfc, SessionDatabase sdb, string strSessionDir, string strThumbnailDir, string strUser, string strFile, TemplateDatabase tdb, string strBackgroundImagesDir, List<string> backgroundImages, bool bReadOnly, bool bEncrypt)
 		{
-			return ImportSession(sdb, strSessionDir, strUser, strFile, bReadOnly, bEncrypt) != null;
+			return ImportSession(sdb, strSessionDir, strThumbnailDir, strUser, strFile, bReadOnly, bEncrypt) != null;
 		}
 
 		/// <summary>
 		/// The record the session file went into (the stored one when the session ID is known), or null.
 		/// </summary>
-		internal SessionRecord ImportSession(SessionDatabase sdb, string strSessionDir, string strUser, string strFile, bool bReadOnly, bool bEncrypt)
+		internal SessionRecord ImportSession(SessionDatabase sdb, string strSessionDir, string strThumbnailDir, string strUser, string strFile, bool bReadOnly, bool bEncrypt)
 		{
 			try
 			{
@@ -119,7 +121,7 @@ namespace TalroVel.MiForms.Storage
 						break;
 					}
 				}
-				if (!SaveSession(sdb, ref record, form, strUser, strSessionDir, bEncrypt))
+				if (!SaveSession(sdb, ref record, form, strUser, strSessionDir, strThumbnailDir, bEncrypt))
 					return null;
 				record.ReadOnly = bReadOnly;
 				return sdb.Commit() ? record : null;
@@ -137,10 +139,10 @@ namespace TalroVel.MiForms.Storage
 		}
 
 		/// <summary>
-		/// Stores a template file (FormID_Revision.mft) and its record, replacing the same
-		/// revision. A template released in the future is kept encrypted and marked with its
-		/// release time until the future-deployment importer imports it again. The pen processor
-		/// learns the template's patterns.
+		/// Stores a template file and its record, replacing the same revision. A template
+		/// released in the future is kept encrypted and marked with its release time until the
+		/// future-deployment importer imports it again. The pen processor learns the template's
+		/// patterns.
 		/// </summary>
 		public bool ImportTemplate(MiFormsComponent mfc, AnotoProcessor anotoProcessor, TemplateDatabase tdb, string strTemplateDir, string strBackgroundImagesDir, string strThumbnailDir, string strFile, ProgressBar pb, out TemplateRecord record, bool bEncrypt)
 		{
@@ -162,7 +164,9 @@ namespace TalroVel.MiForms.Storage
 				record.FormRevision = form.Revision;
 				record.FormVersion = form.SystemVersion;
 				record.DownloadDate = DateTime.Now.Ticks;
-				record.FileName = SafeName(form.FormID + "_" + form.Revision) + ".mft";
+				// A name of its own for each import: replacing a revision (a scheduled one being
+				// released) leaves the old file to its caller.
+				record.FileName = SafeName(form.FormID + "_" + form.Revision + "_" + DateTime.Now.Ticks) + ".mft";
 				Directory.CreateDirectory(strTemplateDir);
 				string strTarget = strTemplateDir + record.FileName;
 				if (form.ReleaseTime > DateTime.Now)
@@ -177,6 +181,8 @@ namespace TalroVel.MiForms.Storage
 					if (anotoProcessor != null)
 						anotoProcessor.InstallForm(strTarget);
 				}
+				record.ThumbnailFileName = Path.GetFileNameWithoutExtension(record.FileName) + ".png";
+				WriteThumbnail(form, strThumbnailDir + record.ThumbnailFileName);
 				Step(pb);
 
 				tdb.AddRecord(record);
@@ -292,6 +298,32 @@ namespace TalroVel.MiForms.Storage
 					if (File.Exists(strBackgroundImagesDir + entry.FileName))
 						images.Add(entry);
 				rec.SetImageList(images);
+			}
+		}
+
+		/// <summary>
+		/// The first page drawn 128 pixels wide; a page that can't be drawn (no background
+		/// image) leaves no thumbnail, and the lists show their blank one.
+		/// </summary>
+		private void WriteThumbnail(Form form, string strFile)
+		{
+			try
+			{
+				if (form.Pages.Count == 0)
+					return;
+				FormPage page = (FormPage)form.Pages[0];
+				RenderEngine engine = new RenderEngine();
+				using (System.Drawing.Bitmap bitmap = engine.RenderPage(page, 128.0 / page.Size.Width))
+				{
+					if (bitmap == null)
+						return;
+					Directory.CreateDirectory(Path.GetDirectoryName(strFile));
+					bitmap.Save(strFile, System.Drawing.Imaging.ImageFormat.Png);
+				}
+			}
+			catch (Exception ex)
+			{
+				Log(ex);
 			}
 		}
 
