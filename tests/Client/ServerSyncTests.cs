@@ -1,10 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using TalroVel.MiForms;
 using TalroVel.MiForms.Client;
 using TalroVel.MiForms.Client.Dialogs;
+using TalroVel.MiForms.Server;
 using TalroVel.MiForms.Storage;
 using TalroVel.MiForms.Storage.Database;
 using TalroVel.Tests.Server;
@@ -13,8 +16,9 @@ using Xunit;
 
 namespace TalroVel.Tests.Client
 {
-	// Network setup (FrmNetworkSetup) and template sync (FrmDownloadTemplates, through NetworkUtil
-	// and WebserviceInterfaceEx) against the forms-server replacement, with the client's own settings.
+	// Network setup (FrmNetworkSetup), template sync (FrmDownloadTemplates) and session download
+	// (FrmDownloadSessions), through NetworkUtil and WebserviceInterfaceEx, against the forms-server
+	// replacement, with the client's own settings.
 	[Collection("Client windows")]
 	public class ServerSyncTests : IClassFixture<FormsServerFixture>, IDisposable
 	{
@@ -98,6 +102,31 @@ namespace TalroVel.Tests.Client
 			Assert.Equal("127.0.0.1", saved.Get("Network_HostName"));
 			Assert.Equal(_Fx.Server.Port, saved.GetNumber("Network_Port"));
 			Assert.Equal("MFS", saved.Get("Network_Path"));
+		}
+
+		[Fact]
+		public void DownloadSessions_LocksTheSessionForTheUserAndStoresIt()
+		{
+			Import("F1", 2);
+			WebserviceInterfaceEx bob = _Fx.Client<WebserviceInterfaceEx>("bob", "hunter2", false);
+			string xml = "<MI-FORM FORM_ID=\"F1\" REVISION=\"2\" DESCRIPTOR=\"Pump 7\"><SESSION_DATA SESSION_ID=\"S-77\" /></MI-FORM>";
+			string id = bob.UploadSession(xml).StringData;
+			Assert.True(bob.ConfirmUploadedSession(id).Success);
+			RemoteSessionRecord remote = new RemoteSessionRecord { SessionID = id, FormID = "F1", FormRevision = 2, Descriptor = "Pump 7" };
+			FrmDownloadSessions dlg = new FrmDownloadSessions();
+			dlg.Sessions = new List<RemoteSessionRecord> { remote };
+
+			Assert.True(dlg.DownloadSessions(false));
+
+			Assert.True(remote.Locked);
+			Assert.Equal("anna", remote.LockUser);
+			Assert.Equal("anna", bob.GetActiveSessionsForUser().Sessions.Single(x => x.SessionID == id).LockUser);
+			SessionRecord stored = (SessionRecord)Assert.Single(new[] { Globals.SessionDatabase.GetRecord(0) });
+			Assert.Equal(1, Globals.SessionDatabase.NumRecords);
+			Assert.Equal("S-77", stored.SessionID);
+			Assert.Equal("Pump 7", stored.Descriptor);
+			Assert.False(stored.ReadOnly);
+			Assert.Contains("Pump 7", new TalroVel.MiForms.Storage.Encryption(null, "anna").ReadStringFromFile(Globals.SessionDir + stored.FileName));
 		}
 	}
 }
