@@ -96,9 +96,8 @@ namespace TD.SandBar
 
 	public class MenuPopupEventArgs : EventArgs
 	{
+		public bool Cancel { get; set; }
 	}
-
-	public delegate void MenuPopupEventHandler(object sender, MenuPopupEventArgs e);
 
 	public class MenuItemBase : ToolbarItemBase
 	{
@@ -112,14 +111,19 @@ namespace TD.SandBar
 		public MenuItemCollection Items { get { return _Items; } }
 		public bool Checked { get; set; }
 		public Shortcut Shortcut { get; set; }
+		public Icon Icon { get; set; }
 
-		public event MenuPopupEventHandler BeforePopup;
+		public delegate void BeforePopupEventHandler(object sender, MenuPopupEventArgs e);
 
-		/// <summary>Opening the menu: its BeforePopup handlers run first.</summary>
-		public void Popup()
+		public event BeforePopupEventHandler BeforePopup;
+
+		/// <summary>Opening the menu: its BeforePopup handlers run first and may cancel it; true when it opens.</summary>
+		public bool Popup()
 		{
+			MenuPopupEventArgs e = new MenuPopupEventArgs();
 			if (BeforePopup != null)
-				BeforePopup(this, new MenuPopupEventArgs());
+				BeforePopup(this, e);
+			return !e.Cancel;
 		}
 	}
 
@@ -155,6 +159,7 @@ namespace TD.SandBar
 		public int ControlHeight { get; set; }
 		public int MinimumControlWidth { get; set; }
 		public ComboBoxStyle DropDownStyle { get { return _ComboBox.DropDownStyle; } set { _ComboBox.DropDownStyle = value; } }
+		public ComboBox.ObjectCollection Items { get { return _ComboBox.Items; } }
 	}
 
 	public class ToolBarItemEventArgs : EventArgs
@@ -195,6 +200,7 @@ namespace TD.SandBar
 		public bool Stretch { get; set; }
 		public ImageList ImageList { get; set; }
 		public Form OwnerForm { get; set; }
+		public ToolBarTextAlign TextAlign { get; set; }
 
 		public event ButtonClickEventHandler ButtonClick;
 
@@ -209,6 +215,13 @@ namespace TD.SandBar
 
 	public class MenuBar : ToolBar
 	{
+		private Hashtable _Menus = new Hashtable();
+
+		/// <summary>The context menu a control shows.</summary>
+		public void SetSandBarMenu(Control control, ContextMenuBarItem menu)
+		{
+			_Menus[control] = menu;
+		}
 	}
 
 	public class ToolBarContainer : Panel
@@ -228,23 +241,11 @@ namespace TD.SandBar
 
 	public class SandBarManager : Component
 	{
-		private Hashtable _Menus = new Hashtable();
-
 		public SandBarManager() { }
 		public SandBarManager(IContainer container) { container.Add(this); }
 
 		public Form OwnerForm { get; set; }
 		public RendererBase Renderer { get; set; } = new RendererBase();
 		public bool EnableContextMenu { get; set; } = true;
-
-		public void SetSandBarMenu(Control control, ContextMenuBarItem menu)
-		{
-			_Menus[control] = menu;
-		}
-
-		public ContextMenuBarItem GetSandBarMenu(Control control)
-		{
-			return (ContextMenuBarItem)_Menus[control];
-		}
 	}
 }
