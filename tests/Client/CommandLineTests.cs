@@ -1,0 +1,90 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using TalroVel.MiForms;
+using TalroVel.MiForms.Client;
+using TalroVel.MiForms.Client.Dialogs;
+using TalroVel.MiForms.Storage.Database;
+using Xunit;
+using Globals = TalroVel.MiForms.Client.Globals;
+
+namespace TalroVel.Tests.Client
+{
+	// "/import_template:<file>" as the command line hands it to Importers: the import dialog
+	// imports and closes, then the result box tells success or failure.
+	[Collection("Client windows")]
+	public class CommandLineTests : IDisposable
+	{
+		readonly string _Dir = Path.Combine(Path.GetTempPath(), "client-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
+
+		public CommandLineTests()
+		{
+			Directory.CreateDirectory(_Dir);
+			Globals.BaseDir = _Dir;
+			Globals.Logger = new Logger(_Dir + "clientlog.txt");
+			Globals._OverrideDir = false;
+			Globals.Username = "anna";
+			Globals.SetupDatabases();
+			Globals.AnotoProcessor.Path = Globals.AnotoDir;
+		}
+
+		public void Dispose()
+		{
+			Globals.Logger = null;
+			Directory.Delete(_Dir, true);
+		}
+
+		// Runs the import on a window thread; each result box is noted and closed.
+		List<string> ImportTemplate(string file)
+		{
+			List<string> results = new List<string>();
+			Exception failure = null;
+			Thread thread = new Thread(() =>
+			{
+				try
+				{
+					System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer { Interval = 200 };
+					closer.Tick += (s, e) =>
+					{
+						foreach (FrmModalMsgBox box in Application.OpenForms.OfType<FrmModalMsgBox>().ToList())
+						{
+							results.Add(box.lblMessage.Text);
+							box.Close();
+						}
+					};
+					closer.Start();
+					Importers importers = new Importers();
+					importers.Args = new CommandLineArgs(new[] { "/import_template:" + file });
+					importers.ImportMFT(null, false);
+					closer.Stop();
+				}
+				catch (Exception ex)
+				{
+					failure = ex;
+				}
+			});
+			thread.SetApartmentState(ApartmentState.STA);
+			thread.Start();
+			Assert.True(thread.Join(60000), "the import did not end");
+			Assert.Null(failure);
+			return results;
+		}
+
+		[Fact]
+		public void ImportTemplate_StoresItAndTellsSuccess_ABrokenFileTellsFailure()
+		{
+			File.WriteAllText(_Dir + "visit.mft", "<MI-FORM FORM_ID=\"F7\" NAME=\"Visit\" REVISION=\"3\" />");
+			File.WriteAllText(_Dir + "broken.mft", "<MI-FORM FORM_ID=");
+
+			Assert.Equal(new[] { "The form template was imported:\n\nVisit - Rev.3" }, ImportTemplate(_Dir + "visit.mft"));
+			Assert.Equal(new[] { "The form template could not be imported:\n\n" + _Dir + "broken.mft" }, ImportTemplate(_Dir + "broken.mft"));
+
+			TemplateRecord record = (TemplateRecord)Assert.Single(new[] { Globals.TemplateDatabase.GetRecord(0) });
+			Assert.Equal(1, Globals.TemplateDatabase.NumRecords);
+			Assert.Equal("F7", record.FormID);
+		}
+	}
+}
