@@ -81,21 +81,6 @@ namespace TalroVel.Tests.Client
 		}
 
 		[Fact]
-		public void ImportTemplate_ReleasedLater_IsKeptEncryptedUntilItsTime()
-		{
-			TemplateDatabase tdb = new TemplateDatabase("Template", _Dir + "template.xml");
-			long release = (long)(DateTime.UtcNow.AddDays(2) - new DateTime(1970, 1, 1)).TotalSeconds;
-			string future = Template.Replace("REVISION=\"3\"", "REVISION=\"3\" RELEASE_TIME=\"" + release + "\"");
-			TemplateRecord record;
-
-			Assert.True(_Manager.ImportTemplate(null, null, tdb, _Dir, _Dir, _Dir, Write("future.mft", future), out record, false));
-
-			Assert.True(record.FutureDeploymentDate > DateTime.Now.Ticks);
-			Assert.DoesNotContain("MI-FORM", File.ReadAllText(_Dir + record.FileName));
-			Assert.Equal(future, new Encryption(null).ReadStringFromFile(_Dir + record.FileName));
-		}
-
-		[Fact]
 		public void ImportSession_SameSessionAgain_UpdatesItsRecord_EncryptedForItsUserOnly()
 		{
 			SessionDatabase sdb = new SessionDatabase("Session", _Dir + "session.xml");

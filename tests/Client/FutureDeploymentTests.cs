@@ -45,6 +45,7 @@ namespace TalroVel.Tests.Client
 			Assert.True(new FormManager(Globals.Logger).ImportTemplate(null, Globals.AnotoProcessor, Globals.TemplateDatabase, Globals.TemplateDir,
 				Globals.BackgroundImagesDir, Globals.TemplateThumbnailDir, _Dir + "later.mft", out scheduled, true));
 			Assert.True(scheduled.FutureDeploymentDate > 0);
+			Assert.DoesNotContain("F9", File.ReadAllText(Globals.TemplateDir + scheduled.FileName));
 			MethodInfo tick = typeof(FutureDeploymentTemplateImporter).GetMethod("HandleImportTimer", BindingFlags.Instance | BindingFlags.NonPublic);
 			FutureDeploymentTemplateImporter importer = new FutureDeploymentTemplateImporter();
 
