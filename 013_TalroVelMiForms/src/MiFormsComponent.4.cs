@@ -999,9 +999,10 @@ namespace TalroVel.MiForms
         {
             // The handler is copied to a local before the check, which avoids a race with
             // unsubscribe; the args are null.
-            if(_FloatingValidationWindowClosed != null)
+            FloatingValidationWindowClosedHandler fe = _FloatingValidationWindowClosed;
+            if(fe != null)
             {
-                _FloatingValidationWindowClosed(this, null);
+                fe(this, null);
             }
         }
 

@@ -9,6 +9,13 @@ namespace TalroVel.MiForms.DataPaths
 	internal class FontResolver
 	{
 
+		[DllImport("shell32.dll", CharSet=CharSet.Ansi)]
+		private static extern bool SHGetSpecialFolderPath(
+		  IntPtr hwndOwner, 
+		  System.Text.StringBuilder lpszPath, 
+		  int nFolder, 
+		  bool fCreate 
+		);
 		internal FontResolver()
 		{
 			InitFontFactory();
@@ -16,11 +23,19 @@ namespace TalroVel.MiForms.DataPaths
 		private static bool _bInitialized=false;
 		private static string GetFontFolder()
 		{
-			// The system font folder (CSIDL_FONTS); where there is none (Mono on Linux) the shared
-			// font folder, then the path built from %WinDir%.
-			string strFolder=Environment.GetFolderPath(Environment.SpecialFolder.Fonts);
-			if (System.IO.Directory.Exists(strFolder)) return strFolder;
-			if (System.IO.Directory.Exists("/usr/share/fonts")) return "/usr/share/fonts";
+			const int MAX_PATH=260;
+			System.Text.StringBuilder xsb=new System.Text.StringBuilder(MAX_PATH);
+			try
+			{
+				// If the shell call leaves the buffer empty, the path is built from %WinDir% instead.
+				bool bRes=SHGetSpecialFolderPath(IntPtr.Zero,xsb,0x0014,false);
+			}
+			catch (DllNotFoundException)
+			{
+				// No shell32 (Mono on Linux): the shared font folder.
+				if (System.IO.Directory.Exists("/usr/share/fonts")) return "/usr/share/fonts";
+			}
+			if (!string.IsNullOrEmpty(xsb.ToString())) return xsb.ToString();
 			return System.IO.Path.Combine(Environment.ExpandEnvironmentVariables("%WinDir%"),"fonts");
 		}
 
