@@ -16,27 +16,8 @@ namespace TalroVel.Tests.Client
 	// "/import_template:<file>" as the command line hands it to Importers: the import dialog
 	// imports and closes, then the result box tells success or failure.
 	[Collection("Client windows")]
-	public class CommandLineTests : IDisposable
+	public class CommandLineTests : ClientFolder
 	{
-		readonly string _Dir = Path.Combine(Path.GetTempPath(), "client-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
-
-		public CommandLineTests()
-		{
-			Directory.CreateDirectory(_Dir);
-			Globals.BaseDir = _Dir;
-			Globals.Logger = new Logger(_Dir + "clientlog.txt");
-			Globals._OverrideDir = false;
-			Globals.Username = "anna";
-			Globals.SetupDatabases();
-			Globals.AnotoProcessor.Path = Globals.AnotoDir;
-		}
-
-		public void Dispose()
-		{
-			Globals.Logger = null;
-			Directory.Delete(_Dir, true);
-		}
-
 		// Runs the import on a window thread; each result box is noted and closed.
 		List<string> ImportTemplate(string file)
 		{

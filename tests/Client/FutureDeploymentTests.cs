@@ -14,27 +14,8 @@ namespace TalroVel.Tests.Client
 	// A template released later is kept encrypted; the future-deployment importer's timer imports
 	// it once its release time has passed.
 	[Collection("Client windows")]
-	public class FutureDeploymentTests : IDisposable
+	public class FutureDeploymentTests : ClientFolder
 	{
-		readonly string _Dir = Path.Combine(Path.GetTempPath(), "client-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
-
-		public FutureDeploymentTests()
-		{
-			Directory.CreateDirectory(_Dir);
-			Globals.BaseDir = _Dir;
-			Globals.Logger = new Logger(_Dir + "clientlog.txt");
-			Globals._OverrideDir = false;
-			Globals.Username = "anna";
-			Globals.SetupDatabases();
-			Globals.AnotoProcessor.Path = Globals.AnotoDir;
-		}
-
-		public void Dispose()
-		{
-			Globals.Logger = null;
-			Directory.Delete(_Dir, true);
-		}
-
 		[Fact]
 		public void ScheduledTemplate_IsImportedOnceReleased()
 		{

@@ -20,33 +20,20 @@ namespace TalroVel.Tests.Client
 	// (FrmDownloadSessions), through NetworkUtil and WebserviceInterfaceEx, against the forms-server
 	// replacement, with the client's own settings.
 	[Collection("Client windows")]
-	public class ServerSyncTests : IClassFixture<FormsServerFixture>, IDisposable
+	public class ServerSyncTests : ClientFolder, IClassFixture<FormsServerFixture>
 	{
 		readonly FormsServerFixture _Fx;
-		readonly string _Dir = Path.Combine(Path.GetTempPath(), "client-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
 
 		public ServerSyncTests(FormsServerFixture fx)
 		{
 			_Fx = fx;
-			Directory.CreateDirectory(_Dir);
-			Globals.BaseDir = _Dir;
-			Globals.Logger = new Logger(_Dir + "clientlog.txt");
 			Globals.SuperPrefs = new XMLValueStore(_Dir + "Prefs.xml");
 			Globals.InitializeSuperPrefs();
 			Globals.SuperPrefs.Set("Network_UseServer", "True");
 			Globals.SuperPrefs.Set("Network_HostName", "127.0.0.1");
 			Globals.SuperPrefs.Set("Network_Port", fx.Server.Port);
 			Globals.SuperPrefs.Set("Network_CustomerName", "acme");
-			Globals._OverrideDir = false;
-			Globals.Username = "anna";
 			Globals.CurrentUser = new UserRecord { UserName = "anna", Password = "secret", ServerUser = true };
-			Globals.SetupDatabases();
-		}
-
-		public void Dispose()
-		{
-			Globals.Logger = null;
-			Directory.Delete(_Dir, true);
 		}
 
 		void Import(string formID, int revision)
