@@ -235,19 +235,7 @@ namespace TalroVel.MiForms
 		}
 		public int GetNumber(string strName)
 		{
-			string strValue;
-			int nRetValue = 0;
-			strValue = this.Get(strName);
-			try
-			{
-				if (String.IsNullOrEmpty(strValue))
-					return 0;
-				nRetValue = Convert.ToInt32(strValue);
-			}
-			catch
-			{
-			}
-			return nRetValue;
+			return GetNumber(strName, 0);
 		}
 		public bool GetBool(string strName, bool bDefaultValue)
 		{
@@ -262,12 +250,7 @@ namespace TalroVel.MiForms
 		}
 		public bool GetBool(string strName)
 		{
-			string strValue;
-			strValue = this.Get(strName);
-			if (strValue == "True")
-				return true;
-			else
-				return false;
+			return GetBool(strName, false);
 		}
 
 		public DateTime GetDate(string strName, DateTime defaultValue)
@@ -280,10 +263,7 @@ namespace TalroVel.MiForms
 
 		public DateTime GetDate(string strName)
 		{
-			string dtString = Get(strName);
-			if (!String.IsNullOrEmpty(dtString))
-				return Culture.ParseDate(dtString);
-			return DateTime.MinValue;
+			return GetDate(strName, DateTime.MinValue);
 		}
 	}
 }
