@@ -280,13 +280,7 @@ namespace TalroVel.MiForms
 
 		private static bool IsLowConfidence(CTextField xField)
 		{
-			foreach (CTextBox xBox in xField.Boxes)
-			{
-				Data xData = xBox.CurrentData;
-				if (xData != null && xData.EntryMode == DataEntryMode.Ink && !string.IsNullOrEmpty(xData.Value) && xData.RecoConfidence < xField.ParentForm.RecognitionThreshold)
-					return true;
-			}
-			return false;
+			return UCVerification.LowConfidenceIndexes(xField).Count > 0;
 		}
 
 		private static string FieldText(FormControl xControl)

@@ -447,7 +447,7 @@ namespace TalroVel.MiForms
 		/// <summary>
 		/// Indexes of the field's characters recognized below the form's threshold.
 		/// </summary>
-		private static List<int> LowConfidenceIndexes(CTextField xField)
+		internal static List<int> LowConfidenceIndexes(CTextField xField)
 		{
 			List<int> xIndexes = new List<int>();
 			for (int i = 0; i < xField.Boxes.Count; i++)
