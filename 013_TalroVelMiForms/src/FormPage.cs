@@ -576,12 +576,13 @@ namespace TalroVel.MiForms
 		}
 
 		// Controls with WPF fields are created in methods of their own: Mono, which has no WPF,
-		// then fails only on a page that holds one, not on every page.
+		// then fails only on a page that holds one, not on every page. The JSON reader creates
+		// them through these too.
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		private static FormObject NewImageAnnotation() { return new ImageAnnotation(); }
+		internal static FormControl NewImageAnnotation() { return new ImageAnnotation(); }
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		private static FormObject NewAudioAnnotation() { return new AudioAnnotation(); }
+		internal static FormControl NewAudioAnnotation() { return new AudioAnnotation(); }
 		#endregion
 
 

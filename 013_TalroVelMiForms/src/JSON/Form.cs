@@ -3390,14 +3390,6 @@ namespace TalroVel.MiForms.JSON
     }
 
 
-    // Controls with WPF fields are created in methods of their own (see LoadAnnotation).
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    static FormControl     NewImageAnnotation() { return new MiForms.ImageAnnotation(); }
-
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    static FormControl     NewAudioAnnotation() { return new MiForms.AudioAnnotation(); }
-
-
     /// <summary>
     /// Fills one desktop page from its JSON page. The controls are only created and named here;
     /// UpdateForm later sets their properties by name.
@@ -3509,7 +3501,7 @@ namespace TalroVel.MiForms.JSON
         }
         else if (jField is ImageAnnotation)
         {
-          control                         = NewImageAnnotation();
+          control                         = FormPage.NewImageAnnotation();
         }
         else if (jField is FileAttachment)
         {
@@ -3517,7 +3509,7 @@ namespace TalroVel.MiForms.JSON
         }
         else if (jField is AudioAnnotation)
         {
-          control                         = NewAudioAnnotation();
+          control                         = FormPage.NewAudioAnnotation();
         }
         else if (jField is GPS)
         {
