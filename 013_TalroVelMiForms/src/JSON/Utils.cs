@@ -60,8 +60,7 @@ namespace TalroVel.MiForms.JSON
 
         public static TalroVel.MiForms.Color ColorFromHex(string hex)
         {
-            System.Drawing.Color color = SystemColorFromHex(hex);
-            return new TalroVel.MiForms.Color { Red = color.R, Green = color.G, Blue = color.B };
+            return new TalroVel.MiForms.Color(SystemColorFromHex(hex));
         }
 
         /// <summary>
