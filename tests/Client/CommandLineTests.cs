@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
-using System.Threading;
-using System.Windows.Forms;
-using TalroVel.MiForms;
 using TalroVel.MiForms.Client;
 using TalroVel.MiForms.Client.Dialogs;
 using TalroVel.MiForms.Storage.Database;
@@ -21,37 +17,12 @@ namespace TalroVel.Tests.Client
 		// Runs the import on a window thread; each result box is noted and closed.
 		List<string> ImportTemplate(string file)
 		{
-			List<string> results = new List<string>();
-			Exception failure = null;
-			Thread thread = new Thread(() =>
+			return WindowThread.Run<FrmModalMsgBox>("import", () =>
 			{
-				try
-				{
-					System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer { Interval = 200 };
-					closer.Tick += (s, e) =>
-					{
-						foreach (FrmModalMsgBox box in Application.OpenForms.OfType<FrmModalMsgBox>().ToList())
-						{
-							results.Add(box.lblMessage.Text);
-							box.Close();
-						}
-					};
-					closer.Start();
-					Importers importers = new Importers();
-					importers.Args = new CommandLineArgs(new[] { "/import_template:" + file });
-					importers.ImportMFT(null, false);
-					closer.Stop();
-				}
-				catch (Exception ex)
-				{
-					failure = ex;
-				}
-			});
-			thread.SetApartmentState(ApartmentState.STA);
-			thread.Start();
-			Assert.True(thread.Join(60000), "the import did not end");
-			Assert.Null(failure);
-			return results;
+				Importers importers = new Importers();
+				importers.Args = new CommandLineArgs(new[] { "/import_template:" + file });
+				importers.ImportMFT(null, false);
+			}, box => box.lblMessage.Text);
 		}
 
 		[Fact]

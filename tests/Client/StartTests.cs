@@ -1,7 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.Linq;
-using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -21,36 +18,10 @@ namespace TalroVel.Tests.Client
 		[Fact]
 		public void Start_WithoutLicence_AlertsAndEnds()
 		{
-			List<string> captions = new List<string>();
-			Exception failure = null;
-			Thread main = new Thread(() =>
-			{
-				try
-				{
-					// Every dialog the start shows is noted and closed.
-					System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer { Interval = 200 };
-					closer.Tick += (s, e) =>
-					{
-						foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
-						{
-							captions.Add(f.Text);
-							f.Close();
-						}
-					};
-					closer.Start();
-					typeof(TalroVel.MiForms.Client.Globals).Assembly.EntryPoint.Invoke(null, new object[] { new string[0] });
-					closer.Stop();
-				}
-				catch (Exception ex)
-				{
-					failure = ex;
-				}
-			});
-			main.SetApartmentState(ApartmentState.STA);
-			main.Start();
+			// Every dialog the start shows is noted and closed.
+			List<string> captions = WindowThread.Run<Form>("start",
+				() => typeof(TalroVel.MiForms.Client.Globals).Assembly.EntryPoint.Invoke(null, new object[] { new string[0] }), f => f.Text);
 
-			Assert.True(main.Join(60000), "the start did not end");
-			Assert.Null(failure);
 			Assert.Equal(new[] { "Mi-Forms" }, captions);
 		}
 	}
