@@ -73,7 +73,7 @@ namespace FormsServer
 
 		/// <summary>
 		/// The user the credentials name, or null with the AuthenticationError to answer. The password
-		/// must arrive as ServerCredentials carries it: Base64 of Encryption.EncryptPassword's text.
+		/// must arrive as ServerCredentials carries it, so the stored one is put through ServerCredentials too.
 		/// </summary>
 		internal User Authenticate(ServerCredentials cred, out ServerResponse error)
 		{
@@ -89,8 +89,9 @@ namespace FormsServer
 				customerFound = true;
 				if (string.Compare(u.Name, cred.User ?? "", true) == 0)
 				{
-					string expected = Convert.ToBase64String(Encoding.UTF8.GetBytes(Encryption.EncryptPassword(u.Password)));
-					if (expected == cred.EncryptedPassword)
+					ServerCredentials expected = new ServerCredentials();
+					expected.Password = Encryption.EncryptPassword(u.Password);
+					if (expected.EncryptedPassword == cred.EncryptedPassword)
 					{
 						return u;
 					}
