@@ -553,11 +553,24 @@ namespace TalroVel.MiForms
 		public void BuildControlHash()
 		{
 			Hashtable xHash = new Hashtable();
+			foreach (FormControl xControl in ControlsAndBoxes())
+			{
+				if (!string.IsNullOrEmpty(xControl.Name) && !xHash.ContainsKey(xControl.Name))
+					xHash.Add(xControl.Name, xControl);
+			}
+			m_xControlHash = xHash;
+		}
+
+		/// <summary>
+		/// Every control of every page, each followed by the boxes of a text field or checkbox group.
+		/// </summary>
+		private IEnumerable<FormControl> ControlsAndBoxes()
+		{
 			foreach (FormPage xPage in m_xPages)
 			{
 				foreach (FormControl xControl in xPage.Controls)
 				{
-					AddToControlHash(xHash, xControl);
+					yield return xControl;
 
 					ArrayList aBoxes = null;
 					if (xControl is CTextField)
@@ -568,17 +581,10 @@ namespace TalroVel.MiForms
 					if (aBoxes != null)
 					{
 						foreach (FormControl xBox in aBoxes)
-							AddToControlHash(xHash, xBox);
+							yield return xBox;
 					}
 				}
 			}
-			m_xControlHash = xHash;
-		}
-
-		private static void AddToControlHash(Hashtable xHash, FormControl xControl)
-		{
-			if (!string.IsNullOrEmpty(xControl.Name) && !xHash.ContainsKey(xControl.Name))
-				xHash.Add(xControl.Name, xControl);
 		}
 
 		public FormControl GetFormControlByName(string strName)
@@ -672,26 +678,12 @@ namespace TalroVel.MiForms
 		/// </summary>
 		public void ClearAuditHistory()
 		{
-			foreach (FormPage xPage in m_xPages)
+			foreach (FormControl xControl in ControlsAndBoxes())
 			{
-				foreach (FormControl xControl in xPage.Controls)
-				{
-					ClearAuditHistory(xControl);
-					if (xControl is CTextField)
-						foreach (FormControl xBox in ((CTextField)xControl).Boxes)
-							ClearAuditHistory(xBox);
-					else if (xControl is CheckboxGroup)
-						foreach (FormControl xBox in ((CheckboxGroup)xControl).Boxes)
-							ClearAuditHistory(xBox);
-				}
+				ArrayList aData = xControl.Data_RW;
+				if (aData.Count > 1)
+					aData.RemoveRange(0, aData.Count - 1);
 			}
-		}
-
-		private static void ClearAuditHistory(FormControl xControl)
-		{
-			ArrayList aData = xControl.Data_RW;
-			if (aData.Count > 1)
-				aData.RemoveRange(0, aData.Count - 1);
 		}
 		#endregion
 
