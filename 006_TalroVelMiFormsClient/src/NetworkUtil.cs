@@ -97,41 +97,48 @@ namespace TalroVel.MiForms.Client
 
 		internal static void SetupNetworkRequest(ref WebserviceInterfaceEx serverInterfaceEx)
 		{
+			SetupNetworkRequest(Globals.SuperPrefs, ref serverInterfaceEx);
+			// set the logon credentials
+			if (serverInterfaceEx != null && Globals.CurrentUser != null)
+			{
+				serverInterfaceEx.Credentials.User = Globals.CurrentUser.UserName;
+				serverInterfaceEx.Credentials.Password = TalroVel.MiForms.Server.Encryption.EncryptPassword(Globals.CurrentUser.Password);
+			}
+		}
+
+		// The connection settings of a preferences store: the client's SuperPrefs, or the base folder's
+		// Prefs.xml that the agent shares (its password change).
+		internal static void SetupNetworkRequest(XMLValueStore prefs, ref WebserviceInterfaceEx serverInterfaceEx)
+		{
 			if (serverInterfaceEx != null)
 			{
-				serverInterfaceEx.NetworkSettings.Server = Globals.SuperPrefs.Get("Network_HostName");
-				serverInterfaceEx.NetworkSettings.SSL = Globals.SuperPrefs.GetBool("Network_UseHTTPS");
+				serverInterfaceEx.NetworkSettings.Server = prefs.Get("Network_HostName");
+				serverInterfaceEx.NetworkSettings.SSL = prefs.GetBool("Network_UseHTTPS");
                 if (serverInterfaceEx.NetworkSettings.SSL)
                 {
-                    serverInterfaceEx.NetworkSettings.Port = Globals.SuperPrefs.GetNumber("Network_SecurePort");
+                    serverInterfaceEx.NetworkSettings.Port = prefs.GetNumber("Network_SecurePort");
                 }
                 else
                 {
-                    serverInterfaceEx.NetworkSettings.Port = Globals.SuperPrefs.GetNumber("Network_Port");
+                    serverInterfaceEx.NetworkSettings.Port = prefs.GetNumber("Network_Port");
                 }
-				serverInterfaceEx.NetworkSettings.URLPrefix = Globals.SuperPrefs.Get("Network_Path", "MFS");
-				// set the logon credentials
-				if (Globals.CurrentUser != null)
-				{
-					serverInterfaceEx.Credentials.User = Globals.CurrentUser.UserName;
-					serverInterfaceEx.Credentials.Password = TalroVel.MiForms.Server.Encryption.EncryptPassword(Globals.CurrentUser.Password);
-				}
-				serverInterfaceEx.Credentials.CustomerName = Globals.SuperPrefs.Get("Network_CustomerName");
+				serverInterfaceEx.NetworkSettings.URLPrefix = prefs.Get("Network_Path", "MFS");
+				serverInterfaceEx.Credentials.CustomerName = prefs.Get("Network_CustomerName");
 				// set the time limit
-				serverInterfaceEx.NetworkSettings.Timeout = Globals.SuperPrefs.GetNumber("Network_Timeout", 90);
+				serverInterfaceEx.NetworkSettings.Timeout = prefs.GetNumber("Network_Timeout", 90);
 				// set the proxy info
-				if (!Globals.SuperPrefs.GetBool("Network_DefaultProxy", true))
+				if (!prefs.GetBool("Network_DefaultProxy", true))
 				{
 					serverInterfaceEx.NetworkSettings.UseDefaultProxySettings = false;
-					serverInterfaceEx.NetworkSettings.ProxyServer = Globals.SuperPrefs.Get("Network_ProxyServer");
-					serverInterfaceEx.NetworkSettings.ProxyPort = Globals.SuperPrefs.GetNumber("Network_ProxyPort");
+					serverInterfaceEx.NetworkSettings.ProxyServer = prefs.Get("Network_ProxyServer");
+					serverInterfaceEx.NetworkSettings.ProxyPort = prefs.GetNumber("Network_ProxyPort");
 				}
 				else
 				{
 					serverInterfaceEx.NetworkSettings.UseDefaultProxySettings = true;
 				}
-				serverInterfaceEx.NetworkSettings.ProxyUsername = Globals.SuperPrefs.Get("Network_ProxyUsername");
-				serverInterfaceEx.NetworkSettings.ProxyPassword = Globals.SuperPrefs.Get("Network_ProxyPassword");
+				serverInterfaceEx.NetworkSettings.ProxyUsername = prefs.Get("Network_ProxyUsername");
+				serverInterfaceEx.NetworkSettings.ProxyPassword = prefs.Get("Network_ProxyPassword");
 			}
 		}
 

@@ -127,24 +127,10 @@ namespace TalroVel.MiForms.Client.Dialogs
 		// The server settings are the base folder's Prefs.xml, which the client and the agent share.
 		private ServerResponse ChangeOnServer(string strNewPassword)
 		{
-			XMLValueStore prefs = new XMLValueStore(System.IO.Path.Combine(_BaseDir, "Prefs.xml"));
 			WebserviceInterfaceEx server = new WebserviceInterfaceEx();
-			server.NetworkSettings.Server = prefs.Get("Network_HostName");
-			server.NetworkSettings.SSL = prefs.GetBool("Network_UseHTTPS");
-			server.NetworkSettings.Port = server.NetworkSettings.SSL ? prefs.GetNumber("Network_SecurePort") : prefs.GetNumber("Network_Port");
-			server.NetworkSettings.URLPrefix = prefs.Get("Network_Path", "MFS");
-			server.NetworkSettings.Timeout = prefs.GetNumber("Network_Timeout", 90);
-			server.NetworkSettings.UseDefaultProxySettings = prefs.GetBool("Network_DefaultProxy", true);
-			if (!server.NetworkSettings.UseDefaultProxySettings)
-			{
-				server.NetworkSettings.ProxyServer = prefs.Get("Network_ProxyServer");
-				server.NetworkSettings.ProxyPort = prefs.GetNumber("Network_ProxyPort");
-			}
-			server.NetworkSettings.ProxyUsername = prefs.Get("Network_ProxyUsername");
-			server.NetworkSettings.ProxyPassword = prefs.Get("Network_ProxyPassword");
+			NetworkUtil.SetupNetworkRequest(new XMLValueStore(System.IO.Path.Combine(_BaseDir, "Prefs.xml")), ref server);
 			server.Credentials.User = _User.UserName;
 			server.Credentials.Password = Encryption.EncryptPassword(_User.Password);
-			server.Credentials.CustomerName = prefs.Get("Network_CustomerName");
 			return server.ChangePassword(strNewPassword);
 		}
 
