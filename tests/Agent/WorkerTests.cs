@@ -5,7 +5,7 @@ using System.IO;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
-using FormsServer;
+using TalroVel.Tests.Server;
 using TalroVel.MiForms;
 using TalroVel.MiForms.Agent;
 using TalroVel.MiForms.Server;
@@ -15,15 +15,15 @@ using Xunit;
 namespace TalroVel.Tests.Agent
 {
 	/// <summary>
-	/// The agent's worker against the forms-server replacement on 127.0.0.1: customer acme with anna
-	/// (template F1 revision 2, "Inspection"), and an agent base folder whose prefs.xml points at the
-	/// server, as the agent's Server tab writes it. The window's start (licence check) is not run.
+	/// The agent's worker against a forms-server replacement of its own (FormsServerFixture: customer
+	/// acme with anna, whose template is F1 revision 2, "Inspection"), and an agent base folder whose
+	/// prefs.xml points at the server, as the agent's Server tab writes it. The window's start
+	/// (licence check) is not run.
 	/// </summary>
 	public class WorkerTests : IDisposable
 	{
-		private readonly string _ServerDir = Path.Combine(Path.GetTempPath(), "agentserver-" + Guid.NewGuid().ToString("N"));
+		private readonly FormsServerFixture _Fx = new FormsServerFixture();
 		private readonly string _BaseDir = Path.Combine(Path.GetTempPath(), "agentbase-" + Guid.NewGuid().ToString("N"));
-		private readonly SoapListener _Server;
 		private readonly List<Worker.NotificationEventArgs> _Notes = new List<Worker.NotificationEventArgs>();
 		private readonly Worker _Worker = new Worker();
 		private readonly XMLValueStore _Settings;
@@ -31,15 +31,9 @@ namespace TalroVel.Tests.Agent
 		public WorkerTests()
 		{
 			AgentLogger.Log = log4net.LogManager.GetLogger("AgentLog");
-			Directory.CreateDirectory(Path.Combine(_ServerDir, "templates", "F1", "2"));
-			File.WriteAllText(Path.Combine(_ServerDir, "users.xml"), "<Users><User Customer='acme' Name='anna' Password='secret'/></Users>");
-			File.WriteAllText(Path.Combine(_ServerDir, "templates.xml"), "<Templates><Template FormID='F1' Name='Inspection' Revision='2' Customer='acme'/></Templates>");
-			File.WriteAllText(Path.Combine(_ServerDir, "templates", "F1", "2", "template.xml"), "<MI-FORM FORM_ID=\"F1\" REVISION=\"2\"/>");
-			_Server = new SoapListener(_ServerDir, 0, "MFS");
-
 			XMLValueStore prefs = new XMLValueStore(Path.Combine(_BaseDir, "prefs.xml"));
 			prefs.Set("Network_HostName", "127.0.0.1");
-			prefs.Set("Network_Port", _Server.Port);
+			prefs.Set("Network_Port", _Fx.Server.Port);
 			prefs.Set("Network_CustomerName", "acme");
 			_Settings = new XMLValueStore(Path.Combine(_BaseDir, "agent.xml"));
 
@@ -52,8 +46,7 @@ namespace TalroVel.Tests.Agent
 
 		public void Dispose()
 		{
-			_Server.Dispose();
-			Directory.Delete(_ServerDir, true);
+			_Fx.Dispose();
 			Directory.Delete(_BaseDir, true);
 		}
 
@@ -103,13 +96,7 @@ namespace TalroVel.Tests.Agent
 
 		private WebserviceInterfaceEx Anna()
 		{
-			WebserviceInterfaceEx ws = new WebserviceInterfaceEx();
-			ws.NetworkSettings.Server = "127.0.0.1";
-			ws.NetworkSettings.Port = _Server.Port;
-			ws.Credentials.CustomerName = "acme";
-			ws.Credentials.User = "anna";
-			ws.Credentials.Password = Encryption.EncryptPassword("secret");
-			return ws;
+			return _Fx.Client<WebserviceInterfaceEx>("anna", "secret", true);
 		}
 
 		private Notifications.NotificationType[] Types()
@@ -215,8 +202,8 @@ namespace TalroVel.Tests.Agent
 		[Fact]
 		public void ClientUpdate_IsDownloadedToClientUpdateExe_AndNotifiedWithItsVersion()
 		{
-			Directory.CreateDirectory(Path.Combine(_ServerDir, "client"));
-			File.WriteAllText(Path.Combine(_ServerDir, "client", "6.2.0.exe"), "new client");
+			Directory.CreateDirectory(Path.Combine(_Fx.Folder, "client"));
+			File.WriteAllText(Path.Combine(_Fx.Folder, "client", "6.2.0.exe"), "new client");
 			_Settings.Set("Check_Templates", false);
 			_Worker.CheckServer();
 
@@ -262,8 +249,8 @@ namespace TalroVel.Tests.Agent
 			Window(notifications);
 			_Settings.Set("Check_Templates", false);
 			_Settings.Set("Notification_ClientUpdates", false);
-			Directory.CreateDirectory(Path.Combine(_ServerDir, "client"));
-			File.WriteAllText(Path.Combine(_ServerDir, "client", "6.2.0.exe"), "new client");
+			Directory.CreateDirectory(Path.Combine(_Fx.Folder, "client"));
+			File.WriteAllText(Path.Combine(_Fx.Folder, "client", "6.2.0.exe"), "new client");
 
 			SetUser("wrong");
 			_Worker.CheckServer();
@@ -297,7 +284,7 @@ namespace TalroVel.Tests.Agent
 		[Fact]
 		public void ChangedAgentConfiguration_ReplacesAgentXml_AndIsFetchedOnce()
 		{
-			File.WriteAllText(Path.Combine(_ServerDir, "agentconfig.xml"), "<prefs><pref name='Check_Templates' value='False'/><pref name='ConnectionInterval' value='120'/></prefs>");
+			File.WriteAllText(Path.Combine(_Fx.Folder, "agentconfig.xml"), "<prefs><pref name='Check_Templates' value='False'/><pref name='ConnectionInterval' value='120'/></prefs>");
 			int updates = 0;
 			_Worker.ServerConfigUpdate += delegate { updates++; };
 			Window(new Notifications());
