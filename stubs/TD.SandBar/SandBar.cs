@@ -32,7 +32,6 @@ namespace TD.SandBar
 		public Padding Padding { get; } = new Padding();
 		public ContentAlignment TextAlign { get; set; }
 		public Rectangle ButtonBounds { get; set; }
-		public ToolbarItemBase Parent { get; internal set; }
 
 		public bool Enabled
 		{
@@ -58,26 +57,14 @@ namespace TD.SandBar
 
 	public class ToolbarItemBaseCollection : CollectionBase
 	{
-		private object _Owner;
-
-		internal ToolbarItemBaseCollection(object owner)
-		{
-			_Owner = owner;
-		}
-
 		public ToolbarItemBase this[int index] { get { return (ToolbarItemBase)List[index]; } }
 		public int Add(ToolbarItemBase item) { return List.Add(item); }
 		public void AddRange(ToolbarItemBase[] items) { foreach (ToolbarItemBase item in items) Add(item); }
-		public void Insert(int index, ToolbarItemBase item) { List.Insert(index, item); }
 		public void Remove(ToolbarItemBase item) { List.Remove(item); }
-		public bool Contains(ToolbarItemBase item) { return List.Contains(item); }
-		public int IndexOf(ToolbarItemBase item) { return List.IndexOf(item); }
 	}
 
 	public class MenuItemCollection : ToolbarItemBaseCollection
 	{
-		internal MenuItemCollection(object owner) : base(owner) { }
-
 		public new MenuButtonItem this[int index] { get { return (MenuButtonItem)List[index]; } }
 	}
 
@@ -101,16 +88,8 @@ namespace TD.SandBar
 
 	public class MenuItemBase : ToolbarItemBase
 	{
-		private MenuItemCollection _Items;
-
-		public MenuItemBase()
-		{
-			_Items = new MenuItemCollection(this);
-		}
-
-		public MenuItemCollection Items { get { return _Items; } }
+		public MenuItemCollection Items { get; } = new MenuItemCollection();
 		public bool Checked { get; set; }
-		public Shortcut Shortcut { get; set; }
 		public Icon Icon { get; set; }
 
 		public delegate void BeforePopupEventHandler(object sender, MenuPopupEventArgs e);
@@ -141,14 +120,7 @@ namespace TD.SandBar
 
 	public class DropDownMenuItem : ButtonItem
 	{
-		private MenuItemCollection _Items;
-
-		public DropDownMenuItem()
-		{
-			_Items = new MenuItemCollection(this);
-		}
-
-		public MenuItemCollection Items { get { return _Items; } }
+		public MenuItemCollection Items { get; } = new MenuItemCollection();
 	}
 
 	public class ComboBoxItem : ToolbarItemBase
@@ -178,17 +150,9 @@ namespace TD.SandBar
 	{
 		public delegate void ButtonClickEventHandler(object sender, ToolBarItemEventArgs e);
 
-		private ToolbarItemBaseCollection _Items;
-
-		public ToolBar()
-		{
-			_Items = new ToolbarItemBaseCollection(this);
-		}
-
-		public ToolbarItemBaseCollection Items { get { return _Items; } }
+		public ToolbarItemBaseCollection Items { get; } = new ToolbarItemBaseCollection();
 		public Guid Guid { get; set; }
 		public int DockLine { get; set; }
-		public int DockOffset { get; set; }
 		public bool Movable { get; set; } = true;
 		public bool Resizable { get; set; } = true;
 		public bool Tearable { get; set; } = true;
@@ -197,7 +161,6 @@ namespace TD.SandBar
 		public bool DrawActionsButton { get; set; } = true;
 		public bool AllowRightToLeft { get; set; }
 		public bool AllowVerticalDock { get; set; } = true;
-		public bool Stretch { get; set; }
 		public ImageList ImageList { get; set; }
 		public Form OwnerForm { get; set; }
 		public ToolBarTextAlign TextAlign { get; set; }
@@ -241,7 +204,6 @@ namespace TD.SandBar
 
 	public class SandBarManager : Component
 	{
-		public SandBarManager() { }
 		public SandBarManager(IContainer container) { container.Add(this); }
 
 		public Form OwnerForm { get; set; }
