@@ -166,21 +166,12 @@ namespace TalroVel.Tests.AnotoProcessor
 		[Fact]
 		public void LookupFormIDs_UnknownPatternIsAskedOfPOD()
 		{
-			string data = Path.Combine(_Dir, "server");
-			Directory.CreateDirectory(data);
-			File.WriteAllText(Path.Combine(data, "users.xml"), "<Users><User Customer='acme' Name='anna' Password='secret'/></Users>");
-			File.WriteAllText(Path.Combine(data, "pod.xml"),
-				"<POD Enabled='true'><Allocation FormID='P1' FormRevision='2' PreviousSessionID='-1' AllowPODInkMerging='false'>" +
-				"<Page Number='1' Pattern='4.4.4.1'/><Page Number='2' Pattern='4.4.4.2'/></Allocation></POD>");
-			using (FormsServer.SoapListener server = new FormsServer.SoapListener(data, 0, "MFS"))
+			using (TalroVel.Tests.Server.FormsServerFixture server = new TalroVel.Tests.Server.FormsServerFixture())
 			{
-				TalroVel.MiForms.POD.PODWebserviceInterfaceEx pod = new TalroVel.MiForms.POD.PODWebserviceInterfaceEx();
-				pod.NetworkSettings.Server = "127.0.0.1";
-				pod.NetworkSettings.Port = server.Port;
-				pod.NetworkSettings.URLPrefix = "MFS";
-				pod.Credentials.CustomerName = "acme";
-				pod.Credentials.User = "anna";
-				pod.Credentials.Password = TalroVel.MiForms.Server.Encryption.EncryptPassword("secret");
+				File.WriteAllText(Path.Combine(server.Folder, "pod.xml"),
+					"<POD Enabled='true'><Allocation FormID='P1' FormRevision='2' PreviousSessionID='-1' AllowPODInkMerging='false'>" +
+					"<Page Number='1' Pattern='4.4.4.1'/><Page Number='2' Pattern='4.4.4.2'/></Allocation></POD>");
+				TalroVel.MiForms.POD.PODWebserviceInterfaceEx pod = server.Client<TalroVel.MiForms.POD.PODWebserviceInterfaceEx>("anna", "secret", true);
 
 				TalroVel.MiForms.AnotoProcessor p = Installed();
 				string ink = WriteFile("pod.txt", "PEN A\nPATTERN 1.2.3.10\nPATTERN 4.4.4.2\n");
