@@ -357,14 +357,18 @@ namespace TalroVel.MiForms.Storage
 			record.LastModifiedTime = DateTime.Now.Ticks;
 		}
 
-		private string ReadFile(string strFile, string strUser)
+		/// <summary>
+		/// A stored file's XML (a .mfse one decrypted with the user's key). The agent reads the
+		/// outbox's session files and writes the sessions it downloads with these two as well.
+		/// </summary>
+		public string ReadFile(string strFile, string strUser)
 		{
 			if (strFile.EndsWith(".mfse", StringComparison.OrdinalIgnoreCase))
 				return new Encryption(_Logger, strUser).ReadStringFromFile(strFile);
 			return File.ReadAllText(strFile);
 		}
 
-		private bool WriteFile(string strFile, string strXML, bool bEncrypt, string strUser)
+		public bool WriteFile(string strFile, string strXML, bool bEncrypt, string strUser)
 		{
 			if (bEncrypt)
 				return new Encryption(_Logger, strUser).WriteStringToFile(strFile, strXML);

@@ -265,7 +265,8 @@ namespace TalroVel.MiForms.Agent
 
 					if( File.Exists(file) )
 					{
-						response = ws.UploadSession(ReadSessionFile(file, user));
+						// The client writes a session encrypted for its user (.mfse) or plain (.mfs).
+						response = ws.UploadSession(new TalroVel.MiForms.Storage.FormManager(null).ReadFile(file, user));
 
 						if( response.Success )
 							response = ws.ConfirmUploadedSession(response.StringData);
@@ -317,16 +318,6 @@ namespace TalroVel.MiForms.Agent
 				outbox.Close();
 				outbox.ReleaseLock();
 			}
-		}
-
-		/// <summary>
-		/// The client writes a session encrypted for its user (.mfse) or plain (.mfs).
-		/// </summary>
-		private static string ReadSessionFile(string file, string user)
-		{
-			if( file.EndsWith(".mfse", StringComparison.OrdinalIgnoreCase) )
-				return new TalroVel.MiForms.Storage.Encryption(null, user).ReadStringFromFile(file);
-			return File.ReadAllText(file);
 		}
 
 		private static void FinishSessionFile(string file)
@@ -537,10 +528,7 @@ namespace TalroVel.MiForms.Agent
 			string fileName = Guid.NewGuid().ToString() + (Globals.AllowEncryption ? ".mfse" : ".mfs");
 			string file = Path.Combine(Path.Combine(userDir, "Sessions"), fileName);
 			Directory.CreateDirectory(Path.Combine(userDir, "Sessions"));
-			if( Globals.AllowEncryption )
-				new TalroVel.MiForms.Storage.Encryption(null, user).WriteStringToFile(file, response.StringData);
-			else
-				File.WriteAllText(file, response.StringData);
+			new TalroVel.MiForms.Storage.FormManager(null).WriteFile(file, response.StringData, Globals.AllowEncryption, user);
 
 			SessionDatabase sessions = new SessionDatabase("Session", Path.Combine(userDir, "session.xml"));
 			sessions.GetLock();
