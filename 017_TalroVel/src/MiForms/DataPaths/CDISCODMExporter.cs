@@ -442,16 +442,12 @@ namespace TalroVel.MiForms.DataPaths
                 }
             }
 
-            StringWriter sw = new StringWriter();
             try
             {
-                sw = new StringWriter();
-                myDoc.Save(sw); 
                 // The file is written through an ASCII encoder, and its declaration names that
                 // encoding.
                 StreamWriter sr_ASCII = new StreamWriter (FileName, false, System.Text.Encoding.ASCII);
                 myDoc.Save(sr_ASCII);
-                sw.Close();
                 sr_ASCII.Close();
             }
             catch (Exception ex)
