@@ -28,11 +28,7 @@ namespace TalroVel.MiForms.Canvas.Controls
                 TalroVel.MiForms.CTextField control = (TalroVel.MiForms.CTextField)FormControl;
                 // Text and ink are rebuilt from the form data on every redraw.
                 RemoveTexts();
-                foreach (CanvasInkStroke item in _Ink)
-                {
-                    item.RemoveDrawingElements();
-                }
-                _Ink.Clear();
+                ClearInk();
 
                 switch (CanvasItem.ParentCanvas._RenderType)
                 {
@@ -99,20 +95,6 @@ namespace TalroVel.MiForms.Canvas.Controls
                 text.Foreground = new SolidColorBrush(HighConfidenceCTextColor);
             CanvasItem.ParentCanvas.AddDrawingElement(text);
             _Texts.Add(text);
-        }
-
-        private void DrawInk(ArrayList xInkData)
-        {
-            foreach (InkData xData in xInkData)
-            {
-                foreach (Stroke mStroke in xData.Strokes)
-                {
-                    CanvasInkStroke mCanvasStroke = new CanvasInkStroke();
-                    mCanvasStroke.MFStroke = mStroke;
-                    _Ink.Add(mCanvasStroke);
-                    mCanvasStroke.Redraw();
-                }
-            }
         }
 
         private void RemoveTexts()

@@ -14,12 +14,34 @@ namespace TalroVel.MiForms.Canvas.Controls
 
         internal override void RemoveDrawingElements()
         {
+            ClearInk();
+            base.RemoveDrawingElements();
+        }
+
+        protected void ClearInk()
+        {
             foreach (CanvasInkStroke mStroke in _Ink)
             {
                 mStroke.RemoveDrawingElements();
             }
             _Ink.Clear();
-            base.RemoveDrawingElements();
+        }
+
+        /// <summary>
+        /// Draws every stroke of the given ink entries and keeps them in Ink.
+        /// </summary>
+        protected void DrawInk(System.Collections.ArrayList xInkData)
+        {
+            foreach (InkData xData in xInkData)
+            {
+                foreach (Stroke mStroke in xData.Strokes)
+                {
+                    CanvasInkStroke mCanvasStroke = new CanvasInkStroke();
+                    mCanvasStroke.MFStroke = mStroke;
+                    _Ink.Add(mCanvasStroke);
+                    mCanvasStroke.Redraw();
+                }
+            }
         }
 
     }

@@ -18,11 +18,7 @@ namespace TalroVel.MiForms.Canvas.Controls
             if (AllowRedraw())
             {
                 TalroVel.MiForms.Freeform control = (TalroVel.MiForms.Freeform)FormControl;
-                foreach (CanvasInkStroke item in _Ink)
-                {
-                    item.RemoveDrawingElements();
-                }
-                _Ink.Clear();
+                ClearInk();
 
                 bool bDrawInk = true;
                 if (CanvasItem.ParentCanvas._RenderType == RenderType.FieldValues && !String.IsNullOrEmpty(control.Value))
@@ -51,18 +47,7 @@ namespace TalroVel.MiForms.Canvas.Controls
                 }
 
                 if (bDrawInk)
-                {
-                    foreach (InkData mData in control.InkData)
-                    {
-                        foreach (Stroke mStroke in mData.Strokes)
-                        {
-                            CanvasInkStroke mCanvasStroke = new CanvasInkStroke();
-                            mCanvasStroke.MFStroke = mStroke;
-                            _Ink.Add(mCanvasStroke);
-                            mCanvasStroke.Redraw();
-                        }
-                    }
-                }
+                    DrawInk(control.InkData);
             }
             base.Redraw();
         }
