@@ -356,6 +356,23 @@ namespace TalroVel.MiForms.Canvas.Controls
         {
             return false;
         }
+
+        /// <summary>
+        /// Puts a control of the control layer over the field at its scaled position.
+        /// </summary>
+        protected void PlaceOverField(FrameworkElement xElement)
+        {
+            System.Windows.Point position = new System.Windows.Point(FormControl.Position.X * CanvasItem.WidthRatio, FormControl.Position.Y * CanvasItem.HeightRatio);
+            System.Windows.Point size = new System.Windows.Point(FormControl.Size.Width * CanvasItem.WidthRatio, FormControl.Size.Height * CanvasItem.HeightRatio);
+
+            // The control layer is not the page item container, so the container's margin is
+            // added to line the control up with the page image.
+            xElement.Margin = new Thickness(position.X + CanvasItem.ParentCanvas.icPage.Margin.Left, position.Y + CanvasItem.ParentCanvas.icPage.Margin.Top, 0, 0);
+            // Clipped so the control never reaches past the right or bottom edge of the page
+            // image, and clamped to 0 when the field starts beyond that edge.
+            xElement.Width = Math.Max(Math.Min(size.X, CanvasItem.ParentCanvas.imgPage.Width - position.X), 0);
+            xElement.Height = Math.Max(Math.Min(size.Y, CanvasItem.ParentCanvas.imgPage.Height - position.Y), 0);
+        }
     }
 
     /// <summary>
@@ -376,16 +393,7 @@ namespace TalroVel.MiForms.Canvas.Controls
                     CanvasItem.ParentCanvas.AddControlElement(_ListView);
                 }
 
-                Point position = new Point(FormControl.Position.X * CanvasItem.WidthRatio, FormControl.Position.Y * CanvasItem.HeightRatio);
-                Point size = new Point(FormControl.Size.Width * CanvasItem.WidthRatio, FormControl.Size.Height * CanvasItem.HeightRatio);
-
-                // The ListView sits in the control layer, not the page item container, so the
-                // container's margin is added to line it up with the page image.
-                _ListView.Margin = new Thickness(position.X + CanvasItem.ParentCanvas.icPage.Margin.Left, position.Y + CanvasItem.ParentCanvas.icPage.Margin.Top, 0, 0);
-                // Clipped so the list never reaches past the right or bottom edge of the page
-                // image, and clamped to 0 when the field starts beyond that edge.
-                _ListView.Width = Math.Max(Math.Min(size.X, CanvasItem.ParentCanvas.imgPage.Width - position.X), 0);
-                _ListView.Height = Math.Max(Math.Min(size.Y, CanvasItem.ParentCanvas.imgPage.Height - position.Y), 0);
+                PlaceOverField(_ListView);
             }
 
 

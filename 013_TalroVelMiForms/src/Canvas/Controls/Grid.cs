@@ -25,8 +25,6 @@ namespace TalroVel.MiForms.Canvas.Controls
             {
                 TalroVel.MiForms.Grid control = (TalroVel.MiForms.Grid)FormControl;
                 GridProperties xProps = control.Properties;
-                System.Windows.Point loc = new System.Windows.Point(FormControl.Position.X * CanvasItem.WidthRatio, FormControl.Position.Y * CanvasItem.HeightRatio);
-                System.Windows.Point size = new System.Windows.Point(FormControl.Size.Width * CanvasItem.WidthRatio, FormControl.Size.Height * CanvasItem.HeightRatio);
                 _bUpdating = true;
                 try
                 {
@@ -42,9 +40,7 @@ namespace TalroVel.MiForms.Canvas.Controls
                         _DataGrid.GotFocus += new RoutedEventHandler(_DataGrid_GotFocus);
                         CanvasItem.ParentCanvas.AddControlElement(_DataGrid);
                     }
-                    _DataGrid.Margin = new Thickness(loc.X + CanvasItem.ParentCanvas.icPage.Margin.Left, loc.Y + CanvasItem.ParentCanvas.icPage.Margin.Top, 0, 0);
-                    _DataGrid.Width = Math.Max(Math.Min(size.X, CanvasItem.ParentCanvas.imgPage.Width - loc.X), 0);
-                    _DataGrid.Height = Math.Max(Math.Min(size.Y, CanvasItem.ParentCanvas.imgPage.Height - loc.Y), 0);
+                    PlaceOverField(_DataGrid);
 
                     bool bEditable = xProps.Editable && !control.Locked;
                     _DataGrid.IsReadOnly = !bEditable;

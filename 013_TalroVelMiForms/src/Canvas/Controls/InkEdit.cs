@@ -19,8 +19,6 @@ namespace TalroVel.MiForms.Canvas.Controls
             if (AllowRedraw())
             {
                 TalroVel.MiForms.InkEdit control = (TalroVel.MiForms.InkEdit)FormControl;
-                System.Windows.Point loc = new System.Windows.Point(FormControl.Position.X * CanvasItem.WidthRatio, FormControl.Position.Y * CanvasItem.HeightRatio);
-                System.Windows.Point size = new System.Windows.Point(FormControl.Size.Width * CanvasItem.WidthRatio, FormControl.Size.Height * CanvasItem.HeightRatio);
                 if (_Edit == null)
                 {
                     _Edit = new InkEditWPF();
@@ -32,9 +30,7 @@ namespace TalroVel.MiForms.Canvas.Controls
                     _Edit.textBox.GotFocus += new RoutedEventHandler(textBox_GotFocus);
                     CanvasItem.ParentCanvas.AddControlElement(_Edit);
                 }
-                _Edit.Margin = new Thickness(loc.X + CanvasItem.ParentCanvas.icPage.Margin.Left, loc.Y + CanvasItem.ParentCanvas.icPage.Margin.Top, 0, 0);
-                _Edit.Width = Math.Max(Math.Min(size.X, CanvasItem.ParentCanvas.imgPage.Width - loc.X), 0);
-                _Edit.Height = Math.Max(Math.Min(size.Y, CanvasItem.ParentCanvas.imgPage.Height - loc.Y), 0);
+                PlaceOverField(_Edit);
                 _Edit.textBox.Background = new SolidColorBrush(Canvas.DrawingColorToMediaColor(control.BackColor));
                 _Edit.textBox.Foreground = new SolidColorBrush(Canvas.DrawingColorToMediaColor(control.ForeColor));
                 SetMediaFontFromDrawingFont(_Edit.textBox, control.Font, CanvasItem.WidthRatio * 2.54 / 72);

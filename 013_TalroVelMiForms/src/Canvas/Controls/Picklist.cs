@@ -23,8 +23,6 @@ namespace TalroVel.MiForms.Canvas.Controls
             if (AllowRedraw())
             {
                 TalroVel.MiForms.Picklist control = (TalroVel.MiForms.Picklist)FormControl;
-                System.Windows.Point loc = new System.Windows.Point(FormControl.Position.X * CanvasItem.WidthRatio, FormControl.Position.Y * CanvasItem.HeightRatio);
-                System.Windows.Point size = new System.Windows.Point(FormControl.Size.Width * CanvasItem.WidthRatio, FormControl.Size.Height * CanvasItem.HeightRatio);
                 _bUpdating = true;
                 try
                 {
@@ -39,9 +37,7 @@ namespace TalroVel.MiForms.Canvas.Controls
                         _Combo.LostFocus += new RoutedEventHandler(_Combo_LostFocus);
                         CanvasItem.ParentCanvas.AddControlElement(_Combo);
                     }
-                    _Combo.Margin = new Thickness(loc.X + CanvasItem.ParentCanvas.icPage.Margin.Left, loc.Y + CanvasItem.ParentCanvas.icPage.Margin.Top, 0, 0);
-                    _Combo.Width = Math.Max(Math.Min(size.X, CanvasItem.ParentCanvas.imgPage.Width - loc.X), 0);
-                    _Combo.Height = Math.Max(Math.Min(size.Y, CanvasItem.ParentCanvas.imgPage.Height - loc.Y), 0);
+                    PlaceOverField(_Combo);
                     _Combo.Background = new SolidColorBrush(Canvas.DrawingColorToMediaColor(control.BackColor));
                     _Combo.Foreground = new SolidColorBrush(Canvas.DrawingColorToMediaColor(control.ForeColor));
                     SetMediaFontFromDrawingFont(_Combo, control.Font, CanvasItem.WidthRatio * 2.54 / 72);
