@@ -358,6 +358,19 @@ namespace TalroVel.MiForms.Canvas.Controls
         }
 
         /// <summary>
+        /// A control of the field that gets the keyboard focus moves the component's focus to the
+        /// field, unless it is there already, and has it shown.
+        /// </summary>
+        protected void TakeFocus()
+        {
+            if (!ReferenceEquals(FormControl.ParentForm.LoadedForm.FocusControl, FormControl))
+            {
+                FormControl.ParentForm.LoadedForm.Component.ShowFocus = true;
+                FormControl.ParentForm.LoadedForm.Component.SetFocus(FormControl);
+            }
+        }
+
+        /// <summary>
         /// Puts a control of the control layer over the field at its scaled position.
         /// </summary>
         protected void PlaceOverField(FrameworkElement xElement)

@@ -121,11 +121,7 @@ namespace TalroVel.MiForms.Canvas.Controls
         {
             if (CanvasItem.ParentCanvas.IgnoreGridFocus)
                 return;
-            if (!ReferenceEquals(FormControl.ParentForm.LoadedForm.FocusControl, FormControl))
-            {
-                FormControl.ParentForm.LoadedForm.Component.ShowFocus = true;
-                FormControl.ParentForm.LoadedForm.Component.SetFocus(FormControl);
-            }
+            TakeFocus();
         }
 
         internal override bool Focused()

@@ -98,11 +98,7 @@ namespace TalroVel.MiForms.Canvas.Controls
 
         void _Combo_GotFocus(object sender, RoutedEventArgs e)
         {
-            if (!ReferenceEquals(FormControl.ParentForm.LoadedForm.FocusControl, FormControl))
-            {
-                FormControl.ParentForm.LoadedForm.Component.ShowFocus = true;
-                FormControl.ParentForm.LoadedForm.Component.SetFocus(FormControl);
-            }
+            TakeFocus();
         }
 
         /// <summary>
