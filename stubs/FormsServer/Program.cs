@@ -6,7 +6,8 @@ namespace FormsServer
 	public static class Program
 	{
 		/// <summary>
-		/// FormsServer.exe &lt;data folder&gt; [port, default 8080] [path, default MFS]; stops on Enter.
+		/// FormsServer.exe &lt;data folder&gt; [port, default 8080] [path, default MFS]; stops on Enter. Without a
+		/// terminal (input at its end at once: started in the background, by a script or a service) it serves until stopped.
 		/// </summary>
 		public static int Main(string[] args)
 		{
@@ -21,7 +22,10 @@ namespace FormsServer
 			{
 				Console.WriteLine("Forms server on http://127.0.0.1:" + server.Port + "/" + server.Path + "/ (ServerInterfaceEx.asmx, PODInterfaceEx.asmx), data in " + args[0]);
 				Console.WriteLine("Press Enter to stop.");
-				Console.ReadLine();
+				if (Console.ReadLine() == null)
+				{
+					System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
+				}
 			}
 			return 0;
 		}

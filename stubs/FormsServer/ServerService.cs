@@ -4,11 +4,9 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
-using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Text;
-using System.Xml;
 
 using TalroVel.MiForms.Server;
 using TalroVel.MiForms.Server.Error;
@@ -91,7 +89,7 @@ namespace FormsServer
 				{
 					ServerCredentials expected = new ServerCredentials();
 					expected.Password = Encryption.EncryptPassword(u.Password);
-					if (expected.EncryptedPassword == cred.EncryptedPassword)
+					if ((u.EncryptedPassword.Length > 0 ? u.EncryptedPassword : expected.EncryptedPassword) == cred.EncryptedPassword)
 					{
 						return u;
 					}
@@ -103,6 +101,36 @@ namespace FormsServer
 			ae.UsernamePasswordFailure = customerFound;
 			error = Fail<ServerResponse>(ae, customerFound ? "Wrong user name or password" : "Unknown customer " + cred.CustomerName);
 			return null;
+		}
+
+		/// <summary>
+		/// Replaces the user's password with the new one, in the form the client sends it, unless users.xml
+		/// turns password changes off.
+		/// </summary>
+		private ServerResponse ChangePassword(User user, string newEncryptedPassword)
+		{
+			UserList users = _State.Load<UserList>("users.xml");
+			if (!users.AllowPasswordChanges)
+			{
+				AuthenticationError ae = new AuthenticationError();
+				ae.NotAuthorized = true;
+				return Fail<ServerResponse>(ae, "Password changes are not allowed");
+			}
+			User u = users.Items.Find(x => string.Compare(x.Customer, user.Customer, true) == 0 && string.Compare(x.Name, user.Name, true) == 0);
+			u.EncryptedPassword = newEncryptedPassword;
+			u.Password = "";
+			_State.Save("users.xml", users);
+			ServerResponse sr = Ok<ServerResponse>();
+			sr.BoolData = true;
+			return sr;
+		}
+
+		/// <summary>
+		/// Whether the comma-separated names hold the name (case ignored).
+		/// </summary>
+		private static bool Names(string names, string name)
+		{
+			return Array.FindIndex(names.Split(','), n => string.Compare(n.Trim(), name, true) == 0) >= 0;
 		}
 
 		#endregion
@@ -117,7 +145,7 @@ namespace FormsServer
 				{
 					continue;
 				}
-				if (t.Users.Trim().Length > 0 && Array.FindIndex(t.Users.Split(','), n => string.Compare(n.Trim(), user.Name, true) == 0) < 0)
+				if (t.Users.Trim().Length > 0 && !Names(t.Users, user.Name))
 				{
 					continue;
 				}
@@ -196,78 +224,65 @@ namespace FormsServer
 
 		internal Session FindSession(User user, string sessionID)
 		{
-			int id;
-			if (!int.TryParse(sessionID, NumberStyles.Integer, CultureInfo.InvariantCulture, out id))
+			return _State.Load<SessionList>("sessions.xml").Items.Find(s => s.ID == sessionID && string.Compare(s.Customer, user.Customer, true) == 0);
+		}
+
+		private string SessionFile(string sessionID)
+		{
+			foreach (char c in Path.GetInvalidFileNameChars())
 			{
-				return null;
+				sessionID = sessionID.Replace(c, '_');
 			}
-			return _State.Load<SessionList>("sessions.xml").Items.Find(s => s.ID == id && string.Compare(s.Customer, user.Customer, true) == 0);
+			return _State.PathOf("sessions", sessionID + ".xml");
 		}
 
 		internal string SessionText(Session s)
 		{
-			return File.ReadAllText(_State.PathOf("sessions", s.ID + ".xml"));
+			return File.ReadAllText(SessionFile(s.ID));
 		}
 
 		/// <summary>
-		/// Reads the form's identity from the attributes of the session's MI-FORM element (FORM_ID, REVISION, DESCRIPTOR), stores the
-		/// session unconfirmed and answers its new ID in StringData.
+		/// Loads the session as the client does (the form model of 013): its form, revision, descriptor and its own
+		/// session ID, under which it is stored unconfirmed in the queue its template names (an upload of a stored
+		/// session replaces it). Answers the ID in StringData.
 		/// </summary>
 		private ServerResponse Upload(User user, string sessionXML)
 		{
-			Dictionary<string, string> attrs = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-			try
+			TalroVel.MiForms.Form form = new TalroVel.MiForms.Form();
+			if (!form.Load(sessionXML))
 			{
-				using (XmlReader r = XmlReader.Create(new StringReader(sessionXML)))
-				{
-					r.MoveToContent();
-					while (r.MoveToNextAttribute())
-					{
-						attrs[r.Name] = r.Value;
-					}
-				}
+				return Fail<ServerResponse>(new ExpectedError(), "The session is not a form");
 			}
-			catch (XmlException ex)
-			{
-				return Fail<ServerResponse>(new ExpectedError(), "The session is not well-formed XML: " + ex.Message);
-			}
-			string formID = Attr(attrs, "FORM_ID");
-			Template t = FindTemplate(user, formID);
+			Template t = FindTemplate(user, form.FormID);
 			if (t == null)
 			{
-				return Fail<ServerResponse>(new ExpectedError(), "Unknown form template " + formID);
+				return Fail<ServerResponse>(new ExpectedError(), "Unknown form template " + form.FormID);
 			}
 			SessionList sessions = _State.Load<SessionList>("sessions.xml");
 			Session s = new Session();
-			foreach (Session x in sessions.Items)
+			s.ID = form.SessionData.Count > 0 ? ((TalroVel.MiForms.SessionData)form.SessionData[form.SessionData.Count - 1]).SessionID : "";
+			if (string.IsNullOrEmpty(s.ID))
 			{
-				s.ID = Math.Max(s.ID, x.ID);
+				s.ID = Guid.NewGuid().ToString();
 			}
-			s.ID++;
+			sessions.Items.RemoveAll(x => x.ID == s.ID);
 			s.Customer = user.Customer;
 			s.Owner = user.Name;
-			s.Queue = user.Name;
+			s.Queue = t.Queue;
 			s.FormID = t.FormID;
 			s.FormName = t.Name;
-			int rev;
-			s.FormRevision = int.TryParse(Attr(attrs, "REVISION"), NumberStyles.Integer, CultureInfo.InvariantCulture, out rev) ? rev : t.Revision;
-			s.Descriptor = Attr(attrs, "DESCRIPTOR");
+			s.FormRevision = form.Revision;
+			s.Descriptor = form.GetSessionDescriptor();
 			if (s.Descriptor.Length == 0)
 			{
 				s.Descriptor = t.Name + " " + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
 			}
-			File.WriteAllText(_State.PathOf("sessions", s.ID + ".xml"), sessionXML);
+			File.WriteAllText(SessionFile(s.ID), sessionXML);
 			sessions.Items.Add(s);
 			_State.Save("sessions.xml", sessions);
 			ServerResponse sr = Ok<ServerResponse>();
-			sr.StringData = s.ID.ToString(CultureInfo.InvariantCulture);
+			sr.StringData = s.ID;
 			return sr;
-		}
-
-		private static string Attr(Dictionary<string, string> attrs, string name)
-		{
-			string v;
-			return attrs.TryGetValue(name, out v) ? v : "";
 		}
 
 		/// <summary>
@@ -277,7 +292,7 @@ namespace FormsServer
 		private ServerResponse ChangeSession(User user, string sessionID, string change)
 		{
 			SessionList sessions = _State.Load<SessionList>("sessions.xml");
-			Session s = sessions.Items.Find(x => x.ID.ToString(CultureInfo.InvariantCulture) == sessionID && string.Compare(x.Customer, user.Customer, true) == 0);
+			Session s = sessions.Items.Find(x => x.ID == sessionID && string.Compare(x.Customer, user.Customer, true) == 0);
 			if (s == null || (change != "confirm" && !s.Confirmed))
 			{
 				return Fail<ServerResponse>(new ExpectedError(), "Unknown session " + sessionID);
@@ -310,17 +325,21 @@ namespace FormsServer
 			return sr;
 		}
 
+		/// <summary>
+		/// The confirmed sessions of the user's customer in the user's own queue or a queue of one of the user's groups.
+		/// </summary>
 		private SessionDescription[] ActiveSessions(User user)
 		{
 			List<SessionDescription> list = new List<SessionDescription>();
 			foreach (Session s in _State.Load<SessionList>("sessions.xml").Items)
 			{
-				if (!s.Confirmed || string.Compare(s.Customer, user.Customer, true) != 0)
+				if (!s.Confirmed || string.Compare(s.Customer, user.Customer, true) != 0 || s.Queue.Length == 0
+					|| (string.Compare(s.Queue, user.Name, true) != 0 && !Names(user.Groups, s.Queue)))
 				{
 					continue;
 				}
 				SessionDescription d = new SessionDescription();
-				d.SessionID = s.ID.ToString(CultureInfo.InvariantCulture);
+				d.SessionID = s.ID;
 				d.FormID = s.FormID;
 				d.FormName = s.FormName;
 				d.FormRevision = s.FormRevision;
@@ -446,6 +465,11 @@ namespace FormsServer
 					sr.ServerFeatures = new ServerFeatures();
 					sr.ServerFeatures.Compression = true;
 					return sr;
+				case "AllowPasswordChanges":
+					sr.BoolData = _State.Load<UserList>("users.xml").AllowPasswordChanges;
+					return sr;
+				case "ChangePassword":
+					return ChangePassword(user, req.Str("newEncryptedPassword"));
 				case "CheckConnection":
 					data = req.Bytes("inData");
 					sr.BoolData = true;

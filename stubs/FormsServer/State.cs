@@ -1,7 +1,8 @@
 // Stand-in for the forms server's storage (the real server can't be had): the state of the replacement, kept as
 // plain XML files and folders in the data folder it is given. Layout (names as written by the server itself):
-//   users.xml       <Users><User Customer= Name= Password= FirstName= MiddleName= LastName= Email= /></Users>
-//   templates.xml   <Templates><Template FormID= Name= Description= Revision= Resolution= Customer= Users="a,b">
+//   users.xml       <Users AllowPasswordChanges=><User Customer= Name= Password= EncryptedPassword= Groups="g,h"
+//                     FirstName= MiddleName= LastName= Email= /></Users>
+//   templates.xml   <Templates><Template FormID= Name= Description= Revision= Resolution= Customer= Users="a,b" Queue=>
 //                     <RelatedFile ID= FileName= UploadDate= /></Template></Templates>
 //   templates/<FormID>/<Revision>/template.xml, page<N>.png     the template text and its page background images
 //   templates/<FormID>/files/<FileName>                         related files
@@ -21,6 +22,8 @@ namespace FormsServer
 	[XmlRoot("Users")]
 	public class UserList
 	{
+		/// <summary>Whether users may change their passwords (on unless the file says false).</summary>
+		[XmlAttribute] public bool AllowPasswordChanges = true;
 		[XmlElement("User")]
 		public List<User> Items = new List<User>();
 	}
@@ -30,6 +33,10 @@ namespace FormsServer
 		[XmlAttribute] public string Customer = "";
 		[XmlAttribute] public string Name = "";
 		[XmlAttribute] public string Password = "";
+		/// <summary>A changed password, kept in the form ServerCredentials.EncryptedPassword carries it; when set, Password no longer counts.</summary>
+		[XmlAttribute] public string EncryptedPassword = "";
+		/// <summary>Comma-separated names of the groups whose queues the user sees.</summary>
+		[XmlAttribute] public string Groups = "";
 		[XmlAttribute] public string FirstName = "";
 		[XmlAttribute] public string MiddleName = "";
 		[XmlAttribute] public string LastName = "";
@@ -54,6 +61,8 @@ namespace FormsServer
 		[XmlAttribute] public string Customer = "";
 		/// <summary>Comma-separated user names; empty lets every user of the customer have it.</summary>
 		[XmlAttribute] public string Users = "";
+		/// <summary>The queue (a user or a group name) that uploaded sessions of this template go into; empty: none.</summary>
+		[XmlAttribute] public string Queue = "";
 		[XmlElement("RelatedFile")]
 		public List<RelatedFile> RelatedFiles = new List<RelatedFile>();
 	}
@@ -74,7 +83,8 @@ namespace FormsServer
 
 	public class Session
 	{
-		[XmlAttribute] public int ID;
+		/// <summary>The session's own ID, as the client keeps it (the SESSION_ID of its last SESSION_DATA).</summary>
+		[XmlAttribute] public string ID = "";
 		[XmlAttribute] public string Customer = "";
 		[XmlAttribute] public string Owner = "";
 		[XmlAttribute] public string FormID = "";

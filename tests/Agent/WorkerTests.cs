@@ -215,10 +215,13 @@ namespace TalroVel.Tests.Agent
 		[Fact]
 		public void SessionInMyQueue_IsNotifiedOnce_WithDownloadItIsLockedAndStoredForTheClient()
 		{
-			AddToOutbox("F1", "Queued");
+			// anna's own session goes into her group's queue (F1), bob's sessions of G9 into anna's queue.
+			WebserviceInterfaceEx bob = _Fx.Client<WebserviceInterfaceEx>("bob", "hunter2", false);
+			AddToOutbox("F1", "Sent");
 			_Settings.Set("Check_Templates", false);
 			_Worker.CheckServer();
 			_Notes.Clear();
+			bob.ConfirmUploadedSession(bob.UploadSession("<MI-FORM FORM_ID=\"G9\" DESCRIPTOR=\"Queued\"/>").StringData);
 			_Settings.Set("Notification_MyQueue", true);
 			_Worker.CheckServer();
 			_Worker.CheckServer();
@@ -229,7 +232,7 @@ namespace TalroVel.Tests.Agent
 			Assert.Equal("anna", note.Queue);
 
 			// A further session, with download on.
-			AddToOutbox("F1", "Fetched");
+			bob.ConfirmUploadedSession(bob.UploadSession("<MI-FORM FORM_ID=\"G9\" DESCRIPTOR=\"Fetched\"><SESSION_DATA SESSION_ID=\"S-F\"/></MI-FORM>").StringData);
 			_Settings.Set("Notification_MyQueueDownload", true);
 			_Worker.CheckServer();
 			Assert.Equal(Notifications.NotificationType.SessionDownloaded, _Notes[_Notes.Count - 1].NotificationType);
@@ -237,6 +240,7 @@ namespace TalroVel.Tests.Agent
 			SessionRecord sr = (SessionRecord)Assert.Single(new[] { sessions.GetRecord(0) });
 			Assert.Equal(1, sessions.NumRecords);
 			Assert.Equal("Fetched", sr.Descriptor);
+			Assert.Equal("S-F", sr.SessionID);
 			// Encrypted for anna, as the client stores its sessions.
 			Assert.EndsWith(".mfse", sr.FileName);
 			Assert.Contains("Fetched", new TalroVel.MiForms.Storage.Encryption(null, "anna").ReadStringFromFile(Path.Combine(_BaseDir, "anna", "Sessions", sr.FileName)));

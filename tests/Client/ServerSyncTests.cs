@@ -92,14 +92,22 @@ namespace TalroVel.Tests.Client
 		}
 
 		[Fact]
-		public void DownloadSessions_LocksTheSessionForTheUserAndStoresIt()
+		public void DownloadSessions_TheServerKnowsASessionByItsOwnIDAndDescriptor_InItsUsersOrGroupsQueueOnly()
 		{
 			Import("F1", 2);
 			WebserviceInterfaceEx bob = _Fx.Client<WebserviceInterfaceEx>("bob", "hunter2", false);
-			string xml = "<MI-FORM FORM_ID=\"F1\" REVISION=\"2\" DESCRIPTOR=\"Pump 7\"><SESSION_DATA SESSION_ID=\"S-77\" /></MI-FORM>";
-			string id = bob.UploadSession(xml).StringData;
-			Assert.True(bob.ConfirmUploadedSession(id).Success);
-			RemoteSessionRecord remote = new RemoteSessionRecord { SessionID = id, FormID = "F1", FormRevision = 2, Descriptor = "Pump 7" };
+			// bob finishes a session of F1, whose sessions go into the queue of anna's group, then one of G9, for anna's own queue.
+			string xml = "<MI-FORM FORM_ID=\"F1\" REVISION=\"2\" DESCRIPTOR=\"Pump [Site]\"><PAGE SEQ_NUM=\"1\"><HIDDEN NAME=\"Site\"><DATA>7</DATA></HIDDEN></PAGE>" +
+				"<SESSION_DATA SESSION_ID=\"S-1\" /><SESSION_DATA SESSION_ID=\"S-77\" /></MI-FORM>";
+			foreach (string session in new[] { xml, xml, "<MI-FORM FORM_ID=\"G9\"><SESSION_DATA SESSION_ID=\"S-9\" /></MI-FORM>" })
+				Assert.True(bob.ConfirmUploadedSession(bob.UploadSession(session).StringData).Success);
+			Assert.Empty(bob.GetActiveSessionsForUser().Sessions);
+
+			SessionDescription[] seen = NetworkUtil.NetworkRequest(NetworkUtil.Method.GetActiveSessionsForUser, null, "", false, false).Sessions;
+			Assert.Equal(new[] { "S-77 field", "S-9 anna" }, seen.Select(x => x.SessionID + " " + x.Queue));
+			SessionDescription sd = seen[0];
+			Assert.Equal("Pump 7", sd.Descriptor);
+			RemoteSessionRecord remote = new RemoteSessionRecord { SessionID = sd.SessionID, FormID = sd.FormID, FormRevision = sd.FormRevision, Descriptor = sd.Descriptor };
 			FrmDownloadSessions dlg = new FrmDownloadSessions();
 			dlg.Sessions = new List<RemoteSessionRecord> { remote };
 
@@ -107,13 +115,39 @@ namespace TalroVel.Tests.Client
 
 			Assert.True(remote.Locked);
 			Assert.Equal("anna", remote.LockUser);
-			Assert.Equal("anna", bob.GetActiveSessionsForUser().Sessions.Single(x => x.SessionID == id).LockUser);
+			Assert.Equal("anna", NetworkUtil.NetworkRequest(NetworkUtil.Method.GetActiveSessionsForUser, null, "", false, false).Sessions[0].LockUser);
 			SessionRecord stored = (SessionRecord)Assert.Single(new[] { Globals.SessionDatabase.GetRecord(0) });
 			Assert.Equal(1, Globals.SessionDatabase.NumRecords);
-			Assert.Equal("S-77", stored.SessionID);
+			Assert.Equal(remote.SessionID, stored.SessionID);
 			Assert.Equal("Pump 7", stored.Descriptor);
 			Assert.False(stored.ReadOnly);
-			Assert.Contains("Pump 7", new TalroVel.MiForms.Storage.Encryption(null, "anna").ReadStringFromFile(Globals.SessionDir + stored.FileName));
+			Assert.Contains("S-77", new TalroVel.MiForms.Storage.Encryption(null, "anna").ReadStringFromFile(Globals.SessionDir + stored.FileName));
+		}
+
+		[Fact]
+		public void ChangePassword_ReplacesTheServerPassword_UnlessTheServerForbidsChanges()
+		{
+			using (FormsServerFixture fx = new FormsServerFixture())
+			{
+				Globals.SuperPrefs.Set("Network_Port", fx.Server.Port);
+				Assert.True(Globals.AllowPasswordChange());
+				FrmChangePassword dlg = new FrmChangePassword();
+				dlg.tbOldPassword.Text = "secret";
+				dlg.tbNewPassword.Text = dlg.tbConfirmPassword.Text = "n3w ✓";
+
+				Call(dlg, "btnOK_Click");
+
+				Assert.Equal(DialogResult.OK, dlg.DialogResult);
+				Assert.False(fx.Client<WebserviceInterfaceEx>("anna", "secret", false).VerifyLogin().Success);
+				Assert.True(fx.Client<WebserviceInterfaceEx>("anna", "n3w ✓", false).VerifyLogin().Success);
+
+				string users = Path.Combine(fx.Folder, "users.xml");
+				File.WriteAllText(users, File.ReadAllText(users).Replace("AllowPasswordChanges=\"true\"", "AllowPasswordChanges=\"false\""));
+				Assert.False(Globals.AllowPasswordChange());
+				ServerResponse refused = NetworkUtil.NetworkRequest(NetworkUtil.Method.ChangePassword, null, "", false, false, "other");
+				Assert.True(Assert.IsType<TalroVel.MiForms.Server.Error.AuthenticationError>(refused.Error).NotAuthorized);
+				Assert.True(fx.Client<WebserviceInterfaceEx>("anna", "n3w ✓", false).VerifyLogin().Success);
+			}
 		}
 	}
 }

@@ -13,9 +13,10 @@ using Xunit;
 namespace TalroVel.Tests.Server
 {
 	/// <summary>
-	/// The forms-server replacement on 127.0.0.1 with a small data folder: customer acme with anna and
-	/// bob, template F1 (revision 2 current, revision 1 kept) with one page and a related file, and a
-	/// POD allocation of two patterns.
+	/// The forms-server replacement on 127.0.0.1 with a small data folder: customer acme with anna (of
+	/// group field) and bob, template F1 (revision 2 current, revision 1 kept; its sessions go into the
+	/// queue field) with one page and a related file, bob's template G9 (its sessions go into anna's
+	/// queue), and a POD allocation of two patterns.
 	/// </summary>
 	public class FormsServerFixture : IDisposable
 	{
@@ -30,12 +31,12 @@ namespace TalroVel.Tests.Server
 			Directory.CreateDirectory(Path.Combine(Folder, "templates", "F1", "files"));
 			Directory.CreateDirectory(Path.Combine(Folder, "templates", "G9", "1"));
 			File.WriteAllText(Path.Combine(Folder, "users.xml"),
-				"<Users><User Customer='acme' Name='anna' Password='secret' FirstName='Anna' LastName='Lind'/>" +
+				"<Users><User Customer='acme' Name='anna' Password='secret' Groups='field' FirstName='Anna' LastName='Lind'/>" +
 				"<User Customer='acme' Name='bob' Password='hunter2'/></Users>");
 			File.WriteAllText(Path.Combine(Folder, "templates.xml"),
-				"<Templates><Template FormID='F1' Name='Inspection' Revision='2' Resolution='150' Customer='acme'>" +
+				"<Templates><Template FormID='F1' Name='Inspection' Revision='2' Resolution='150' Customer='acme' Queue='field'>" +
 				"<RelatedFile ID='7' FileName='help.txt' UploadDate='2024-01-02T03:04:05'/></Template>" +
-				"<Template FormID='G9' Name='Bob only' Customer='acme' Users='bob'/></Templates>");
+				"<Template FormID='G9' Name='Bob only' Customer='acme' Users='bob' Queue='anna'/></Templates>");
 			File.WriteAllText(Path.Combine(Folder, "templates", "F1", "2", "template.xml"), Template);
 			File.WriteAllText(Path.Combine(Folder, "templates", "G9", "1", "template.xml"), "<MI-FORM FORM_ID=\"G9\"/>");
 			using (Bitmap b = new Bitmap(240, 120))
@@ -145,36 +146,36 @@ namespace TalroVel.Tests.Server
 		[Fact]
 		public void UploadedSession_IsConfirmedSharedAndLocked()
 		{
-			WebserviceInterfaceEx anna = Anna(true), bob = _Fx.Client<WebserviceInterfaceEx>("bob", "hunter2", false);
+			WebserviceInterfaceEx bob = _Fx.Client<WebserviceInterfaceEx>("bob", "hunter2", true), anna = Anna();
 			string xml = "<MI-FORM FORM_ID=\"F1\" REVISION=\"2\" DESCRIPTOR=\"Inspection of pump ✓\"><DATA/></MI-FORM>";
-			ServerResponse up = anna.UploadSession(xml);
+			ServerResponse up = bob.UploadSession(xml);
 			Assert.True(up.Success);
 			string id = up.StringData;
-			Assert.DoesNotContain(bob.GetActiveSessionsForUser().Sessions, s => s.SessionID == id);
-			Assert.False(bob.ConfirmUploadedSession(id).Success);
-			Assert.True(anna.ConfirmUploadedSession(id).Success);
+			Assert.DoesNotContain(anna.GetActiveSessionsForUser().Sessions, s => s.SessionID == id);
+			Assert.False(anna.ConfirmUploadedSession(id).Success);
+			Assert.True(bob.ConfirmUploadedSession(id).Success);
 
-			SessionDescription seen = bob.GetActiveSessionsForUser().Sessions.Single(s => s.SessionID == id);
+			SessionDescription seen = anna.GetActiveSessionsForUser().Sessions.Single(s => s.SessionID == id);
 			Assert.Equal("Inspection of pump ✓", seen.Descriptor);
 			Assert.Equal("Inspection", seen.FormName);
-			Assert.Equal(xml, bob.GetSession(id).StringData);
 			Assert.Equal(xml, anna.GetSession(id).StringData);
-			byte[] thumb = bob.GetSessionThumbnails(new[] { id }, 1).BinaryDataArray[0];
+			Assert.Equal(xml, bob.GetSession(id).StringData);
+			byte[] thumb = anna.GetSessionThumbnails(new[] { id }, 1).BinaryDataArray[0];
 			using (Bitmap b = new Bitmap(new MemoryStream(thumb)))
 			{
 				Assert.Equal(60, b.Height);
 			}
 
-			Assert.True(anna.LockSession(id).Success);
-			seen = bob.GetActiveSessionsForUser().Sessions.Single(s => s.SessionID == id);
-			Assert.True(seen.Locked);
-			Assert.Equal("anna", seen.LockUser);
-			Assert.Contains("locked by anna", Assert.IsType<ExpectedError>(bob.LockSession(id).Error).Details);
-			Assert.False(bob.UnlockSession(id).Success);
-			Assert.True(anna.UnlockSession(id).Success);
 			Assert.True(bob.LockSession(id).Success);
+			seen = anna.GetActiveSessionsForUser().Sessions.Single(s => s.SessionID == id);
+			Assert.True(seen.Locked);
+			Assert.Equal("bob", seen.LockUser);
+			Assert.Contains("locked by bob", Assert.IsType<ExpectedError>(anna.LockSession(id).Error).Details);
+			Assert.False(anna.UnlockSession(id).Success);
+			Assert.True(bob.UnlockSession(id).Success);
+			Assert.True(anna.LockSession(id).Success);
 
-			Assert.False(anna.UploadSession("<MI-FORM FORM_ID=\"NOPE\"/>").Success);
+			Assert.False(bob.UploadSession("<MI-FORM FORM_ID=\"NOPE\"/>").Success);
 		}
 
 		[Fact]

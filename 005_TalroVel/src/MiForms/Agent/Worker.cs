@@ -537,6 +537,7 @@ namespace TalroVel.MiForms.Agent
 				sessions.ReOpen();
 				SessionRecord sr = new SessionRecord();
 				sr.FileName = fileName;
+				sr.SessionID = sd.SessionID;
 				sr.FormID = sd.FormID;
 				sr.FormName = sd.FormName;
 				sr.FormRevision = sd.FormRevision;
