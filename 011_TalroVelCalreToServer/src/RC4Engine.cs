@@ -93,7 +93,7 @@ namespace TalroVel.CalreTo.DataReplication
       {
         long a = 0;
         long j = 0;
-        System.Text.Encoding enc = System.Text.Encoding.Default;
+        System.Text.Encoding enc = System.Text.Encoding.GetEncoding(1252);
         byte[] cText = enc.GetBytes(m_sClearText);
         byte[] cell = new byte[cText.Length];
         byte[] nBoxTemp = new byte[m_nBoxLen];

@@ -512,7 +512,7 @@ namespace TalroVel.MiForms.Storage.Database
 					}
 					else if(pi.PropertyType == typeof(DateTime))
 					{
-						xXMLWriter.WriteString(((DateTime)Value).ToString("MM/dd/yyyy HH:mm:ss"));
+						xXMLWriter.WriteString(((DateTime)Value).ToString("MM/dd/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
 					}
 					else if(pi.PropertyType == typeof(AgentLogRecord.LogPriority))
 					{

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using FormsServer;
+using TalroVel.CalreTo.DataReplication;
 using TalroVel.MiForms.POD;
 using TalroVel.MiForms.Server;
 using TalroVel.MiForms.Server.Error;
@@ -105,6 +106,20 @@ namespace TalroVel.Tests.Server
 			WebserviceInterfaceEx other = Anna();
 			other.Credentials.CustomerName = "nobody";
 			Assert.True(Assert.IsType<AuthenticationError>(other.VerifyServer().Error).CustomerNotFound);
+		}
+
+		[Fact]
+		public void EncryptedPasswordKeepsEveryByte_DecryptsBack_AndOneLetterOffIsRefused()
+		{
+			RC4Engine rc4 = new RC4Engine();
+			rc4.EncryptionKey = "key";
+			rc4.ClearText = "secret";
+			Assert.True(rc4.Encrypt());
+			Assert.True(rc4.Decrypt());
+			Assert.Equal("secret", rc4.ClearText);
+
+			Assert.False(_Fx.Client<WebserviceInterfaceEx>("anna", "aecret", false).VerifyLogin().Success);
+			Assert.False(_Fx.Client<WebserviceInterfaceEx>("anna", "sexret", false).VerifyLogin().Success);
 		}
 
 		[Fact]

@@ -42,6 +42,24 @@ namespace TalroVel.Tests.Storage
 			Assert.True(System.IO.File.Exists(File("remote.xml")) && System.IO.File.Exists(File("sent.xml")));
 		}
 
+		[Theory]
+		[InlineData("fi-FI")]
+		[InlineData("th-TH")]
+		public void RecordDates_ReloadTheSame_UnderAnyCulture(string culture)
+		{
+			var was = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo(culture);
+			try
+			{
+				new UserDatabase("User", File("users.xml")).AddRecord(new UserRecord { UserName = "ann", LastLogin = When });
+				Assert.Equal(When, ((UserRecord)new UserDatabase("User", File("users.xml")).GetRecord(0)).LastLogin);
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = was;
+			}
+		}
+
 		[Fact]
 		public void TemplateRecord_KeepsImageListAndRelatedFiles()
 		{
