@@ -63,9 +63,12 @@ namespace TalroVel.Tests.Json
         }
 
         [Fact]
-        public void SerializedForm_CreatesFormWithSameControlsValuesAndDataPaths()
+        public void SerializedForm_CreatesFormThatSavesAndReloadsWithSameControlsValuesAndDataPaths()
         {
-            MiForm form = JSON.Form.Deserialize(ClientForm().Serialize()).CreateForm();
+            string xml = "";
+            Assert.True(JSON.Form.Deserialize(ClientForm().Serialize()).CreateForm().BuildXMLString(ref xml));
+            MiForm form = new MiForm();
+            Assert.True(form.Load(xml));
 
             Assert.Equal("F-1", form.FormID);
             Assert.IsType<CTextField>(form.GetFormControlByName("Town"));

@@ -3083,13 +3083,15 @@ namespace TalroVel.MiForms.JSON
       dp.Complete                                           = jDataPath.Complete;
       dp.AdvancedPathName                                   = jDataPath.AdvancedPathName;
       dp.AdvancedFileName                                   = jDataPath.AdvancedFileName;
-      dp.DataBaseName                                       = jDataPath.DataBaseName ?? "";
       dp.ImpersonationDomain                                = jDataPath.ImpersonationDomain;
       dp.ImpersonationPassword                              = jDataPath.ImpersonationPassword;
       dp.ImpersonationUsername                              = jDataPath.ImpersonationUser;
       dp.Name                                               = jDataPath.Name;
       dp.Scope                                              = jDataPath.Scope;
       dp.Type                                               = jDataPath.Type;
+      // As after parsing, a subclass that keeps the file name itself leaves the base name empty,
+      // so DATABASENAME is written once.
+      dp.DataBaseName                                       = dp.DatabaseName == "" ? jDataPath.DataBaseName ?? "" : "";
 
       // A fresh attribute table is created after the subclass is built, so the maps below are
       // added to an empty table.
