@@ -133,6 +133,35 @@ namespace TalroVel.Tests.DataPaths
 		}
 
 		[Fact]
+		public void ServerRunGeneratesTheOverlayReportUntilMonoStopsAtAWpfType()
+		{
+			MemoryStream xPdf = new MemoryStream();
+			iTextSharp.text.Document xDoc = new iTextSharp.text.Document();
+			iTextSharp.text.pdf.PdfWriter.GetInstance(xDoc, xPdf);
+			xDoc.Open();
+			xDoc.Add(new iTextSharp.text.Paragraph("Template"));
+			xDoc.Close();
+			LoadedForm xLoaded = Load(
+				"  <PDF_OVERLAY_REPORT NAME=\"Summary\"><PDF_OVERLAY_REPORT_PAGE PAGE_NUMBER=\"1\">\n" +
+				"    <PDF_OVERLAY_REPORT_TEXT_BINDING X=\"10\" Y=\"10\" WIDTH=\"50\" HEIGHT=\"5\" FIELD_GUID=\"g-ward\" />\n" +
+				"  </PDF_OVERLAY_REPORT_PAGE>" + Convert.ToBase64String(xPdf.ToArray()) + "</PDF_OVERLAY_REPORT>\n",
+				"    <HIDDEN NAME=\"Ward\" GUID=\"g-ward\"><DATA>Ward 7</DATA></HIDDEN>\n");
+			DataPathExportModule.DefaultPath = m_strDir;
+
+			// The client's run (no server-side paths) leaves reports alone.
+			Assert.Empty(new DataPathExportModule().ExportAllDataPaths(xLoaded, false, false, true, false));
+
+			// The server's run opens the template; then Mono can't compile the page stamping, which tests each
+			// bound field for an ImageAnnotation (WPF fields). The report's result shows that stop; no PDF is saved.
+			ExportResult xResult = (ExportResult)Assert.Single(new DataPathExportModule().ExportAllDataPaths(xLoaded, false, false, false, true));
+			Assert.Equal("Report - Summary", xResult.ID);
+			Assert.False(xResult.Success);
+			Assert.Contains("TalroVel.MiForms.ImageAnnotation", xResult.DescriptionShort);
+			Assert.Same(xResult, Assert.Single(xLoaded.Form.Validator.ExportResults));
+			Assert.Empty(Directory.GetFiles(m_strDir, "*", SearchOption.AllDirectories));
+		}
+
+		[Fact]
 		public void PicklistImportReadsMappedColumnsAndMarksShortRows()
 		{
 			string strFile = Path.Combine(m_strDir, "list.csv");

@@ -123,7 +123,7 @@ namespace TalroVel.MiForms.DataPaths
 		/// <param name="bReExportCompleted">If true, re-exports already completed data paths. Default is true.</param>
 		/// <param name="bStopOnError">If true, stops if there is an error exporting a data path. Default is false.</param>
 		/// <param name="bExportClientSide">If true, exports client-side paths, those where the data path scope is Client Only. Default is false.</param>
-		/// <param name="bExportServerSide">If true, exports server-side paths, those where the data path scope is Server Only. Default is true.</param>
+		/// <param name="bExportServerSide">If true, exports server-side paths, those where the data path scope is Server Only, and the form's reports. Default is true.</param>
 		/// <returns>Returns the list of export results. The exports may succeed or fail. This doesn't determine whether the form or paths were corrupt.</returns>
 		public ArrayList ExportAllDataPaths(LoadedForm xForm, bool bReExportCompleted, bool bStopOnError,
 			bool bExportClientSide, bool bExportServerSide)
@@ -159,11 +159,28 @@ namespace TalroVel.MiForms.DataPaths
 				if (xResult == null)
 					continue;
 
-				// The failed result is added before the break, so with bStopOnError it is always
+				// The failed result is added before the run stops, so with bStopOnError it is always
 				// the last entry in the list.
 				if (xResult.Success == false)
 				{
 					if (bStopOnError)
+						return xResults;
+				}
+			}
+
+			// Reports run with the server-side paths: their PDFs are saved under DefaultPath, which the
+			// host sets. Each result is recorded like a path's, under "Report - " and the report's name.
+			if (bExportServerSide)
+			{
+				foreach (Report xReport in xForm.Form.Reports)
+				{
+					// Only overlay reports have a generator; the base one makes nothing.
+					ExportResult xResult = (xReport is PDFOverlayReport ? new Reports.PDFOverlayReport() : new Reports.FormReportGenerator()).GenerateReport(xReport);
+					if (xResult == null)
+						continue;
+					xForm.Form.Validator.AddExportResult(xResult);
+					xResults.Add(xResult);
+					if (!xResult.Success && bStopOnError)
 						break;
 				}
 			}
