@@ -106,8 +106,8 @@ namespace TalroVel.MiForms.Client
 			}
 		}
 
-		// The connection settings of a preferences store: the client's SuperPrefs, or the base folder's
-		// Prefs.xml that the agent shares (its password change).
+		// The connection settings of a preferences store: the client's SuperPrefs, or the agent's
+		// prefs.xml (its password change).
 		internal static void SetupNetworkRequest(XMLValueStore prefs, ref WebserviceInterfaceEx serverInterfaceEx)
 		{
 			if (serverInterfaceEx != null)

@@ -257,7 +257,7 @@ namespace TalroVel.MiForms.Storage.Database
 		/// _AutoCommitInterval seconds ago, yet still return true, so the skipped changes wait for
 		/// a later save. An explicit Commit() always writes.
 		/// </summary>
-		public bool Commit(bool bAutoCommit)
+		public virtual bool Commit(bool bAutoCommit)
 		{
 			//MF/Remote Storage - if automit, but the time interval is set, and since the last commit
 			//there hasn't been enough time to fully write the file, return

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -301,6 +302,30 @@ namespace TalroVel.Tests.Agent
 			Assert.NotEqual("", agent.Get("Server_Config_Date"));
 			// The new options hold at once: no template check, so no new-template notice.
 			Assert.Empty(_Notes);
+		}
+
+		[Fact]
+		public void LogsPage_ShowsEachLoggedEntry_AndItsTrimOfTheLogStays()
+		{
+			// anna's log at the 50,000 records from which the Logs page trims the first 10,000; the page
+			// shows her High entries, and the worker logs two refused logins within its 300 s save interval.
+			string file = Path.Combine(_BaseDir, "anna", "agentlog.xml");
+			File.WriteAllText(file, "<MiFormsDatabase Name=\"AgentLog\">" + string.Concat(Enumerable.Repeat("<Record Type=\"AgentLog\"><Priority>Low</Priority></Record>", 50000)) + "</MiFormsDatabase>");
+			SetUser("wrong");
+			FrmAgent frm = Window(new Notifications());
+			ComboBox user = (ComboBox)frm.Controls.Find("cbMiFormsUser_Logs", true)[0];
+			((ComboBox)frm.Controls.Find("cbLogLevel", true)[0]).SelectedIndex = 0;
+			user.Items.Add("anna");
+			user.SelectedIndex = 0;
+			typeof(FrmAgent).GetMethod("tsbLogs_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(frm, new object[] { null, EventArgs.Empty });
+			_Worker.CheckServer();
+			_Worker.CheckServer();
+			_Worker.Stop();
+
+			DataGridView grid = (DataGridView)frm.Controls.Find("gvLogs", true)[0];
+			Assert.Equal(2, grid.Rows.Count);
+			Assert.Equal("Login", grid.Rows[0].Cells[1].Value);
+			Assert.Equal(40002, new AgentLogDatabase("AgentLog", file).NumRecords);
 		}
 
 		/// <summary>

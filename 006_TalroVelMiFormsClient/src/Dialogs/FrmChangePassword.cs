@@ -124,11 +124,12 @@ namespace TalroVel.MiForms.Client.Dialogs
 			Close();
 		}
 
-		// The server settings are the base folder's Prefs.xml, which the client and the agent share.
+		// The server settings are the client's Prefs.xml in its base folder, or the prefs.xml the
+		// agent writes in the base folder it gives.
 		private ServerResponse ChangeOnServer(string strNewPassword)
 		{
 			WebserviceInterfaceEx server = new WebserviceInterfaceEx();
-			NetworkUtil.SetupNetworkRequest(new XMLValueStore(System.IO.Path.Combine(_BaseDir, "Prefs.xml")), ref server);
+			NetworkUtil.SetupNetworkRequest(new XMLValueStore(System.IO.Path.Combine(_BaseDir, _BaseDir == Globals.BaseDir ? "Prefs.xml" : "prefs.xml")), ref server);
 			server.Credentials.User = _User.UserName;
 			server.Credentials.Password = Encryption.EncryptPassword(_User.Password);
 			return server.ChangePassword(strNewPassword);

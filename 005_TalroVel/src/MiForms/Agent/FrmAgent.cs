@@ -1655,8 +1655,9 @@ namespace TalroVel.MiForms.Agent
 			AgentLogger.Log.Debug("Populating log grid");
 
 			AgentLogDatabaseWriteOnly adw = (AgentLogDatabaseWriteOnly)_Logs[cbMiFormsUser_Logs.SelectedItem.ToString()];
-			// A separate reader opens the writer's file. AutoCommit is off, so the trim below
-			// reaches the file only through the explicit Commit.
+			// The writer saves what it has added, then a separate reader opens its file. AutoCommit
+			// is off, so the trim below reaches the file only through the explicit Commit.
+			adw.Commit();
 			AgentLogDatabase logData = new AgentLogDatabase("AgentLog", adw.FileName, true);
 			logData.AutoCommit = false;
 
