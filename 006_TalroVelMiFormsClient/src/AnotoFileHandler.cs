@@ -46,7 +46,7 @@ namespace TalroVel.MiForms.Client
 				foreach (string strXML in info.XMLList)
 				{
 					File.WriteAllText(strTempFile, strXML);
-					SessionRecord record = fm.ImportSession(Globals.SessionDatabase, Globals.SessionDir, Globals.SessionThumbnailDir, Globals._OverrideDir ? "Mi-Forms User" : Globals.Username, strTempFile, false, Globals.AllowEncryption);
+					SessionRecord record = fm.ImportSession(Globals.SessionDatabase, Globals.SessionDir, Globals.SessionThumbnailDir, Globals._OverrideDir ? "Mi-Forms User" : Globals.Username, strTempFile, null, null, null, false, Globals.AllowEncryption);
 					File.Delete(strTempFile);
 					if (record == null)
 						continue;

@@ -404,14 +404,12 @@ namespace TalroVel.MiForms.Client
             else
                 username = "Mi-Forms User";
 
-            if (manager.ImportSession(Globals.Component, Globals.SessionDatabase, Globals.SessionDir,
+            // The record the session went into: a session already stored is replaced in place.
+            sessionRecord = manager.ImportSession(Globals.SessionDatabase, Globals.SessionDir,
                     Globals.SessionThumbnailDir, username, this._Args.MFSFileName, Globals.TemplateDatabase,
-                    Globals.BackgroundImagesDir, null, this._Args.ReadOnly, Globals.AllowEncryption))
+                    Globals.BackgroundImagesDir, null, this._Args.ReadOnly, Globals.AllowEncryption);
+            if (sessionRecord != null)
             {
-                // The newly imported session is taken to be the last record in the database. This
-                // relies on ImportSession appending it.
-                sessionRecord = (SessionRecord)Globals.SessionDatabase.GetRecord(Globals.SessionDatabase.NumRecords - 1);
-
                 if (!this._Args.DoNotOpen)
                 {
                     var user = Globals.Username;
@@ -430,12 +428,8 @@ namespace TalroVel.MiForms.Client
 
                 if (!this._Args.Silent)
                 {
-                    if (winForm is System.Windows.Forms.Form)
-                        MsgBox.ShowAlert((System.Windows.Forms.Form)winForm,
-                            Messages.Get("Import_Session_Failure") + "\n\n" + this._Args.MFSFileName);
-                    else
-                        MsgBox.ShowAlert((System.Windows.Window)winForm,
-                            Messages.Get("Import_Session_Failure") + "\n\n" + this._Args.MFSFileName);
+                    MsgBox.ShowAlert(winForm,
+                        Messages.Get("Import_Session_Failure") + "\n\n" + this._Args.MFSFileName);
                 }
 
                 return false;
@@ -495,14 +489,12 @@ namespace TalroVel.MiForms.Client
                 }
             }
             
-            if (manager.ImportSession(Globals.Component, Globals.SessionDatabase, Globals.SessionDir,
+            // As in ImportMFS, the record the session went into.
+            sessionRecord = manager.ImportSession(Globals.SessionDatabase, Globals.SessionDir,
                     Globals.SessionThumbnailDir, username, BasePath, Globals.TemplateDatabase,
-                    Globals.BackgroundImagesDir, null, this._Args.ReadOnly, Globals.AllowEncryption))
+                    Globals.BackgroundImagesDir, null, this._Args.ReadOnly, Globals.AllowEncryption);
+            if (sessionRecord != null)
             {
-                // As in ImportMFS, the imported session is taken to be the last record of the
-                // database.
-                sessionRecord = (SessionRecord)Globals.SessionDatabase.GetRecord(Globals.SessionDatabase.NumRecords - 1);
-
                 if (!this._Args.DoNotOpen)
                 {
                     var user = Globals.Username;

@@ -38,5 +38,22 @@ namespace TalroVel.Tests.Client
 			Assert.Equal(1, Globals.TemplateDatabase.NumRecords);
 			Assert.Equal("F7", record.FormID);
 		}
+
+		[Fact]
+		public void ImportSession_ASessionStoredBefore_IsTheOneHandedOnToOpen()
+		{
+			SessionRecord record = null;
+			// S-1, S-2, then S-1 again, which replaces its record in place.
+			foreach (string id in new[] { "S-1", "S-2", "S-1" })
+			{
+				File.WriteAllText(_Dir + "s.mfs", "<MI-FORM FORM_ID=\"F7\" REVISION=\"3\"><SESSION_DATA SESSION_ID=\"" + id + "\" /></MI-FORM>");
+				Importers importers = new Importers();
+				importers.Args = new CommandLineArgs(new[] { "/import_session:" + _Dir + "s.mfs" });
+				Assert.True(importers.ImportMFS(null, out record));
+			}
+
+			Assert.Equal(2, Globals.SessionDatabase.NumRecords);
+			Assert.Equal("S-1", record.SessionID);
+		}
 	}
 }

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -122,6 +124,48 @@ namespace TalroVel.Tests.Client
 			Assert.Equal("Pump 7", stored.Descriptor);
 			Assert.False(stored.ReadOnly);
 			Assert.Contains("S-77", new TalroVel.MiForms.Storage.Encryption(null, "anna").ReadStringFromFile(Globals.SessionDir + stored.FileName));
+		}
+
+		[Fact]
+		public void DownloadSessions_ASessionUploadedWithoutPageImages_IsStoredWithItsTemplates()
+		{
+			using (FormsServerFixture fx = new FormsServerFixture())
+			{
+				Globals.SuperPrefs.Set("Network_Port", fx.Server.Port);
+				byte[] local;
+				using (Bitmap b = new Bitmap(20, 10))
+				{
+					MemoryStream ms = new MemoryStream();
+					b.Save(ms, ImageFormat.Png);
+					local = ms.ToArray();
+				}
+				// G9's template is here with its page image; F1's is not: its page images come from the server.
+				File.WriteAllText(_Dir + "t.mft", "<MI-FORM FORM_ID=\"G9\" REVISION=\"1\"><PAGE SEQ_NUM=\"1\" SIZE=\"2,1\"><BACKGROUND_IMAGE RESOLUTION=\"10\">" +
+					Convert.ToBase64String(local) + "</BACKGROUND_IMAGE></PAGE></MI-FORM>");
+				TemplateRecord template;
+				Assert.True(new FormManager(Globals.Logger).ImportTemplate(null, null, Globals.TemplateDatabase, Globals.TemplateDir,
+					Globals.BackgroundImagesDir, Globals.TemplateThumbnailDir, _Dir + "t.mft", out template, false));
+				WebserviceInterfaceEx bob = fx.Client<WebserviceInterfaceEx>("bob", "hunter2", false);
+				foreach (string form in new[] { "F1\" REVISION=\"2", "G9\" REVISION=\"1" })
+				{
+					string xml = "<MI-FORM FORM_ID=\"" + form + "\"><PAGE SEQ_NUM=\"1\" SIZE=\"2,1\" /><SESSION_DATA SESSION_ID=\"S-" + form.Substring(0, 2) + "\" /></MI-FORM>";
+					Assert.True(bob.ConfirmUploadedSession(bob.UploadSession(xml).StringData).Success);
+				}
+				FrmDownloadSessions dlg = new FrmDownloadSessions();
+				dlg.Sessions = NetworkUtil.NetworkRequest(NetworkUtil.Method.GetActiveSessionsForUser, null, "", false, false).Sessions
+					.Select(sd => new RemoteSessionRecord { SessionID = sd.SessionID, FormID = sd.FormID, FormRevision = sd.FormRevision }).ToList();
+
+				Assert.True(dlg.DownloadSessions(false));
+
+				Assert.Equal(2, Globals.SessionDatabase.NumRecords);
+				foreach (SessionRecord stored in new[] { Globals.SessionDatabase.GetRecord(0), Globals.SessionDatabase.GetRecord(1) })
+				{
+					TalroVel.MiForms.Form form = new TalroVel.MiForms.Form();
+					Assert.True(form.Load(new TalroVel.MiForms.Storage.Encryption(null, "anna").ReadStringFromFile(Globals.SessionDir + stored.FileName)));
+					BackgroundImage image = (BackgroundImage)Assert.Single(((FormPage)form.Pages[0]).BackgroundImages);
+					Assert.Equal(stored.FormID == "F1" ? fx.Page : local, Convert.FromBase64String(image.Contents));
+				}
+			}
 		}
 
 		[Fact]

@@ -318,9 +318,11 @@ namespace TalroVel.MiForms.Client.Dialogs
                 if (!bDoPopulate)
                 {
                     Globals.Logger.LogMessage("Population succeeded");
+                    // A picklist found in the cache keeps its one record.
                     if (xPicklistRecord == null)
                     {
                         xPicklistRecord = new PicklistRecord();
+                        Globals.PicklistDatabase.AddRecord(xPicklistRecord);
                     }
 
                     xPicklistRecord.TTL = xPicklist.TTL;
@@ -329,7 +331,6 @@ namespace TalroVel.MiForms.Client.Dialogs
                     xPicklistRecord.PicklistName = xPicklist.Name;
                     xPicklistRecord.ServerPopulated = (xDataPath.Scope == DataPathScope.Server);
 
-                    Globals.PicklistDatabase.AddRecord(xPicklistRecord);
                     xPicklistRecord.LastDownloadTime = DateTime.Now.Ticks;
 
                     // Set the picklist record's data equal to the content of the tuples

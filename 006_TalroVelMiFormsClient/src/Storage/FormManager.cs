@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading;
@@ -13,7 +14,9 @@ namespace TalroVel.MiForms.Storage
 	/// templates (FormID_Revision_Ticks.mft) and sessions (SessionID.mfs), saves and discards
 	/// sessions, deletes templates and loads a stored file into the component. Templates and
 	/// sessions are stored as their whole XML (background images inline); with encryption they
-	/// are written through Encryption (sessions as .mfse under the user's key).
+	/// are written through Encryption (sessions as .mfse under the user's key). A template's page
+	/// images are also kept as files of the images folder, listed in its record: a session that
+	/// comes without page images (as uploaded on finishing) takes them from there.
 	/// </summary>
 	public class FormManager
 	{
@@ -28,16 +31,19 @@ namespace TalroVel.MiForms.Storage
 
 		/// <summary>
 		/// Reads a template or session file (a .mfse one decrypted with the user's key) and opens
-		/// it in the component; null when it can't be read or opened.
+		/// it in the component, its pages without background images given their template's
+		/// (AddBackgroundImages); null when it can't be read or opened.
 		/// </summary>
 		public LoadedForm LoadFileIntoComponent(MiFormsComponent mfc, TemplateDatabase tdb, string strBackgroundImagesDir, string strFile, bool bSession, string strUser, string strTemplateDir)
 		{
 			try
 			{
 				string strXML = ReadFile(strFile, strUser);
-				if (strXML == null)
+				Form form = new Form();
+				if (strXML == null || !form.Load(strXML))
 					return null;
-				return mfc.LoadFormFromString(strXML);
+				AddBackgroundImages(form, tdb, strBackgroundImagesDir, null);
+				return mfc.OpenForm(form, false);
 			}
 			catch (Exception ex)
 			{
@@ -93,22 +99,25 @@ namespace TalroVel.MiForms.Storage
 		/// <summary>
 		/// Copies a session file into the session folder. A session already stored (same session
 		/// ID) is replaced in place; otherwise a new record is appended (last in the database).
+		/// Pages without background images are stored with the given page images (page 1 first),
+		/// or else with their template's (AddBackgroundImages).
 		/// </summary>
 		public bool ImportSession(MiFormsComponent mfc, SessionDatabase sdb, string strSessionDir, string strThumbnailDir, string strUser, string strFile, TemplateDatabase tdb, string strBackgroundImagesDir, List<string> backgroundImages, bool bReadOnly, bool bEncrypt)
 		{
-			return ImportSession(sdb, strSessionDir, strThumbnailDir, strUser, strFile, bReadOnly, bEncrypt) != null;
+			return ImportSession(sdb, strSessionDir, strThumbnailDir, strUser, strFile, tdb, strBackgroundImagesDir, backgroundImages, bReadOnly, bEncrypt) != null;
 		}
 
 		/// <summary>
 		/// The record the session file went into (the stored one when the session ID is known), or null.
 		/// </summary>
-		internal SessionRecord ImportSession(SessionDatabase sdb, string strSessionDir, string strThumbnailDir, string strUser, string strFile, bool bReadOnly, bool bEncrypt)
+		internal SessionRecord ImportSession(SessionDatabase sdb, string strSessionDir, string strThumbnailDir, string strUser, string strFile, TemplateDatabase tdb, string strBackgroundImagesDir, List<string> backgroundImages, bool bReadOnly, bool bEncrypt)
 		{
 			try
 			{
 				Form form = new Form();
 				if (!form.Load(File.ReadAllText(strFile)))
 					return null;
+				AddBackgroundImages(form, tdb, strBackgroundImagesDir, backgroundImages);
 
 				string strID = SessionID(form);
 				SessionRecord record = null;
@@ -180,6 +189,7 @@ namespace TalroVel.MiForms.Storage
 					File.WriteAllText(strTarget, strXML);
 					if (anotoProcessor != null)
 						anotoProcessor.InstallForm(strTarget);
+					record.SetImageList(StoreImages(form, strBackgroundImagesDir, Path.GetFileNameWithoutExtension(record.FileName)));
 				}
 				record.ThumbnailFileName = Path.GetFileNameWithoutExtension(record.FileName) + ".png";
 				WriteThumbnail(form, strThumbnailDir + record.ThumbnailFileName);
@@ -299,6 +309,56 @@ namespace TalroVel.MiForms.Storage
 						images.Add(entry);
 				rec.SetImageList(images);
 			}
+		}
+
+		/// <summary>
+		/// The template's page images written to the images folder, as its record lists them.
+		/// </summary>
+		private static ArrayList StoreImages(Form form, string strBackgroundImagesDir, string strName)
+		{
+			ArrayList images = new ArrayList();
+			Directory.CreateDirectory(strBackgroundImagesDir);
+			for (int i = 0; i < form.Pages.Count; i++)
+			{
+				foreach (BackgroundImage image in ((FormPage)form.Pages[i]).BackgroundImages)
+				{
+					ImageEntry entry = new ImageEntry { Page = i + 1, Resolution = image.Resolution, Width = image.Width, Height = image.Height, Original = true };
+					entry.FileName = strName + "_" + entry.Page + "_" + images.Count + ".png";
+					File.WriteAllBytes(strBackgroundImagesDir + entry.FileName, Convert.FromBase64String(image.Contents));
+					images.Add(entry);
+				}
+			}
+			return images;
+		}
+
+		/// <summary>
+		/// Pages that have no background image get theirs, written into the form's XML: from the
+		/// given image files (page 1 first) or, without them, from the images of the stored
+		/// template of the same form and revision.
+		/// </summary>
+		private static void AddBackgroundImages(Form form, TemplateDatabase tdb, string strBackgroundImagesDir, List<string> backgroundImages)
+		{
+			ArrayList images = new ArrayList();
+			for (int i = 0; backgroundImages != null && i < backgroundImages.Count; i++)
+				images.Add(new ImageEntry { Page = i + 1, FileName = backgroundImages[i] });
+			for (int i = 0; backgroundImages == null && tdb != null && i < tdb.NumRecords; i++)
+			{
+				TemplateRecord rec = (TemplateRecord)tdb.GetRecord(i);
+				if (rec.FormID != form.FormID || rec.FormRevision != form.Revision)
+					continue;
+				foreach (ImageEntry entry in rec.GetImageList())
+				{
+					entry.FileName = strBackgroundImagesDir + entry.FileName;
+					images.Add(entry);
+				}
+			}
+			bool[] bHasImage = new bool[form.Pages.Count];
+			for (int i = 0; i < bHasImage.Length; i++)
+				bHasImage[i] = ((FormPage)form.Pages[i]).BackgroundImages.Count > 0;
+			// GDI+ opens the image by its name, which MONO_IOMAP does not map: '\' joins are made '/' there.
+			foreach (ImageEntry entry in images)
+				if (!bHasImage[entry.Page - 1])
+					form.SetPageBackgroundImage(entry.Page, entry.FileName.Replace('\\', Path.DirectorySeparatorChar), true, false);
 		}
 
 		/// <summary>
