@@ -101,13 +101,13 @@ namespace TalroVel.MiForms.Client.Dialogs
 			{
 				if (string.Compare(((UserRecord)Globals.UserDatabase.GetRecord(i)).UserName, strName, StringComparison.OrdinalIgnoreCase) == 0)
 				{
-					MsgBox.ShowAlert(this, Messages.Get("Username") + ": " + strName);
+					MsgBox.ShowAlert(this, string.Format(Messages.Get("Err_AddUser_UserExists"), strName));
 					return;
 				}
 			}
 			if (tbPassword.Text != tbConfirmPassword.Text)
 			{
-				MsgBox.ShowAlert(this, Messages.Get("Change_Password"));
+				MsgBox.ShowAlert(this, Messages.Get("Err_AddUser_PasswordMismatch"));
 				return;
 			}
 
