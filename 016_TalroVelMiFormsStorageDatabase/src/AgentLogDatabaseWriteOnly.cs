@@ -9,7 +9,6 @@ namespace TalroVel.MiForms.Storage.Database
 	public class AgentLogDatabaseWriteOnly : AgentLogDatabase
 	{
 		private int _Saved;
-		private System.DateTime _LastSave = System.DateTime.MinValue;
 
 		public AgentLogDatabaseWriteOnly(string strFile) : base("AgentLog", strFile, true)
 		{
@@ -22,7 +21,7 @@ namespace TalroVel.MiForms.Storage.Database
 		{
 			lock(this)
 			{
-				if(bAutoCommit && _AutoCommitInterval > 0 && System.DateTime.Now < _LastSave.AddSeconds(_AutoCommitInterval))
+				if(bAutoCommit && _AutoCommitInterval > 0 && System.DateTime.Now < _LastCommit.AddSeconds(_AutoCommitInterval))
 					return true;
 
 				AgentLogDatabase onDisk = new AgentLogDatabase("AgentLog", File, true);
@@ -30,7 +29,7 @@ namespace TalroVel.MiForms.Storage.Database
 				for(; _Saved < _Records.Count; _Saved++)
 					onDisk.AddRecord((MiFormsDatabaseRecord)_Records[_Saved]);
 
-				_LastSave = System.DateTime.Now;
+				_LastCommit = System.DateTime.Now;
 				return onDisk.Close();
 			}
 		}

@@ -71,7 +71,7 @@ namespace TalroVel.MiForms.Storage.Database
 
 		private FileStream _Lock;
 
-		private DateTime _LastCommit = DateTime.MinValue;
+		protected DateTime _LastCommit = DateTime.MinValue;
 
 		/// <summary>
 		/// Turns AutoCommit off while loading, because each AddRecord would otherwise rewrite the

@@ -291,8 +291,8 @@ namespace TalroVel.MiForms.Storage
 		}
 
 		/// <summary>
-		/// Templates keep their page images inline, so a closed form leaves no image files to
-		/// store; only the template's image list entries that are gone from the folder are dropped.
+		/// A template's page images are the files ImportTemplate wrote (StoreImages); a closed form
+		/// adds no downsampled ones, so only the image list entries gone from the folder are dropped.
 		/// </summary>
 		public static void StoreDownsampledImages(TemplateDatabase tdb, string strBackgroundImagesDir, Form form)
 		{

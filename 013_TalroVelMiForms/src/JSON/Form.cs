@@ -3001,7 +3001,6 @@ namespace TalroVel.MiForms.JSON
           dp = new MiForms.CSVDataPath(dp);
           ((MiForms.CSVDataPath)dp).IncludeHeaders          = ((CSVDataPath)jDataPath).IncludeHeaders;
           ((MiForms.CSVDataPath)dp).IncludeAllFields        = ((CSVDataPath)jDataPath).IncludeAllFields;
-          ((MiForms.CSVDataPath)dp).DataBaseName            = ((CSVDataPath)jDataPath).DataBaseName;
           break;
         case DataPathType.Image:
           dp = new MiForms.ImageDataPath(dp);
@@ -3065,7 +3064,6 @@ namespace TalroVel.MiForms.JSON
           ((MiForms.XMLDataPath)dp).IncludeAllFields        = ((XMLDataPath)jDataPath).IncludeAllFields;
           ((MiForms.XMLDataPath)dp).IncludeSubformData      = ((XMLDataPath)jDataPath).IncludeSubformData;
           ((MiForms.XMLDataPath)dp).FileName                = ((XMLDataPath)jDataPath).FileName;
-          ((MiForms.XMLDataPath)dp).DataBaseName            = ((XMLDataPath)jDataPath).DataBaseName;
           break;
         case DataPathType.SQL:
           dp = new MiForms.SQLDataPath(dp);

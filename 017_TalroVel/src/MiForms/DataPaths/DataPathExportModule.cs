@@ -175,9 +175,9 @@ namespace TalroVel.MiForms.DataPaths
 				foreach (Report xReport in xForm.Form.Reports)
 				{
 					// Only overlay reports have a generator; the base one makes nothing.
-					ExportResult xResult = (xReport is PDFOverlayReport ? new Reports.PDFOverlayReport() : new Reports.FormReportGenerator()).GenerateReport(xReport);
-					if (xResult == null)
+					if (!(xReport is PDFOverlayReport))
 						continue;
+					ExportResult xResult = new Reports.PDFOverlayReport().GenerateReport(xReport);
 					xForm.Form.Validator.AddExportResult(xResult);
 					xResults.Add(xResult);
 					if (!xResult.Success && bStopOnError)
