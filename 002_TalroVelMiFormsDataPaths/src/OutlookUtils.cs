@@ -47,18 +47,16 @@ namespace TalroVel.MiForms.DataPaths
                 msg = RuntimeHelpers.GetObjectValue(addResult);
                 Marshal.ReleaseComObject(RuntimeHelpers.GetObjectValue(msg));
                 msg = null;
-                // Counts images added so far and doubles as the 1-based index of the new
-                // attachment.
+                // Counts images added so far.
                 i = checked(i + 1);
                 object attachment;
                 object field;
                 object itemSource = attachments;
                 string parameterName2 = "item";
-                // The attachment just added is taken to be at index i, so this only holds if the
-                // item had no attachments before the loop; existing ones would shift every image
-                // onto the wrong attachment.
-                object[] arguments2 = new object[] { i };
-                bool[] copyBack2 = new bool[] { true };
+                // The attachment just added is the last one, so its 1-based index is the current
+                // count of attachments, whatever the item held before the loop.
+                object[] arguments2 = new object[] { RuntimeHelpers.GetObjectValue(NewLateBinding.LateGet(attachments, null, "Count", new object[0], null, null, null)) };
+                bool[] copyBack2 = new bool[] { false };
                 object itemResult = NewLateBinding.LateGet(itemSource, null, parameterName2, arguments2, null, null, copyBack2);
                 if (copyBack2[0])
                     i = (int)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(arguments2[0]), typeof(int));
