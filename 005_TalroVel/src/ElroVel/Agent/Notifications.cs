@@ -133,12 +133,15 @@ namespace TalroVel.MiForms.Agent
 
         
         /// <summary>
-        /// The UI thread adds to this list while the worker thread reads and removes from it, with
-        /// no lock.
+        /// The UI thread adds to this list while the worker thread reads and removes from it, both
+        /// under a lock on the list.
         /// </summary>
         public void AddNotification( Notification notification )
         {
-            _NotificationQueue.Add( notification );
+            lock( _NotificationQueue )
+            {
+                _NotificationQueue.Add( notification );
+            }
         }
 
         private Notification _CurrentNotification;
@@ -195,11 +198,14 @@ namespace TalroVel.MiForms.Agent
                             // Cleared before showing so the next pass waits on this balloon.
                             _NextNotification = false;
 
-                            // Copy the first notification to a local object
-                            _CurrentNotification = _NotificationQueue[0];
-                            // Removes by reference, so it removes this exact instance even when
-                            // equal notices are queued.
-                            _NotificationQueue.Remove ( _CurrentNotification );
+                            lock( _NotificationQueue )
+                            {
+                                // Copy the first notification to a local object
+                                _CurrentNotification = _NotificationQueue[0];
+                                // Removes by reference, so it removes this exact instance even when
+                                // equal notices are queued.
+                                _NotificationQueue.Remove ( _CurrentNotification );
+                            }
 
                             if( _CurrentNotification.NotificationType == NotificationType.AuthenticationFailure ||
                                 _CurrentNotification.NotificationType == NotificationType.PasswordExpired ||
