@@ -475,7 +475,7 @@ namespace TalroVel.MiForms.Client.Controls
             for (int i = 0; i < toolBar1.Items.Count; i++)
             {
                 if (disabledButtons.Contains(i))
-                    ((ButtonItem)toolBar1.Items[i]).Visible = false;
+                    toolBar1.Items[i].Visible = false;
             }
         }
 
@@ -618,7 +618,7 @@ namespace TalroVel.MiForms.Client.Controls
             }
             else
             {
-                if (Globals.Component.ActiveForm != null && !Globals.Component.ActiveForm.Form.SessionPrefs.AllowErase)
+                if (Globals.Component.ActiveForm != null && Globals.Component.ActiveForm.Form != null && !Globals.Component.ActiveForm.Form.SessionPrefs.AllowErase)
                 {
                     ddmEraser.Enabled = false;
                 }
@@ -763,6 +763,7 @@ namespace TalroVel.MiForms.Client.Controls
 
 			Pen xpen = new Pen();
 			xpen.Color = new Color(0, 0, 145);
+			_xpencolor = xpen.Color;
 			xpen.Width = 53F ;
 			xpen.Transparency = 0;
 			xpen.HighlighterMode = false;
@@ -777,6 +778,7 @@ namespace TalroVel.MiForms.Client.Controls
 			
 			Pen xpen = new Pen();
 			xpen.Color = new Color(0, 0, 0);
+			_xpencolor = xpen.Color;
 			xpen.Width = 53F ;
 			xpen.Transparency = 0;
 			xpen.HighlighterMode = false;
@@ -791,6 +793,7 @@ namespace TalroVel.MiForms.Client.Controls
 			
 			Pen xpen = new Pen();
 			xpen.Color = new Color(210, 0, 0);
+			_xpencolor = xpen.Color;
 			xpen.Width = 53F ;
 			xpen.Transparency = 0;
 			xpen.HighlighterMode = false;
@@ -805,6 +808,7 @@ namespace TalroVel.MiForms.Client.Controls
 			
 			Pen xpen = new Pen();
 			xpen.Color = new Color(0, 145, 0);
+			_xpencolor = xpen.Color;
 			xpen.Width = 53F ;
 			xpen.Transparency = 0;
 			xpen.HighlighterMode = false;
@@ -1039,6 +1043,7 @@ namespace TalroVel.MiForms.Client.Controls
 			// and preferences follow.
 			Pen p = Globals.Component.CurrentPen;
 			p.Color = new Color(254, 255, 20);
+			_xpencolor = p.Color;
 			p.Width = 424F ;
 			p.Transparency = 160;
 			p.HighlighterMode = true;
@@ -1053,6 +1058,7 @@ namespace TalroVel.MiForms.Client.Controls
 			
 			Pen p = Globals.Component.CurrentPen;
 			p.Color = new Color(0, 250, 255);
+			_xpencolor = p.Color;
 			// All three highlighters share this width and transparency and differ only in colour.
 			p.Width = 424F ;
 			p.Transparency = 160;
@@ -1068,6 +1074,7 @@ namespace TalroVel.MiForms.Client.Controls
 			
 			Pen p = Globals.Component.CurrentPen;
 			p.Color = new Color(241, 3, 189);
+			_xpencolor = p.Color;
 			p.Width = 424F ;
 			p.Transparency = 160;
 			p.HighlighterMode = true;
