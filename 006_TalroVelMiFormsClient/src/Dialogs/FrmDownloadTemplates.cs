@@ -369,7 +369,11 @@ namespace TalroVel.MiForms.Client.Dialogs
 						lblSub.Update();
 						pbSub.PerformStep();
 					//	Here we will download our file
-						ResolveRelatedFiles(xRec, form, false);
+						ServerResponse relatedResponse = ResolveRelatedFiles(xRec, form, false);
+						if (!relatedResponse.Success)
+						{
+							bResult = false;
+						}
 					}
 				}
 
@@ -674,6 +678,7 @@ namespace TalroVel.MiForms.Client.Dialogs
 							{
 								MsgBox.ShowAlert(this, TalroVel.MiForms.Client.Resources.Messages.Get("Err_SyncTemplates_InvalidateFailed"));
 							}
+							continue;
 						}
 						//Start over since the underlying data changed
 						i = -1;
@@ -684,6 +689,7 @@ namespace TalroVel.MiForms.Client.Dialogs
 				foreach(TalroVel.MiForms.Server.FormTemplateDescription form in templateList)
 				{
 					//Cancel
+					Application.DoEvents();
 					if (_bCancel)
 					{
 						break;
