@@ -301,9 +301,8 @@ namespace TalroVel.MiForms.Client.Dialogs
 			    catch (Exception ex)
 			    {
 			        Globals.Logger.LogException(ex);
-			        // Rethrowing leaves FinishSession before the session is saved, Success is set
-			        // or the dialog is closed.
-			        throw;
+			        // The exception is logged and finishing continues, so the session is still saved,
+			        // Success is set and the dialog is closed.
 			    }		
 			    Globals.Logger.LogMessage("Done signaling AfterDatapathsRun");
 
@@ -446,6 +445,8 @@ namespace TalroVel.MiForms.Client.Dialogs
 										// append the bad sessions file to the list
 										badSessions += "Form ID: " + sessionData.ParentForm.FormID + " - Session ID: " + sessionData.SessionID + "\n";
 									}
+
+									System.IO.File.Delete(fileName);
 								}
 							}
 
