@@ -741,7 +741,8 @@ namespace TalroVel.MiForms.Client.Dialogs
 						printDialog.PrintToFile = false;
 						if (printDialog.ShowDialog() != DialogResult.OK)
 						{
-							return;
+							_bOverridePrintPrefs = false;
+							break;
 						}
 					}
 
