@@ -685,13 +685,12 @@ namespace TalroVel.MiForms.Client.Dialogs {
             // (int)(360 * 162 / 216) = 270. Row 0 gives 360 and the bottom row gives 1.
             _nHue = (int)(360f * (huePicBox.Height - _nHueClickPos) / (float)huePicBox.Height);
 
-            // A new hue resets saturation to full and luminance to half, with the markers in the
-            // middle row ((int)(216 * 0.5) = 108). Each hue pick therefore starts from its purest
-            // colour.
+            // A new hue resets saturation to full, with its marker on the top row, and luminance
+            // to half, with its marker in the middle row ((int)(216 * 0.5) = 108). Each hue pick
+            // therefore starts from its purest colour.
             _nSat = 100;
-            // Truncation gives row 108 on the 216-pixel strips, the same row that 50 percent maps
-            // to.
-            _nSatClickPos = (int)(satPicBox.Height * 0.5);
+            // Full saturation maps to row 0, the same row the SelectedColor setter uses for it.
+            _nSatClickPos = 0;
 
             _nLum = 50;
             _nLumClickPos = (int)(lumPicBox.Height * 0.5);
