@@ -1016,7 +1016,7 @@ namespace TalroVel.MiForms.Client
 			for (int i = 0; i < Globals.TemplateDatabase.NumRecords; i++)
 			{
 				TemplateRecord record = (TemplateRecord)Globals.TemplateDatabase.GetRecord(i);
-				if (cbShowHidden.Checked || !record.Hide)
+				if ((record.FutureDeploymentDate <= 0) && (cbShowHidden.Checked || !record.Hide))
 				{
 					// The path is built by concatenation, so TemplateThumbnailDir must end with a
 					// separator.
@@ -1306,7 +1306,10 @@ namespace TalroVel.MiForms.Client
 				{
 					try
 					{
-						bm = new Bitmap(Path.Combine(Globals.RemoteSessionThumbnailDir, record.Thumbnail));
+						using (Bitmap fileBm = new Bitmap(Path.Combine(Globals.RemoteSessionThumbnailDir, record.Thumbnail)))
+						{
+							bm = new Bitmap(fileBm);
+						}
 					}
 					catch (Exception ex)
 					{
@@ -1585,8 +1588,8 @@ namespace TalroVel.MiForms.Client
 
 		private void btnOK_Click(object sender, EventArgs e)
 		{
-			// Dispatch is by tab position. In designer order, 0, 1 and 2 are templates, local
-			// sessions and pending sessions.
+			// Positions 0 and 1 are always templates and local sessions. The pending tab may be
+			// removed, so it is matched by page.
 			if (tabControl.SelectedIndex == 0)
 			{
 				// MultiSelect is off, so at most one template is picked. With nothing selected,
@@ -1602,7 +1605,7 @@ namespace TalroVel.MiForms.Client
 			{
 				LoadSession();
 			}
-			else if (tabControl.SelectedIndex == 2)
+			else if (tabControl.SelectedTab == tabPendingSessions)
 			{
 				LoadPendingSession();
 			}
@@ -2217,6 +2220,7 @@ namespace TalroVel.MiForms.Client
 			}
 			catch (Exception)
 			{
+				exception = true;
 				MsgBox.ShowError(Messages.Get("Error_Discarding_Session"), Messages.Get("Error_Discarding_Session_Description"));
 				return false;
 			}
