@@ -2274,7 +2274,7 @@ namespace TalroVel.MiForms.Client
 						encryption = new TalroVel.MiForms.Storage.Encryption(Globals.Logger, Globals.Username);
 						string encryptedFile = openFileDialogTemplates.FileName;
 						// The file is decrypted into targetfile.mfs under BaseDir. That file is
-						// overwritten on each import and deleted only after a successful one.
+						// overwritten on each import and deleted once the import is done.
 						if (encryptedFile.ToLower().EndsWith(".mfse"))
 						{
 							data = encryption.ReadStringFromFile(encryptedFile);
@@ -2315,11 +2315,11 @@ namespace TalroVel.MiForms.Client
 								bool result = fm.ImportSession(Globals.Component, Globals.SessionDatabase, Globals.SessionDir, Globals.SessionThumbnailDir, Globals.Username, tempFile, Globals.TemplateDatabase, Globals.BackgroundImagesDir, null, false, Globals.AllowEncryption);
 								if (result)
 								{
-									File.Delete(tempFile);
 									RefreshSessions();
 									Cursor.Current = Cursors.Default;
 								}
 							}
+							File.Delete(tempFile);
 						}
 					}
 					catch (Exception ex)

@@ -61,13 +61,13 @@ namespace TalroVel.MiForms.Client
                     }
             }
 
-            // The extracted files are deleted first because Directory.Delete without the recursive
-            // flag needs an empty folder.
+            // The extracted files are deleted first, and the folder is then removed together with
+            // anything else the archive held.
             if (tempDir.Length > 0)
             {
                 foreach (var file in Directory.GetFiles(tempDir, "*.mfl"))
                     File.Delete(file);
-                Directory.Delete(tempDir);
+                Directory.Delete(tempDir, true);
             }
 
             return worked;
@@ -150,7 +150,7 @@ namespace TalroVel.MiForms.Client
                                 break;
                             }
 
-                        if (!doesExistOnMiSpace)
+                        if (!doesExistOnMiSpace && !this._Args.Silent)
                             MsgBox.ShowAlert(winForm,
                                 string.Format(Messages.Get("MFL_SpecifiedFormNotAvailable"), strFormId));
                     }
@@ -306,8 +306,8 @@ namespace TalroVel.MiForms.Client
                 }
             }
 
-            // Both .mfs and .mfse files are removed so the non-recursive Directory.Delete below
-            // can succeed.
+            // Both .mfs and .mfse files are removed, and the folder is then deleted together with
+            // any other extracted content.
             if (tempDir.Length > 0)
             {
                 foreach (var file in Directory.GetFiles(tempDir, "*.mfs"))
@@ -316,7 +316,7 @@ namespace TalroVel.MiForms.Client
                 foreach (var file in Directory.GetFiles(tempDir, "*.mfse"))
                     File.Delete(file);
 
-                Directory.Delete(tempDir);
+                Directory.Delete(tempDir, true);
             }
 
             return worked;
@@ -484,6 +484,7 @@ namespace TalroVel.MiForms.Client
                             Messages.Get("Import_Session_Failure") + "\n\n" + this._Args.MFSEFileName);
 
                     sessionRecord = null;
+                    File.Delete(BasePath);
 
                     return false;
                 }
@@ -504,8 +505,7 @@ namespace TalroVel.MiForms.Client
                     manager.LoadFileIntoComponent(Globals.Component, Globals.TemplateDatabase, Globals.BackgroundImagesDir,
                     Globals.SessionDir + sessionRecord.FileName, true, user, Globals.TemplateDir);
                 }
-                // The plain copy of the decrypted session is removed only after a successful
-                // import.
+                // The plain copy of the decrypted session is removed once the import is done.
                 File.Delete(BasePath);
 
                 return true;
@@ -521,6 +521,7 @@ namespace TalroVel.MiForms.Client
                             Messages.Get("Import_Session_Failure") + "\n\n" + this._Args.MFSEFileName);
                 }
 
+                File.Delete(BasePath);
                 return false;
             }
         }

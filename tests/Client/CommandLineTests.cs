@@ -55,5 +55,23 @@ namespace TalroVel.Tests.Client
 			Assert.Equal(2, Globals.SessionDatabase.NumRecords);
 			Assert.Equal("S-1", record.SessionID);
 		}
+
+		[Fact]
+		public void ImportSessions_AnArchiveWithAnotherFileBesideTheSession_IsImported()
+		{
+			string src = _Dir + "zipsrc" + Path.DirectorySeparatorChar;
+			Directory.CreateDirectory(src);
+			File.WriteAllText(src + "s.mfs", "<MI-FORM FORM_ID=\"F7\" REVISION=\"3\"><SESSION_DATA SESSION_ID=\"S-1\" /></MI-FORM>");
+			File.WriteAllText(src + "readme.txt", "sessions for anna");
+			System.IO.Compression.ZipFile.CreateFromDirectory(src, _Dir + "s.mfsz");
+
+			Importers importers = new Importers();
+			importers.Args = new CommandLineArgs(new[] { "/import_sessions:" + _Dir + "s.mfsz", "/donotopen" });
+			SessionRecord record;
+			Assert.True(importers.ImportMFSZ(null, out record));
+
+			Assert.Equal("S-1", record.SessionID);
+			Assert.Equal(1, Globals.SessionDatabase.NumRecords);
+		}
 	}
 }
