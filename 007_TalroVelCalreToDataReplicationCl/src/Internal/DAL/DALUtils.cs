@@ -15,7 +15,7 @@ namespace TalroVel.CalreTo.DataReplication.ClientApi.Internal.DAL
         {
             // Null maps back to null; any other text must be in exact "O" form or ParseExact
             // throws.
-            return str == null ? null : (DateTime?)DateTime.ParseExact(str, "O", System.Globalization.CultureInfo.InvariantCulture);
+            return str == null ? null : (DateTime?)DateTime.ParseExact(str, "O", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.RoundtripKind);
         }
     }
 }
