@@ -126,6 +126,22 @@ namespace TalroVel.Tests.DataReplication
 		}
 
 		[Fact]
+		public void Rollback_AfterAPartialWrite_PutsThePreservedFileBack()
+		{
+			var files = new TalroVel.CalreTo.DataReplication.ClientApi.Internal.Services.CacheFileManager(
+				new TalroVel.CalreTo.DataReplication.ClientApi.Internal.Services.Config(m_Folder));
+			string cacheFile = files.CreateCacheFile(DataType.File);
+			File.WriteAllText(files.AbsolutePath(cacheFile), "good");
+			string preserved = files.PreserveCacheFile(cacheFile);
+			File.WriteAllText(files.AbsolutePath(cacheFile), "part");
+
+			files.RollbackPreservedDataFile(cacheFile, preserved);
+
+			Assert.Equal("good", File.ReadAllText(files.AbsolutePath(cacheFile)));
+			Assert.False(File.Exists(preserved));
+		}
+
+		[Fact]
 		public async Task WrongPassword_EndsInErrorAuthFailed()
 		{
 			IDataAgent agent = NewAgent();

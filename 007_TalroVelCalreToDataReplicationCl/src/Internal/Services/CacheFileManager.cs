@@ -106,6 +106,10 @@ namespace TalroVel.CalreTo.DataReplication.ClientApi.Internal.Services
             if (preservedFile != null && File.Exists(preservedFile))
             {
                 var absFilename = AbsolutePath(cacheFile);
+                if (File.Exists(absFilename))
+                {
+                    File.Delete(absFilename);
+                }
                 File.Move(preservedFile, absFilename);
             }
         }
