@@ -289,7 +289,7 @@ namespace TalroVel.CalreTo.DataReplication.ClientApi.Internal.Services
             {
                 throw new ArgumentException("must supply a base url to use a relative address", nameof(url));
             }
-            url = b.ToString();
+            url = b.OriginalString;
 
             url += parseQuery(query);
 
