@@ -16,6 +16,7 @@ namespace TalroVel.CalreTo.DataReplication.ClientApi.Internal.Services
         private readonly Timer Timer;
 
         private UpdateContext UpdateContext;
+        private volatile bool Stopped;
 
         public SyncBackgroundRunner(Config config, DBMS dbms, SyncService syncService)
         {
@@ -29,21 +30,25 @@ namespace TalroVel.CalreTo.DataReplication.ClientApi.Internal.Services
         public void Run(UpdateContext context)
         {
             UpdateContext = context;
+            Stopped = false;
             // First run fires after one second.
             Timer.Change(new TimeSpan(0, 0, 1), Timeout.InfiniteTimeSpan);
         }
 
         public void Stop()
         {
+            Stopped = true;
             Timer.Change(Timeout.InfiniteTimeSpan, Timeout.InfiniteTimeSpan);
         }
 
         /// <summary>
-        /// Timer callback; it is async void, so an exception thrown here is not observed by the
-        /// caller and the timer is not re-armed.
+        /// Timer callback; it is async void, so an exception thrown here is caught in this method
+        /// and the timer is not re-armed.
         /// </summary>
         private async void update(object state)
         {
+            try
+            {
             using (MetaDataDb db = new MetaDataDb(DBMS))
             {
                 DateTime? lastPollDate = await SyncService.RunPendingUpdates(db, UpdateContext);
@@ -58,7 +63,12 @@ namespace TalroVel.CalreTo.DataReplication.ClientApi.Internal.Services
                 if (interval > Config.MaxPollInterval)
                     interval = Config.MaxPollInterval;
 
-                Timer.Change(interval, Timeout.InfiniteTimeSpan);
+                if (!Stopped)
+                    Timer.Change(interval, Timeout.InfiniteTimeSpan);
+            }
+            }
+            catch (Exception)
+            {
             }
         }
 
