@@ -20,7 +20,7 @@ namespace TalroVel.CalreTo.DataReplication.ClientApi.Internal.Services
                 .Where(c => c.Poll.HasValue)
                 .Select(c => new { c, lastSync = c.PendingSyncDate ?? DateTime.MinValue })
                 .Select(a => new { a.c, dueDate = a.lastSync.AddMinutes(a.c.Poll.Value) })
-                .Where(a => a.dueDate <= now)
+                .Where(a => !a.c.PendingSyncDate.HasValue || a.dueDate <= now)
                 .OrderBy(a => a.dueDate)
                 .Select(a => a.c);
         }
