@@ -113,9 +113,8 @@ namespace TalroVel.CalreTo.DataReplication.ImportApi
 			}
 
 			using (var client = PrepareHttpClient ()) {
-				// The leading slash makes this path resolve from the host root, so any path
-				// segment in BaseAddress is dropped, unlike PUT and PATCH.
-				return await client.DeleteAsync ("/" + customerName + "/" + resourceName);
+				// The path is relative, so it resolves against BaseAddress like PUT and PATCH.
+				return await client.DeleteAsync (string.Concat (customerName, "/", resourceName));
 			}
 		}
 	}
