@@ -1459,6 +1459,11 @@ namespace TalroVel.CalreTo.Package
                     // Get the target path within the package file
                     //
                     string file = this.GetFile(refFile.TargetFile);
+                    string packageRoot = Path.GetFullPath(this._workingFolder).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+                    if (!Path.GetFullPath(file).StartsWith(packageRoot, StringComparison.OrdinalIgnoreCase))
+                    {
+                        throw new AppReferenceException("Target reference file must be within the app package: " + refFile.TargetFile);
+                    }
 
                     //
                     // Copy the file
