@@ -762,21 +762,27 @@ namespace TalroVel.MiForms
                 try
                 {
                     strTempFilename = _strPath + DateTime.Now.Ticks + ".mft";
-                    WebClient xWebClient = new WebClient();
-                    // Obtaining stream from webclient
-                    Stream inputStream = xWebClient.OpenRead(strTemplateLocation);
-
-                    // create a buffer of bytes
-                    byte[] bytes = new byte[32768];
-                    int bytesRead = 0;
-                    FileStream fs2 = new FileStream(strTempFilename, FileMode.Create, FileAccess.Write);
-                    while ((bytesRead = inputStream.Read(bytes,
-                                                            0,
-                                                            bytes.Length)) != 0)
+                    using (WebClient xWebClient = new WebClient())
                     {
-                        fs2.Write(bytes, 0, bytesRead);
+                        // Obtaining stream from webclient
+                        using (Stream inputStream = xWebClient.OpenRead(strTemplateLocation))
+                        {
+
+                            // create a buffer of bytes
+                            byte[] bytes = new byte[32768];
+                            int bytesRead = 0;
+                            using (FileStream fs2 = new FileStream(strTempFilename, FileMode.Create, FileAccess.Write))
+                            {
+                                while ((bytesRead = inputStream.Read(bytes,
+                                                                        0,
+                                                                        bytes.Length)) != 0)
+                                {
+                                    fs2.Write(bytes, 0, bytesRead);
+                                }
+                                fs2.Close();
+                            }
+                        }
                     }
-                    fs2.Close();
                 }
                 catch (Exception)
                 {
@@ -1075,6 +1081,7 @@ namespace TalroVel.MiForms
                     break;
                 }
             }
+            xReader.Close();
             xEntry = (AnotoMapEntry)_xMapping[strPattern];
             instance = xEntry._nInstance.ToString();                
 
@@ -1301,7 +1308,9 @@ namespace TalroVel.MiForms
 			// look up the form ids
 			ArrayList xFormList = LookupFormIDsFromString(InkString);
 			TextReader xReader = new StringReader(InkString);
-			return ProcessInkInternal(xReader,xFormIDLocationHash,xFormList,xfdf,anotoInkFile).XMLList;
+			SessionInfo xSessionInfo = ProcessInkInternal(xReader,xFormIDLocationHash,xFormList,xfdf,anotoInkFile);
+			if(xSessionInfo == null) return null;
+			return xSessionInfo.XMLList;
 		}
 
         public string LastError
@@ -1430,7 +1439,7 @@ namespace TalroVel.MiForms
                         {
                             bCacheCleared = true;
                             FlushCacheByName(xUpdatedEntry._strCacheName);
-                            if(xEntry2 != null)
+                            if(xEntry2 != null && xForm != null)
                             {
                                 if(xUpdatedEntry._strCacheName == xEntry2._strCacheName)
                                 {
@@ -1582,6 +1591,19 @@ namespace TalroVel.MiForms
 									if(xForm == null)
 									{
 										_strLastError = "Null form after load: "+strPath;
+										if(bNoDisplayMode) xDriver.NoDisplayMode = false;
+										foreach(string strSessionFile in _PODSessions.Values)
+										{
+											try
+											{
+												if(File.Exists(strSessionFile)) File.Delete(strSessionFile);
+											}
+											catch{}
+										}
+										_PODSessions.Clear();
+										_xMapping.Clear();
+										ReadMapFile();
+										_PODPrefills.Clear();
 										return null;
 									}
 
