@@ -12,7 +12,8 @@ namespace TalroVel.MiForms
         /// </summary>
         public Logger(string strFileName) {
             if (!string.IsNullOrEmpty(strFileName)) {
-                Directory.CreateDirectory(Path.GetDirectoryName(strFileName));
+                string strDir = Path.GetDirectoryName(strFileName);
+                if (!string.IsNullOrEmpty(strDir)) Directory.CreateDirectory(strDir);
                 _strLogFileName = strFileName;
             }
         }
