@@ -26,7 +26,7 @@ namespace TalroVel.MiForms
 		public bool Processed
 		{
 			get{return(_Processed);}
-			set{_Processed = true;}
+			set{_Processed = value;}
 		}
 		private bool _Temporary = false;
 		public bool Temporary
