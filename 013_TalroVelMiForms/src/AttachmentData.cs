@@ -299,7 +299,9 @@ namespace TalroVel.MiForms
 
                 // Metadata is copied first. Data is read through the source's retrieval and stored
                 // under this object's ID, which is not copied.
-                StoreData(xAttachmentData.BinaryData);
+                byte[] data = xAttachmentData.BinaryData;
+                if (data != null)
+                    StoreData(data);
             }
         }
 
