@@ -126,6 +126,7 @@ namespace TalroVel.MiForms.Canvas
                 if (_FormPage is object)
                 {
                     ClearControls();
+                    ClearInk();
                     CreateCanvasItems();
                     Redraw();
                 }
@@ -1152,7 +1153,7 @@ namespace TalroVel.MiForms.Canvas
             // Only the first finger of a gesture is hit-tested. While a touch is already counted,
             // later fingers skip to the increment at the end, so two fingers can pan or zoom
             // instead of writing.
-            if (_touchDownCount == 0)
+            if (_touchDownCount == 0 && _FormPage is object)
             {
                 if (!(_PoppedCombo is null))
                 {
@@ -1585,7 +1586,7 @@ namespace TalroVel.MiForms.Canvas
             // the control under the pointer. Freeform controls are skipped.
             if (_ForceErase)
             {
-                if (e.LeftButton == System.Windows.Input.MouseButtonState.Pressed)
+                if (e.LeftButton == System.Windows.Input.MouseButtonState.Pressed && _FormPage is object)
                 {
                     var cabStroke = new Stroke();
                     var point = new Point();
@@ -1745,6 +1746,10 @@ namespace TalroVel.MiForms.Canvas
                 if (e.Stroke.DrawingAttributes.IsHighlighter)
                 {
                     cabStroke.Transparency = 128;
+                }
+                else
+                {
+                    cabStroke.Transparency = transprency;
                 }
 
                 // The record and the WPF stroke are linked both ways, so erase and removal can
