@@ -240,16 +240,19 @@ namespace TalroVel.MiForms.Canvas.Controls
                     // again builds new ones. The list then takes the full height.
                     if (_RecordButton != null)
                     {
+                        _RecordButton.Content = null;
                         CanvasItem.ParentCanvas.RemoveControlElement(_RecordButton);
                         _RecordButton = null;
                     }
                     if (_PlayButton != null)
                     {
+                        _PlayButton.Content = null;
                         CanvasItem.ParentCanvas.RemoveControlElement(_PlayButton);
                         _PlayButton = null;
                     }
                     if (_DeleteButton != null)
                     {
+                        _DeleteButton.Content = null;
                         CanvasItem.ParentCanvas.RemoveControlElement(_DeleteButton);
                         _DeleteButton = null;
                     }
@@ -435,16 +438,19 @@ namespace TalroVel.MiForms.Canvas.Controls
 
             if (_RecordButton != null)
             {
+                _RecordButton.Content = null;
                 CanvasItem.ParentCanvas.RemoveControlElement(_RecordButton);
                 _RecordButton = null;
             }
             if (_PlayButton != null)
             {
+                _PlayButton.Content = null;
                 CanvasItem.ParentCanvas.RemoveControlElement(_PlayButton);
                 _PlayButton = null;
             }
             if (_DeleteButton != null)
             {
+                _DeleteButton.Content = null;
                 CanvasItem.ParentCanvas.RemoveControlElement(_DeleteButton);
                 _DeleteButton = null;
             }
