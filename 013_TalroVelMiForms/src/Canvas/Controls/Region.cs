@@ -98,12 +98,13 @@ namespace TalroVel.MiForms.Canvas.Controls
                         CanvasItem.ParentCanvas.RemoveControlElement(this._Rect);
                         this._Rect = null;
                     }
-                    // The list is not cleared after re-enabling, so every later hide re-enables
-                    // all controls ever recorded.
+                    // The list is cleared after re-enabling, so a later hide re-enables only
+                    // controls recorded since.
                     foreach (FrameworkElement element in _DisabledElements)
                     {
                         element.IsEnabled = true;
                     }
+                    _DisabledElements.Clear();
 
                 }
             }
