@@ -258,7 +258,7 @@ namespace TalroVel.MiForms.Canvas
             }
 
             // Remember the res
-            string res = Resolutions.SelectedValue.ToString();
+            string res = Convert.ToString(Resolutions.SelectedValue);
 
             // The list is rebuilt because the screen-fit check swaps width and height at 90 and
             // 270 degrees.
@@ -296,7 +296,7 @@ namespace TalroVel.MiForms.Canvas
         private void btnSwap_Click(object sender, RoutedEventArgs e)
         {
             // Remember the res
-            string res = Resolutions.SelectedValue.ToString();
+            string res = Convert.ToString(Resolutions.SelectedValue);
 
             // The list is read from the device still in use, before the camera changes below.
             var result = GetAllAvailableResolution(videoCapElement.VideoCaptureDevice);
@@ -449,7 +449,7 @@ namespace TalroVel.MiForms.Canvas
                 Resolutions.SelectedValue = resolution;
             }
 
-            ConvertResolutionStringToXandY(Resolutions.SelectedItem.ToString());
+            ConvertResolutionStringToXandY(Convert.ToString(Resolutions.SelectedItem));
             ResizeDialog();
         }
         #endregion //class UTILITY
