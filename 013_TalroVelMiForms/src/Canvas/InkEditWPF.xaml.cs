@@ -17,6 +17,7 @@ namespace TalroVel.MiForms.Canvas
     internal partial class InkEditWPF : UserControl
     {
         private readonly BackgroundWorker bgWorker;
+        private StrokeCollection pendingStrokes;
 
         internal static readonly DependencyProperty TextValueProperty = DependencyProperty.Register(
           "TextValue", typeof(string), typeof(InkEditWPF));
@@ -88,10 +89,10 @@ namespace TalroVel.MiForms.Canvas
             // every two seconds until the worker is free.
             if (bgWorker.IsBusy)
                 return;
-            // The Tag holds the live inkCanvas.Strokes collection, not a copy, so strokes added
-            // after the timer fired but before recognition finishes are also passed to the worker
-            // and cleared on completion.
-            bgWorker.RunWorkerAsync((StrokeCollection)timer.Tag);
+            // The Tag holds the live inkCanvas.Strokes collection; a copy of it is passed to the
+            // worker, and only the strokes in that copy are removed on completion.
+            pendingStrokes = new StrokeCollection((StrokeCollection)timer.Tag);
+            bgWorker.RunWorkerAsync(pendingStrokes);
             timer.Stop();
         }
 
@@ -118,6 +119,8 @@ namespace TalroVel.MiForms.Canvas
         {
             // The result is padded with a space on each side so recognized words do not run into
             // the text around the cursor; an empty result still inserts two spaces.
+            if (e.Error != null)
+                return;
             String newText = " " + (String)e.Result + " ";
             textBox.SelectedText = newText;
             // Setting SelectedText leaves the inserted text selected; moving the start past it and
@@ -125,9 +128,10 @@ namespace TalroVel.MiForms.Canvas
             // it.
             textBox.SelectionStart += newText.Length;
             textBox.SelectionLength = 0;
-            // Strokes are cleared only after the text is inserted, which ends the batch that was
-            // sent to the worker.
-            inkCanvas.Strokes.Clear();
+            // The strokes sent to the worker are removed only after the text is inserted, which
+            // ends that batch.
+            foreach (System.Windows.Ink.Stroke s in pendingStrokes)
+                inkCanvas.Strokes.Remove(s);
             inkCanvas.InvalidateVisual();
             textBox.Focus();
 
