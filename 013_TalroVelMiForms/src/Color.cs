@@ -68,7 +68,7 @@ namespace TalroVel.MiForms
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return unchecked((int)(this.Red ^ (this.Green << 8) ^ (this.Blue << 16)));
         }
 
         public Color(Color xColor)
