@@ -27,7 +27,7 @@ namespace TalroVel.MiForms
         {
             get 
             {
-                if (_bValid)
+                if (_bValid && !String.IsNullOrEmpty(_strDateTime))
                     return _xDateTime.ToString(_strFormat);
                 else
                     return _strDateTime;
@@ -283,9 +283,8 @@ namespace TalroVel.MiForms
 
 
         /// <summary>
-        /// Sets nVal to -1 when the token is blank and to 0 when it is not a number. Both values
-        /// make the later DateTime construction fail for month, day and year, so the input is
-        /// marked invalid.
+        /// Sets nVal to -1 when the token is blank or not a number. That value makes the later
+        /// DateTime construction fail, so the input is marked invalid.
         /// </summary>
         private static void ProcessDateTimeToken(ref string strTok,
                                                   ref bool bIsMissingDigits,
@@ -324,8 +323,8 @@ namespace TalroVel.MiForms
             }
             catch
             {
-                //Garbage, 0 can be garbage for some reason
-                nVal = 0;
+                //Garbage
+                nVal = -1;
             }
         }
     }
