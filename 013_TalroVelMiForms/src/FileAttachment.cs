@@ -13,16 +13,16 @@ namespace TalroVel.MiForms
             internal set { _WebLayout = value; }
         }
         /// <summary>
-        /// The redraw event is raised before the new value is stored, so a handler that reads this
-        /// property during the event still sees the old value.
+        /// The redraw event is raised after the new value is stored, so a handler that reads this
+        /// property during the event sees the new value.
         /// </summary>
-        public bool AllowsMultipleFileAttachments { get { return _AllowsMultipleFileAttachments; } set { if (m_ControlNeedsRedraw != null) m_ControlNeedsRedraw(this, null); _AllowsMultipleFileAttachments = value; } }
+        public bool AllowsMultipleFileAttachments { get { return _AllowsMultipleFileAttachments; } set { _AllowsMultipleFileAttachments = value; if (m_ControlNeedsRedraw != null) m_ControlNeedsRedraw(this, null); } }
         /// <summary>
-        /// The redraw event is raised before the new value is stored, the same as in
+        /// The redraw event is raised after the new value is stored, the same as in
         /// AllowsMultipleFileAttachments. The string goes to and from the ALLOWED_EXTENSIONS
         /// attribute exactly as it stands.
         /// </summary>
-        public string AllowedExtensions { get { return _AllowedExtensions; } set { if (m_ControlNeedsRedraw != null) m_ControlNeedsRedraw(this, null); _AllowedExtensions = value; } }
+        public string AllowedExtensions { get { return _AllowedExtensions; } set { _AllowedExtensions = value; if (m_ControlNeedsRedraw != null) m_ControlNeedsRedraw(this, null); } }
         /// <summary>
         /// Callers get a read-only wrapper around the live list, so they see later additions but
         /// cannot add or remove entries themselves.
