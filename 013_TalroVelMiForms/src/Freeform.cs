@@ -51,9 +51,13 @@ namespace TalroVel.MiForms
             set
             {
                 _xCustomLexicon = value;
-                // Assigning a custom lexicon forces Lexicon.Custom but leaves
-                // _strCustomLexiconName unchanged, and that name is what gets written as
+                // Assigning a custom lexicon forces Lexicon.Custom and records its name in
+                // _strCustomLexiconName, and that name is what gets written as
                 // CUSTOM_LEXICON.
+                if (value != null)
+                {
+                    _strCustomLexiconName = value.Name;
+                }
                 _xLexicon = Lexicon.Custom;
             }
         }
