@@ -617,7 +617,7 @@ public class GPSDevice : MarshalByRefObject
 			xEntry.TotalReadings++;
 			if ( xEntry.LastReading == 0 )
 				xEntry.LastReading = lNow;
-			else
+			else if ( xEntry.Interval > 0 )
 				xEntry.LastReading = ( lDeltaMS / xEntry.Interval ) * xEntry.Interval;
 
 			xEntry.LastReading = lNow;
