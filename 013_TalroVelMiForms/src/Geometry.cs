@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace TalroVel.MiForms
 {
@@ -88,19 +89,19 @@ namespace TalroVel.MiForms
                 }
                 else if (strName == "X")
                 {
-                    X = Convert.ToDouble(strValue);
+                    X = Convert.ToDouble(strValue, CultureInfo.InvariantCulture);
                 }
                 else if (strName == "Y")
                 {
-                    Y = Convert.ToDouble(strValue);
+                    Y = Convert.ToDouble(strValue, CultureInfo.InvariantCulture);
                 }
                 else if (strName == "WIDTH")
                 {
-                    Width = Convert.ToDouble(strValue);
+                    Width = Convert.ToDouble(strValue, CultureInfo.InvariantCulture);
                 }
                 else if (strName == "HEIGHT")
                 {
-                    Height = Convert.ToDouble(strValue);
+                    Height = Convert.ToDouble(strValue, CultureInfo.InvariantCulture);
                 }
                 else
                     return false;
