@@ -722,9 +722,10 @@ namespace TalroVel.MiForms
                     }
                     Stroke strokecopy = Stroke.Clone(xStroke);
                     iData.AddStroke(ref strokecopy);
-                    // Adds iData to the list even when it is the last group reused above. The same
-                    // group then appears more than once in InkDataRW.
-                    data.InkDataRW.Add(iData);
+                    // Adds iData to the list only when it is a new group, not the last group reused
+                    // above.
+                    if ((data.InkData.Count == 0) || !object.ReferenceEquals(data.InkData[data.InkData.Count - 1], iData))
+                        data.InkDataRW.Add(iData);
 
                     if (InkAdded != null)
                         InkAdded(this, null);
