@@ -133,6 +133,9 @@ namespace TalroVel.MiForms
 		{
 			string strValue="";
 
+			if(!base.WriteXMLAttributes(ref xXMLWriter, bMergeableVersion))
+				return(false);
+
 			xXMLWriter.WriteAttributeString("TIMESTAMP", DateTimeUtils.DateTimeToUnixTimestamp(m_xTimestamp).ToString());
 
 			//*****
@@ -611,6 +614,8 @@ namespace TalroVel.MiForms
 					return(true);
 				}
 			}
+			else
+				return(true);
 
 			//*****
 
