@@ -108,6 +108,25 @@ namespace TalroVel.Tests.Json
         }
 
         [Fact]
+        public void UpdateForm_KeepsThePicklistsOwnDataPaths()
+        {
+            MiForm open = new MiForm();
+            Assert.True(open.Load(TemplateXml));
+            JSON.Form json = ClientForm();
+            JSON.Picklist jsonSize = (JSON.Picklist)json.Pages[0].Fields[2];
+            // As the export writes it: the data paths, and the chain taken from the first one.
+            jsonSize.DataPaths = new List<JSON.DataPath> { Path(new JSON.CSVDataPath(), "Sizes", DataPathType.CSV, "sizes.csv") };
+            jsonSize.Chain = new List<string> { "Town" };
+
+            json.UpdateForm(open, false);
+
+            Picklist size = Assert.IsType<Picklist>(open.GetFormControlByName("Size"));
+            CSVDataPath path = Assert.IsType<CSVDataPath>(Assert.Single(size.DataPaths.Cast<DataPath>()));
+            Assert.Equal("Sizes", path.Name);
+            Assert.Equal("sizes.csv", path.FileName);
+        }
+
+        [Fact]
         public void TrimForSerialization_MiAppsClientDropsRulesScriptAndPdfContents()
         {
             JSON.Form json = ClientForm();

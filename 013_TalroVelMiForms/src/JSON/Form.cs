@@ -748,9 +748,9 @@ namespace TalroVel.MiForms.JSON
                                               Height    = i.Size.Height
                                           };
         newPage.Fields                  = new List<Field>();
-        // SVG-style view box "0 0 w h" in scaled units. ToString uses the current culture, so the
-        // decimal separator follows the thread culture.
-        newPage.ViewBox                 = "0 0 " + ((float)i.Size.Width * Utils.scaleFactor).ToString() + " " + ((float)i.Size.Height * Utils.scaleFactor).ToString();
+        // SVG-style view box "0 0 w h" in scaled units, written with the invariant culture, so the
+        // decimal separator is always a period.
+        newPage.ViewBox                 = "0 0 " + Culture.FloatToString((float)i.Size.Width * Utils.scaleFactor) + " " + Culture.FloatToString((float)i.Size.Height * Utils.scaleFactor);
 
         //Prepare web group names
         newPage.WebGroups               = new List<string>();
@@ -2551,8 +2551,7 @@ namespace TalroVel.MiForms.JSON
                 msPicklist.EnableFilter             = jsonPicklist.EnableFilter;
                 msPicklist.FilterStrategy           = jsonPicklist.FilterStrategy;
 
-                msPicklist.ClearDataPaths();
-                if (jsonPicklist.Chain != null)
+                if (jsonPicklist.Chain != null && (jsonPicklist.DataPaths == null || jsonPicklist.DataPaths.Count == 0))
                 {
                   // The chain becomes one server-scoped CSV data path named "Picklist Source".
                   // Each chain entry is a map whose MiField and CustField are both the entry, with
