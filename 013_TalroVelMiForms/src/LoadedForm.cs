@@ -139,6 +139,7 @@ namespace TalroVel.MiForms
 		{
 			_Component = component;
 			_ParentForm = parentForm;
+			_IsSubform = (parentForm != null);
 		}
 
 		internal void Close(bool destroyForm)
