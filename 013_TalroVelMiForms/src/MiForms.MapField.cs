@@ -14,6 +14,7 @@ namespace TalroVel.MiForms
 		private List<ServerMapID> _ServerMaps = new List<ServerMapID>();
 		private MapOptions _Options = new MapOptions();
 		
+		[Serializable]
 		public class ServerMapID : FormObject
 		{
 			/// <summary>
@@ -47,6 +48,7 @@ namespace TalroVel.MiForms
 
 		}
 		
+		[Serializable]
 		public class MapOptions : FormObject
 		{
 			/// <summary>
