@@ -434,12 +434,11 @@ namespace TalroVel.MiForms
           foreach (CTextBox xCTBox in m_xRecoGroup.Boxes)
           {
             _RecognizerMS.RecognizeCTextBox(xCTBox);
-            m_xRecoBox.UnrecoBoxStrokes.Clear();
+            xCTBox.UnrecoBoxStrokes.Clear();
             //Critical update here to make sure when we hit the cTextRecognize method that we don't add these strokes and they add later strokes again.
             //If we don't do this we could add 2x the strokes.
-            m_xRecoBox.CurrentInkData = null;
             xCTBox.CurrentInkData = null;
-            formCanvas.RedrawControl((CTextField)m_xRecoBox.Parent);
+            formCanvas.RedrawControl((CTextField)xCTBox.Parent);
           }
         }
         else
