@@ -1167,8 +1167,13 @@ namespace TalroVel.MiForms
                 m_xForms.Add(xLoadedForm);
 
                 // handler for loading each page's various fields
+                Exception xLoadError = null;
                 ParameterizedThreadStart xOnLoadProcessPages =
-                    new ParameterizedThreadStart(ProcessPageOnLoad);
+                    delegate(object o)
+                    {
+                        try { ProcessPageOnLoad(o); }
+                        catch (Exception ex) { xLoadError = ex; }
+                    };
 
                 Thread xLoad1 = new Thread(xOnLoadProcessPages);
                 Thread xLoad2 = new Thread(xOnLoadProcessPages);
@@ -1183,6 +1188,9 @@ namespace TalroVel.MiForms
                 // controls and images that these threads set up.
                 xLoad1.Join();
                 xLoad2.Join();
+
+                if (xLoadError != null)
+                    throw xLoadError;
 
                 #endregion
                 EventDispatcher xED = null;
