@@ -890,7 +890,7 @@ namespace TalroVel.MiForms
                 {
                     m_xValueTuples.Add((PicklistValueTuple)xObj);
                 }
-                else if ((t.IsSubclassOf(typeof(DataPath))) == true)
+                else if ((t == typeof(DataPath)) || ((t.IsSubclassOf(typeof(DataPath))) == true))
 				{
 					m_xDataPaths.Add((DataPath)xObj);
 				}
