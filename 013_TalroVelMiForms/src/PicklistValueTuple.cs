@@ -17,8 +17,9 @@ namespace TalroVel.MiForms
 		    set 
 		    {
                 // If the first element is already a PicklistValueTupleItem, the whole list
-                // replaces m_tuple. Plain strings are instead wrapped and appended to the existing
+                // replaces m_tuple. Plain strings are instead wrapped and placed in a new
                 // tuple, and every element is cast to string.
+                m_tuple = new ArrayList();
                 foreach (var i in value)
                 {
                     if (i is PicklistValueTupleItem)
