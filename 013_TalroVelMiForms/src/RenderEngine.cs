@@ -1022,6 +1022,8 @@ namespace TalroVel.MiForms
         g.PageUnit = GraphicsUnit.Pixel;
         // Centres the fitted image in the box. Integer division can leave it one pixel off centre.
         g.DrawImage(image, xDrawingOrigin.X + (xRealSize.Width - w) / 2, xDrawingOrigin.Y + (xRealSize.Height - h) / 2, w, h);
+        image.Dispose();
+        iMemory.Dispose();
 
         // Now we need to render the ink if not hidden, shifted to the
         // same spot the image was drawn at above.
@@ -1067,13 +1069,15 @@ namespace TalroVel.MiForms
 
     /// <summary>
     /// Draws one control onto _Bitmap, creating the Graphics object if needed. The mutex serialises
-    /// calls on this engine. Every path must reach ReleaseMutex, and an exception thrown before
-    /// that point leaves the mutex held.
+    /// calls on this engine. The mutex is released on every path, including when an exception is
+    /// thrown.
     /// </summary>
     internal void DrawField(FormControl xControl, Boolean skipRegions)
     {
       Boolean bShowFormValues = true;
       _DrawFieldMutex.WaitOne();
+      try
+      {
       if (_Graphics == null)
       {
         _Graphics = Graphics.FromImage(_Bitmap);
@@ -1356,7 +1360,11 @@ namespace TalroVel.MiForms
           }
         }
       }
-      _DrawFieldMutex.ReleaseMutex();
+      }
+      finally
+      {
+        _DrawFieldMutex.ReleaseMutex();
+      }
     }
 
     /// <summary>
@@ -1448,6 +1456,7 @@ namespace TalroVel.MiForms
       if (DPC == 0.0) { return null; }
 
       Bitmap xPageBitmap = RenderPage(xPage, DPC);
+      if (xPageBitmap == null) { return null; }
 
       Point xBitmapPixelSize = new Point(xPageBitmap.Width, xPageBitmap.Height);
 
