@@ -520,7 +520,7 @@ namespace TalroVel.MiForms
 						m_xPicklistExpired = PicklistExpiredValue.Discard;
 
 					else if (strUpper == "ABORT")
-						m_xPicklistExpired = PicklistExpiredValue.Discard;
+						m_xPicklistExpired = PicklistExpiredValue.Abort;
 					}
 				else if (strName == "LOW_BATT")
 				{

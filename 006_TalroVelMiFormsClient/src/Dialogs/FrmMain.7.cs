@@ -113,6 +113,7 @@ namespace TalroVel.MiForms.Client.Dialogs
 				{
 					switch (form.SessionPrefs.PicklistExpired)
 					{
+						case PicklistExpiredValue.Abort:
 						case PicklistExpiredValue.Discard:
 							// This means we have loaded a session, but some data in the session
 							// is out-of-sync. This is occasionally due to the database slipping 
@@ -135,6 +136,7 @@ namespace TalroVel.MiForms.Client.Dialogs
 				{
 					switch (form.SessionPrefs.PicklistExpired)
 					{
+						case PicklistExpiredValue.Abort:
 						case PicklistExpiredValue.Discard:
 							MsgBox.ShowAlert(this, Messages.Get("PicklistPopulationFailed_Discard"));
 							_mfc.CloseForm(form.LoadedForm);
