@@ -109,7 +109,7 @@ public bool OpenConnection()
 	if ( axEpadInk1.OpenConnection(0) > 0 )
 	{
 		_MinPoint.X = axEpadInk1.connGetDataRangeMinX();
-		_MinPoint.Y = axEpadInk1.connGetDataRangeMinX();
+		_MinPoint.Y = axEpadInk1.connGetDataRangeMinY();
 		_MaxPoint.X = axEpadInk1.connGetDataRangeMaxX();
 		_MaxPoint.Y = axEpadInk1.connGetDataRangeMaxY();
 
@@ -196,8 +196,8 @@ private void HandlePadData(Object sender, AxEpadInkLib._DEpadInkEvents_FirePadDa
         // The raw pad value is mapped to the device size, then to the target size, then offset.
         // With a range width of 1000, a device width of 10, abs_x 500, a target width of 20 and an
         // offset of 100, the result is 5, then 10, then 110.
-        currentPoint.X =( e.abs_x   / ( _MaxPoint.X - _MinPoint.X ) * DeviceSize.Width) ;
-        currentPoint.Y =( e.abs_y  / ( _MaxPoint.Y - _MinPoint.Y ) * DeviceSize.Height) ;
+        currentPoint.X =( (e.abs_x - _MinPoint.X) / ( _MaxPoint.X - _MinPoint.X ) * DeviceSize.Width) ;
+        currentPoint.Y =( (e.abs_y - _MinPoint.Y) / ( _MaxPoint.Y - _MinPoint.Y ) * DeviceSize.Height) ;
 
         currentPoint.X = currentPoint.X * (_ScaleSize.Width / DeviceSize.Width);
         currentPoint.Y = currentPoint.Y * (_ScaleSize.Height / DeviceSize.Height);

@@ -56,6 +56,7 @@ namespace AxEpadInkLib
 		}
 
 		public int connGetDataRangeMinX() { return 0; }
+		public int connGetDataRangeMinY() { return 0; }
 		public int connGetDataRangeMaxX() { return 0; }
 		public int connGetDataRangeMaxY() { return 0; }
 		public int connGetPhysicalX() { return 0; }
