@@ -96,7 +96,7 @@ namespace TalroVel.MiForms
 
                     // Only the contents branch below sets HadContents and DeleteOnCleanup. This
                     // branch leaves both flags as they were.
-                    System.IO.File.Copy(xBgImg.ImageFile, this.ImageFile);
+                    System.IO.File.Copy(xBgImg.ImageFile, this.ImageFile, true);
                 }
                 else if (!string.IsNullOrEmpty(xBgImg.Contents))
                 {
