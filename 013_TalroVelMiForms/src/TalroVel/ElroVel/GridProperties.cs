@@ -527,6 +527,9 @@ namespace TalroVel.MiForms
 					case "ALT_ROW_FONT_ITALIC":
 						_AltRowFontItalic = XMLParser.YesNoToBool(strValue);
 						break;
+					case "SELECTED_ROW_BACKGROUND_COLOR":
+						_SelectedRowBackgroundColor = XMLParser.ARGBStringToColor(strValue);
+						break;
 					case "SORTABLE":
 						_Sortable = XMLParser.YesNoToBool(strValue);
 						break;
