@@ -1091,7 +1091,7 @@ namespace TalroVel.MiForms
         {
             // The target directory is created first, so the save does not fail on a missing
             // folder.
-            Directory.CreateDirectory(Path.GetDirectoryName(strFilename));
+            if (!string.IsNullOrEmpty(Path.GetDirectoryName(strFilename))) { Directory.CreateDirectory(Path.GetDirectoryName(strFilename)); }
             // FileMode.Create overwrites any existing file. The file name is recorded only after
             // the write has finished.
             FileStream fs = new FileStream(strFilename, FileMode.Create);
@@ -1152,7 +1152,7 @@ namespace TalroVel.MiForms
                         xXMLWriter.WriteString(m_strWordlist);
                         break;
                     case CustomLexiconType.Resource:
-                        xXMLWriter.WriteBase64(m_baResource, 0, m_baResource.Length);
+                        if (m_baResource != null) { xXMLWriter.WriteBase64(m_baResource, 0, m_baResource.Length); }
                         break;
                 }
             }
