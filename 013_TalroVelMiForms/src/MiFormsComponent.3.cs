@@ -1312,9 +1312,13 @@ namespace TalroVel.MiForms
         public LoadedForm LoadFormFromString(string strXML, bool bDisableEvents, string relatedFilesPath)
         {
             // Blocks the calling thread, sleeping in 100 ms steps, until the component has
-            // finished initializing. Called on the UI thread before then, this never returns.
+            // finished initializing, and returns null once initializing has failed. Called on the UI
+            // thread before then, this never returns.
             while (!m_bInitialized)
+            {
+                if (_bInitFailure) return null;
                 System.Threading.Thread.Sleep(100);
+            }
 
             Form xForm = new Form();
 

@@ -713,6 +713,7 @@ namespace TalroVel.MiForms
 				{
 					System.Net.WebResponse xResponse = xRequest.GetResponse();
 					System.Net.WebHeaderCollection headerCollection =xResponse.Headers;
+					xResponse.Close();
 					string strLastModified = headerCollection["Last-Modified"];
 					if (strLastModified != (string)xTableModifiedDates[strResource])
 					{

@@ -34,7 +34,7 @@ namespace TalroVel.MiForms
 		public LoadedForm LoadFormFromFile(string strXMLFile, bool bDisableEvents, string relatedFilesPath)
 		{
 			if (_bInitFailure) return null;
-			while (!m_bInitialized) Thread.Sleep(100);
+			while (!m_bInitialized) { if (_bInitFailure) return null; Thread.Sleep(100); }
 			if (File.Exists(strXMLFile))
 			{
 				try
@@ -130,6 +130,7 @@ namespace TalroVel.MiForms
 				WebResponse res = req.GetResponse();						/// Do the request
 				
 				WebHeaderCollection coll = res.Headers;						/// Get headers
+				res.Close();
 
 				string strLastMod = coll["Last-Modified"];
 				// The cache entry is keyed by the full URL. Any difference from the stored
@@ -138,7 +139,6 @@ namespace TalroVel.MiForms
 				if (strLastMod != cacheinfodoc.Get(strURL))
 				{
 					bNeedsRefresh = true;
-					cacheinfodoc.Set(strURL, strLastMod);
 				}
 				
 				if (bNeedsRefresh)
@@ -159,6 +159,7 @@ namespace TalroVel.MiForms
 					}
 					ofile.Close();
 					strm.Close();
+					cacheinfodoc.Set(strURL, strLastMod);
 				}
 			}
 			catch
@@ -169,7 +170,7 @@ namespace TalroVel.MiForms
 			}
 			/// Load form...
 			LoadedForm xLoadedForm = this.LoadFormFromFile(strCacheFilePath, bDisableEvents);
-			xLoadedForm.SetSourceURL(strURL);
+			if (xLoadedForm != null) xLoadedForm.SetSourceURL(strURL);
 
 			return xLoadedForm;
 		}
