@@ -59,7 +59,7 @@ namespace TalroVel.MiForms
 
         internal static void RemoveTempFiles()
         {
-            if (!string.IsNullOrEmpty(_tempRoot))
+            if (!string.IsNullOrEmpty(_tempRoot) && _tempRoot != Path.GetTempPath())
             {
                 try
                 {
