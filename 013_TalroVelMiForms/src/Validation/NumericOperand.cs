@@ -224,8 +224,8 @@ namespace TalroVel.MiForms.Validation
 
 		public static NumericOpTuple Clone(NumericOpTuple xot)
 		{
-			// Field.Clone is called even for literal operands, so a null Field throws here.
-			return new NumericOpTuple { _nOp = xot._nOp, _xField = Field.Clone(xot._xField), _strLiteral = xot._strLiteral };
+			// Field.Clone is called only when a Field is present, so literal operands keep a null Field.
+			return new NumericOpTuple { _nOp = xot._nOp, _xField = xot._xField == null ? null : Field.Clone(xot._xField), _strLiteral = xot._strLiteral };
 		}
 	}
 
@@ -250,7 +250,7 @@ namespace TalroVel.MiForms.Validation
 
 		public static DateOpTuple Clone(DateOpTuple xot)
 		{
-			return new DateOpTuple { _nOp = xot._nOp, _xField = Field.Clone(xot._xField), _strLiteral = xot._strLiteral };
+			return new DateOpTuple { _nOp = xot._nOp, _xField = xot._xField == null ? null : Field.Clone(xot._xField), _strLiteral = xot._strLiteral };
 		}
 	}
 
@@ -275,7 +275,7 @@ namespace TalroVel.MiForms.Validation
 
 		public static StringOpTuple Clone(StringOpTuple xot)
 		{
-			return new StringOpTuple{ _nOp = xot._nOp, _xField = Field.Clone(xot._xField), _strLiteral = xot._strLiteral };
+			return new StringOpTuple{ _nOp = xot._nOp, _xField = xot._xField == null ? null : Field.Clone(xot._xField), _strLiteral = xot._strLiteral };
 		}
 	}
 }
