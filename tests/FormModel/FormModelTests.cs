@@ -68,6 +68,16 @@ namespace TalroVel.Tests.FormModel
 		}
 
 		[Fact]
+		public void AnIfThenRuleWithoutElseSavesAndReloads()
+		{
+			Form form = Parse(Template.Replace("\"ShortDescription\":\"Last name is required\"}",
+				"\"ShortDescription\":\"Last name is required\",\"RuleType\":2,\"ThenExp\":{\"SubExps\":[]}}"));
+
+			Assert.False(form.ValidationRules[0].ContainsAssignment);
+			Assert.Equal("r1", Assert.Single(Parse(Xml(form)).ValidationRules).ID);
+		}
+
+		[Fact]
 		public void SecurityHashValidatesUntilTheXmlIsAltered()
 		{
 			Form form = Parse(Template);

@@ -275,9 +275,8 @@ namespace TalroVel.MiForms.Validation
 			{
 				if (_xThenExp != null)
 				{
-					// For IfThenElse with a null ElseExp, this throws when ThenExp is not an
-					// assignment.
-					if (_xThenExp.IsAssignment || (_xRuleType == RuleTypeEnum.IfThenElse && _xElseExp.IsAssignment))
+					// For IfThenElse with a null ElseExp, only ThenExp is considered.
+					if (_xThenExp.IsAssignment || (_xRuleType == RuleTypeEnum.IfThenElse && _xElseExp != null && _xElseExp.IsAssignment))
 					{
 						return true;
 					}
