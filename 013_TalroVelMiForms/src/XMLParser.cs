@@ -114,6 +114,9 @@ namespace TalroVel.MiForms
 
 			// callers of this function always pass an empty form
 			parents.Push(inForm);
+
+			// records, for each open non-empty element, whether it was pushed as a widget
+			Stack widgetOpen = new Stack();
 			
 			try
 			{
@@ -153,6 +156,8 @@ namespace TalroVel.MiForms
 							// A null result means the element is not a widget: it is neither
 							// pushed nor added, and its attributes are ignored.
 							cur = parWid.CreateChild(xReader.Name);
+							if (!xReader.IsEmptyElement && xReader.Name != "MI-FORM")
+								widgetOpen.Push(cur != null);
 
 							if (cur != null)
 							{
@@ -257,7 +262,7 @@ namespace TalroVel.MiForms
 					{
 						// The closing MI-FORM pops nothing, so the form stays as the bottom entry
 						// of the stack.
-						if (xReader.Name != "MI-FORM")
+						if (xReader.Name != "MI-FORM" && (bool)widgetOpen.Pop())
 						{
 							// an end element must have a Widget on the parents stack that already
 							// contains the attributes read from the open tag of that element and

@@ -68,6 +68,17 @@ namespace TalroVel.Tests.FormModel
 		}
 
 		[Fact]
+		public void AnElementThatIsNoControlKeepsItsPageOpen()
+		{
+			Form form = Parse(Template.Replace("<PICKLIST NAME=\"First\"",
+				"<EXTENSION_NOTE>kept for later</EXTENSION_NOTE>\n    <PICKLIST NAME=\"First\""));
+
+			Assert.Equal(2, form.Pages.Count);
+			Assert.IsType<Picklist>(form.GetFormControlByName("First"));
+			Assert.Equal(2, Parse(Xml(form)).Pages.Count);
+		}
+
+		[Fact]
 		public void AnIfThenRuleWithoutElseSavesAndReloads()
 		{
 			Form form = Parse(Template.Replace("\"ShortDescription\":\"Last name is required\"}",
