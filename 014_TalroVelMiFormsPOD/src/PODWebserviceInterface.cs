@@ -245,6 +245,10 @@ namespace TalroVel.MiForms.POD
                 }
                 _PODInterface.Proxy = iWebProxy;
             }
+            else
+            {
+                _PODInterface.Proxy = WebRequest.DefaultWebProxy;
+            }
         }
         #endregion
         #region Public Messages

@@ -45,8 +45,8 @@ namespace TalroVel.MiForms.POD
             // Settings hold seconds and the proxy expects milliseconds, so 30 becomes 30000.
             _PODInterfaceEx.Timeout = _NetworkSettings.Timeout * 1000;
 
-            // The proxy is only replaced when custom proxy settings are chosen or proxy
-            // credentials are given. Otherwise the proxy object keeps whatever it already had.
+            // A custom proxy is built when custom proxy settings are chosen or proxy
+            // credentials are given. Otherwise the default proxy is used.
             if (!_NetworkSettings.UseDefaultProxySettings || !string.IsNullOrEmpty(_NetworkSettings.ProxyUsername))
             {
                 IWebProxy proxyObject = null;
@@ -64,6 +64,8 @@ namespace TalroVel.MiForms.POD
                 }
                 _PODInterfaceEx.Proxy = proxyObject;
             }
+            else
+                _PODInterfaceEx.Proxy = WebRequest.DefaultWebProxy;
         }
 
         #region Error Handling

@@ -172,6 +172,8 @@ namespace TalroVel.MiForms.Server
                 }
                 _ServerInterface.Proxy = myProxy;
             }
+            else
+                _ServerInterface.Proxy = WebRequest.DefaultWebProxy;
 
         }
 

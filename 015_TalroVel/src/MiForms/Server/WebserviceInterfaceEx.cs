@@ -141,6 +141,10 @@ namespace TalroVel.MiForms.Server
 				// Setup proxy for web parser
 				_ServerInterfaceEx.Proxy = proxy;
 			}
+			else
+			{
+				_ServerInterfaceEx.Proxy = WebRequest.DefaultWebProxy;
+			}
 		}
 		#endregion
 
