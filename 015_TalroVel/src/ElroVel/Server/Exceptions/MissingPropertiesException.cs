@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.Serialization;
 
 namespace TalroVel.MiForms.Server.Exceptions
 {
@@ -16,6 +17,11 @@ namespace TalroVel.MiForms.Server.Exceptions
 
 		public MissingPropertiesException(string message, Exception innerException)
 			: base(message, innerException)
+		{
+		}
+
+		protected MissingPropertiesException(SerializationInfo info, StreamingContext context)
+			: base(info, context)
 		{
 		}
 	}

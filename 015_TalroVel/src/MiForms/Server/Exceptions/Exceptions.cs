@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.Serialization;
 
 namespace TalroVel.MiForms.Server.Exceptions
 {
@@ -7,12 +8,15 @@ namespace TalroVel.MiForms.Server.Exceptions
 	public class ServerException : Exception
 	{
 		/// <summary>
-		/// The only constructor takes both a message and an inner exception, and every subclass
+		/// The only public constructor takes both a message and an inner exception, and every subclass
 		/// passes both straight through, so no type here can be created from a message alone.
 		/// Passing null for innerException leaves InnerException null. A null message makes Message
 		/// fall back to the runtime's default text naming the type.
 		/// </summary>
 		public ServerException(string message, Exception innerException ) : base(message, innerException )
+		{}
+
+		protected ServerException(SerializationInfo info, StreamingContext context) : base(info, context)
 		{}
 	}
 
@@ -26,6 +30,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 		/// subclass has to be serializable too, or serializing the exception fails.
 		/// </summary>
 		public InvalidMethodException(string message, Exception innerException ) : base(message, innerException )
+		{}
+
+		protected InvalidMethodException(SerializationInfo info, StreamingContext context) : base(info, context)
 		{}
 	}
 
@@ -42,6 +49,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 		/// </summary>
 		public CustomerIDNotFoundException(string message, Exception innerException ) : base(message, innerException )
 		{}
+
+		protected CustomerIDNotFoundException(SerializationInfo info, StreamingContext context) : base(info, context)
+		{}
 	}
 
 	/// Ticket Points to Inactive Customer Exception
@@ -49,6 +59,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 	public class CustomerInactiveException : ServerException
 	{
 		public CustomerInactiveException(string message, Exception innerException ) : base(message, innerException )
+		{}
+
+		protected CustomerInactiveException(SerializationInfo info, StreamingContext context) : base(info, context)
 		{}
 	}
 
@@ -66,6 +79,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 		/// </summary>
 		public AuthenticationFailedException(string message, Exception innerException ) : base(message, innerException )
 		{}
+
+		protected AuthenticationFailedException(SerializationInfo info, StreamingContext context) : base(info, context)
+		{}
 	}
 
 	/// Non admin user requested an admin command that requires the user to be an admin
@@ -73,6 +89,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 	public class AuthenticationNonAdmin : ServerException
 	{
 		public AuthenticationNonAdmin(string message, Exception innerException ) : base(message, innerException )
+		{}
+
+		protected AuthenticationNonAdmin(SerializationInfo info, StreamingContext context) : base(info, context)
 		{}
 	}
 
@@ -86,6 +105,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 		/// </summary>
 		public AuthEntityNotFoundException(string message, Exception innerException ) : base(message, innerException )
 		{}
+
+		protected AuthEntityNotFoundException(SerializationInfo info, StreamingContext context) : base(info, context)
+		{}
 	}
 
 	/// Authentication entity (user or group) already exists
@@ -93,6 +115,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 	public class AuthEntityAlreadyExistsException : ServerException
 	{
 		public AuthEntityAlreadyExistsException(string message, Exception innerException ) : base(message, innerException )
+		{}
+
+		protected AuthEntityAlreadyExistsException(SerializationInfo info, StreamingContext context) : base(info, context)
 		{}
 	}
 
@@ -102,6 +127,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 	{
 		public ActiveDirectoryUserChangePasswordNotPermitted(string message, Exception innerException ) : base(message, innerException )
 		{}
+
+		protected ActiveDirectoryUserChangePasswordNotPermitted(SerializationInfo info, StreamingContext context) : base(info, context)
+		{}
 	}
 
 	/// The user can no longer logon because his password is expired
@@ -109,6 +137,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 	public class PasswordExpiredException : ServerException
 	{
 		public PasswordExpiredException(string message, Exception innerException ) : base(message, innerException )
+		{}
+
+		protected PasswordExpiredException(SerializationInfo info, StreamingContext context) : base(info, context)
 		{}
 	}
 
@@ -118,6 +149,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 	{
 		public UserMustChangePassword(string message, Exception innerException ) : base(message, innerException )
 		{}
+
+		protected UserMustChangePassword(SerializationInfo info, StreamingContext context) : base(info, context)
+		{}
 	}
 
 	/// The user cannot change his password to a previous password
@@ -126,6 +160,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 	{
 		public PasswordMatchesPrevious(string message, Exception innerException ) : base(message, innerException )
 		{}
+
+		protected PasswordMatchesPrevious(SerializationInfo info, StreamingContext context) : base(info, context)
+		{}
 	}
 
 	/// The password is not adequate for example to small, not upper and lower case and digits mixture
@@ -133,6 +170,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 	public class InadequatePasswordException : ServerException
 	{
 		public InadequatePasswordException(string message, Exception innerException ) : base(message, innerException )
+		{}
+
+		protected InadequatePasswordException(SerializationInfo info, StreamingContext context) : base(info, context)
 		{}
 	}
 
@@ -149,6 +189,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 		/// </summary>
 		public TemplateStoreException(string message, Exception innerException ) : base(message, innerException )
 		{}
+
+		protected TemplateStoreException(SerializationInfo info, StreamingContext context) : base(info, context)
+		{}
 	}
 
 	/// Exception is thrown when the ticket already exists
@@ -156,6 +199,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 	public class TemplateAlreadyExistsException : ServerException
 	{
 		public TemplateAlreadyExistsException(string message, Exception innerException ) : base(message, innerException )
+		{}
+
+		protected TemplateAlreadyExistsException(SerializationInfo info, StreamingContext context) : base(info, context)
 		{}
 	}
 
@@ -165,6 +211,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 	{
 		public TemplateRetrievalException(string message, Exception innerException ) : base(message, innerException )
 		{}
+
+		protected TemplateRetrievalException(SerializationInfo info, StreamingContext context) : base(info, context)
+		{}
 	}
 
 	/// Template (mticket) Not Found Exception
@@ -173,6 +222,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 	{
 		public TemplateNotFoundException(string message, Exception innerException ) : base(message, innerException )
 		{}
+
+		protected TemplateNotFoundException(SerializationInfo info, StreamingContext context) : base(info, context)
+		{}
 	}
 
 	/// Session (msessiondata) Storage Exception
@@ -180,6 +232,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 	public class SessionStoreException : ServerException
 	{
 		public SessionStoreException(string message, Exception innerException ) : base(message, innerException )
+		{}
+
+		protected SessionStoreException(SerializationInfo info, StreamingContext context) : base(info, context)
 		{}
 	}
 
@@ -194,6 +249,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 		/// </summary>
 		public SessionLockedException(string message, Exception innerException ) : base(message, innerException )
 		{}
+
+		protected SessionLockedException(SerializationInfo info, StreamingContext context) : base(info, context)
+		{}
 	}
 
 	/// Session (msessiondata) Retrieval Exception
@@ -201,6 +259,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 	public class SessionRetrievalException : ServerException
 	{
 		public SessionRetrievalException(string message, Exception innerException ) : base(message, innerException )
+		{}
+
+		protected SessionRetrievalException(SerializationInfo info, StreamingContext context) : base(info, context)
 		{}
 	}
 
@@ -215,6 +276,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 		/// </summary>
 		public SessionNotFoundException(string message, Exception innerException ) : base(message, innerException )
 		{}
+
+		protected SessionNotFoundException(SerializationInfo info, StreamingContext context) : base(info, context)
+		{}
 	}
 
 	/// Session (msessiondata) Already Confirmed Exception
@@ -222,6 +286,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 	public class SessionAlreadyConfirmedException : ServerException
 	{
 		public SessionAlreadyConfirmedException(string message, Exception innerException ) : base(message, innerException )
+		{}
+
+		protected SessionAlreadyConfirmedException(SerializationInfo info, StreamingContext context) : base(info, context)
 		{}
 	}
 
@@ -231,6 +298,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 	{
 		public ImageStoreException(string message, Exception innerException ) : base(message, innerException )
 		{}
+
+		protected ImageStoreException(SerializationInfo info, StreamingContext context) : base(info, context)
+		{}
 	}
 
 	/// Image Not Found Exception
@@ -238,6 +308,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 	public class ImageNotFoundException : ServerException
 	{
 		public ImageNotFoundException(string message, Exception innerException ) : base(message, innerException )
+		{}
+
+		protected ImageNotFoundException(SerializationInfo info, StreamingContext context) : base(info, context)
 		{}
 	}
 
@@ -247,6 +320,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 	{
 		public ImageRetrievalException(string message, Exception innerException ) : base(message, innerException )
 		{}
+
+		protected ImageRetrievalException(SerializationInfo info, StreamingContext context) : base(info, context)
+		{}
 	}
 
 	/// Queue Addition Exception
@@ -254,6 +330,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 	public class QueueAdditionException : ServerException
 	{
 		public QueueAdditionException(string message, Exception innerException ) : base(message, innerException )
+		{}
+
+		protected QueueAdditionException(SerializationInfo info, StreamingContext context) : base(info, context)
 		{}
 	}
 
@@ -263,6 +342,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 	{
 		public QueueRemovalException(string message, Exception innerException ) : base(message, innerException )
 		{}
+
+		protected QueueRemovalException(SerializationInfo info, StreamingContext context) : base(info, context)
+		{}
 	}
 
 	/// Queue Update Exception
@@ -271,6 +353,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 	{
 		public QueueUpdateException(string message, Exception innerException ) : base(message, innerException )
 		{}
+
+		protected QueueUpdateException(SerializationInfo info, StreamingContext context) : base(info, context)
+		{}
 	}
 
 	/// Queues Retrieval Exception
@@ -278,6 +363,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 	public class GetQueuesException : ServerException
 	{
 		public GetQueuesException(string message, Exception innerException ) : base(message, innerException )
+		{}
+
+		protected GetQueuesException(SerializationInfo info, StreamingContext context) : base(info, context)
 		{}
 	}
 
@@ -292,6 +380,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 		/// </summary>
 		public QueueNotFoundException(string message, Exception innerException ) : base(message, innerException )
 		{}
+
+		protected QueueNotFoundException(SerializationInfo info, StreamingContext context) : base(info, context)
+		{}
 	}
 
 
@@ -301,6 +392,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 	{
 		public GroupNotFoundException(string message, Exception innerException ) : base(message, innerException )
 		{}
+
+		protected GroupNotFoundException(SerializationInfo info, StreamingContext context) : base(info, context)
+		{}
 	}
 
 	/// An error occurred while updating the group
@@ -308,6 +402,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 	public class GroupUpdateException : ServerException
 	{
 		public GroupUpdateException(string message, Exception innerException ) : base(message, innerException )
+		{}
+
+		protected GroupUpdateException(SerializationInfo info, StreamingContext context) : base(info, context)
 		{}
 	}
 
@@ -317,6 +414,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 	{
 		public GroupAdditionException(string message, Exception innerException ) : base(message, innerException )
 		{}
+
+		protected GroupAdditionException(SerializationInfo info, StreamingContext context) : base(info, context)
+		{}
 	}
 
 	/// An error occurred while deleting the group
@@ -324,6 +424,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 	public class GroupRemovalException : ServerException
 	{
 		public GroupRemovalException(string message, Exception innerException ) : base(message, innerException )
+		{}
+
+		protected GroupRemovalException(SerializationInfo info, StreamingContext context) : base(info, context)
 		{}
 	}
 
@@ -338,6 +441,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 		/// </summary>
 		public GroupPrivilegeAdditionException(string message, Exception innerException ) : base(message, innerException )
 		{}
+
+		protected GroupPrivilegeAdditionException(SerializationInfo info, StreamingContext context) : base(info, context)
+		{}
 	}
 
 	/// An error occurred while removing the privilege from the group
@@ -345,6 +451,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 	public class GroupPrivilegeRemovalException : ServerException
 	{
 		public GroupPrivilegeRemovalException(string message, Exception innerException ) : base(message, innerException )
+		{}
+
+		protected GroupPrivilegeRemovalException(SerializationInfo info, StreamingContext context) : base(info, context)
 		{}
 	}
 
@@ -354,6 +463,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 	{
 		public GroupTemplateAdditionException(string message, Exception innerException ) : base(message, innerException )
 		{}
+
+		protected GroupTemplateAdditionException(SerializationInfo info, StreamingContext context) : base(info, context)
+		{}
 	}
 
 	/// An error occurred while removing the smart from from the group
@@ -361,6 +473,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 	public class GroupTemplateRemovalException : ServerException
 	{
 		public GroupTemplateRemovalException(string message, Exception innerException ) : base(message, innerException )
+		{}
+
+		protected GroupTemplateRemovalException(SerializationInfo info, StreamingContext context) : base(info, context)
 		{}
 	}
 
@@ -370,6 +485,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 	{
 		public GroupListByTemplateException(string message, Exception innerException ) : base(message, innerException )
 		{}
+
+		protected GroupListByTemplateException(SerializationInfo info, StreamingContext context) : base(info, context)
+		{}
 	}
 
 	/// An error occurred while adding the user
@@ -377,6 +495,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 	public class UserAdditionException : ServerException
 	{
 		public UserAdditionException(string message, Exception innerException ) : base(message, innerException )
+		{}
+
+		protected UserAdditionException(SerializationInfo info, StreamingContext context) : base(info, context)
 		{}
 	}
 
@@ -386,6 +507,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 	{
 		public UserUpdateException(string message, Exception innerException ) : base(message, innerException )
 		{}
+
+		protected UserUpdateException(SerializationInfo info, StreamingContext context) : base(info, context)
+		{}
 	}
 
 	/// Exception is thrown if the user is set inactive after logon or if the user is inavtive upon logon
@@ -393,6 +517,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 	public class UserInactiveException : ServerException
 	{
 		public UserInactiveException(string message, Exception innerException ) : base(message, innerException )
+		{}
+
+		protected UserInactiveException(SerializationInfo info, StreamingContext context) : base(info, context)
 		{}
 	}
 
@@ -402,6 +529,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 	{
 		public UserLockedException(string message, Exception innerException ) : base(message, innerException )
 		{}
+
+		protected UserLockedException(SerializationInfo info, StreamingContext context) : base(info, context)
+		{}
 	}
 
 	/// Exception is thrown when there is a problem retrieving the list of users by smart form
@@ -409,6 +539,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 	public class UserListByTemplateException : ServerException
 	{
 		public UserListByTemplateException(string message, Exception innerException ) : base(message, innerException )
+		{}
+
+		protected UserListByTemplateException(SerializationInfo info, StreamingContext context) : base(info, context)
 		{}
 	}
 
@@ -418,6 +551,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 	{
 		public GroupUserAdditionException(string message, Exception innerException ) : base(message, innerException )
 		{}
+
+		protected GroupUserAdditionException(SerializationInfo info, StreamingContext context) : base(info, context)
+		{}
 	}
 
 	/// Exception is thrown when there is a problem removing the user from the group
@@ -426,6 +562,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 	{
 		public GroupUserRemovalException(string message, Exception innerException ) : base(message, innerException )
 		{}
+
+		protected GroupUserRemovalException(SerializationInfo info, StreamingContext context) : base(info, context)
+		{}
 	}
 
 	/// An error occurred while retrieving the list of privileges
@@ -433,6 +572,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 	public class GetPrivilegesException : ServerException
 	{
 		public GetPrivilegesException(string message, Exception innerException ) : base(message, innerException )
+		{}
+
+		protected GetPrivilegesException(SerializationInfo info, StreamingContext context) : base(info, context)
 		{}
 	}
 
@@ -447,6 +589,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 		/// </summary>
 		public PrivilegeNotFoundException(string message, Exception innerException ) : base(message, innerException )
 		{}
+
+		protected PrivilegeNotFoundException(SerializationInfo info, StreamingContext context) : base(info, context)
+		{}
 	}
 
 	/// Exception is thrown when privilege cannot be added
@@ -454,6 +599,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 	public class PrivilegeAdditionException : ServerException
 	{
 		public PrivilegeAdditionException(string message, Exception innerException ) : base(message, innerException )
+		{}
+
+		protected PrivilegeAdditionException(SerializationInfo info, StreamingContext context) : base(info, context)
 		{}
 	}
 
@@ -463,6 +611,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 	{
 		public PrivilegeRemovalException(string message, Exception innerException ) : base(message, innerException )
 		{}
+
+		protected PrivilegeRemovalException(SerializationInfo info, StreamingContext context) : base(info, context)
+		{}
 	}
 
 	/// Exception is thrown when a file cannot be stored
@@ -470,6 +621,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 	public class RelatedFileAdditionException : ServerException
 	{
 		public RelatedFileAdditionException(string message, Exception innerException ) : base(message, innerException )
+		{}
+
+		protected RelatedFileAdditionException(SerializationInfo info, StreamingContext context) : base(info, context)
 		{}
 	}
 
@@ -479,6 +633,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 	{
 		public RelatedFileDeletionException(string message, Exception innerException ) : base(message, innerException )
 		{}
+
+		protected RelatedFileDeletionException(SerializationInfo info, StreamingContext context) : base(info, context)
+		{}
 	}
 
 	/// Exception is thrown when a group cannot be assigned to the application
@@ -487,6 +644,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 	{
 		public GroupAppAdditionException(string message, Exception innerException ) : base(message, innerException )
 		{}
+
+		protected GroupAppAdditionException(SerializationInfo info, StreamingContext context) : base(info, context)
+		{}
 	}
 
 	/// Exception is thrown when a group cannot be removed from the application
@@ -494,6 +654,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 	public class GroupAppRemovalException : ServerException
 	{
 		public GroupAppRemovalException(string message, Exception innerException ) : base(message, innerException )
+		{}
+
+		protected GroupAppRemovalException(SerializationInfo info, StreamingContext context) : base(info, context)
 		{}
 	}
 
@@ -508,6 +671,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 		/// </summary>
 		public DataSourceNotFoundException(string message, Exception innerException ) : base(message, innerException )
 		{}
+
+		protected DataSourceNotFoundException(SerializationInfo info, StreamingContext context) : base(info, context)
+		{}
 	}
 
 	/// Exception is thrown server map not found or error accessing its configuration
@@ -515,6 +681,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 	public class ServerMapNotFoundException : ServerException
 	{
 		public ServerMapNotFoundException(string message, Exception innerException ) : base(message, innerException )
+		{}
+
+		protected ServerMapNotFoundException(SerializationInfo info, StreamingContext context) : base(info, context)
 		{}
 	}
 
@@ -524,6 +693,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 	{
 		public DataConnectionNotFoundException(string message, Exception innerException ) : base(message, innerException )
 		{}
+
+		protected DataConnectionNotFoundException(SerializationInfo info, StreamingContext context) : base(info, context)
+		{}
 	}
 
 	/// Exception is thrown business logic package not found or error accessing its configuration
@@ -531,6 +703,9 @@ namespace TalroVel.MiForms.Server.Exceptions
 	public class ScriptReferenceNotFoundException : ServerException
 	{
 		public ScriptReferenceNotFoundException(string message, Exception innerException ) : base(message, innerException )
+		{}
+
+		protected ScriptReferenceNotFoundException(SerializationInfo info, StreamingContext context) : base(info, context)
 		{}
 	}
 }
