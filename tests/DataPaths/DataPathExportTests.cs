@@ -80,6 +80,7 @@ namespace TalroVel.Tests.DataPaths
 			Assert.Equal("bad", xBad.ID);
 			Assert.Equal("No datamaps or imagemaps in datapath and all fields was not specified.", xBad.DescriptionShort);
 			Assert.False(File.Exists(strClient));
+			Assert.False(File.Exists(Path.Combine(m_strDir, "bad.csv")));
 
 			// Without stopping, only the client path runs when server paths are not asked for.
 			aResults = dpm.ExportAllDataPaths(xLoaded, true, false, true, false);

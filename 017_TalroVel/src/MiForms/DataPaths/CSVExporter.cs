@@ -235,11 +235,9 @@ namespace TalroVel.MiForms.DataPaths
                 xWriter.Close();
             }
 
-            // The mutex is released before SaveFile or AppendFile runs, so the existence check and
-            // the write are not covered by it as one step.
-            if (FileMutex != null)
-                FileMutex.ReleaseMutex();
-
+            // The mutex is released after SaveFile or AppendFile runs, so the existence check and
+            // the write are covered by it as one step.
+            if (xResult.Success)
             try
             {
                 if (bAppend)
@@ -256,6 +254,9 @@ namespace TalroVel.MiForms.DataPaths
                 xResult.Success = false;
                 xResult.ResultMessage = String.Format(DataPathExportModule.rm.GetString("Could not write to output file"), strFileName, ex.Message);
             }
+
+            if (FileMutex != null)
+                FileMutex.ReleaseMutex();
 
             xResult.Timestamp = new DateTime(DateTime.Now.Ticks);
             return xResult;
