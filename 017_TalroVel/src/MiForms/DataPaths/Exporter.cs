@@ -106,9 +106,9 @@ namespace TalroVel.MiForms.DataPaths
             expandedPath = expandedPath.Replace("[DIR:CSIDL_TEMPLATES]", Environment.GetFolderPath(Environment.SpecialFolder.Templates));
 
             expandedPath = expandedPath.Replace("[DESCRIPTOR]", RemoveInvalidChars(xForm.GetSessionDescriptor()));
-            SessionData sessionData = (SessionData)xForm.SessionData[0];
-            expandedPath = expandedPath.Replace("[SESSIONID]", RemoveInvalidChars(sessionData.SessionID));
-            if (sessionData.DeviceState != null)
+            SessionData sessionData = xForm.SessionData.Count > 0 ? (SessionData)xForm.SessionData[0] : null;
+            expandedPath = expandedPath.Replace("[SESSIONID]", RemoveInvalidChars(GetSessionID(xForm)));
+            if (sessionData != null && sessionData.DeviceState != null)
             {
                 expandedPath = expandedPath.Replace("[PENID]", RemoveInvalidChars(sessionData.DeviceState.PadDeviceID));
             }
