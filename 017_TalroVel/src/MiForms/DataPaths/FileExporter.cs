@@ -134,7 +134,7 @@ namespace TalroVel.MiForms.DataPaths
             if (!string.IsNullOrEmpty(DataPathExportModule.AzureAccount) && !IsLocalPath(exportPath))
             {
                 byte[] curFileData = ReadFile(miForm.CurrentCredentials.CustomerID, exportPath);
-                byte[] newFileData = curFileData.Concat(data).ToArray();
+                byte[] newFileData = (curFileData ?? new byte[0]).Concat(data).ToArray();
                 CloudBlobContainer container = GetAzureContainer(miForm.CurrentCredentials.CustomerID);
                 CloudBlockBlob blob = container.GetBlockBlobReference(exportPath);
                 blob.UploadFromByteArray(newFileData, 0, newFileData.Length);
@@ -193,7 +193,7 @@ namespace TalroVel.MiForms.DataPaths
 
         private void AppendDiskFile(string filePath, byte[] data)
         {
-            byte[] currentData = System.IO.File.ReadAllBytes(filePath);
+            byte[] currentData = System.IO.File.Exists(filePath) ? System.IO.File.ReadAllBytes(filePath) : new byte[0];
             System.IO.File.WriteAllBytes(filePath, currentData.Concat(data).ToArray());
         }
 
