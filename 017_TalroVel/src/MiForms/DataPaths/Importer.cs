@@ -114,8 +114,8 @@ namespace TalroVel.MiForms.DataPaths
 
         /// <summary>
         /// Splits one line on commas outside quotes. A doubled quote inside a quoted field becomes
-        /// one quote, and each field is trimmed. A trailing empty field is dropped: "a,b," gives
-        /// [a, b], but "a,,b" gives [a, "", b].
+        /// one quote, and each field is trimmed. A trailing empty field is kept: "a,b," gives
+        /// [a, b, ""], and "a,,b" gives [a, "", b]. An empty line gives no fields.
         /// </summary>
         private static string[] SplitString(string strInput)
         {
@@ -169,7 +169,7 @@ namespace TalroVel.MiForms.DataPaths
                 }
             }
 
-            if (sbToken.Length > 0)
+            if (sbToken.Length > 0 || strInput.Length > 0)
             {
                 al.Add(sbToken.ToString());
             }
