@@ -258,8 +258,7 @@ namespace TalroVel.MiForms.DataPaths
                         // Override datamap value with designer value if not null or empty string.
                         string dmValue = "";
                         // A non-empty designer value takes precedence over the form's value for
-                        // the uniqueness check, but the insert below always uses the form's value,
-                        // so the two can differ.
+                        // the uniqueness check; GetDataMapValue gives the insert below the same value.
                         if (!String.IsNullOrEmpty (dm.DesignerValue))
                             dmValue = dm.DesignerValue;
                         else
