@@ -82,7 +82,14 @@ namespace TalroVel.MiForms.DataPaths
                 sbSQL = new StringBuilder();
 
                 sbSQL.Append("SELECT * FROM ");
-                sbSQL.Append(xDataPath.Table);
+                // Quote table names having spaces on parsing.
+                if (xDataPath.Table.IndexOf(" ", StringComparison.OrdinalIgnoreCase) != -1)
+                {
+                    sbSQL.Append("\""); sbSQL.Append(xDataPath.Table); sbSQL.Append("\"");
+                }
+                else {
+                    sbSQL.Append(xDataPath.Table);
+                }
                 sbSQL.Append(" WHERE ");
 
                 bool blnFirst = true;
