@@ -170,8 +170,8 @@ namespace TalroVel.MiForms.DataPaths
             {
                 blockComposer.Begin(new RectangleF { X = x, Y = y, Width = w, Height = h }, XAlignmentEnum.Left, YAlignmentEnum.Top);
 
-                // The box is drawn at the composer origin, not at x,y.
-                RectangleF rect = new RectangleF { X = 0, Y = 0, Width = CHECKBOX_SIZE, Height = CHECKBOX_SIZE };
+                // The box is drawn at x,y.
+                RectangleF rect = new RectangleF { X = x, Y = y, Width = CHECKBOX_SIZE, Height = CHECKBOX_SIZE };
 
                 if (jGroup.Mutex)
                 {
@@ -186,10 +186,10 @@ namespace TalroVel.MiForms.DataPaths
                 // A box is drawn crossed when its value equals its design value.
                 if (box.DesignValue == box.Value)
                 {
-                    blockComposer.BaseComposer.DrawLine(new PointF { X = 0, Y = 0 }, new PointF { X = CHECKBOX_SIZE, Y = CHECKBOX_SIZE });
+                    blockComposer.BaseComposer.DrawLine(new PointF { X = x, Y = y }, new PointF { X = x + CHECKBOX_SIZE, Y = y + CHECKBOX_SIZE });
                     blockComposer.BaseComposer.Stroke();
 
-                    blockComposer.BaseComposer.DrawLine(new PointF { X = CHECKBOX_SIZE, Y = 0 }, new PointF { X = 0, Y = CHECKBOX_SIZE });
+                    blockComposer.BaseComposer.DrawLine(new PointF { X = x + CHECKBOX_SIZE, Y = y }, new PointF { X = x, Y = y + CHECKBOX_SIZE });
                     blockComposer.BaseComposer.Stroke();
                 }
                 blockComposer.End();
@@ -263,16 +263,16 @@ namespace TalroVel.MiForms.DataPaths
             blockComposer.BaseComposer.SetFont(boldFont, TEXT_FONT_SIZE);
 
             float gridRowHeight = 0;
-            // Each column starts at an equal share of w, but its text block is given the full
-            // width w.
+            // Each column starts at an equal share of w, and its text block is given that
+            // share.
             foreach (string col in grid.Data.Columns)
             {
-                blockComposer.Begin(new RectangleF { X = tempX, Y = y, Width = w, Height = h }, XAlignmentEnum.Left, YAlignmentEnum.Top);
+                blockComposer.Begin(new RectangleF { X = tempX, Y = y, Width = w / grid.Data.Columns.Count, Height = h }, XAlignmentEnum.Left, YAlignmentEnum.Top);
                 blockComposer.ShowText(ReplaceInvalidChars(col));
                 blockComposer.End();
                 tempX += w / grid.Data.Columns.Count;
-                // The header height is taken from the last column only.
-                gridRowHeight = blockComposer.BoundBox.Height;
+                // The header height is taken from the tallest column.
+                gridRowHeight = Math.Max(gridRowHeight, blockComposer.BoundBox.Height);
             }
             boxHeight += gridRowHeight;
             y += gridRowHeight;
@@ -287,7 +287,7 @@ namespace TalroVel.MiForms.DataPaths
                 // will fail on row[i].
                 for (int i = 0; i < grid.Data.Columns.Count; i++)
                 {
-                    blockComposer.Begin(new RectangleF { X = tempX, Y = y, Width = w, Height = h }, XAlignmentEnum.Left, YAlignmentEnum.Top);
+                    blockComposer.Begin(new RectangleF { X = tempX, Y = y, Width = w / grid.Data.Columns.Count, Height = h }, XAlignmentEnum.Left, YAlignmentEnum.Top);
                     blockComposer.ShowText(ReplaceInvalidChars(row[i]));
                     blockComposer.End();
                     tempX += w / grid.Data.Columns.Count;
@@ -479,6 +479,8 @@ namespace TalroVel.MiForms.DataPaths
                             }
                         }
 
+                        if (imageBytes == null)
+                            continue;
                         // w and h are overwritten with the scaled size so ink is mapped onto the
                         // image as actually drawn.
                         PointF li = AddImage(pdfDoc, composer, imageBytes, x, y, w, h, id.Rotation);
