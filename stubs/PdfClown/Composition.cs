@@ -32,8 +32,12 @@ namespace org.pdfclown.documents.contents.composition
 		private List<Action<PdfContentByte, float>> m_Pending = new List<Action<PdfContentByte, float>>();
 		internal StandardType1Font m_Font;
 		internal float m_fFontSize = 10;
+		private bool m_bBeneath;
 
 		public PrimitiveComposer(Page page) { m_Page = page; }
+
+		/// <summary>A composer whose drawing goes beneath what the page holds already.</summary>
+		internal PrimitiveComposer(Page page, bool bBeneath) : this(page) { m_bBeneath = bBeneath; }
 
 		internal void Add(Action<PdfContentByte, float> xOp) { m_Pending.Add(xOp); }
 
@@ -86,7 +90,10 @@ namespace org.pdfclown.documents.contents.composition
 
 		public void Flush()
 		{
-			m_Page.m_Operations.AddRange(m_Pending);
+			if (m_bBeneath)
+				m_Page.m_Beneath.InsertRange(0, m_Pending);
+			else
+				m_Page.m_Operations.AddRange(m_Pending);
 			m_Pending.Clear();
 		}
 	}

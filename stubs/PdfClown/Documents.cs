@@ -90,7 +90,7 @@ namespace org.pdfclown.documents
 
 		public Pages Pages { get { return m_Pages; } }
 
-		/// <summary>Writes the pages in their order: a page of the opened PDF is copied, then what was drawn on it is drawn on top.</summary>
+		/// <summary>Writes the pages in their order: what was drawn beneath a page, then the page of the opened PDF, then what was drawn on it on top.</summary>
 		internal byte[] Write()
 		{
 			MemoryStream xOut = new MemoryStream();
@@ -106,6 +106,8 @@ namespace org.pdfclown.documents
 					xDoc.NewPage();
 				xWriter.PageEmpty = false;
 				PdfContentByte xContent = xWriter.DirectContent;
+				foreach (Action<PdfContentByte, float> xOp in xPage.m_Beneath)
+					xOp(xContent, xPage.Size.Height);
 				if (xPage.m_nSourcePage > 0)
 					xContent.AddTemplate(xWriter.GetImportedPage(xReader, xPage.m_nSourcePage), 0, 0);
 				foreach (Action<PdfContentByte, float> xOp in xPage.m_Operations)
@@ -135,6 +137,8 @@ namespace org.pdfclown.documents
 	{
 		/// <summary>Drawing operations, each given the content and the page height (the composers measure y downwards).</summary>
 		internal List<Action<PdfContentByte, float>> m_Operations = new List<Action<PdfContentByte, float>>();
+		/// <summary>Drawing operations beneath the page's content, the opened PDF's page included; the latest first.</summary>
+		internal List<Action<PdfContentByte, float>> m_Beneath = new List<Action<PdfContentByte, float>>();
 		internal int m_nSourcePage;
 		internal RotationEnum m_Rotation = RotationEnum.Upward;
 		private SizeF m_Size;
@@ -262,11 +266,23 @@ namespace org.pdfclown.tools
 	public class PageStamper
 	{
 		private PrimitiveComposer m_Foreground;
+		private PrimitiveComposer m_Background;
 
-		public PageStamper(Page page) { m_Foreground = new PrimitiveComposer(page); }
+		public PageStamper(Page page)
+		{
+			m_Foreground = new PrimitiveComposer(page);
+			m_Background = new PrimitiveComposer(page, true);
+		}
 
 		public PrimitiveComposer Foreground { get { return m_Foreground; } }
 
-		public void Flush() { m_Foreground.Flush(); }
+		/// <summary>Draws beneath the page's content.</summary>
+		public PrimitiveComposer Background { get { return m_Background; } }
+
+		public void Flush()
+		{
+			m_Background.Flush();
+			m_Foreground.Flush();
+		}
 	}
 }

@@ -89,7 +89,10 @@ namespace TalroVel.MiForms.DataPaths.Reports
                   case GridColumnType.Image:
                      // Binary cells hold base64 image data and are drawn directly as an image; the
                      // method then returns an empty string so no text is written for the cell.
-                     AddImage(pdfDoc, pdfPage, composer, binding, Convert.FromBase64String(text), 0);
+                     if (!string.IsNullOrEmpty(text))
+                     {
+                        AddImage(pdfDoc, pdfPage, composer, binding, Convert.FromBase64String(text), 0);
+                     }
                      break;
                   default:
                      // An empty CompareValue matches every value; otherwise only an exact match
@@ -136,7 +139,7 @@ namespace TalroVel.MiForms.DataPaths.Reports
          System.Drawing.Color color = !string.IsNullOrEmpty(pdfReport.Font.Color) ? TalroVel.MiForms.JSON.Utils.SystemColorFromHex(pdfReport.Font.Color) : System.Drawing.Color.Black;
          double fontSize = pdfReport.Font.Size > 0 ? pdfReport.Font.Size : 10;
          StandardType1Font.FamilyEnum family = StandardType1Font.FamilyEnum.Helvetica;
-         switch (pdfReport.Font.Family.ToLower())
+         switch ((pdfReport.Font.Family ?? "").ToLower())
          {
             case "helvetica":
                family = StandardType1Font.FamilyEnum.Helvetica;
@@ -714,17 +717,18 @@ namespace TalroVel.MiForms.DataPaths.Reports
                         {
                            using (System.Drawing.Image rasterpage = pdfToImg.GenerateImage(tempFilename, imgNum))
                            {
-                              PrimitiveComposer composer = new PrimitiveComposer(page);
+                              PageStamper rasterStamper = new PageStamper(page);
+                              PrimitiveComposer composer = rasterStamper.Background;
                               using (MemoryStream imgStrm = new MemoryStream())
                               {
                                  rasterpage.Save(imgStrm, imgJpgCodec, imgEncParams);
                                  imgStrm.Seek(0, System.IO.SeekOrigin.Begin);
                                  org.pdfclown.documents.contents.entities.Image rasterpageimage = org.pdfclown.documents.contents.entities.Image.Get(imgStrm);
-                                 // The raster is drawn at 0,0 over the full page size, on top of
+                                 // The raster is drawn at 0,0 over the full page size, beneath
                                  // the overlay content already flushed into the page, so each page
-                                 // shows the template image with the stamped values underneath.
+                                 // shows the template image with the stamped values on top.
                                  composer.ShowXObject(rasterpageimage.ToXObject(pdfDoc), new System.Drawing.PointF(0, 0), new System.Drawing.SizeF(page.Size.Width, page.Size.Height));
-                                 composer.Flush();
+                                 rasterStamper.Flush();
                               }
                            }
                            imgNum++;  // Increases pages counter.
