@@ -163,7 +163,7 @@ namespace TalroVel.MiForms.DataPaths
                 // Timestamps use a fixed month/day/year 24-hour pattern in this exporter, so every
                 // output has the same shape. For example, 2:05:09 PM on 3 July 2020 is written as
                 // "07/03/2020 14:05:09".
-                AddAttribute(xField, "TIMESTAMP", timeStamp.ToString("MM/dd/yyyy HH:mm:ss"));
+                AddAttribute(xField, "TIMESTAMP", timeStamp.ToString("MM/dd/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
                 if (xGrid.Value is DataTable)
                 {
                     AddAttribute(xField, "TYPE", "System.Data.DataTable");
@@ -219,12 +219,12 @@ namespace TalroVel.MiForms.DataPaths
                 else if (xGrid.Value is System.Collections.IList)
                 {
                     // For lists, TYPE records the runtime type name. Each entry becomes an ITEM
-                    // using its ToString(), so an element that is null would throw here.
+                    // using its ToString(), and an element that is null gives an empty ITEM.
                     AddAttribute(xField, "TYPE", xGrid.Value.GetType().ToString());
                     foreach (object xItem in (System.Collections.IList)xGrid.Value)
                     {
                         XmlElement xItemNode = _XMLDoc.CreateElement("ITEM");
-                        xItemNode.InnerText = xItem.ToString();
+                        xItemNode.InnerText = Convert.ToString(xItem);
                         xField.AppendChild(xItemNode);
                     }
                 }
@@ -249,13 +249,13 @@ namespace TalroVel.MiForms.DataPaths
                 if (imgData.RemovedUser == null)
                 {
                     XmlElement xImage = _XMLDoc.CreateElement("IMAGE");
-                    AddAttribute(xImage, "TIMESTAMP", imgData.AddedTimestamp.ToString("MM/dd/yyyy HH:mm:ss"));
+                    AddAttribute(xImage, "TIMESTAMP", imgData.AddedTimestamp.ToString("MM/dd/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
                     AddAttribute(xImage, "ROTATION", imgData.Rotation.ToString());
                     AddAttribute(xImage, "CAPTION", imgData.Caption);
                     foreach (ImageTag xTag in imgData.Tags)
                     {
                         XmlElement XTag = _XMLDoc.CreateElement("TAG");
-                        AddAttribute(XTag, "DATE", xTag.Date.ToString("MM/dd/yyyy HH:mm:ss"));
+                        AddAttribute(XTag, "DATE", xTag.Date.ToString("MM/dd/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
                         AddAttribute(XTag, "TYPE", xTag.Type);
                         AddAttribute(XTag, "USER", xTag.User);
                         AddAttribute(XTag, "VALUE", xTag.Value);
@@ -424,7 +424,7 @@ namespace TalroVel.MiForms.DataPaths
                     }
                     if (Timestamp != RecoTimestamp)
                     {
-                        AddAttribute(xField, "TIMESTAMP", Timestamp.ToString("MM/dd/yyyy HH:mm:ss"));
+                        AddAttribute(xField, "TIMESTAMP", Timestamp.ToString("MM/dd/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
                     }
                     if (nRecoConfidence != -1)
                     {
@@ -442,7 +442,7 @@ namespace TalroVel.MiForms.DataPaths
                     iA.Value = xSess.SubformIdentity;
                     subform.Attributes.Append(iA);
                     // SESSION_ID is added only when the subform has session data. The FORM_NAME
-                    // line below still dereferences xSess.Form, whatever this check finds.
+                    // and FORM_DESCRIPTION values are empty when the session has no form.
                     if (xSess.Form != null && xSess.Form.SessionData.Count > 0)
                     {
                         SessionData data = xSess.Form.SessionData[0] as SessionData;
@@ -454,15 +454,18 @@ namespace TalroVel.MiForms.DataPaths
                     iA.Value = xSess.FormID;
                     subform.Attributes.Append(iA);
                     iA = _XMLDoc.CreateAttribute("FORM_NAME");
-                    iA.Value = xSess.Form.Name;
+                    iA.Value = xSess.Form != null ? xSess.Form.Name : "";
                     subform.Attributes.Append(iA);
                     iA = _XMLDoc.CreateAttribute("FORM_DESCRIPTION");
-                    iA.Value = xSess.Form.Description;
+                    iA.Value = xSess.Form != null ? xSess.Form.Description : "";
                     subform.Attributes.Append(iA);
                     parentNode.AppendChild(subform);
                     // Subform fields are written inside their SUBFORM element, using the same data
                     // path settings. This recurses for nested subforms.
-                    WriteData(xSess.Form, xDataPath, subform);
+                    if (xSess.Form != null)
+                    {
+                        WriteData(xSess.Form, xDataPath, subform);
+                    }
                 }
             }
         }
@@ -621,7 +624,16 @@ namespace TalroVel.MiForms.DataPaths
             }
             if (xResult.Success)
             {
-                WriteData(xForm, xDataPath, _CurrentSession);
+                try
+                {
+                    WriteData(xForm, xDataPath, _CurrentSession);
+                }
+                catch (Exception ex)
+                {
+                    Console.WriteLine(ex.Message);
+                    xResult.Success = false;
+                    xResult.ResultMessage = ex.Message;
+                }
             }
             if (xResult.Success)
             {
