@@ -299,6 +299,8 @@ namespace TalroVel.MiForms.DataPaths
         private void Cleanup()
         {
             _NodePlacementHash.Clear();
+            _XPathEncounteredHash.Clear();
+            _XDoc = new XmlDocument();
         }
 
         /// <summary>
