@@ -463,7 +463,7 @@ namespace TalroVel.MiForms.DataPaths
                 catch (System.Exception ex)
                 {
                     Console.WriteLine(ex.Message);
-                    //Issue #64024 - Success was always returned as false since ignoring exception messages related to close connection did not matter.
+                    //Success was always returned as false since ignoring exception messages related to close connection did not matter.
                     if (er.Success)
                     {
                         er.Success = false;
