@@ -145,7 +145,7 @@ namespace TalroVel.MiForms.DataPaths
             xResult.Success = true;
             xResult.DataPathName = xDataPath.Name;
             
-            bool bAppend = true;
+            bool bNewFile = true;
             string strFileName = ExpandPath(xForm, xDataPath.AdvancedPathName, xDataPath.AdvancedFileName, xDataPath.FileName, ref xResult);
           
             StringWriter xWriter = new StringWriter();
@@ -166,12 +166,11 @@ namespace TalroVel.MiForms.DataPaths
 
              try
             {
-                // bAppend is true when the file does not exist yet, despite its name. In that case
-                // the headers are written and SaveFile creates the file. False means the row is
-                // appended.
+                // bNewFile is true when the file does not exist yet. In that case the headers are
+                // written and SaveFile creates the file. False means the row is appended.
                 if (!String.IsNullOrEmpty(strFileName) && FileExists(xForm.CurrentCredentials.CustomerID, strFileName))
                 {
-                    bAppend = false;
+                    bNewFile = false;
                 }
              }
              catch (Exception ex)
@@ -183,7 +182,7 @@ namespace TalroVel.MiForms.DataPaths
 
             if(xResult.Success)
             {
-                if (bAppend)
+                if (bNewFile)
                 {
                     if((xDataPath.IncludeHeaders == true))
                     {
@@ -240,7 +239,7 @@ namespace TalroVel.MiForms.DataPaths
             if (xResult.Success)
             try
             {
-                if (bAppend)
+                if (bNewFile)
                 {
                     xResult.ExpandedFilePath = SaveFile(strFileName, xForm, "csv", "", UTF8Encoding.UTF8.GetBytes(xWriter.ToString()),"");
                 }

@@ -394,23 +394,23 @@ namespace TalroVel.MiForms.DataPaths
                     catch {}
                 }
 
-                Thread wordThread = null;
+                Thread rtfThread = null;
 
                 // The builder receives the form and data path as well as the body text, so it can
                 // add form content beyond BODY.
-                RTFBuilder wordInterop = new RTFBuilder();
-                wordInterop.Form = xForm;
-                wordInterop.DataPath = xDataPath;
-                wordInterop.BodyString = body;
+                RTFBuilder rtfBuilder = new RTFBuilder();
+                rtfBuilder.Form = xForm;
+                rtfBuilder.DataPath = xDataPath;
+                rtfBuilder.BodyString = body;
 
                 // The RTF body is built on its own thread set to single-threaded apartment (STA),
                 // as apartment state must be set before Start. Join blocks until BuildRTF returns,
                 // so RTFString is read only once it is complete.
-                wordThread = new Thread(new ThreadStart(wordInterop.BuildRTF));
-                wordThread.SetApartmentState(ApartmentState.STA);
-                wordThread.Start();
-                wordThread.Join();
-                string newBody = wordInterop.RTFString;
+                rtfThread = new Thread(new ThreadStart(rtfBuilder.BuildRTF));
+                rtfThread.SetApartmentState(ApartmentState.STA);
+                rtfThread.Start();
+                rtfThread.Join();
+                string newBody = rtfBuilder.RTFString;
 
                 OutlookUtils.SaveRTFTask(newTask, newBody);
 
@@ -515,18 +515,18 @@ namespace TalroVel.MiForms.DataPaths
                 if(_xFieldHash.Contains("START") && (string)_xFieldHash["START"] != "") newAppt.Start = Culture.ParseDate((string)_xFieldHash["START"]);
                 if(_xFieldHash.Contains("END") && (string)_xFieldHash["END"] != "") newAppt.End = Culture.ParseDate((string)_xFieldHash["END"]);
 
-                Thread wordThread = null;
-                RTFBuilder wordInterop = new RTFBuilder();
-                wordInterop.Form = xForm;
-                wordInterop.DataPath = xDataPath;
-                wordInterop.BodyString = body;
+                Thread rtfThread = null;
+                RTFBuilder rtfBuilder = new RTFBuilder();
+                rtfBuilder.Form = xForm;
+                rtfBuilder.DataPath = xDataPath;
+                rtfBuilder.BodyString = body;
                 // Same STA-thread step as in the task export. Join keeps the export synchronous,
                 // so the body is finished before it is saved.
-                wordThread = new Thread(new ThreadStart(wordInterop.BuildRTF));
-                wordThread.SetApartmentState(ApartmentState.STA);
-                wordThread.Start();
-                wordThread.Join();
-                string newBody = wordInterop.RTFString;
+                rtfThread = new Thread(new ThreadStart(rtfBuilder.BuildRTF));
+                rtfThread.SetApartmentState(ApartmentState.STA);
+                rtfThread.Start();
+                rtfThread.Join();
+                string newBody = rtfBuilder.RTFString;
 
                 OutlookUtils.SaveRTFAppointment(newAppt, newBody);
 
@@ -679,20 +679,20 @@ namespace TalroVel.MiForms.DataPaths
                 if(_xFieldHash.Contains("TTYTDD_TELEPHONE_NUMBER") && (string)_xFieldHash["TTYTDD_TELEPHONE_NUMBER"] != "") newContact.TTYTDDTelephoneNumber = (string)_xFieldHash["TTYTDD_TELEPHONE_NUMBER"];
                 if(_xFieldHash.Contains("WEB_PAGE") && (string)_xFieldHash["WEB_PAGE"] != "") newContact.WebPage = (string)_xFieldHash["WEB_PAGE"];
 
-                Thread wordThread = null;
+                Thread rtfThread = null;
 
-                RTFBuilder wordInterop = new RTFBuilder();
-                wordInterop.Form = xForm;
-                wordInterop.DataPath = xDataPath;
-                wordInterop.BodyString = body;
+                RTFBuilder rtfBuilder = new RTFBuilder();
+                rtfBuilder.Form = xForm;
+                rtfBuilder.DataPath = xDataPath;
+                rtfBuilder.BodyString = body;
 
                 // Same STA-thread step as in the task and appointment exports. The contact body is
                 // read only after the builder thread has ended.
-                wordThread = new Thread(new ThreadStart(wordInterop.BuildRTF));
-                wordThread.SetApartmentState(ApartmentState.STA);
-                wordThread.Start();
-                wordThread.Join();
-                string newBody = wordInterop.RTFString;
+                rtfThread = new Thread(new ThreadStart(rtfBuilder.BuildRTF));
+                rtfThread.SetApartmentState(ApartmentState.STA);
+                rtfThread.Start();
+                rtfThread.Join();
+                string newBody = rtfBuilder.RTFString;
 
                 OutlookUtils.SaveRTFContact(newContact, newBody);
 

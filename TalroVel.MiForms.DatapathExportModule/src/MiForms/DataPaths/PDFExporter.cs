@@ -146,9 +146,9 @@ namespace TalroVel.MiForms.DataPaths
             System.IO.MemoryStream imgstream = new System.IO.MemoryStream();
             bm.Save(imgstream, ImageCodecInfo.GetImageEncoders()[0], null);
             imgstream.Close();
-            byte[] md1 = imgstream.ToArray(); // convert Image to byte[]
-            iTextSharp.text.Image okpic = iTextSharp.text.Image.GetInstance(md1);
-            okpic.SetAbsolutePosition(x, y);
+            byte[] imgbytes = imgstream.ToArray(); // convert Image to byte[]
+            iTextSharp.text.Image regionimg = iTextSharp.text.Image.GetInstance(imgbytes);
+            regionimg.SetAbsolutePosition(x, y);
 
             PdfGState gs1 = new PdfGState();
             // Alpha is divided by 256, so a fully opaque colour gives slightly less than full
@@ -156,7 +156,7 @@ namespace TalroVel.MiForms.DataPaths
             gs1.FillOpacity = (float)xreg.HideColor.A / 256;
             cb.SaveState();
             cb.SetGState(gs1);
-            cb.AddImage(okpic);
+            cb.AddImage(regionimg);
             cb.RestoreState();
         }
 
@@ -753,7 +753,7 @@ namespace TalroVel.MiForms.DataPaths
 					else
 					{
 						// With no page list every form page is exported; page numbers are 1-based,
-						// hence i + 1 here and nPas - 1 below.
+						// hence i + 1 here and nPageNumber - 1 below.
 						pagelist = new int[xDataPath.ParentForm.Pages.Count];
 						for (int i = 0; i < xDataPath.ParentForm.Pages.Count; i++)
 						{
@@ -761,9 +761,9 @@ namespace TalroVel.MiForms.DataPaths
 						}
 					}
 
-					foreach (int nPas in pagelist)
+					foreach (int nPageNumber in pagelist)
 					{
-						BuildVectorPDFPage(xdoc, xDataPath.RenderSettings, nTargetPDFPage, nPas - 1);
+						BuildVectorPDFPage(xdoc, xDataPath.RenderSettings, nTargetPDFPage, nPageNumber - 1);
 						nTargetPDFPage++;
 					}
 				}

@@ -483,9 +483,9 @@ namespace TalroVel.MiForms.DataPaths
                             continue;
                         // w and h are overwritten with the scaled size so ink is mapped onto the
                         // image as actually drawn.
-                        PointF li = AddImage(pdfDoc, composer, imageBytes, x, y, w, h, id.Rotation);
-                        w = li.X;
-                        h = li.Y;
+                        PointF drawnSize = AddImage(pdfDoc, composer, imageBytes, x, y, w, h, id.Rotation);
+                        w = drawnSize.X;
+                        h = drawnSize.Y;
                         if (h > boxHeight)
                             boxHeight = h;
 
@@ -524,9 +524,9 @@ namespace TalroVel.MiForms.DataPaths
                                 // gap.
                                 w = imgWidth * COLUMN_WIDTH_PERCENTAGE;
 
-                                PointF li = AddImage(pdfDoc, composer, ad.BinaryData, x + (i % (int)imgsPerRow) * imgWidth, y, w, h, dataImages[i].Rotation);
-                                w = li.X;
-                                h = li.Y;
+                                PointF drawnSize = AddImage(pdfDoc, composer, ad.BinaryData, x + (i % (int)imgsPerRow) * imgWidth, y, w, h, dataImages[i].Rotation);
+                                w = drawnSize.X;
+                                h = drawnSize.Y;
                                 if (h > boxHeight)
                                     boxHeight = h;
 
