@@ -100,8 +100,7 @@ namespace TalroVel.MiForms.DataPaths
             string filePath = CDISCData_Path.FileName;
             _AttachmentID = CDISCData_Path.AttachmentID;
             WriteXML(filePath);
-            TalroVel.MiForms.ExportResult result = ProcessExportResult();  
-            return result;
+            return ProcessExportResult();
         }
 
         private string _XMLEncoding = "<?xml version=\"1.0\" encoding=\"UTF-8\"?>";
@@ -198,8 +197,7 @@ namespace TalroVel.MiForms.DataPaths
         {
             // Gives local time with no offset or "Z" suffix. For example, 24 Oct 2010 16:46:20
             // becomes "2010-10-24T16:46:20". The digits come from the current culture's calendar.
-            string sdt = dt.ToString("yyyy-MM-dd") + "T" + dt.ToString("HH:mm:ss");
-            return sdt;
+            return dt.ToString("yyyy-MM-dd") + "T" + dt.ToString("HH:mm:ss");
         }
 
         private string FormatDate(DateTime dt)

@@ -258,7 +258,7 @@ namespace TalroVel.MiForms.DataPaths
 			finally
 			{
 				if (fi != null)
-                    ((IDisposable)fi).Dispose();
+                    fi.Dispose();
             }
 		}
 		#endregion

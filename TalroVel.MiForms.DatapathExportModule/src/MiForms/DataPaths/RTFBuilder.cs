@@ -38,9 +38,8 @@ namespace TalroVel.MiForms.DataPaths
 		/// nRetries is zero or less.
 		/// </summary>
 		private IDataObject SafeGetClipboardData(int nRetries) {
-			IDataObject xdo=null;
 			for(int nCount=1;nCount<=nRetries;++nCount) {
-				try {xdo=Clipboard.GetDataObject();return xdo;}
+				try {return Clipboard.GetDataObject();}
 				catch {System.Threading.Thread.Sleep(100 * nCount);}
 			}
 			return null;

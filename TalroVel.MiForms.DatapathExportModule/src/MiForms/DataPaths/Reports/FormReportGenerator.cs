@@ -220,7 +220,7 @@ namespace TalroVel.MiForms.DataPaths.Reports
          {
             imgBytes = Convert.FromBase64String(imgData.AttachmentContent);
          }
-         return AddImage(pdfDoc, pdfPage, composer, binding, imgBytes, (int)imgData.Rotation);
+         return AddImage(pdfDoc, pdfPage, composer, binding, imgBytes, imgData.Rotation);
       }
 
       private RectangleF? AddImage(Document pdfDoc, Page pdfPage, PrimitiveComposer composer, PDFOverlayReportBinding binding, byte[] imgBytes, int rotation)
@@ -372,14 +372,14 @@ namespace TalroVel.MiForms.DataPaths.Reports
          DeviceRGBColor txtColor = new DeviceRGBColor((txtCheckColor.R / 255d), (txtCheckColor.G / 255d), (txtCheckColor.B / 255d));
          composer.SetFillColor(txtColor);
          composer.SetStrokeColor(txtColor);
-         bool boldtxtCheckColor = pdfReport.Font.Bold;
+         bool boldCheckmark = pdfReport.Font.Bold;
          if (binding.Font != null && binding.Font.Bold != null)
          {
-            boldtxtCheckColor = (bool)binding.Font.Bold;
+            boldCheckmark = (bool)binding.Font.Bold;
          }
          // The bold stroke width of 2 is set back to 1 after stroking, so later drawing on the
          // same composer keeps the normal width.
-         if (boldtxtCheckColor)
+         if (boldCheckmark)
          {
             composer.SetLineWidth(2);
          }
@@ -398,7 +398,7 @@ namespace TalroVel.MiForms.DataPaths.Reports
          composer.DrawLine(fp, sp);
 
          composer.Stroke();
-         if (boldtxtCheckColor)
+         if (boldCheckmark)
          {
             composer.SetLineWidth(1);
          }
@@ -509,7 +509,7 @@ namespace TalroVel.MiForms.DataPaths.Reports
                         {
                            foreach (InkData id in imgData.InkData)
                            {
-                              RenderInk(composer, id, field, (RectangleF)imgRect, true, (int)imgData.Rotation);
+                              RenderInk(composer, id, field, (RectangleF)imgRect, true, imgData.Rotation);
                            }
                         }
                      }
@@ -633,9 +633,9 @@ namespace TalroVel.MiForms.DataPaths.Reports
                      bool docHasRotatedPage = false;
                      foreach (org.pdfclown.documents.Page page in pdfDoc.Pages)
                      {
-                        // A page counts as rotated when its rotation is Leftward or its numeric
-                        // value is 270; the whole document is then rebuilt and rasterized.
-                        if (page.Rotation == org.pdfclown.documents.contents.RotationEnum.Leftward || (int)page.Rotation == 270)
+                        // A page counts as rotated when its rotation is Leftward or Rightward; the
+                        // whole document is then rebuilt and rasterized.
+                        if (page.Rotation == org.pdfclown.documents.contents.RotationEnum.Leftward || page.Rotation == org.pdfclown.documents.contents.RotationEnum.Rightward)
                         {
                            docHasRotatedPage = true;
                            break;
