@@ -56,8 +56,8 @@ namespace TalroVel.MiForms.DataPaths
         /// <returns>Export result object.</returns>
         internal ExportResult ExportMSJet(TalroVel.MiForms.Form xForm, MSJetDataPath xDataPath)
         {
-            // These stay null until the insert stage builds them, and line 361 reads sbMapValues,
-            // so that stage must run whenever er.Success still holds there.
+            // These stay null until the insert stage builds them, and the INSERT step near the end
+            // reads sbMapValues, so that stage must run whenever er.Success still holds there.
             StringBuilder sbSQL = null;
             StringBuilder sbMapNames = null;
             StringBuilder sbMapValues = null;
