@@ -186,8 +186,8 @@ namespace MiFormsAnotoPlugin
             // Convert the request into a text string.  If the request
             // did not contain PGC data, ToText will return empty string
             //
-            PGCConverter c = new PGCConverter();
-            string Txt = c.RequestToText(Request);
+            PGCConverter converter = new PGCConverter();
+            string Txt = converter.RequestToText(Request);
 
             LogMessage("Converted request to text");
 

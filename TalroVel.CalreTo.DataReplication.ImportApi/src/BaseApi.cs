@@ -93,24 +93,24 @@ namespace TalroVel.CalreTo.DataReplication.ImportApi
 		/// </summary>
 		protected HttpClient PrepareHttpClient (HttpClient client = null)
 		{
-			var c = client ?? new HttpClient () {
+			var httpClient = client ?? new HttpClient () {
 				BaseAddress = uri,
 				Timeout = RequestTimeout
 			};
 			// Clearing first leaves JSON as the only accepted media type, even on a reused client.
-			c.DefaultRequestHeaders.Accept.Clear ();
-			c.DefaultRequestHeaders.Accept.Add (new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue ("application/json"));
-			c.DefaultRequestHeaders.Add ("X-Device-Id", System.Environment.MachineName);
+			httpClient.DefaultRequestHeaders.Accept.Clear ();
+			httpClient.DefaultRequestHeaders.Accept.Add (new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue ("application/json"));
+			httpClient.DefaultRequestHeaders.Add ("X-Device-Id", System.Environment.MachineName);
 
 			// Token auth takes precedence; the user/password overload runs only when no token was
 			// given, which is the case for instances built with the credential constructors.
 			if (string.IsNullOrEmpty (memAuthToken)) {
-				credentialService.AddEncryptedCredentialsToClient (c, userName, encryptedPassword, clientGuid);
+				credentialService.AddEncryptedCredentialsToClient (httpClient, userName, encryptedPassword, clientGuid);
 			} else {
-				credentialService.AddEncryptedCredentialsToClient (c, memAuthToken);
+				credentialService.AddEncryptedCredentialsToClient (httpClient, memAuthToken);
 			}
 
-			return c;
+			return httpClient;
 		}
 	}
 }

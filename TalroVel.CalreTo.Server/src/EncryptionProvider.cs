@@ -7,12 +7,12 @@ namespace TalroVel.CalreTo.Server {
 		private EncryptionProvider() { }
 
 		public static string EncryptPassword(string password) {
-			RC4Engine e = new RC4Engine();
-			e.EncryptionKey = _RC4Password;
-			e.ClearText 	= password;
-			e.Encrypt();
+			RC4Engine engine = new RC4Engine();
+			engine.EncryptionKey = _RC4Password;
+			engine.ClearText 	= password;
+			engine.Encrypt();
 
-			return e.CryptedText;
+			return engine.CryptedText;
 		}
 	}
 }

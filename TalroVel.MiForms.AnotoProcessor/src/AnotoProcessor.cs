@@ -967,11 +967,11 @@ namespace TalroVel.MiForms
 						try
 						{
 							// write the .pad file
-							FileStream xPadFile2 = new FileStream(strPADPath,System.IO.FileMode.Create);
-							BinaryWriter xBinaryWriter = new BinaryWriter(xPadFile2,System.Text.Encoding.ASCII);
+							FileStream xPadStream = new FileStream(strPADPath,System.IO.FileMode.Create);
+							BinaryWriter xBinaryWriter = new BinaryWriter(xPadStream,System.Text.Encoding.ASCII);
 							xBinaryWriter.Write(xBytes);
 							xBinaryWriter.Close();
-							xPadFile2.Close();
+							xPadStream.Close();
 						}
 						catch(Exception e)
 						{
@@ -1289,9 +1289,9 @@ namespace TalroVel.MiForms
 			ArrayList xFormList = LookupFormIDs(strInkFile);
 			TextReader xReader = File.OpenText(strInkFile);
 			string strDriver = strInkFile.Substring(strInkFile.LastIndexOf("\\")+1);
-			SessionInfo strValues2 = ProcessInkInternal(xReader,xFormIDLocationHash,xFormList,xfdf,strDriver);
+			SessionInfo xSessionInfo = ProcessInkInternal(xReader,xFormIDLocationHash,xFormList,xfdf,strDriver);
 			xReader.Close();
-			return strValues2; 		
+			return xSessionInfo; 		
 		}
 
 		/// <summary>
@@ -1433,15 +1433,15 @@ namespace TalroVel.MiForms
                         }
 
 						// see if we are uninstalling a cache
-                        AnotoMapEntry xEntry2 = (AnotoMapEntry)_xMapping[strCurrentPattern];
+                        AnotoMapEntry xCurrentEntry = (AnotoMapEntry)_xMapping[strCurrentPattern];
                        
                         if(xUpdatedEntry._PatternType == AnotoMapEntry.AnotoPatternType.CacheClear)
                         {
                             bCacheCleared = true;
                             FlushCacheByName(xUpdatedEntry._strCacheName);
-                            if(xEntry2 != null && xForm != null)
+                            if(xCurrentEntry != null && xForm != null)
                             {
-                                if(xUpdatedEntry._strCacheName == xEntry2._strCacheName)
+                                if(xUpdatedEntry._strCacheName == xCurrentEntry._strCacheName)
                                 {
                                     string strLoadFormHash = xForm.Form.FormID+"-"+nInstance;
                                     xNotebookHash.Remove(strLoadFormHash);
@@ -1528,18 +1528,18 @@ namespace TalroVel.MiForms
 									}
 								}
 								PODServerResponse xPODResponse = null;
-								string strInkFile = "";
+								string strLockedMachine = "";
                                 if (UsePOD)
                                 {
                                     xPODResponse = _POD.IsSessionLeading(anotoInkFile);
                                     if (xPODResponse.StringData == null || xPODResponse.StringData == "")
-                                        strInkFile = "-";
+                                        strLockedMachine = "-";
                                     else
-                                        strInkFile = xPODResponse.StringData;
+                                        strLockedMachine = xPODResponse.StringData;
                                 }
 
 								// remember which machine holds the session
-								xSessionInfo.LockedMachine = strInkFile;
+								xSessionInfo.LockedMachine = strLockedMachine;
 
 								if(!bFromNotebook)
 								{
@@ -1550,8 +1550,8 @@ namespace TalroVel.MiForms
                                     else if(xUpdatedEntry._previousPODSession != -1)
                                     {
                                         //code for auto merging
-                                        var xPODResponse2 = _POD.GetPrefillDataForPattern(xLineFields[1]);
-                                        var prefillData = xPODResponse2.PrefillData;
+                                        var xPrefillResponse = _POD.GetPrefillDataForPattern(xLineFields[1]);
+                                        var prefillData = xPrefillResponse.PrefillData;
 
                                         if (!prefillData.AllowPODInkMerging)
                                         {
@@ -1935,9 +1935,9 @@ namespace TalroVel.MiForms
         {
             String penID = "";
             penID = LookupPenID(strFile);
-            ArrayList tempList = LookupFormIDs(strFile);
-            ArrayList AP = ListPatternsForForm(tempList[0].ToString());
-            resplitter(strFile, penID, AP);
+            ArrayList formIDList = LookupFormIDs(strFile);
+            ArrayList patternList = ListPatternsForForm(formIDList[0].ToString());
+            resplitter(strFile, penID, patternList);
             return true;
         }
         private bool resplitter(string strFile, string penID, ArrayList patternList)
@@ -1947,7 +1947,7 @@ namespace TalroVel.MiForms
                 string strLine = "";
                 string newFile = "";
                 string patternLine = "";
-                string patFile = "";
+                string folder = "";
                 TextReader xReader = null;
                 TextWriter textWriter = null;
                 AnotoMapEntry xEntry= null;
@@ -1966,16 +1966,16 @@ namespace TalroVel.MiForms
                         xEntry = (AnotoMapEntry)_xMapping[patternLine];
                         instance = xEntry._nInstance.ToString();
                         newFile = strFile.Substring(strFile.LastIndexOf("\\") + 1).Replace(".split", "") + "(" + instance + ").resplit";
-                        patFile = strFile.Substring(0, strFile.LastIndexOf("\\") + 1);                        
+                        folder = strFile.Substring(0, strFile.LastIndexOf("\\") + 1);                        
 
-                        if (!File.Exists(patFile + newFile))
+                        if (!File.Exists(folder + newFile))
                         {
-                            textWriter = new StreamWriter(patFile + newFile);
+                            textWriter = new StreamWriter(folder + newFile);
                             textWriter.WriteLine("PEN " + penID);
                         }
                         else
                         {
-                            if (textWriter == null) textWriter = new StreamWriter(patFile + newFile, true);
+                            if (textWriter == null) textWriter = new StreamWriter(folder + newFile, true);
                         }
                         
                         textWriter.WriteLine(strLine);
@@ -2037,7 +2037,7 @@ namespace TalroVel.MiForms
             {
                 string strLine = "";
                 string newFile = "";
-                string strPattern = "";
+                string strFolder = "";
                 TextReader xReader = null;
                 TextWriter textWriter = null;
                 xReader = File.OpenText(strFile);
@@ -2048,15 +2048,15 @@ namespace TalroVel.MiForms
                     if (string.Compare(xLineFields[0], "PATTERN", true) == 0 && xLineFields[1].ToUpper().Trim() == pattern.ToUpper().Trim())
                     {
                         newFile = strFile.Substring(strFile.LastIndexOf("\\") + 1).Replace(".split", "") + "(" + instance + ").resplit";
-                        strPattern = strFile.Substring(0, strFile.LastIndexOf("\\") + 1);
-                        if (!File.Exists(strPattern + newFile))
+                        strFolder = strFile.Substring(0, strFile.LastIndexOf("\\") + 1);
+                        if (!File.Exists(strFolder + newFile))
                         {
-                            textWriter = new StreamWriter(strPattern + newFile);
+                            textWriter = new StreamWriter(strFolder + newFile);
                             textWriter.WriteLine("PEN " + penID);
                         }
                         else
                         {
-                            if (textWriter == null) textWriter = new StreamWriter(strPattern + newFile, true);
+                            if (textWriter == null) textWriter = new StreamWriter(strFolder + newFile, true);
                         }
                         textWriter.WriteLine(strLine);
                         while ((strLine = xReader.ReadLine()) != null)

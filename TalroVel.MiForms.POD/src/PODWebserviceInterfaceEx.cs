@@ -321,11 +321,11 @@ namespace TalroVel.MiForms.POD
                 // The whole file is loaded into memory as raw bytes. The cast to int limits this
                 // to files under 2 GB.
                 System.IO.FileStream stream = System.IO.File.Open(pgcFile, System.IO.FileMode.Open);
-                byte[] xmlData = new byte[stream.Length];
-                stream.Read(xmlData, 0, (int)(stream.Length));
+                byte[] pgcData = new byte[stream.Length];
+                stream.Read(pgcData, 0, (int)(stream.Length));
                 stream.Close();
 
-                return _PODInterfaceEx.ProcessPGC(Credentials, xmlData);
+                return _PODInterfaceEx.ProcessPGC(Credentials, pgcData);
             }
             catch (Exception ex)
             {
@@ -377,15 +377,15 @@ namespace TalroVel.MiForms.POD
                         new System.IO.Compression.GZipStream(compressedStream, System.IO.Compression.CompressionMode.Decompress);
 
                 Byte[] buffer = new Byte[65535];
-                int tmp = 1;
+                int bytesRead = 1;
                 // Reads until GZipStream returns 0. A single Read may return fewer bytes than are
                 // available, so one call is not enough.
-                while (tmp > 0)
+                while (bytesRead > 0)
                 {
-                    tmp = stream.Read(buffer, 0, 65535);
+                    bytesRead = stream.Read(buffer, 0, 65535);
 
-                    if (tmp > 0)
-                        uncompressedStream.Write(buffer, 0, tmp);
+                    if (bytesRead > 0)
+                        uncompressedStream.Write(buffer, 0, bytesRead);
                 }
                 stream.Close();
 

@@ -47,12 +47,12 @@ namespace TalroVel.CalreTo.DataReplication.ClientApi.Internal.Services
             {
                 // Relative URLs are parsed so the well-formed check can run first, then rejected,
                 // because a base URL must be absolute.
-                var b = new Uri(baseUrl, UriKind.RelativeOrAbsolute);
-                if (!b.IsWellFormedOriginalString())
+                var baseUri = new Uri(baseUrl, UriKind.RelativeOrAbsolute);
+                if (!baseUri.IsWellFormedOriginalString())
                 {
                     throw new ArgumentException("must be a valid url", nameof(baseUrl));
                 }
-                if (!b.IsAbsoluteUri)
+                if (!baseUri.IsAbsoluteUri)
                 {
                     throw new ArgumentException("must be an absolute url", nameof(baseUrl));
                 }
@@ -281,15 +281,15 @@ namespace TalroVel.CalreTo.DataReplication.ClientApi.Internal.Services
             {
                 throw new ArgumentException("must be a valid url", nameof(url));
             }
-            var b = new Uri(url, UriKind.RelativeOrAbsolute);
+            var uri = new Uri(url, UriKind.RelativeOrAbsolute);
 
             // A relative URL is accepted only when the agent has a base URL. It is stored relative
             // here and not combined with that base.
-            if (!b.IsAbsoluteUri && string.IsNullOrEmpty(agent.BaseUrl))
+            if (!uri.IsAbsoluteUri && string.IsNullOrEmpty(agent.BaseUrl))
             {
                 throw new ArgumentException("must supply a base url to use a relative address", nameof(url));
             }
-            url = b.OriginalString;
+            url = uri.OriginalString;
 
             url += parseQuery(query);
 

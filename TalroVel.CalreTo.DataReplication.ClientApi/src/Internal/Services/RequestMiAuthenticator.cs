@@ -31,8 +31,8 @@ namespace TalroVel.CalreTo.DataReplication.ClientApi.Internal.Services
             {
                 if (pass != null)
                 {
-                    var pubKey = tryEncryptPassword(db, cache, pass);
-                    if (pubKey == null)
+                    var encryptedPassword = tryEncryptPassword(db, cache, pass);
+                    if (encryptedPassword == null)
                     {
                         // no encryption possible, store as plain text
                         cache.AuthPass = pass;
@@ -42,7 +42,7 @@ namespace TalroVel.CalreTo.DataReplication.ClientApi.Internal.Services
                     {
                         // use the encrypted password
                         cache.AuthPass = null;
-                        cache.AuthEncryptedPass = pubKey;
+                        cache.AuthEncryptedPass = encryptedPassword;
                     }
                 }
                 cache.AuthUser = user ?? cache.AuthUser;

@@ -51,12 +51,12 @@ namespace TalroVel.CalreTo.DataReplication.ClientApi.Internal.Services
             {
             using (MetaDataDb db = new MetaDataDb(DBMS))
             {
-                DateTime? lastPollDate = await SyncService.RunPendingUpdates(db, UpdateContext);
+                DateTime? nextSyncDate = await SyncService.RunPendingUpdates(db, UpdateContext);
 
-                // With no poll date the wait is the maximum; otherwise it is the time since the
-                // last poll, clamped to Min..MaxPollInterval. For example, a poll 10 s ago with
+                // With no next sync date the wait is the maximum; otherwise it is the time since
+                // that date, clamped to Min..MaxPollInterval. For example, a date 10 s ago with
                 // limits of 30 s and 300 s gives a 30 s wait.
-                TimeSpan interval = (lastPollDate == null ? Config.MaxPollInterval : DateTime.UtcNow - lastPollDate.Value);
+                TimeSpan interval = (nextSyncDate == null ? Config.MaxPollInterval : DateTime.UtcNow - nextSyncDate.Value);
 
                 if (interval < Config.MinPollInterval)
                     interval = Config.MinPollInterval;

@@ -932,12 +932,12 @@ namespace TalroVel.MiForms.Server
 		{
 			try
 			{
-				string generatedPassword = null;
+				string encryptedPassword = null;
 				SetupURL();
 
-                generatedPassword = Encryption.EncryptPassword(newUserPassword);
-                generatedPassword = Convert.ToBase64String(Encoding.UTF8.GetBytes(generatedPassword));
-				return _ServerInterfaceEx.AddUser(Credentials, newUserName, generatedPassword, newUserFirstName, newUserMiddleName, newUserLastName, newUserDemographics, newUserGroups);
+                encryptedPassword = Encryption.EncryptPassword(newUserPassword);
+                encryptedPassword = Convert.ToBase64String(Encoding.UTF8.GetBytes(encryptedPassword));
+				return _ServerInterfaceEx.AddUser(Credentials, newUserName, encryptedPassword, newUserFirstName, newUserMiddleName, newUserLastName, newUserDemographics, newUserGroups);
 			}
 			catch (Exception ex)
 			{
