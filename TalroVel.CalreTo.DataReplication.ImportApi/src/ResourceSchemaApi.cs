@@ -34,8 +34,7 @@ namespace TalroVel.CalreTo.DataReplication.ImportApi {
 
                 try {
                     // The path is the customer first, then the resource, under the import root.
-                    var resp = await client.DeleteAsync($"{Constants.DataImportUriPath}/{customerName}/{resourceName}");
-                    return resp;
+                    return await client.DeleteAsync($"{Constants.DataImportUriPath}/{customerName}/{resourceName}");
                 }
                 catch (Exception e) {
                     // When the failure wraps another exception, the inner one is thrown in its
@@ -66,8 +65,7 @@ namespace TalroVel.CalreTo.DataReplication.ImportApi {
             using (var client = PrepareHttpClient(null)) {
 
                 try {
-                    var resp = await client.PutAsJsonAsync($"{Constants.DataImportUriPath}/{customerName}/{resourceName}", schema);
-                    return resp;
+                    return await client.PutAsJsonAsync($"{Constants.DataImportUriPath}/{customerName}/{resourceName}", schema);
                 }
                 catch (Exception e) {
                     if (e.InnerException != null) {

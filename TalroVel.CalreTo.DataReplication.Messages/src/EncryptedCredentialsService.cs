@@ -177,9 +177,7 @@ namespace TalroVel.CalreTo.DataReplication.Messages
         EncryptedPassword = encryptedPassword
       };
 
-      var jsonString = JsonConvert.SerializeObject(authToken); 
-
-      return jsonString;
+      return JsonConvert.SerializeObject(authToken);
     }
 
     #endregion
@@ -223,8 +221,7 @@ namespace TalroVel.CalreTo.DataReplication.Messages
     {
       var certificateBytes = Convert.FromBase64String(pem);
       var certificateX509 = new System.Security.Cryptography.X509Certificates.X509Certificate2(certificateBytes);
-      var provider = (RSACryptoServiceProvider) certificateX509.PublicKey.Key;
-      return provider;
+      return (RSACryptoServiceProvider) certificateX509.PublicKey.Key;
     }
 
     #endregion

@@ -33,9 +33,7 @@ namespace TalroVel.CalreTo.DataReplication.Messages
 
       var encryptedBytes = _encryptionProvider.Encrypt(passwordBytes, false);
 
-      var encryptedString = System.Convert.ToBase64String(encryptedBytes);
-
-      return encryptedString;
+      return System.Convert.ToBase64String(encryptedBytes);
     }
 
     /// <summary>
@@ -48,9 +46,7 @@ namespace TalroVel.CalreTo.DataReplication.Messages
       var cipherText = System.Convert.FromBase64String(encryptedPassword);
       var plainTextBytes = _encryptionProvider.Decrypt(cipherText, false);
 
-      var plainTextPassword = Encoding.Unicode.GetString(plainTextBytes);
-
-      return plainTextPassword;
+      return Encoding.Unicode.GetString(plainTextBytes);
     }
   }
 }

@@ -932,8 +932,7 @@ namespace TalroVel.CalreTo.Package
             {
                 using(SHA1CryptoServiceProvider sha1Provider = new SHA1CryptoServiceProvider())
                 {
-                    byte[] hash = sha1Provider.ComputeHash(fileStream);
-                    return hash;
+                    return sha1Provider.ComputeHash(fileStream);
                 }
             }
         }

@@ -65,8 +65,7 @@ namespace TalroVel.CalreTo.DataReplication.ClientApi.Internal.Facades
         {
             using (var metaDb = new MetaDataDb(DBMS))
             {
-                Response response = await Requestor.PerformRequest(metaDb, Cache, AmbientAuthContext, null);
-                return response;
+                return await Requestor.PerformRequest(metaDb, Cache, AmbientAuthContext, null);
             }
         }
 
@@ -79,8 +78,7 @@ namespace TalroVel.CalreTo.DataReplication.ClientApi.Internal.Facades
             if (Cache.DataType != DataType.Database)
                 throw new ArgumentException("Resource must be a database resource");
 
-            SQLiteConnection conn = DBMS.Open(Cache.DataFile, true);
-            return conn;
+            return DBMS.Open(Cache.DataFile, true);
         }
 
         /// <summary>
@@ -93,8 +91,7 @@ namespace TalroVel.CalreTo.DataReplication.ClientApi.Internal.Facades
                 throw new ArgumentException("Resource must be a file resource");
 
             string cachePath = DataFileService.AbsolutePath(Cache.DataFile);
-            string fileContent = File.ReadAllText(cachePath);
-            return fileContent;
+            return File.ReadAllText(cachePath);
         }
 
         public T GetJson<T>()
