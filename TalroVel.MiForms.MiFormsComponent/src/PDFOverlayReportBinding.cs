@@ -12,7 +12,7 @@ namespace TalroVel.MiForms
         public double Y { get; internal set; }
         public double Height { get; internal set; }
         public double Width { get; internal set; }
-        public string FieldGuid { get { return _FieldGuild; } internal set { _FieldGuild = value; } }
+        public string FieldGuid { get { return _FieldGuid; } internal set { _FieldGuid = value; } }
         public string CompareValue { get { return _CompareValue; } internal set { _CompareValue = value; } }
         public string OutputValue { get { return _OutputValue; } internal set { _OutputValue = value; } }
         public string HyperlinkURL { get { return _HyperlinkURL; } internal set { _HyperlinkURL = value; } }
@@ -20,7 +20,7 @@ namespace TalroVel.MiForms
         public PDFOverlayVAlign VAlign { get; internal set; }
         public PDFOverlayReportBindingFontProperties Font { get { return _Font; } internal set { _Font = value; } }
 
-        private string _FieldGuild = "";
+        private string _FieldGuid = "";
         private string _CompareValue = "";
         private string _OutputValue = "";
         private string _HyperlinkURL = "";

@@ -78,22 +78,22 @@ namespace TalroVel.MiForms
 
         internal override bool WriteXMLChildren(ref XmlTextWriterMF xXMLWriter, bool bMergeableVersion)
         {
-            bool flag = true;
+            bool success = true;
             // Children are written in list order, and writing stops after the first child that
             // fails.
             if (_Entities != null)
                 foreach (DataResourceEntity dre in _Entities)
                 {
-                    if (flag)
-                        flag = dre.BuildXML(ref xXMLWriter, bMergeableVersion);
+                    if (success)
+                        success = dre.BuildXML(ref xXMLWriter, bMergeableVersion);
                 }
-            return flag;
+            return success;
         }
 
         internal override bool WriteXMLAttributes(ref XmlTextWriterMF xXMLWriter, bool bMergeableVersion)
         {
-            bool flag = base.WriteXMLAttributes(ref xXMLWriter, bMergeableVersion);
-            if (!flag)
+            bool success = base.WriteXMLAttributes(ref xXMLWriter, bMergeableVersion);
+            if (!success)
                 return false;
 
             xXMLWriter.WriteAttributeString("NAME", Name);
@@ -119,15 +119,15 @@ namespace TalroVel.MiForms
             bool success = base.AddAttribute(ref strName, strValue);
             if (!success)
             {
-                int temp_int = 0;
+                int nId = 0;
 
                 if (strName == "ID")
                 {
                     // A non-numeric or out-of-range ID is ignored and the previous Id is kept, yet
                     // the attribute still counts as handled.
-                    if (Int32.TryParse(strValue, out temp_int))
+                    if (Int32.TryParse(strValue, out nId))
                     {
-                        _Id = temp_int;
+                        _Id = nId;
                     }
                 }
                 else if (strName == "TYPE")
@@ -174,8 +174,8 @@ namespace TalroVel.MiForms
 
         internal override bool WriteXMLAttributes(ref XmlTextWriterMF xXMLWriter, bool bMergeableVersion)
         {
-            bool flag = base.WriteXMLAttributes(ref xXMLWriter, bMergeableVersion);
-            if (!flag)
+            bool success = base.WriteXMLAttributes(ref xXMLWriter, bMergeableVersion);
+            if (!success)
                 return false;
 
             xXMLWriter.WriteAttributeString("ID", Id.ToString());
@@ -277,22 +277,22 @@ namespace TalroVel.MiForms
 
         internal override bool WriteXMLChildren(ref XmlTextWriterMF xXMLWriter, bool bMergeableVersion)
         {
-            bool flag = true;
+            bool success = true;
             // Bindings are written in list order, and writing stops after the first one that
             // fails.
             if (_Bindings != null)
                 foreach (DataResourceBinding drb in _Bindings)
                 {
-                    if (flag)
-                        flag = drb.BuildXML(ref xXMLWriter, bMergeableVersion);
+                    if (success)
+                        success = drb.BuildXML(ref xXMLWriter, bMergeableVersion);
                 }
-            return flag;
+            return success;
         }
 
         internal override bool WriteXMLAttributes(ref XmlTextWriterMF xXMLWriter, bool bMergeableVersion)
         {
-            bool flag = base.WriteXMLAttributes(ref xXMLWriter, bMergeableVersion);
-            if (!flag)
+            bool success = base.WriteXMLAttributes(ref xXMLWriter, bMergeableVersion);
+            if (!success)
                 return false;
 
             xXMLWriter.WriteAttributeString("NAME", Name);

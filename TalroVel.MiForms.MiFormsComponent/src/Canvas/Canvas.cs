@@ -18,7 +18,7 @@ namespace TalroVel.MiForms.Canvas
         /// Pen widths are divided by this for display and multiplied back when strokes are
         /// recorded. Example: a pen width of 52.92 displays about 2.0 wide.
         /// </summary>
-        private const double DENOMINATOR_2 = 26.45833333333334;
+        private const double PEN_WIDTH_DIVISOR = 26.45833333333334;
         internal System.Windows.Controls.ComboBox _PoppedCombo;
         internal RenderType _RenderType = RenderType.RawInk;
         private readonly Hashtable _Items = new Hashtable();
@@ -335,7 +335,7 @@ namespace TalroVel.MiForms.Canvas
         {
             icPage.DefaultDrawingAttributes.Color = MFColorToMediaColor(drawingPen.Color, drawingPen.Transparency);
             // Equal width and height with an ellipse tip give a round nib.
-            icPage.DefaultDrawingAttributes.Height = drawingPen.Width/ DENOMINATOR_2; 
+            icPage.DefaultDrawingAttributes.Height = drawingPen.Width/ PEN_WIDTH_DIVISOR; 
             icPage.DefaultDrawingAttributes.Width = icPage.DefaultDrawingAttributes.Height;
             icPage.DefaultDrawingAttributes.StylusTip = System.Windows.Ink.StylusTip.Ellipse;
             icPage.DefaultDrawingAttributes.IsHighlighter = drawingPen.HighlighterMode;
@@ -1173,7 +1173,7 @@ namespace TalroVel.MiForms.Canvas
                 uint transprency;
                 stroke.Color = MediaColorToMFColor(icPage.DefaultDrawingAttributes.Color, out transprency);
                 stroke.Transparency = transprency;
-                stroke.Width = icPage.DefaultDrawingAttributes.Width * DENOMINATOR_2;
+                stroke.Width = icPage.DefaultDrawingAttributes.Width * PEN_WIDTH_DIVISOR;
                 // CurrentPage is one-based, so one is subtracted to get the page index. Touch
                 // passes true as the last argument, where the mouse paths pass false.
                 var hitControl = _FormPage.ParentForm.HitTestStroke(_FormPage.ParentForm.LoadedForm.CurrentPage - 1, stroke, false, true);
@@ -1534,7 +1534,7 @@ namespace TalroVel.MiForms.Canvas
                 uint transprency;
                 cabStroke.Color = MediaColorToMFColor(icPage.DefaultDrawingAttributes.Color, out transprency);
                 cabStroke.Transparency = transprency;
-                cabStroke.Width = icPage.DefaultDrawingAttributes.Width * DENOMINATOR_2;
+                cabStroke.Width = icPage.DefaultDrawingAttributes.Width * PEN_WIDTH_DIVISOR;
                 var hitControl = _FormPage.ParentForm.HitTestStroke(_FormPage.ParentForm.LoadedForm.CurrentPage - 1, cabStroke, false, false);
                 if (hitControl is object)
                 {
@@ -1597,7 +1597,7 @@ namespace TalroVel.MiForms.Canvas
                     uint transprency;
                     cabStroke.Color = MediaColorToMFColor(icPage.DefaultDrawingAttributes.Color, out transprency);
                     cabStroke.Transparency = transprency;
-                    cabStroke.Width = icPage.DefaultDrawingAttributes.Width * DENOMINATOR_2;
+                    cabStroke.Width = icPage.DefaultDrawingAttributes.Width * PEN_WIDTH_DIVISOR;
                     var hitControl = _FormPage.ParentForm.HitTestStroke(_FormPage.ParentForm.LoadedForm.CurrentPage - 1, cabStroke, false, false);
                     var freeFormControl = hitControl as TalroVel.MiForms.Freeform;
                     if (hitControl is object && freeFormControl is null && !(DataErase is null))
@@ -1693,7 +1693,7 @@ namespace TalroVel.MiForms.Canvas
                 uint transprency;
                 cabStroke.Color = MediaColorToMFColor(icPage.DefaultDrawingAttributes.Color, out transprency);
                 cabStroke.Transparency = transprency;
-                cabStroke.Width = icPage.DefaultDrawingAttributes.Width * DENOMINATOR_2;
+                cabStroke.Width = icPage.DefaultDrawingAttributes.Width * PEN_WIDTH_DIVISOR;
                 if (DataErase is object)
                 {
                     var withBlock = new DataEraseEventArgs(cabStroke);
@@ -1755,7 +1755,7 @@ namespace TalroVel.MiForms.Canvas
                 // The record and the WPF stroke are linked both ways, so erase and removal can
                 // find the record from the WPF stroke by reference.
                 cabStroke.TabletStroke = e.Stroke;
-                cabStroke.Width = e.Stroke.DrawingAttributes.Width * DENOMINATOR_2;
+                cabStroke.Width = e.Stroke.DrawingAttributes.Width * PEN_WIDTH_DIVISOR;
                 CanvasInkStroke canvasInkStroke = new CanvasInkStroke();
                 canvasInkStroke.MFStroke = cabStroke;
                 canvasInkStroke.CanvasStroke = e.Stroke;

@@ -24,7 +24,7 @@ namespace TalroVel.MiForms.JSON
     /// Ink stroke widths are multiplied by this factor on the way to JSON. For example, a desktop
     /// width of 40 becomes 2.0. UpdateInkData divides by it on the way back.
     /// </summary>
-    private const double iStrokeWidthConversionFactor = 0.05;
+    private const double dStrokeWidthConversionFactor = 0.05;
 
     public string                     ID                  {get;set;}
     public string                     Name                {get;set;}
@@ -309,7 +309,7 @@ namespace TalroVel.MiForms.JSON
     /// </summary>
     private Credentials    HandleCredentials(MiForms.Credentials credentials)
     {
-      TalroVel.MiForms.JSON.Credentials credentials2 = new TalroVel.MiForms.JSON.Credentials
+      return new TalroVel.MiForms.JSON.Credentials
       {
         CustomerID                              = credentials.CustomerID,
         DeviceID                                = credentials.DeviceID,
@@ -320,7 +320,6 @@ namespace TalroVel.MiForms.JSON
         PasswordHash                            = credentials.PasswordHash,
         Username                                = credentials.Username
       };
-      return credentials2;
     }
 
 
@@ -430,7 +429,7 @@ namespace TalroVel.MiForms.JSON
         System.Drawing.Color color = System.Drawing.Color.FromArgb((int)s.Transparency, (int)s.Color.Red, (int)s.Color.Green, (int)s.Color.Blue);
         stroke.Color = Utils.ColorToHex3(color);
         stroke.Opacity = Utils.ColorOpacity(color);
-        stroke.Width = s.Width * iStrokeWidthConversionFactor;
+        stroke.Width = s.Width * dStrokeWidthConversionFactor;
         stroke.Deleted = s.Deleted;
         stroke.DeletedDate = Utils.DateToString((DateTime?)s.DeletedDate);
         stroke.DeletedUser = s.DeletingUser;
@@ -1336,12 +1335,12 @@ namespace TalroVel.MiForms.JSON
             // Joins the control names with commas and no trailing comma. For example, [a,b,c]
             // gives "a,b,c", and an empty list gives an empty string.
             region.ListFormControls                 = String.Empty;
-            for (int region2 = 0; region2 < msRegion.listFormControls.Count; region2++)
+            for (int nIndex = 0; nIndex < msRegion.listFormControls.Count; nIndex++)
             {
-              if (region2 == (msRegion.listFormControls.Count - 1))
-                region.ListFormControls += msRegion.listFormControls[region2];
+              if (nIndex == (msRegion.listFormControls.Count - 1))
+                region.ListFormControls += msRegion.listFormControls[nIndex];
               else 
-                region.ListFormControls = region.ListFormControls + msRegion.listFormControls[region2] + ",";
+                region.ListFormControls = region.ListFormControls + msRegion.listFormControls[nIndex] + ",";
             }
           }
 
@@ -1916,7 +1915,7 @@ namespace TalroVel.MiForms.JSON
         MiForms.Stroke s      = new MiForms.Stroke
         {
           Color         = Utils.ColorFromHex(stroke.Color),
-          Width         = stroke.Width / iStrokeWidthConversionFactor,
+          Width         = stroke.Width / dStrokeWidthConversionFactor,
           Transparency  = (uint)Utils.TransparencyFromOpacity(stroke.Opacity),
           Deleted       = stroke.Deleted,
           DeletingUser  = stroke.DeletedUser,
