@@ -124,8 +124,7 @@ namespace TalroVel.MiForms
         {
             // Red takes bits 0-7, Green 8-15 and Blue 16-23, so 1,2,3 packs to 0x030201. Each
             // component must be 0-255 or it overlaps the next field.
-            uint n = this.Red | this.Green << 8 | this.Blue << 16;
-            return n;
+            return this.Red | this.Green << 8 | this.Blue << 16;
         }
     }
 }

@@ -223,8 +223,7 @@ namespace TalroVel.MiForms
 			{
 				if(m_xData.Count > 0)
 				{
-					Data xdata = (Data)m_xData[m_xData.Count - 1];
-					return xdata;
+					return (Data)m_xData[m_xData.Count - 1];
 				}
 
 				return null;
@@ -358,8 +357,7 @@ namespace TalroVel.MiForms
 			{
 				try
 				{
-					DateTime dt = TalroVel.MiForms.Culture.ParseDate(this.Value);
-					return dt;				
+					return TalroVel.MiForms.Culture.ParseDate(this.Value);
 				}
 				catch
 				{

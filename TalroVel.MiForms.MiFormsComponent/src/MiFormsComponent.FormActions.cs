@@ -516,8 +516,7 @@ namespace TalroVel.MiForms
 		/// <returns></returns>
 		public CustomLexicon CreateCustomLexicon(string strName, CustomLexiconType xType, string strContents)
 		{
-			CustomLexicon Lex = new CustomLexicon(_RecognizerMS, strName, xType, strContents);
-			return Lex;
+			return new CustomLexicon(_RecognizerMS, strName, xType, strContents);
 		}
 
 		/// <summary>

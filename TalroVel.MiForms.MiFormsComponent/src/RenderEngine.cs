@@ -290,7 +290,7 @@ namespace TalroVel.MiForms
           UInt32 index = 0;
           foreach (Point xPoint in xStroke.Points)
           {
-            xStrokePoints[index] = new PointF((float)((xPoint.X + (double)xOffset.X) * (double)10.0), (float)((xPoint.Y + (double)xOffset.Y) * 10.0));
+            xStrokePoints[index] = new PointF((float)((xPoint.X + xOffset.X) * 10.0), (float)((xPoint.Y + xOffset.Y) * 10.0));
             index++;
           }
           // A stroke with almost no horizontal extent would draw as nothing or as a hairline.
@@ -314,7 +314,7 @@ namespace TalroVel.MiForms
           // A single point cannot be passed to DrawLines or DrawCurve. It is doubled with a 0.1 mm
           // offset so a dot still appears.
           PointF[] xStrokePoints = new PointF[2];
-          xStrokePoints[0] = new PointF((float)((((Point)xStroke.Points[0]).X + (double)xOffset.X) * 10.0), (float)((((Point)xStroke.Points[0]).Y + (double)xOffset.Y) * 10.0));
+          xStrokePoints[0] = new PointF((float)((((Point)xStroke.Points[0]).X + xOffset.X) * 10.0), (float)((((Point)xStroke.Points[0]).Y + xOffset.Y) * 10.0));
           xStrokePoints[1] = new PointF(xStrokePoints[0].X + .1f, xStrokePoints[0].Y + .1f);
           if (_bRenderInkWithCurves)
           {
@@ -702,7 +702,7 @@ namespace TalroVel.MiForms
               {
                 if (xCheckbox.InkData_RW.Count > 0)
                 {
-                  xDrawInk = (InkData)xCheckbox.InkData[(int)xCheckbox.InkData_RW.Count - 1];
+                  xDrawInk = (InkData)xCheckbox.InkData[xCheckbox.InkData_RW.Count - 1];
                 }
               }
               if (xDrawInk != null)
@@ -1672,8 +1672,7 @@ namespace TalroVel.MiForms
       // wide drawn into 2550 pixels, X = 10 maps to 10 / 21.59 * 2550 ≈ 1181.1. Because it is a
       // pure scale with no offset, callers also pass sizes through it to get pixel widths and
       // heights.
-      Point NewPoint = new Point() { X = (xOrigPoint.X / xPageSize.Width) * xDrawingSize.Width, Y = (xOrigPoint.Y / xPageSize.Height) * xDrawingSize.Height };
-      return NewPoint;
+      return new Point() { X = (xOrigPoint.X / xPageSize.Width) * xDrawingSize.Width, Y = (xOrigPoint.Y / xPageSize.Height) * xDrawingSize.Height };
     }
   }
 }
