@@ -287,18 +287,17 @@ namespace TalroVel.MiForms.Client
                     title = title.Replace("_", "__");
                     // 160 leaves a margin inside the 200-pixel column.
                     var newTitle = GetSubStringForWidth(title, 160, "Calibri", 12);
-                    String tooltip = null;
+                    String labelText = null;
                     if (title != newTitle)
                     {
-                        // Truncated titles end in " ...". Despite its name, this value becomes the
-                        // label text.
-                        tooltip = newTitle + " ...";
+                        // Truncated titles end in " ...".
+                        labelText = newTitle + " ...";
                     }
                     else
                     {
-                        tooltip = title;
+                        labelText = title;
                     }
-                    l.Content = tooltip;
+                    l.Content = labelText;
                     
 
                         // Generate Image in Background

@@ -395,9 +395,9 @@ namespace TalroVel.MiForms.Client.Dialogs
 						if(File.Exists(attInfo.OriginalFilename))
 						{
 							//Get the icon
-							SHFILEINFO effi = new SHFILEINFO();
-							Win32.SHGetFileInfo(attInfo.OriginalFilename,0,ref effi,(uint)Marshal.SizeOf(effi),Win32.SHGFI_ICON | Win32.SHGFI_LARGEICON);
-							Icon icon = Icon.FromHandle(effi.hIcon);
+							SHFILEINFO fileInfo = new SHFILEINFO();
+							Win32.SHGetFileInfo(attInfo.OriginalFilename,0,ref fileInfo,(uint)Marshal.SizeOf(fileInfo),Win32.SHGFI_ICON | Win32.SHGFI_LARGEICON);
+							Icon icon = Icon.FromHandle(fileInfo.hIcon);
 							this.ilAttachments.Images.Add(icon);
 						}
 						else

@@ -214,7 +214,7 @@ namespace TalroVel.MiForms.Client.Dialogs
                 if (loadedAnotoForms.Count > 0)
                 {
                     int importCount = 0;
-                    int saveCount = 0;
+                    int pendingCount = 0;
                     foreach (TalroVel.MiForms.Storage.Database.SessionRecord s in loadedAnotoForms)
                     {
                         if (!s.Temporary)
@@ -223,7 +223,7 @@ namespace TalroVel.MiForms.Client.Dialogs
                         }
                         else
                         {
-                            saveCount++;
+                            pendingCount++;
                         }
                     }
                     string message;
@@ -232,9 +232,8 @@ namespace TalroVel.MiForms.Client.Dialogs
                     // 3 sessions is pending".
                     if (loadedAnotoForms.Count == 1)
                     {
-                        // saveCount counts sessions marked Temporary, which the message calls
-                        // pending.
-                        if (saveCount == 1)
+                        // pendingCount counts sessions marked Temporary.
+                        if (pendingCount == 1)
                         {
                             message = loadedAnotoForms.Count + " Pending " + Resources.Messages.Get("Anoto_SessionCreation_Message");
                         }
@@ -245,20 +244,20 @@ namespace TalroVel.MiForms.Client.Dialogs
                     }
                     else
                     {
-                        if (saveCount == 0)
+                        if (pendingCount == 0)
                         {
                             message = loadedAnotoForms.Count + " " + Resources.Messages.Get("Anoto_SessionsCreation_Message");
                         }
-                        else if (saveCount == 1)
+                        else if (pendingCount == 1)
                         {
                             message = loadedAnotoForms.Count + " " + Resources.Messages.Get("Anoto_SessionsCreation_Message")
-                                + "\n" + saveCount + " of " + loadedAnotoForms.Count
+                                + "\n" + pendingCount + " of " + loadedAnotoForms.Count
                                 + " sessions is pending";
                         }
                         else
                         {
                             message = loadedAnotoForms.Count + " " + Resources.Messages.Get("Anoto_SessionsCreation_Message")
-                                + "\n" + saveCount + " of " + loadedAnotoForms.Count
+                                + "\n" + pendingCount + " of " + loadedAnotoForms.Count
                                 + " sessions are pending";
                         }
                     }
@@ -425,26 +424,25 @@ namespace TalroVel.MiForms.Client.Dialogs
             // used below.
             FormPage xPage = (FormPage)xForm.Form.Pages[xForm.CurrentPage - 1];
 
-            Boolean bFitToWidth = false;
+            Boolean bFitToHeight = false;
 
-            // h > w is taken as portrait. Despite its name, bFitToWidth being true selects fit to
-            // height, matching the *FitToHeight preferences.
+            // h > w is taken as portrait. bFitToHeight follows the *FitToHeight preferences.
             if (h > w)
             {
                 if (Globals.Prefs.GetBool("PortraitFitToHeight"))
                 {
-                    bFitToWidth = true;
+                    bFitToHeight = true;
                 }
             }
             else
             {
                 if (Globals.Prefs.GetBool("LandscapeFitToHeight"))
                 {
-                    bFitToWidth = true;
+                    bFitToHeight = true;
                 }
             }
 
-            if (bFitToWidth)
+            if (bFitToHeight)
             {
                 _mfc.FitTo = MiFormsComponent.FitType.Height;
             }

@@ -203,16 +203,16 @@ namespace TalroVel.MiForms.Client.Dialogs
         public delegate void AutoHideTabstripDelegate(bool slide);
 
         /// <summary>
-        /// The timer callback runs on a thread-pool thread. Invoke runs AHTabStrip on the UI
+        /// The timer callback runs on a thread-pool thread. Invoke runs AutoHideTabStrip on the UI
         /// thread, which owns the controls.
         /// </summary>
         private void AutoHideTaskbar(object state)
         {
             // We are being called back by a system thread so we have to do a post
-            Invoke(new AutoHideTabstripDelegate(AHTabStrip), new object[] { true });
+            Invoke(new AutoHideTabstripDelegate(AutoHideTabStrip), new object[] { true });
         }
 
-        private void AHTabStrip(bool slide)
+        private void AutoHideTabStrip(bool slide)
         {
             if (_xTabStrip != null)
             {
@@ -398,10 +398,10 @@ namespace TalroVel.MiForms.Client.Dialogs
                                                                  @"\Client");
             if (xreg != null)
             {
-                object var = xreg.GetValue("Debug");
+                object objDebug = xreg.GetValue("Debug");
                 // The Debug menu appears only when the machine-wide Client key has Debug set to
                 // "1".
-                if ((var != null) && (var.ToString() == "1")) // Looks like we should
+                if ((objDebug != null) && (objDebug.ToString() == "1")) // Looks like we should
                 {
                     this.mbiDebug.Visible = true;
                 }

@@ -445,7 +445,7 @@ namespace TalroVel.MiForms.Client.Dialogs
                             // The file is read in full and closed before the delete is tried, so
                             // the delete does not run into this copy's own open handle.
                             TextReader reader = File.OpenText(Globals.BaseDir + "arguments.txt");
-                            string strly1stArgs = reader.ReadToEnd();
+                            string strArgs = reader.ReadToEnd();
                             reader.Close();
 
                             // .Net may still be locking the file here, so don't crash our whole app
@@ -458,7 +458,7 @@ namespace TalroVel.MiForms.Client.Dialogs
                                     Globals.Logger.LogException(ex);
                             }
 
-                            _strCommandLineArgs = strly1stArgs;
+                            _strCommandLineArgs = strArgs;
 
                             // The arguments are handled on a 50 ms one-shot timer so this message
                             // handler returns to the sender right away. A new timer replaces any

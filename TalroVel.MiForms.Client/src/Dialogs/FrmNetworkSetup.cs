@@ -67,7 +67,7 @@ namespace TalroVel.MiForms.Client.Dialogs
 		#region Windows Form Designer generated code
 		private void InitializeComponent()
 		{
-			System.ComponentModel.ComponentResourceManager figResources = new System.ComponentModel.ComponentResourceManager(typeof(FrmNetworkSetup));
+			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(FrmNetworkSetup));
 			this.btnCancel = new System.Windows.Forms.Button();
 			this.btnOK = new System.Windows.Forms.Button();
 			cbUseServer = new System.Windows.Forms.CheckBox();
@@ -465,7 +465,7 @@ namespace TalroVel.MiForms.Client.Dialogs
 			this.Controls.Add(this.btnCancel);
 			this.Controls.Add(this.btnOK);
 			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
-			this.Icon = (System.Drawing.Icon) (figResources.GetObject("$this.Icon"));
+			this.Icon = (System.Drawing.Icon) (resources.GetObject("$this.Icon"));
 			this.MaximizeBox = false;
 			this.MinimizeBox = false;
 			this.Name = "FrmNetworkSetup";

@@ -235,7 +235,7 @@ namespace TalroVel.MiForms.Client.Dialogs
         {
             var bRepopulate = false;
             var bLogRepopulate = false;
-            bool bDoPopulate = false;
+            bool bPopulateFailed = false;
             var xPicklistRecord = Globals.PicklistDatabase.GetRecordByFormPicklist(
                 _Form.FormID,
                 _Form.Revision,
@@ -286,7 +286,7 @@ namespace TalroVel.MiForms.Client.Dialogs
                         xTuples = xCsvReader.ImportFromCSV(_Form, (CSVDataPath)xDataPath, ref bContainsInvalidData);
                         if (xTuples == null)
                         {
-                            bDoPopulate = true;
+                            bPopulateFailed = true;
                             Globals.Logger.LogMessage("Populating from CSV failed");
                         }
 
@@ -303,7 +303,7 @@ namespace TalroVel.MiForms.Client.Dialogs
                         xTuples = xOdbcReader.ImportFromODBC(_Form, (ODBCDataPath)xDataPath);
                         if (xTuples == null)
                         {
-                            bDoPopulate = true;
+                            bPopulateFailed = true;
                             Globals.Logger.LogMessage("Populating from ODBC failed");
                         }
                     }
@@ -311,11 +311,11 @@ namespace TalroVel.MiForms.Client.Dialogs
                 else
                 {
                     // Non-client scopes are not fetched here and count as a failed fetch.
-                    bDoPopulate = true;
+                    bPopulateFailed = true;
                 }
 
                 // update the database if we successfully received tuples
-                if (!bDoPopulate)
+                if (!bPopulateFailed)
                 {
                     Globals.Logger.LogMessage("Population succeeded");
                     // A picklist found in the cache keeps its one record.
@@ -364,7 +364,7 @@ namespace TalroVel.MiForms.Client.Dialogs
 
             if (bRepopulate)
             {
-                if (bDoPopulate)
+                if (bPopulateFailed)
                 {
                     return false;
                 }

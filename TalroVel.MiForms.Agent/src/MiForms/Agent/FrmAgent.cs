@@ -153,7 +153,7 @@ namespace TalroVel.MiForms.Agent
 
         }
 
-        private void FrmMain_Load(object sender, System.EventArgs e)
+        private void FrmAgent_Load(object sender, System.EventArgs e)
         {
             // user32 is missing under Mono on Linux: no other process can send the close message
             // there, and the sentinel matches no message number.
@@ -820,11 +820,11 @@ namespace TalroVel.MiForms.Agent
 			catch( System.Exception e )
 			{
 				// Log this
-				Worker.NotificationEventArgs argh= new Worker.NotificationEventArgs();
-				argh.NotificationType = Notifications.NotificationType.Error;
-				argh.Message = e.Message;
-				argh.User = cbMiFormsUser_Outbox.SelectedItem.ToString();
-				_Worker_Notification(this,argh);
+				Worker.NotificationEventArgs evt= new Worker.NotificationEventArgs();
+				evt.NotificationType = Notifications.NotificationType.Error;
+				evt.Message = e.Message;
+				evt.User = cbMiFormsUser_Outbox.SelectedItem.ToString();
+				_Worker_Notification(this,evt);
 				return;	// Outbox doesn't exist
 			}
 
@@ -1317,9 +1317,9 @@ namespace TalroVel.MiForms.Agent
 							// Worked example: 1 s 250 ms gives ms = 1250, and 16 / 1.25 = 12.8
 							// KB/s.
 							int ms = 1000 * s.Seconds + s.Milliseconds;
-							double size = s.Seconds + ((double)s.Milliseconds/1000);
+							double seconds = s.Seconds + ((double)s.Milliseconds/1000);
 							// Set to 16KB, for now
-							double kbps = ((double)16) / size;
+							double kbps = ((double)16) / seconds;
 							string kbps_s;
 							kbps_s = kbps.ToString("0.0");
 							lblConnectionInfo.Text = TalroVel.MiForms.Client.Resources.Messages.Get("Connection_Check") + " " + ms + " " + TalroVel.MiForms.Client.Resources.Messages.Get("Milliseconds_Abbrev") + " (" + kbps_s + " " + TalroVel.MiForms.Client.Resources.Messages.Get("KBPS") + ")";
@@ -1555,7 +1555,7 @@ namespace TalroVel.MiForms.Agent
 			ShowInTaskbar = false;
 		}
 
-		private void FrmMain_Resize(object sender, System.EventArgs e)
+		private void FrmAgent_Resize(object sender, System.EventArgs e)
 		{
             if (WindowState == FormWindowState.Minimized)
 			{
@@ -3617,9 +3617,9 @@ namespace TalroVel.MiForms.Agent
 			this.MaximizeBox = false;
 			this.Name = "FrmAgent";
 			this.Text = "Mi-Forms Agent";
-			this.Load += new System.EventHandler(this.FrmMain_Load);
+			this.Load += new System.EventHandler(this.FrmAgent_Load);
 			this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.FrmAgent_FormClosing);
-			this.Resize += new System.EventHandler(this.FrmMain_Resize);
+			this.Resize += new System.EventHandler(this.FrmAgent_Resize);
 			this.cmNotifyIcon.ResumeLayout(false);
 			this.tsIcons.ResumeLayout(false);
 			this.tsIcons.PerformLayout();
