@@ -103,7 +103,7 @@ namespace TalroVel.MiForms.Client
 
 			// One-shot 500 ms timer so the dialog appears before the import; HandleImportTimer
 			// marshals the work onto the UI thread with Invoke.
-			_ImportTimer = new System.Threading.Timer(new System.Threading.TimerCallback(HandleImportTimer), null, 500, -1);
+			_ImportTimer = new System.Threading.Timer(new System.Threading.TimerCallback(HandleImportTimer), null, 500, Timeout.Infinite);
 
 		}
 

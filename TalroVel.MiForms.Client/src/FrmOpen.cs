@@ -1009,8 +1009,8 @@ namespace TalroVel.MiForms.Client
 			xplvTemplates.Columns.Add(Messages.Get("Version"), Globals.Prefs.GetNumber("FrmOpen_TemplateList_VersionColumnWidth"), HorizontalAlignment.Right);
 			xplvTemplates.Columns.Add(Messages.Get("Description"), Globals.Prefs.GetNumber("FrmOpen_TemplateList_DescriptionColumnWidth"), HorizontalAlignment.Left);
 			xplvTemplates.Columns.Add(Messages.Get("Date"), Globals.Prefs.GetNumber("FrmOpen_TemplateList_DateColumnWidth"), HorizontalAlignment.Left);
-			// Any stored order other than "Ascending" maps to 2, which is SortOrder.Descending.
-			xplvTemplates.SortExplicit(Globals.Prefs.GetNumber("FrmOpen_TemplateList_SortColumn"), (SortOrder)((Globals.Prefs.Get("FrmOpen_TemplateList_SortOrder") == "Ascending") ? 1 : 2));
+			// Any stored order other than "Ascending" maps to SortOrder.Descending.
+			xplvTemplates.SortExplicit(Globals.Prefs.GetNumber("FrmOpen_TemplateList_SortColumn"), (Globals.Prefs.Get("FrmOpen_TemplateList_SortOrder") == "Ascending") ? SortOrder.Ascending : SortOrder.Descending);
 			ilTemplates.Images.Clear();
 			Bitmap bitmap;
 			for (int i = 0; i < Globals.TemplateDatabase.NumRecords; i++)
@@ -1377,7 +1377,7 @@ namespace TalroVel.MiForms.Client
 			xplvSessions.Columns.Add(Messages.Get("Modified Date"), Globals.Prefs.GetNumber("FrmOpen_SessionList_DateColumnWidth"), HorizontalAlignment.Left);
 			xplvSessions.Columns.Add(Messages.Get("Validation Errors"), Globals.Prefs.GetNumber("FrmOpen_SessionList_ValidationErrorsColumnWidth"), HorizontalAlignment.Left);
 			xplvSessions.Columns.Add(Messages.Get("Partially Exported"), Globals.Prefs.GetNumber("FrmOpen_SessionList_PartiallyExportedColumnWidth"), HorizontalAlignment.Left);
-			xplvSessions.SortExplicit(Globals.Prefs.GetNumber("FrmOpen_SessionList_SortColumn"), (SortOrder)((Globals.Prefs.Get("FrmOpen_SessionList_SortOrder") == "Ascending") ? 1 : 2));
+			xplvSessions.SortExplicit(Globals.Prefs.GetNumber("FrmOpen_SessionList_SortColumn"), (Globals.Prefs.Get("FrmOpen_SessionList_SortOrder") == "Ascending") ? SortOrder.Ascending : SortOrder.Descending);
 			ilSessions.Images.Clear();
 			Bitmap bitmap;
 			for (int i = 0; i < Globals.SessionDatabase.NumRecords; i++)
@@ -1965,7 +1965,7 @@ namespace TalroVel.MiForms.Client
 			catch (Exception ex)
 			{
 				MsgBox.ShowAlert(Messages.Get("Err_Open_Lock"), Messages.Get("Err_Open_Lock"));
-				Globals.Logger.LogMessage((string)(@"ERROR: Unlocking session failed. Session ID: " + record.SessionID));
+				Globals.Logger.LogMessage(@"ERROR: Unlocking session failed. Session ID: " + record.SessionID);
 				Globals.Logger.LogException(ex);
 			}
 		}
@@ -2750,7 +2750,7 @@ namespace TalroVel.MiForms.Client
 			catch (Exception ex)
 			{
 				MsgBox.ShowAlert(Messages.Get("Err_Open_Lock"), Messages.Get("Err_Open_Lock"));
-				Globals.Logger.LogMessage((string)(@"ERROR: Unlocking session failed. Session ID: " + record.SessionID));
+				Globals.Logger.LogMessage(@"ERROR: Unlocking session failed. Session ID: " + record.SessionID);
 				Globals.Logger.LogException(ex);
 			}
 		}
@@ -3041,7 +3041,7 @@ namespace TalroVel.MiForms.Client
 			this.xplvPendingSessions.Columns.Add(Messages.Get("Modified Date"), Globals.Prefs.GetNumber("FrmOpen_SessionList_DateColumnWidth"), HorizontalAlignment.Left);
 			this.xplvPendingSessions.Columns.Add(Messages.Get("Validation Errors"), Globals.Prefs.GetNumber("FrmOpen_SessionList_ValidationErrorsColumnWidth"), HorizontalAlignment.Left);
 			this.xplvPendingSessions.Columns.Add(Messages.Get("Partially Exported"), Globals.Prefs.GetNumber("FrmOpen_SessionList_PartiallyExportedColumnWidth"), HorizontalAlignment.Left);
-			this.xplvPendingSessions.SortExplicit(Globals.Prefs.GetNumber("FrmOpen_SessionList_SortColumn"), (SortOrder)((Globals.Prefs.Get("FrmOpen_SessionList_SortOrder") == "Ascending") ? 1 : 2));
+			this.xplvPendingSessions.SortExplicit(Globals.Prefs.GetNumber("FrmOpen_SessionList_SortColumn"), (Globals.Prefs.Get("FrmOpen_SessionList_SortOrder") == "Ascending") ? SortOrder.Ascending : SortOrder.Descending);
 		}
 
 		private void LoadPendingSession()

@@ -448,16 +448,15 @@ namespace TalroVel.MiForms.Client
             else
                 username = "Mi-Forms User";
 
-            string enc_xml = string.Empty;
-            string BasePath = Globals.BaseDir + "targetfile.mfs";
+            string strXML = string.Empty;
+            string strDecryptedFile = Globals.BaseDir + "targetfile.mfs";
             TalroVel.MiForms.Storage.Encryption encryptor = null;
             encryptor = new TalroVel.MiForms.Storage.Encryption(Globals.Logger, Globals.Username);
-            string strTempSessionFilePath = this._Args.MFSEFileName;
-            enc_xml = encryptor.ReadStringFromFile(strTempSessionFilePath);
+            strXML = encryptor.ReadStringFromFile(this._Args.MFSEFileName);
             // The decrypted XML is written as a plain session file in the base folder. Both the
             // customer check and ImportSession then read it from this path.
-            TextWriter sw = File.CreateText(BasePath);
-            sw.WriteLine(enc_xml);
+            TextWriter sw = File.CreateText(strDecryptedFile);
+            sw.WriteLine(strXML);
             sw.Close();
             try
             {
@@ -471,7 +470,7 @@ namespace TalroVel.MiForms.Client
                 Globals.SessionDatabase = new SessionDatabase("Session", Globals.BaseDir + "\\" + Globals.Username + "\\session.xml");
             }
 
-            LoadedForm targetForm = Globals.Component.LoadFormFromFile(BasePath, true);
+            LoadedForm targetForm = Globals.Component.LoadFormFromFile(strDecryptedFile, true);
             if (targetForm!=null)
             {
               // Ownership is checked against the most recent session data entry only. The
@@ -484,7 +483,7 @@ namespace TalroVel.MiForms.Client
                             Messages.Get("Import_Session_Failure") + "\n\n" + this._Args.MFSEFileName);
 
                     sessionRecord = null;
-                    File.Delete(BasePath);
+                    File.Delete(strDecryptedFile);
 
                     return false;
                 }
@@ -492,7 +491,7 @@ namespace TalroVel.MiForms.Client
             
             // As in ImportMFS, the record the session went into.
             sessionRecord = manager.ImportSession(Globals.SessionDatabase, Globals.SessionDir,
-                    Globals.SessionThumbnailDir, username, BasePath, Globals.TemplateDatabase,
+                    Globals.SessionThumbnailDir, username, strDecryptedFile, Globals.TemplateDatabase,
                     Globals.BackgroundImagesDir, null, this._Args.ReadOnly, Globals.AllowEncryption);
             if (sessionRecord != null)
             {
@@ -506,7 +505,7 @@ namespace TalroVel.MiForms.Client
                     Globals.SessionDir + sessionRecord.FileName, true, user, Globals.TemplateDir);
                 }
                 // The plain copy of the decrypted session is removed once the import is done.
-                File.Delete(BasePath);
+                File.Delete(strDecryptedFile);
 
                 return true;
             }
@@ -521,7 +520,7 @@ namespace TalroVel.MiForms.Client
                             Messages.Get("Import_Session_Failure") + "\n\n" + this._Args.MFSEFileName);
                 }
 
-                File.Delete(BasePath);
+                File.Delete(strDecryptedFile);
                 return false;
             }
         }

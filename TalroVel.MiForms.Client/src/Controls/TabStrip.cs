@@ -35,14 +35,14 @@ namespace TalroVel.MiForms.Client.Controls
 		{
 			set
 			{
-				biNextPage.Enabled = (bool)value;
+				biNextPage.Enabled = value;
 			}
 		}
 		internal bool PrevPageEnabled
 		{
 			set
 			{
-				biPrevPage.Enabled = (bool)value;
+				biPrevPage.Enabled = value;
 			}
 		}
         internal bool FullscreenChecked
@@ -940,10 +940,10 @@ namespace TalroVel.MiForms.Client.Controls
 		{
 			Dialogs.FrmPenProperties xdlg = new Dialogs.FrmPenProperties();
 
-			string custommcolors = Globals.Prefs.Get("CustomColors", "-16777216,-16777079,-16740864,-3407866,-8947849,-16776961,-16711936,-65536,-7929601,-33024,-3596087,-1,-16712961,-326715,-65762,-12058855");
-			if (!string.IsNullOrEmpty(custommcolors))
+			string strCustomColors = Globals.Prefs.Get("CustomColors", "-16777216,-16777079,-16740864,-3407866,-8947849,-16776961,-16711936,-65536,-7929601,-33024,-3596087,-1,-16712961,-326715,-65762,-12058855");
+			if (!string.IsNullOrEmpty(strCustomColors))
 			{
-				string[] custArr = custommcolors.Split(',');
+				string[] custArr = strCustomColors.Split(',');
 				int[] customColors = new int[custArr.Length];
 				for (int k = 0; k < custArr.Length; k++)
 				{
@@ -986,9 +986,9 @@ namespace TalroVel.MiForms.Client.Controls
                 string[] custColors = new string[xdlg.CustomColors.Length];
                 for (int i = 0; i < xdlg.CustomColors.Length; i++)
                     custColors[i] = xdlg.CustomColors[i].ToString();
-                custommcolors = string.Join(",", custColors);
+                strCustomColors = string.Join(",", custColors);
 
-				Globals.Prefs.Set("CustomColors", custommcolors);
+				Globals.Prefs.Set("CustomColors", strCustomColors);
 			
 			}
 		}

@@ -36,7 +36,7 @@ namespace TalroVel.MiForms.Client.Dialogs
 
         #region EventHandlers
 
-        private void FrmDownloadSessions_Load(object sender, EventArgs e)
+        private void FrmDownloadSessionList_Load(object sender, EventArgs e)
         {
             // Fires once after 500 ms, since the period is Infinite, so the dialog can appear
             // before the blocking download starts.
@@ -145,7 +145,7 @@ namespace TalroVel.MiForms.Client.Dialogs
                                     // The stream is left open because a Bitmap built from a stream
                                     // needs it for the bitmap's lifetime.
                                     System.IO.MemoryStream ms = new System.IO.MemoryStream(thumbnailbyteArray, false);// convert bytearray to memorystream
-                                    System.Drawing.Bitmap thumbnailImage = new Bitmap((System.IO.Stream)ms);
+                                    System.Drawing.Bitmap thumbnailImage = new Bitmap(ms);
                                     _Thumbnails.Add(thumbnailImage);
                                 }
                                 else _Thumbnails.Add(null);
@@ -218,7 +218,7 @@ namespace TalroVel.MiForms.Client.Dialogs
             this.ShowInTaskbar = false;
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "Downloading Remote Session List";
-            this.Load += new System.EventHandler(this.FrmDownloadSessions_Load);
+            this.Load += new System.EventHandler(this.FrmDownloadSessionList_Load);
             this.ResumeLayout(false);
 
 

@@ -244,10 +244,9 @@ namespace TalroVel.MiForms.Client.Dialogs
                     // If ImageResolutions is empty, 0.0 is the resolution requested.
                     foreach (double res in form.ImageResolutions)
                     {
-                        double nres = (double)res;
-                        if (nres > highestRes)
+                        if (res > highestRes)
                         {
-                            highestRes = nres;
+                            highestRes = res;
                         }
                     }
 
@@ -271,7 +270,7 @@ namespace TalroVel.MiForms.Client.Dialogs
 						_CancelledMessage = "Downloading template failed: " + serverResponse.Error.Exception;
 						return false;
 					}
-					byte[] bBackgroundImage = (byte[])serverResponse.BinaryData;
+					byte[] bBackgroundImage = serverResponse.BinaryData;
 					string fileName = Globals.BaseDir + "dl" + nPageNum + ".png";
 					FileStream stream = File.Create(fileName);
 					stream.Write(bBackgroundImage, 0, bBackgroundImage.Length);
@@ -396,11 +395,11 @@ namespace TalroVel.MiForms.Client.Dialogs
 				Globals.Logger.LogMessage("Downloading template failed: " + e.Message);
 				if (bProgress)
 				{
-					string OurString = TalroVel.MiForms.Client.Resources.Messages.Get("Err_SyncTemplates_ServerError");
-                    OurString += "\n\n";
+					string strMessage = TalroVel.MiForms.Client.Resources.Messages.Get("Err_SyncTemplates_ServerError");
+                    strMessage += "\n\n";
 
-					OurString += e.Message;
-                    MsgBox.ShowAlert(this, OurString);
+					strMessage += e.Message;
+                    MsgBox.ShowAlert(this, strMessage);
 				}
 				_Cancelled = true;
 				_CancelledMessage = "Downloading template failed: " + e.Message;
@@ -433,8 +432,8 @@ namespace TalroVel.MiForms.Client.Dialogs
 
 			foreach(TalroVel.MiForms.Server.RelatedFileDescription theFile in form.RelatedFiles)
 			{
-				bool bval = false;
-				TalroVel.MiForms.Storage.Database.RelatedFileEntry theT = null;
+				bool bUpToDate = false;
+				TalroVel.MiForms.Storage.Database.RelatedFileEntry entry = null;
 
 				string relPath = string.Empty;
 				relPath = Path.Combine(Globals.TemplateDir, xRec.FormID);
@@ -453,18 +452,18 @@ namespace TalroVel.MiForms.Client.Dialogs
 				}
 
 				//populate it
-				foreach(TalroVel.MiForms.Storage.Database.RelatedFileEntry the in xRec.GetRelatedFileList())
+				foreach(TalroVel.MiForms.Storage.Database.RelatedFileEntry localEntry in xRec.GetRelatedFileList())
 				{
-					if (the.ID == theFile.ID)
+					if (localEntry.ID == theFile.ID)
 					{
-						theT = the;
+						entry = localEntry;
 						// The local copy is current unless the server's UploadDate is later. It is
-						// downloaded again if the file is missing. A newer server date leaves bval
-						// false, and the matched entry theT is updated and reused.
-						if (theFile.UploadDate <= the.UploadDate)
+						// downloaded again if the file is missing. A newer server date leaves
+						// bUpToDate false, and the matched entry is updated and reused.
+						if (theFile.UploadDate <= localEntry.UploadDate)
 						{
 							// Up to date, but the file itself must still be present
-							bval = true;
+							bUpToDate = true;
 
 							if (File.Exists(relPath))
 							{
@@ -473,18 +472,18 @@ namespace TalroVel.MiForms.Client.Dialogs
 							else
 							{
 								// Our file doesnt exists, download it
-								bval = false;
+								bUpToDate = false;
 								break;
 							}
 						}
 						break;
 					}
 				}
-				if (bval == false)
+				if (bUpToDate == false)
 				{
-					if (theT == null)
+					if (entry == null)
 					{
-						theT = new TalroVel.MiForms.Storage.Database.RelatedFileEntry();
+						entry = new TalroVel.MiForms.Storage.Database.RelatedFileEntry();
 					}
 					Globals.Logger.LogMessage("Downloading related file: " + theFile.FileName);
 					response = NetworkUtil.NetworkRequest(NetworkUtil.Method.GetRelatedFile, this,
@@ -508,10 +507,10 @@ namespace TalroVel.MiForms.Client.Dialogs
 					}
 				}
 
-				theT.FileName = theFile.FileName;
-				theT.ID = theFile.ID;
-				theT.UploadDate = theFile.UploadDate;
-				newRelatedFiles.Add(theT);
+				entry.FileName = theFile.FileName;
+				entry.ID = theFile.ID;
+				entry.UploadDate = theFile.UploadDate;
+				newRelatedFiles.Add(entry);
 				if (bProgress) pbSub.PerformStep();
 			}
 
@@ -751,11 +750,11 @@ namespace TalroVel.MiForms.Client.Dialogs
 				Globals.Logger.LogMessage("Sync Templates Failed: " + e.Message);
 				if (bProgress)
 				{
-					string OurString;
-					OurString = TalroVel.MiForms.Client.Resources.Messages.Get("Err_SyncTemplates_ServerErrorList");
-                    OurString += "\n\n";
-					OurString += e.Message;
-					MsgBox.ShowAlert(this, OurString);
+					string strMessage;
+					strMessage = TalroVel.MiForms.Client.Resources.Messages.Get("Err_SyncTemplates_ServerErrorList");
+                    strMessage += "\n\n";
+					strMessage += e.Message;
+					MsgBox.ShowAlert(this, strMessage);
 
 				}
 				_Cancelled = true;

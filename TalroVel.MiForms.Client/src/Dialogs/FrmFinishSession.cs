@@ -166,9 +166,9 @@ namespace TalroVel.MiForms.Client.Dialogs
 
 		private void FrmFinishSession_Load(object sender, EventArgs e)
 		{
-			// The timer fires once after 1000 ms (period -1 disables repeats) on a thread-pool
-			// thread, so the dialog is shown and painted before any work starts.
-			_FinishTimer = new System.Threading.Timer(new System.Threading.TimerCallback(HandleFinishTimer),null,1000,-1);
+			// The timer fires once after 1000 ms (an infinite period disables repeats) on a
+			// thread-pool thread, so the dialog is shown and painted before any work starts.
+			_FinishTimer = new System.Threading.Timer(new System.Threading.TimerCallback(HandleFinishTimer),null,1000,System.Threading.Timeout.Infinite);
 		}
 
 		private void HandleFinishTimer(object state)
@@ -494,9 +494,9 @@ namespace TalroVel.MiForms.Client.Dialogs
 				        response = NetworkUtil.NetworkRequest(NetworkUtil.Method.UploadSession, this, Messages.Get("TransmitSession_Failure"), false, false, strXML);
 				    });
 
-                    System.Threading.Tasks.Task ledTask = new System.Threading.Tasks.Task(act, "alpha");
-                    ledTask.Start();
-                    ledTask.Wait();
+                    System.Threading.Tasks.Task uploadTask = new System.Threading.Tasks.Task(act, "alpha");
+                    uploadTask.Start();
+                    uploadTask.Wait();
 
 				    if (!response.Success)
 				    {

@@ -94,11 +94,11 @@ namespace TalroVel.MiForms.Client.Dialogs
 			
 			FrmPopulatePicklists fpp = new FrmPopulatePicklists();
 			fpp.Form = form;
-			ArrayList alists = fpp.GetPicklistsToPopulate();
+			ArrayList xPicklists = fpp.GetPicklistsToPopulate();
 			// With dialogs suppressed, the lists are filled without showing the dialog. For both
 			// invalid data and failure, Discard closes the form, Warn alerts and continues, and
 			// any other value continues silently.
-			if (alists != null && alists.Count > 0)
+			if (xPicklists != null && xPicklists.Count > 0)
 			{
 				if (_bSupressDialogs)
 				{
@@ -199,16 +199,16 @@ namespace TalroVel.MiForms.Client.Dialogs
 				{
 					if (cf.SessionRecord.ReadOnly)
 					{
-						bi.Image = (Bitmap) Branding.GetBitmap("lock_view.png");
+						bi.Image = Branding.GetBitmap("lock_view.png");
 					}
 					else
 					{
-						bi.Image = (Bitmap) Branding.GetBitmap("form_blue_16x16.png");
+						bi.Image = Branding.GetBitmap("form_blue_16x16.png");
 					}
 				}
 				else
 				{
-					bi.Image = (Bitmap) Branding.GetBitmap("form_blue_16x16.png");
+					bi.Image = Branding.GetBitmap("form_blue_16x16.png");
 				}
 				bi.Activate +=new EventHandler(TaskBarButton_Activate);
 				tbSessions.Items.Add(bi);
@@ -737,8 +737,8 @@ namespace TalroVel.MiForms.Client.Dialogs
 
 					if (e.ShowPrintDialog)
 					{
-						printDialog.PrinterSettings.FromPage = (int)e.Page;
-						printDialog.PrinterSettings.ToPage = (int)e.Page;
+						printDialog.PrinterSettings.FromPage = e.Page;
+						printDialog.PrinterSettings.ToPage = e.Page;
 						printDialog.AllowSomePages = false;
 						printDialog.PrintToFile = false;
 						if (printDialog.ShowDialog() != DialogResult.OK)
@@ -751,8 +751,8 @@ namespace TalroVel.MiForms.Client.Dialogs
 					printDocument.DocumentName = this._ActiveForm.LoadedForm.Form.Name + " (" + this._ActiveForm.LoadedForm.Form.GetSessionDescriptor()  + ")";
 					// StandardPrintController prints without showing a progress dialog.
 					printDocument.PrintController = new StandardPrintController();
-					printDocument.PrinterSettings.FromPage = (int)e.Page;
-					printDocument.PrinterSettings.ToPage = (int)e.Page;
+					printDocument.PrinterSettings.FromPage = e.Page;
+					printDocument.PrinterSettings.ToPage = e.Page;
 					// Only the single requested page is printed.
 					_nPageToPrint = printDocument.PrinterSettings.FromPage;
 					printDocument.Print();

@@ -263,9 +263,9 @@ namespace TalroVel.MiForms.Client.Dialogs {
 				if(Globals.AnotoProcessor.UsePOD) {
 					if (Globals.SuperPrefs.GetBool("Network_UseServer"))
 					{
-						POD.PODWebserviceInterfaceEx msu 
+						POD.PODWebserviceInterfaceEx pod 
 							= Globals.AnotoProcessor.POD;
-						NetworkUtil.SetupNetworkRequest(ref msu);
+						NetworkUtil.SetupNetworkRequest(ref pod);
 					}
 					else
 					{
@@ -348,9 +348,9 @@ namespace TalroVel.MiForms.Client.Dialogs {
 			}
 		}
 		private void mbiToolsSync_Activate(object sender, System.EventArgs e) {
-			FrmDownloadTemplates foo = new FrmDownloadTemplates();
-			foo.ShowDialog();
-			foo.Dispose();
+			FrmDownloadTemplates frmDownloadTemplates = new FrmDownloadTemplates();
+			frmDownloadTemplates.ShowDialog();
+			frmDownloadTemplates.Dispose();
 		}
 		private void mbiTools_BeforePopup(object sender, MenuPopupEventArgs e) {
 			// Network setup is allowed only when no forms are open.
@@ -388,9 +388,9 @@ namespace TalroVel.MiForms.Client.Dialogs {
 			// hide the tab strip after the configured time of inactivity
 			if(this._TaskbarAutoHideTimer!=null) {
 				if(this._xTabStrip!=null)
-					this._TaskbarAutoHideTimer.Change(Globals.Prefs.GetNumber("TabStrip_AutoHideTime")*1000,-1);
+					this._TaskbarAutoHideTimer.Change(Globals.Prefs.GetNumber("TabStrip_AutoHideTime")*1000,Timeout.Infinite);
 				else
-					this._TaskbarAutoHideTimer.Change( -1,-1);
+					this._TaskbarAutoHideTimer.Change( Timeout.Infinite,Timeout.Infinite);
 			}
 		}
 		internal void biPrevPage_Activate(object sender, System.EventArgs e) {
@@ -516,7 +516,7 @@ namespace TalroVel.MiForms.Client.Dialogs {
 				// The first form is opened 500 ms later on a one-shot timer. HandleMFSTimer
 				// marshals that call back to the UI thread.
 				if(importers.ImportMFS(this,out this._SessionLoaded)&&!xArgs.DoNotOpen)
-					this._MFSImportTimer.Change(500,-1);
+					this._MFSImportTimer.Change(500,Timeout.Infinite);
 				Cursor.Current = System.Windows.Forms.Cursors.Default;
 				if(xArgs.DoNotOpen && xArgs.Exit==true)
 				{
@@ -532,7 +532,7 @@ namespace TalroVel.MiForms.Client.Dialogs {
 				importers.Args = xArgs;
 
 				if(importers.ImportMFSE(this,out this._SessionLoaded)&&!xArgs.DoNotOpen)
-					this._MFSImportTimer.Change(500,-1);
+					this._MFSImportTimer.Change(500,Timeout.Infinite);
 				Cursor.Current = System.Windows.Forms.Cursors.Default;
 				if(xArgs.DoNotOpen && xArgs.Exit==true)
 				{
@@ -547,7 +547,7 @@ namespace TalroVel.MiForms.Client.Dialogs {
                 Importers importers = new Importers();
                 importers.Args = xArgs;
                 if (importers.ImportMFSZ(this, out this._SessionLoaded) && !xArgs.DoNotOpen)
-                    this._MFSImportTimer.Change(500, -1);
+                    this._MFSImportTimer.Change(500, Timeout.Infinite);
                 Cursor.Current = System.Windows.Forms.Cursors.Default;
                 if (xArgs.DoNotOpen && xArgs.Exit == true)
                 {
@@ -561,7 +561,7 @@ namespace TalroVel.MiForms.Client.Dialogs {
 				// loading first.
 				if(bCloseApp) {
 					// create a timer to ensure that the interface is loaded first.
-					this._RelaunchTimer = new System.Threading.Timer(new TimerCallback(this.HandleRelaunchTimer),null,500,-1);
+					this._RelaunchTimer = new System.Threading.Timer(new TimerCallback(this.HandleRelaunchTimer),null,500,Timeout.Infinite);
 				}
 				else {
 					Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
@@ -576,7 +576,7 @@ namespace TalroVel.MiForms.Client.Dialogs {
 			{
 				if(bCloseApp) {
 					// create a timer to ensure that the interface is loaded first.
-					this._RelaunchTimer = new System.Threading.Timer(new TimerCallback(this.HandleRelaunchTimer),null,500,-1);
+					this._RelaunchTimer = new System.Threading.Timer(new TimerCallback(this.HandleRelaunchTimer),null,500,Timeout.Infinite);
 				}
 				else {
 					Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;

@@ -837,7 +837,7 @@ namespace TalroVel.MiForms.Client.Dialogs {
                 _nHue = (int)hsl.Hue;
                 // The hue strip has high hues at the top. A hue of 270 on the 216-pixel strip puts
                 // the marker at (90 / 360) * 216 = 54.
-                _nHueClickPos = (int)(((360f - (float)hsl.Hue) / 360f) * huePicBox.Height);
+                _nHueClickPos = (int)(((360f - hsl.Hue) / 360f) * huePicBox.Height);
 
                 // Saturation and luminance are kept as whole percents and hue as whole degrees.
                 // The colour GenerateImages rebuilds from them can therefore differ slightly from
