@@ -24,7 +24,7 @@ namespace TalroVel.CalreTo.DataReplication.ClientApi.Internal.Services
         private readonly MergeService MergeService;
         private readonly CacheFileManager FileManager;
         /// <summary>
-        /// This array is not read by the shown methods; Update compares against literal content
+        /// This array is not read anywhere; Update compares against literal content
         /// types instead.
         /// </summary>
         private static string[] dbMimeTypes = { "x-mienterprise/full+schema", "x-mienterprise/full", "x-mienterprise/full" };

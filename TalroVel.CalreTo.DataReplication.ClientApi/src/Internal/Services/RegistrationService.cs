@@ -141,8 +141,8 @@ namespace TalroVel.CalreTo.DataReplication.ClientApi.Internal.Services
                 // Auth is only changed when requested; a later call without auth keeps the
                 // existing auth type and credentials.
                 cache.AuthType = (AuthType)auth;
-                // The extension call on the authenticator collection is defined outside these
-                // files.
+                // The extension call on the authenticator collection is in
+                // RequestAuthenticatorExtensions.
                 Authenticators.StoreCredentials(db, cache, user, pass);
             }
 
