@@ -493,6 +493,8 @@ namespace TalroVel.MiForms.Client
             sessionRecord = manager.ImportSession(Globals.SessionDatabase, Globals.SessionDir,
                     Globals.SessionThumbnailDir, username, strDecryptedFile, Globals.TemplateDatabase,
                     Globals.BackgroundImagesDir, null, this._Args.ReadOnly, Globals.AllowEncryption);
+            // The plain copy of the decrypted session is removed once the import is done.
+            File.Delete(strDecryptedFile);
             if (sessionRecord != null)
             {
                 if (!this._Args.DoNotOpen)
@@ -504,9 +506,6 @@ namespace TalroVel.MiForms.Client
                     manager.LoadFileIntoComponent(Globals.Component, Globals.TemplateDatabase, Globals.BackgroundImagesDir,
                     Globals.SessionDir + sessionRecord.FileName, true, user, Globals.TemplateDir);
                 }
-                // The plain copy of the decrypted session is removed once the import is done.
-                File.Delete(strDecryptedFile);
-
                 return true;
             }
             else
@@ -520,7 +519,6 @@ namespace TalroVel.MiForms.Client
                             Messages.Get("Import_Session_Failure") + "\n\n" + this._Args.MFSEFileName);
                 }
 
-                File.Delete(strDecryptedFile);
                 return false;
             }
         }
