@@ -1592,18 +1592,7 @@ namespace TalroVel.MiForms
 									{
 										_strLastError = "Null form after load: "+strPath;
 										if(bNoDisplayMode) xDriver.NoDisplayMode = false;
-										foreach(string strSessionFile in _PODSessions.Values)
-										{
-											try
-											{
-												if(File.Exists(strSessionFile)) File.Delete(strSessionFile);
-											}
-											catch{}
-										}
-										_PODSessions.Clear();
-										_xMapping.Clear();
-										ReadMapFile();
-										_PODPrefills.Clear();
+										ResetPODState();
 										return null;
 									}
 
@@ -1827,6 +1816,29 @@ namespace TalroVel.MiForms
 				return null;
 			}
             
+			ResetPODState();
+
+			// return to continuous display mode
+			if(bNoDisplayMode)
+			{
+				xDriver.NoDisplayMode = false;
+			}
+			xSessionInfo.XMLList = strValues;
+			xSessionInfo.Temporary = bTemporary;
+			xSessionInfo.AnotoInkFile = anotoInkFile;
+            xSessionInfo.UseNonPODPattern = useNonPODPattern;            
+            return xSessionInfo;
+		}
+        //============================================================
+        //END OF ProcessInkInternal FUNCTION
+        //============================================================
+
+		/// <summary>
+		/// Deletes the temporary POD session files and resets the pattern mapping and prefills
+		/// for the next ink file.
+		/// </summary>
+		private void ResetPODState()
+		{
 			// kill off any temporary session files
 			foreach(string strFile in _PODSessions.Values)
 			{
@@ -1843,21 +1855,7 @@ namespace TalroVel.MiForms
 			_xMapping.Clear();
 			ReadMapFile();
 			_PODPrefills.Clear();
-
-			// return to continuous display mode
-			if(bNoDisplayMode)
-			{
-				xDriver.NoDisplayMode = false;
-			}
-			xSessionInfo.XMLList = strValues;
-			xSessionInfo.Temporary = bTemporary;
-			xSessionInfo.AnotoInkFile = anotoInkFile;
-            xSessionInfo.UseNonPODPattern = useNonPODPattern;            
-            return xSessionInfo;
 		}
-        //============================================================
-        //END OF ProcessInkInternal FUNCTION
-        //============================================================
 
 
         private bool isPatternReadyToProcess(string pattern, string anotoInkFile)
