@@ -65,7 +65,6 @@ namespace TalroVel.MiForms.Client.Controls
 		private bool _bSlidingOut;
         private bool _bSlideIn = true;
 
-        private Color _xpencolor = new Color(0, 0, 0);
 		
 		//Main form
 		Dialogs.FrmMain	_xMainForm;
@@ -743,9 +742,7 @@ namespace TalroVel.MiForms.Client.Controls
 
 			SetButtonStates();
 			
-			// The colour saved is _xpencolor, not xpen.Color. Callers that want a new colour
-			// stored must set _xpencolor before calling.
-			Globals.Prefs.Set("PenColor", _xpencolor.Red + "," + _xpencolor.Green + "," + _xpencolor.Blue);
+			Globals.Prefs.Set("PenColor", xpen.Color.Red + "," + xpen.Color.Green + "," + xpen.Color.Blue);
 			Globals.Prefs.Set("PenWidth", xpen.Width);
 			Globals.Prefs.Set("PenHighlighter", xpen.HighlighterMode);
 
@@ -763,7 +760,6 @@ namespace TalroVel.MiForms.Client.Controls
 
 			Pen xpen = new Pen();
 			xpen.Color = new Color(0, 0, 145);
-			_xpencolor = xpen.Color;
 			xpen.Width = 53F ;
 			xpen.Transparency = 0;
 			xpen.HighlighterMode = false;
@@ -778,7 +774,6 @@ namespace TalroVel.MiForms.Client.Controls
 			
 			Pen xpen = new Pen();
 			xpen.Color = new Color(0, 0, 0);
-			_xpencolor = xpen.Color;
 			xpen.Width = 53F ;
 			xpen.Transparency = 0;
 			xpen.HighlighterMode = false;
@@ -793,7 +788,6 @@ namespace TalroVel.MiForms.Client.Controls
 			
 			Pen xpen = new Pen();
 			xpen.Color = new Color(210, 0, 0);
-			_xpencolor = xpen.Color;
 			xpen.Width = 53F ;
 			xpen.Transparency = 0;
 			xpen.HighlighterMode = false;
@@ -808,7 +802,6 @@ namespace TalroVel.MiForms.Client.Controls
 			
 			Pen xpen = new Pen();
 			xpen.Color = new Color(0, 145, 0);
-			_xpencolor = xpen.Color;
 			xpen.Width = 53F ;
 			xpen.Transparency = 0;
 			xpen.HighlighterMode = false;
@@ -977,8 +970,6 @@ namespace TalroVel.MiForms.Client.Controls
 			{
 				UncheckPens();
 
-				// Set before SetNewPen, because SetNewPen writes _xpencolor to preferences.
-				_xpencolor = new Color((int)xdlg.SelectedColor.R, (int)xdlg.SelectedColor.G, xdlg.SelectedColor.B);
 				SetNewPen(xdlg.SelectedPen);
 
 
@@ -1043,7 +1034,6 @@ namespace TalroVel.MiForms.Client.Controls
 			// and preferences follow.
 			Pen p = Globals.Component.CurrentPen;
 			p.Color = new Color(254, 255, 20);
-			_xpencolor = p.Color;
 			p.Width = 424F ;
 			p.Transparency = 160;
 			p.HighlighterMode = true;
@@ -1058,7 +1048,6 @@ namespace TalroVel.MiForms.Client.Controls
 			
 			Pen p = Globals.Component.CurrentPen;
 			p.Color = new Color(0, 250, 255);
-			_xpencolor = p.Color;
 			// All three highlighters share this width and transparency and differ only in colour.
 			p.Width = 424F ;
 			p.Transparency = 160;
@@ -1074,7 +1063,6 @@ namespace TalroVel.MiForms.Client.Controls
 			
 			Pen p = Globals.Component.CurrentPen;
 			p.Color = new Color(241, 3, 189);
-			_xpencolor = p.Color;
 			p.Width = 424F ;
 			p.Transparency = 160;
 			p.HighlighterMode = true;
