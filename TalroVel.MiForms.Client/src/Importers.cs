@@ -61,12 +61,9 @@ namespace TalroVel.MiForms.Client
                     }
             }
 
-            // The extracted files are deleted first, and the folder is then removed together with
-            // anything else the archive held.
+            // The folder is removed with the extracted files and anything else the archive held.
             if (tempDir.Length > 0)
             {
-                foreach (var file in Directory.GetFiles(tempDir, "*.mfl"))
-                    File.Delete(file);
                 Directory.Delete(tempDir, true);
             }
 
@@ -306,16 +303,9 @@ namespace TalroVel.MiForms.Client
                 }
             }
 
-            // Both .mfs and .mfse files are removed, and the folder is then deleted together with
-            // any other extracted content.
+            // The folder is removed with the extracted sessions and anything else the archive held.
             if (tempDir.Length > 0)
             {
-                foreach (var file in Directory.GetFiles(tempDir, "*.mfs"))
-                    File.Delete(file);
-
-                foreach (var file in Directory.GetFiles(tempDir, "*.mfse"))
-                    File.Delete(file);
-
                 Directory.Delete(tempDir, true);
             }
 
