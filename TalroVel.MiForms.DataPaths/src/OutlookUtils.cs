@@ -30,20 +30,18 @@ namespace TalroVel.MiForms.DataPaths
                 path = Conversions.ToString(image);
                 filename = Path.GetFileName(path);
                 attachments = RuntimeHelpers.GetObjectValue(NewLateBinding.LateGet(xSafeMailItem, null, "Attachments", new object[0], null, null, null));
-                object arg = attachments;
-                string parameterName = "Add";
                 // Arguments are source path, type 1 (by value), position 0, and the display name;
                 // the display name is the bare file name, so two images with the same name in
                 // different folders get the same content id.
-                object[] arguments = new object[] { path, 1, 0, filename };
+                object[] addArguments = new object[] { path, 1, 0, filename };
                 // Only path and display name are copied back, since the late-bound call may update
                 // them by reference.
                 bool[] copyBack = new bool[] { true, false, false, true };
-                addResult = NewLateBinding.LateGet(arg, null, parameterName, arguments, null, null, copyBack);
+                addResult = NewLateBinding.LateGet(attachments, null, "Add", addArguments, null, null, copyBack);
                 if (copyBack[0])
-                    path = (string)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(arguments[0]), typeof(string));
+                    path = (string)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(addArguments[0]), typeof(string));
                 if (copyBack[3])
-                    filename = (string)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(arguments[3]), typeof(string));
+                    filename = (string)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(addArguments[3]), typeof(string));
                 msg = RuntimeHelpers.GetObjectValue(addResult);
                 Marshal.ReleaseComObject(RuntimeHelpers.GetObjectValue(msg));
                 msg = null;
@@ -51,23 +49,19 @@ namespace TalroVel.MiForms.DataPaths
                 i = checked(i + 1);
                 object attachment;
                 object field;
-                object itemSource = attachments;
-                string parameterName2 = "item";
                 // The attachment just added is the last one, so its 1-based index is the current
                 // count of attachments, whatever the item held before the loop.
-                object[] arguments2 = new object[] { RuntimeHelpers.GetObjectValue(NewLateBinding.LateGet(attachments, null, "Count", new object[0], null, null, null)) };
-                bool[] copyBack2 = new bool[] { false };
-                object itemResult = NewLateBinding.LateGet(itemSource, null, parameterName2, arguments2, null, null, copyBack2);
-                if (copyBack2[0])
-                    i = (int)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(arguments2[0]), typeof(int));
+                object[] itemArguments = new object[] { RuntimeHelpers.GetObjectValue(NewLateBinding.LateGet(attachments, null, "Count", new object[0], null, null, null)) };
+                bool[] itemCopyBack = new bool[] { false };
+                object itemResult = NewLateBinding.LateGet(attachments, null, "item", itemArguments, null, null, itemCopyBack);
+                if (itemCopyBack[0])
+                    i = (int)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(itemArguments[0]), typeof(int));
                 attachment = RuntimeHelpers.GetObjectValue(itemResult);
-                object fieldSource = attachment;
-                string propertyName = "Fields";
                 // 0x3712001E is the attachment's content id
-                object[] arguments3 = new object[] { 923926558 };
-                field = RuntimeHelpers.GetObjectValue(NewLateBinding.LateGet(fieldSource, null, propertyName, arguments3, null, null, null));
+                object[] fieldArguments = new object[] { 923926558 };
+                field = RuntimeHelpers.GetObjectValue(NewLateBinding.LateGet(attachment, null, "Fields", fieldArguments, null, null, null));
                 // Writes the content id; the Fields value read just before is never used.
-                NewLateBinding.LateSet(fieldSource, null, propertyName, new object[] { 923926558, filename }, null, null);
+                NewLateBinding.LateSet(attachment, null, "Fields", new object[] { 923926558, filename }, null, null);
                 // Each image becomes its own line of HTML with a break after it, in the order of
                 // xImages.
                 xsb.Append("<IMG SRC=\"cid:");
@@ -91,17 +85,13 @@ namespace TalroVel.MiForms.DataPaths
             // A new safe wrapper is made per call, so adding several recipients creates and
             // releases one wrapper each time.
             object safeItem = RuntimeHelpers.GetObjectValue(Interaction.CreateObject("Redemption.SafeMailItem", ""));
-            object arg = safeItem;
-            string parameterName = "Item";
             object[] itemArguments = new object[] { RuntimeHelpers.GetObjectValue(xMailItem) };
-            NewLateBinding.LateSet(arg, null, parameterName, itemArguments, null, null);
+            NewLateBinding.LateSet(safeItem, null, "Item", itemArguments, null, null);
             recip = RuntimeHelpers.GetObjectValue(NewLateBinding.LateGet(safeItem, null, "Recipients", new object[0], null, null, null));
-            object recipients = recip;
-            string parameterName2 = "Add";
             object[] addArguments = new object[] { strRecipient };
             bool[] copyBack = new bool[] { true };
             // The new recipient is not resolved here; it is only added to the list.
-            addResult = NewLateBinding.LateGet(recipients, null, parameterName2, addArguments, null, null, copyBack);
+            addResult = NewLateBinding.LateGet(recip, null, "Add", addArguments, null, null, copyBack);
             if (copyBack[0])
                 strRecipient = (string)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(addArguments[0]), typeof(string));
             addResult = RuntimeHelpers.GetObjectValue(addResult);
@@ -125,21 +115,17 @@ namespace TalroVel.MiForms.DataPaths
             object ret;
             StringBuilder sb = new StringBuilder();
             ret = RuntimeHelpers.GetObjectValue(Interaction.CreateObject("Redemption.SafeMailItem", ""));
-            object arg = ret;
-            string parameterName = "Item";
             object[] itemArguments = new object[] { RuntimeHelpers.GetObjectValue(xMailItem) };
-            NewLateBinding.LateSet(arg, null, parameterName, itemArguments, null, null);
+            NewLateBinding.LateSet(ret, null, "Item", itemArguments, null, null);
             // Attachments must exist before HTMLBody is set, since the body built in sb refers to
             // them by content id.
             SetAttachments(ref ret, xImages, ref sb);
             try
             {
-                object safeItem = ret;
-                string memberName = "Item";
                 // 2 is the HTML body format; a failure here is ignored so the body can still be
                 // written.
                 object[] formatArguments = new object[] { 2 };
-                NewLateBinding.LateSetComplex(NewLateBinding.LateGet(safeItem, null, memberName, new object[0], null, null, null), null, "BodyFormat", formatArguments, null, null, false, true);
+                NewLateBinding.LateSetComplex(NewLateBinding.LateGet(ret, null, "Item", new object[0], null, null, null), null, "BodyFormat", formatArguments, null, null, false, true);
             }
             catch (Exception exception1)
             {
@@ -148,11 +134,9 @@ namespace TalroVel.MiForms.DataPaths
             }
             if (!string.IsNullOrEmpty(strBody))
                 sb.Append("<P>" + strBody);
-            object safeItem2 = ret;
-            string memberName2 = "Item";
             object[] bodyArguments = new object[] { sb.ToString() };
             // Sets HTMLBody on the wrapped Outlook item rather than on the safe wrapper.
-            NewLateBinding.LateSetComplex(NewLateBinding.LateGet(safeItem2, null, memberName2, new object[0], null, null, null), null, "HTMLBody", bodyArguments, null, null, false, true);
+            NewLateBinding.LateSetComplex(NewLateBinding.LateGet(ret, null, "Item", new object[0], null, null, null), null, "HTMLBody", bodyArguments, null, null, false, true);
             // Save is called on the safe wrapper so the attachments and body are kept on the
             // draft.
             NewLateBinding.LateCall(ret, null, "Save", new object[0], null, null, null, true);
@@ -168,10 +152,8 @@ namespace TalroVel.MiForms.DataPaths
         public static void DisplayMailMessage(object xItem)
         { 
             object safeItem = RuntimeHelpers.GetObjectValue(Interaction.CreateObject("Redemption.SafeMailItem", ""));
-            object arg = safeItem;
-            string parameterName = "Item";
             object[] itemArguments = new object[] { RuntimeHelpers.GetObjectValue(xItem) };
-            NewLateBinding.LateSet(arg, null, parameterName, itemArguments, null, null);
+            NewLateBinding.LateSet(safeItem, null, "Item", itemArguments, null, null);
             // No Save here, so changes made through this wrapper are not stored by this call.
             NewLateBinding.LateCall(safeItem, null, "Display", new object[0], null, null, null, true);
             // The wrapper is released without a forced collection, unlike the save helpers.
@@ -185,17 +167,13 @@ namespace TalroVel.MiForms.DataPaths
         public static void SaveRTFMailMessage(object xItem, string strRTF = "")
         { 
             object safeItem = RuntimeHelpers.GetObjectValue(Interaction.CreateObject("Redemption.SafeMailItem", ""));
-            object arg = safeItem;
-            string parameterName = "Item";
             object[] itemArguments = new object[] { RuntimeHelpers.GetObjectValue(xItem) };
-            NewLateBinding.LateSet(arg, null, parameterName, itemArguments, null, null);
+            NewLateBinding.LateSet(safeItem, null, "Item", itemArguments, null, null);
             // With an empty or missing RTF the body is left as it is and the item is only saved.
             if (!string.IsNullOrEmpty(strRTF))
             {
-                object target = safeItem;
-                string memberName = "RTFBody";
                 object[] bodyArguments = new object[] { strRTF };
-                NewLateBinding.LateSet(target, null, memberName, bodyArguments, null, null);
+                NewLateBinding.LateSet(safeItem, null, "RTFBody", bodyArguments, null, null);
             }
             NewLateBinding.LateCall(safeItem, null, "Save", new object[0], null, null, null, true);
             Marshal.ReleaseComObject(RuntimeHelpers.GetObjectValue(safeItem));
@@ -207,16 +185,13 @@ namespace TalroVel.MiForms.DataPaths
         public static void SetTaskRecipient(object xItem, string strRecipient)
         { 
             object safeItem = RuntimeHelpers.GetObjectValue(Interaction.CreateObject("Redemption.SafeTaskItem", ""));
-            object arg = safeItem;
-            string parameterName = "Item";
             object[] itemArguments = new object[] { RuntimeHelpers.GetObjectValue(xItem) };
-            NewLateBinding.LateSet(arg, null, parameterName, itemArguments, null, null);
+            NewLateBinding.LateSet(safeItem, null, "Item", itemArguments, null, null);
             object recipients = NewLateBinding.LateGet(safeItem, null, "Recipients", new object[0], null, null, null);
-            string parameterName2 = "Add";
             object[] addArguments = new object[] { strRecipient };
             bool[] copyBack = new bool[] { true };
             // The recipient must be added before Assign so the task has someone to be assigned to.
-            NewLateBinding.LateCall(recipients, null, parameterName2, addArguments, null, null, copyBack, true);
+            NewLateBinding.LateCall(recipients, null, "Add", addArguments, null, null, copyBack, true);
             if (copyBack[0])
                 strRecipient = (string)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(addArguments[0]), typeof(string));
             NewLateBinding.LateCall(safeItem, null, "Assign", new object[0], null, null, null, true);
@@ -232,18 +207,14 @@ namespace TalroVel.MiForms.DataPaths
         public static void SaveRTFTask(object xItem, string strRTF = "")
         { 
             object safeItem = RuntimeHelpers.GetObjectValue(Interaction.CreateObject("Redemption.SafeTaskItem", ""));
-            object arg = safeItem;
-            string parameterName = "Item";
             object[] itemArguments = new object[] { RuntimeHelpers.GetObjectValue(xItem) };
-            NewLateBinding.LateSet(arg, null, parameterName, itemArguments, null, null);
+            NewLateBinding.LateSet(safeItem, null, "Item", itemArguments, null, null);
             // With an empty or missing RTF the task body is left as it is and the item is only
             // saved.
             if (!string.IsNullOrEmpty(strRTF))
             {
-                object target = safeItem;
-                string memberName = "RTFBody";
                 object[] bodyArguments = new object[] { strRTF };
-                NewLateBinding.LateSet(target, null, memberName, bodyArguments, null, null);
+                NewLateBinding.LateSet(safeItem, null, "RTFBody", bodyArguments, null, null);
             }
             NewLateBinding.LateCall(safeItem, null, "Save", new object[0], null, null, null, true);
             Marshal.ReleaseComObject(RuntimeHelpers.GetObjectValue(safeItem));
@@ -257,18 +228,14 @@ namespace TalroVel.MiForms.DataPaths
         public static void SaveRTFAppointment(object xItem, string strRTF = "")
         {
             object safeItem = RuntimeHelpers.GetObjectValue(Interaction.CreateObject("Redemption.SafeAppointmentItem", ""));
-            object arg = safeItem;
-            string parameterName = "Item";
             object[] itemArguments = new object[] { RuntimeHelpers.GetObjectValue(xItem) };
-            NewLateBinding.LateSet(arg, null, parameterName, itemArguments, null, null);
+            NewLateBinding.LateSet(safeItem, null, "Item", itemArguments, null, null);
             // With an empty or missing RTF the appointment body is left as it is and the item is
             // only saved.
             if (!string.IsNullOrEmpty(strRTF))
             {
-                object target = safeItem;
-                string memberName = "RTFBody";
                 object[] bodyArguments = new object[] { strRTF };
-                NewLateBinding.LateSet(target, null, memberName, bodyArguments, null, null);
+                NewLateBinding.LateSet(safeItem, null, "RTFBody", bodyArguments, null, null);
             }
             NewLateBinding.LateCall(safeItem, null, "Save", new object[0], null, null, null, true);
             Marshal.ReleaseComObject(RuntimeHelpers.GetObjectValue(safeItem));
@@ -283,16 +250,12 @@ namespace TalroVel.MiForms.DataPaths
         public static void SaveRTFContact(object xItem, string strRTF = "")
         { 
             object safeItem = RuntimeHelpers.GetObjectValue(Interaction.CreateObject("Redemption.SafeContactItem", ""));
-            object arg = safeItem;
-            string parameterName = "Item";
             object[] itemArguments = new object[] { RuntimeHelpers.GetObjectValue(xItem) };
-            NewLateBinding.LateSet(arg, null, parameterName, itemArguments, null, null);
+            NewLateBinding.LateSet(safeItem, null, "Item", itemArguments, null, null);
             if (!string.IsNullOrEmpty(strRTF))
             {
-                object target = safeItem;
-                string memberName = "RTFBody";
                 object[] bodyArguments = new object[] { strRTF };
-                NewLateBinding.LateSet(target, null, memberName, bodyArguments, null, null);
+                NewLateBinding.LateSet(safeItem, null, "RTFBody", bodyArguments, null, null);
             }
             NewLateBinding.LateCall(safeItem, null, "Save", new object[0], null, null, null, true);
             Marshal.ReleaseComObject(RuntimeHelpers.GetObjectValue(safeItem));
