@@ -523,11 +523,11 @@ namespace TalroVel.MiForms.Agent
 							string timeString = "";
 							// Splits the minutes back into parts, so 1565 becomes "1 days 2 hours
 							// 5 minutes".
-							timeString = ((int)minutes/1440).ToString() + " days ";
-							minutes -= 1440 * ( (int)minutes/1440 );
+							timeString = (minutes/1440).ToString() + " days ";
+							minutes -= 1440 * ( minutes/1440 );
 
-							timeString += ((int)minutes/60).ToString() + " hours ";
-							minutes -= 60 * ( (int)minutes/60 );
+							timeString += (minutes/60).ToString() + " hours ";
+							minutes -= 60 * ( minutes/60 );
 
 							timeString += minutes.ToString() + " minutes";
 							notification.Message = TalroVel.MiForms.Client.Resources.Messages.Get("AgentNotification_SessionFailedAttempts") + "\n" + evt.Descriptor + "\n" + TalroVel.MiForms.Client.Resources.Messages.Get("TimeSinceFinish") + " " + timeString;
@@ -1350,11 +1350,11 @@ namespace TalroVel.MiForms.Agent
 			NetworkUtil.SetupNetworkRequest (_BaseDir, ref proxy);
 
 			// The test upload is testSize bytes long.
-			byte[] img = new byte[testSize];
+			byte[] testData = new byte[testSize];
 			proxy.Credentials.User = strUser;
 			proxy.Credentials.Password = strPassword;
 
-			ServerResponse response = proxy.CheckConnection(img);
+			ServerResponse response = proxy.CheckConnection(testData);
 			
 			if( response.Success == true )
 			{
