@@ -771,15 +771,15 @@ namespace TalroVel.MiForms
                             // create a buffer of bytes
                             byte[] bytes = new byte[32768];
                             int bytesRead = 0;
-                            using (FileStream fs2 = new FileStream(strTempFilename, FileMode.Create, FileAccess.Write))
+                            using (FileStream fs = new FileStream(strTempFilename, FileMode.Create, FileAccess.Write))
                             {
                                 while ((bytesRead = inputStream.Read(bytes,
                                                                         0,
                                                                         bytes.Length)) != 0)
                                 {
-                                    fs2.Write(bytes, 0, bytesRead);
+                                    fs.Write(bytes, 0, bytesRead);
                                 }
-                                fs2.Close();
+                                fs.Close();
                             }
                         }
                     }
