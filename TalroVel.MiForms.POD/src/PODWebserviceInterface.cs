@@ -488,12 +488,12 @@ namespace TalroVel.MiForms.POD
 
             // Open the pgc file
             FileStream fs = File.Open(pgcFile, FileMode.Open);
-            byte[] a = new byte[fs.Length];
-            fs.Read(a, 0, (int)fs.Length);
+            byte[] pgcData = new byte[fs.Length];
+            fs.Read(pgcData, 0, (int)fs.Length);
             fs.Close();
 
             // Make the call
-            _PODInterface.ProcessPGC(this._CID, this._User, this._EncryptedPassword, a);
+            _PODInterface.ProcessPGC(this._CID, this._User, this._EncryptedPassword, pgcData);
         }
         #endregion
         #region Server Business Logic Features
@@ -562,9 +562,9 @@ namespace TalroVel.MiForms.POD
         private String GetSession_Compressed(int sessionID)
         {
             SetupURL();
-            byte[] arr = _PODInterface.GetSession_Compressed(this._CID, this._User, this._EncryptedPassword, sessionID);
+            byte[] compressedData = _PODInterface.GetSession_Compressed(this._CID, this._User, this._EncryptedPassword, sessionID);
 
-            MemoryStream compressedStream = new MemoryStream(arr);
+            MemoryStream compressedStream = new MemoryStream(compressedData);
             MemoryStream decompressedStream = new MemoryStream();
 
             // Closing the gzip stream also closes the wrapped compressed memory stream.
@@ -591,7 +591,7 @@ namespace TalroVel.MiForms.POD
             decompressedStream.Close();
             decompressedStream = null;
             buffer = null;
-            arr = null;
+            compressedData = null;
 
             return xml;
         }
