@@ -271,14 +271,14 @@ namespace TalroVel.MiForms.Server
 
             GZipStream gzip = new GZipStream(ms, CompressionMode.Decompress);
 
-            byte[] buffer2 = new byte[65535];
+            byte[] readBuffer = new byte[65535];
             int n = 1;
             while (n > 0)
             {
-                n = gzip.Read(buffer2, 0, 65535);
+                n = gzip.Read(readBuffer, 0, 65535);
                 if (n > 0)
                 {
-                    outstream.Write(buffer2, 0, n);
+                    outstream.Write(readBuffer, 0, n);
                 }
             }
 
@@ -287,7 +287,7 @@ namespace TalroVel.MiForms.Server
             string s = Encoding.Unicode.GetString(outstream.GetBuffer(), 0, (int)outstream.Length);
             outstream.Close();
             outstream = null;
-            buffer2 = null;
+            readBuffer = null;
             buffer = null;
 
             return s;
@@ -313,14 +313,14 @@ namespace TalroVel.MiForms.Server
 
             GZipStream gzip = new GZipStream(ms, CompressionMode.Decompress);
 
-            byte[] buffer2 = new byte[65535];
+            byte[] readBuffer = new byte[65535];
             int n = 1;
             while (n > 0)
             {
-                n = gzip.Read(buffer2, 0, 65535);
+                n = gzip.Read(readBuffer, 0, 65535);
                 if (n > 0)
                 {
-                    outstream.Write(buffer2, 0, n);
+                    outstream.Write(readBuffer, 0, n);
                 }
             }
 
@@ -344,14 +344,14 @@ namespace TalroVel.MiForms.Server
 
             GZipStream gzip = new GZipStream(ms, CompressionMode.Decompress);
 
-            byte[] buffer2 = new byte[65535];
+            byte[] readBuffer = new byte[65535];
             int n = 1;
             while (n > 0)
             {
-                n = gzip.Read(buffer2, 0, 65535);
+                n = gzip.Read(readBuffer, 0, 65535);
                 if (n > 0)
                 {
-                    outstream.Write(buffer2, 0, n);
+                    outstream.Write(readBuffer, 0, n);
                 }
             }
 
@@ -360,7 +360,7 @@ namespace TalroVel.MiForms.Server
             string s = Encoding.Unicode.GetString(outstream.GetBuffer(), 0, (int)outstream.Length);
             outstream.Close();
             outstream = null;
-            buffer2 = null;
+            readBuffer = null;
             buffer = null;
 
             return s;
@@ -411,14 +411,14 @@ namespace TalroVel.MiForms.Server
 
             GZipStream gzip = new GZipStream(ms, CompressionMode.Decompress);
 
-            byte[] buffer2 = new byte[65535];
+            byte[] readBuffer = new byte[65535];
             int n = 1;
             while (n > 0)
             {
-                n = gzip.Read(buffer2, 0, 65535);
+                n = gzip.Read(readBuffer, 0, 65535);
                 if (n > 0)
                 {
-                    outstream.Write(buffer2, 0, n);
+                    outstream.Write(readBuffer, 0, n);
                 }
             }
             gzip.Close();
@@ -520,11 +520,11 @@ namespace TalroVel.MiForms.Server
             {
                 list[i] = sessionIDs[i];
             }
-            byte[][] arr = _ServerInterface.GetSessionThumbnails(_CID, _User, _EncryptedPassword, list, page);
+            byte[][] thumbnails = _ServerInterface.GetSessionThumbnails(_CID, _User, _EncryptedPassword, list, page);
             List<byte[]> returnList = new List<byte[]>();
-            if (arr != null)
+            if (thumbnails != null)
             {
-                foreach (byte[] b in arr)
+                foreach (byte[] b in thumbnails)
                 {
                     returnList.Add(b);
                 }
@@ -569,14 +569,14 @@ namespace TalroVel.MiForms.Server
 
             GZipStream gzip = new GZipStream(ms, CompressionMode.Decompress);
 
-            byte[] buffer2 = new byte[65535];
+            byte[] readBuffer = new byte[65535];
             int n = 1;
             while (n > 0)
             {
-                n = gzip.Read(buffer2, 0, 65535);
+                n = gzip.Read(readBuffer, 0, 65535);
                 if (n > 0)
                 {
-                    outstream.Write(buffer2, 0, n);
+                    outstream.Write(readBuffer, 0, n);
                 }
             }
 
@@ -585,7 +585,7 @@ namespace TalroVel.MiForms.Server
             string s = Encoding.Unicode.GetString(outstream.GetBuffer(), 0, (int)outstream.Length);
             outstream.Close();
             outstream = null;
-            buffer2 = null;
+            readBuffer = null;
             buffer = null;
 
             return s;
@@ -600,14 +600,14 @@ namespace TalroVel.MiForms.Server
 
             GZipStream gzip = new GZipStream(ms, CompressionMode.Decompress);
 
-            byte[] buffer2 = new byte[65535];
+            byte[] readBuffer = new byte[65535];
             int n = 1;
             while (n > 0)
             {
-                n = gzip.Read(buffer2, 0, 65535);
+                n = gzip.Read(readBuffer, 0, 65535);
                 if (n > 0)
                 {
-                    outstream.Write(buffer2, 0, n);
+                    outstream.Write(readBuffer, 0, n);
                 }
             }
             gzip.Close();
@@ -615,7 +615,7 @@ namespace TalroVel.MiForms.Server
             string s = Encoding.Unicode.GetString(outstream.GetBuffer(), 0, (int)outstream.Length);
             outstream.Close();
             outstream = null;
-            buffer2 = null;
+            readBuffer = null;
             buffer = null;
 
             return s;
@@ -841,8 +841,8 @@ namespace TalroVel.MiForms.Server
         {
             SetupURL();
             
-            string url2 = "";
-            url2 = _ServerInterface.ClientUpdate_GetClientURL(_CID, _User, _EncryptedPassword);
+            string clientPath = "";
+            clientPath = _ServerInterface.ClientUpdate_GetClientURL(_CID, _User, _EncryptedPassword);
 
             string url = "http";
             if (_SSL) { url = url + "s"; }
@@ -853,7 +853,7 @@ namespace TalroVel.MiForms.Server
             url = url + "/";
             url = url + _URLPrefix ;
             url = url + "/" ;
-            url = url + url2;
+            url = url + clientPath;
 
             WebClient wc = new WebClient();
             if (!string.IsNullOrEmpty(_CID)) { wc.QueryString.Add("CustomerName", _CID); }
