@@ -79,7 +79,7 @@ namespace TalroVel.MiForms.Storage.Database
 		/// </summary>
 		protected bool Read()
 		{
-			bool				bError = false;
+			bool				bReaderOpen = false;
 			XmlTextReader		XMLReader = null;
 
 			try
@@ -123,7 +123,7 @@ namespace TalroVel.MiForms.Storage.Database
 
 				// Set to true once the reader exists, so the catch block only closes a reader that
 				// was actually created.
-				bError = true;
+				bReaderOpen = true;
 				while(XMLReader.Read())
 				{
 					// A record is not finished when its element closes. It is added when the next
@@ -182,7 +182,7 @@ namespace TalroVel.MiForms.Storage.Database
 					AddRecord(xRec);
 
 				XMLReader.Close();
-				bError = false;
+				bReaderOpen = false;
 					
 				_bAutoCommit = bAutoCommit;
 
@@ -190,7 +190,7 @@ namespace TalroVel.MiForms.Storage.Database
 			}
 			catch(Exception e)
 			{
-				if(bError)
+				if(bReaderOpen)
 					XMLReader.Close();
 
 				_bError = true;
@@ -494,8 +494,7 @@ namespace TalroVel.MiForms.Storage.Database
 			{
 				if(pi != null)
 				{
-					object[] oParam = null;
-					object Value = pi.GetValue(this, oParam);
+					object Value = pi.GetValue(this, null);
 
 					xXMLWriter.WriteStartElement(pi.Name);
 
