@@ -146,14 +146,14 @@ namespace TalroVel.MiForms.Storage.Database {
 			// indexing.
 			string[] strValues = ImageList.Split(',');
 			foreach (string strValue in strValues) {
-				string[] strValues2 = strValue.Split('|');
+				string[] strFields = strValue.Split('|');
 				var xEntry = new ImageEntry();
-				xEntry.Page = Convert.ToInt32(strValues2[0]);
-				xEntry.Resolution = Culture.ConvertToDouble(strValues2[1]);
-				xEntry.Width = Convert.ToInt32(strValues2[2]);
-				xEntry.Height = Convert.ToInt32(strValues2[3]);
-				xEntry.Original = Convert.ToBoolean(strValues2[4]);
-				xEntry.FileName = strValues2[5];
+				xEntry.Page = Convert.ToInt32(strFields[0]);
+				xEntry.Resolution = Culture.ConvertToDouble(strFields[1]);
+				xEntry.Width = Convert.ToInt32(strFields[2]);
+				xEntry.Height = Convert.ToInt32(strFields[3]);
+				xEntry.Original = Convert.ToBoolean(strFields[4]);
+				xEntry.FileName = strFields[5];
 				xList.Add(xEntry);
 			}
 			return xList;
@@ -196,11 +196,11 @@ namespace TalroVel.MiForms.Storage.Database {
 
 			string[] strValues = RelatedFileList.Split(',');
 			foreach (string strValue in strValues) {
-				string[] strValues2 = strValue.Split('|');
+				string[] strFields = strValue.Split('|');
 				var xEntry = new RelatedFileEntry();
-				xEntry.ID = Convert.ToInt32(strValues2[0]);
-				xEntry.UploadDate = Culture.ParseDate(strValues2[1]);
-				xEntry.FileName = strValues2[2];
+				xEntry.ID = Convert.ToInt32(strFields[0]);
+				xEntry.UploadDate = Culture.ParseDate(strFields[1]);
+				xEntry.FileName = strFields[2];
 				relatedFiles.Add(xEntry);
 			}
 			return relatedFiles;
