@@ -75,25 +75,25 @@ namespace PGC2TXT
 			{
 				//make sure that duration is at least 1ms
 				int nTotaltime = xOriginalStroke._Duration;
-				// Keeps the divisor in d1 from being zero when the pen reported a zero duration.
+				// Keeps the divisor in dSampleDistance from being zero when the pen reported a zero duration.
 				if (nTotaltime == 0) {nTotaltime = 1;}
 
 				//Summarize the total distance of the stroke
-				double d = 0.0;
-				double d1 = 0.0;
+				double dTotalDistance = 0.0;
+				double dSampleDistance = 0.0;
 				for (int i=1; i<xOriginalStroke._Points.Count; i++)
 				{
 					TextPoint p1old = (TextPoint)xOriginalStroke._Points[i-1];
 					TextPoint p2new = (TextPoint)xOriginalStroke._Points[i];
 					double dx = p2new.X - p1old.X;
 					double dy = p2new.Y - p1old.Y;
-					double d2 = Math.Sqrt(dx*dx + dy*dy);
-					d += d2;
-					ArrayDistance.Add(d2);
+					double dSegmentLength = Math.Sqrt(dx*dx + dy*dy);
+					dTotalDistance += dSegmentLength;
+					ArrayDistance.Add(dSegmentLength);
 				}
 
 				//Calculate how much distance should pass between sample points
-				d1 = d / (nTotaltime * (_nSamplesPerSecond/1000.0));
+				dSampleDistance = dTotalDistance / (nTotaltime * (_nSamplesPerSecond/1000.0));
 
 				//Go through each dot and interpolate where necessary
 				double dPreviousX = 0;
@@ -102,14 +102,14 @@ namespace PGC2TXT
 
 				for (int i=1; i<xOriginalStroke._Points.Count; i++)
 				{
-					// A segment no longer than d1 is copied unchanged. A segment of length 0 never
-					// passes this test, even when d1 is also 0.
-					if ((double)ArrayDistance[i-1] > d1)
+					// A segment no longer than dSampleDistance is copied unchanged. A segment of length 0 never
+					// passes this test, even when dSampleDistance is also 0.
+					if ((double)ArrayDistance[i-1] > dSampleDistance)
 					{
-						// Example: a 12-unit segment with d1 of 5 gives Round(2.4)+1 = 3 steps,
+						// Example: a 12-unit segment with dSampleDistance of 5 gives Round(2.4)+1 = 3 steps,
 						// placed at 1/3, 2/3 and 3/3 of the segment. The last step lands exactly
 						// on the original end point.
-						int nSegs = (int)(Math.Round((double)ArrayDistance[i-1] / d1) + 1);
+						int nSegs = (int)(Math.Round((double)ArrayDistance[i-1] / dSampleDistance) + 1);
 						for (int j=1; j<=nSegs; j++)
 						{
 							double dNewX;
