@@ -287,7 +287,7 @@ namespace TalroVel.MiForms.Client
             {
                 // Moving to a different top-level item closes the menu that belongs to another
                 // item before building this one.
-                if (_ExtraMenu != null && (_ExtraMenu as ExtraMenu).MenuName != "File")
+                if (_ExtraMenu != null && _ExtraMenu.MenuName != "File")
                 {
                     _ExtraMenu.Close();
 
@@ -304,16 +304,16 @@ namespace TalroVel.MiForms.Client
                         buttonEnabled = true;
                     }
 
-                    (_ExtraMenu as ExtraMenu).MenuName = "File";
-                    (_ExtraMenu as ExtraMenu).AddItem(Messages.Get("Attachments"), "Attachments", true, buttonEnabled);
-                    (_ExtraMenu as ExtraMenu).AddItem("-", "", false, true);
-                    (_ExtraMenu as ExtraMenu).AddItem(Messages.Get("Print"), "Print", true, buttonEnabled);
-                    (_ExtraMenu as ExtraMenu).AddItem(Messages.Get("Print Preview"), "Print Preview", false, buttonEnabled);
-                    (_ExtraMenu as ExtraMenu).AddItem("-", "", false, true);
-                    (_ExtraMenu as ExtraMenu).AddItem(Messages.Get("Finish Multiple"), "Finish Multiple", false, true);
-                    (_ExtraMenu as ExtraMenu).AddItem("-", "", false, true);
-                    (_ExtraMenu as ExtraMenu).AddItem("Logout", "Logout", false, !buttonEnabled);
-                    (_ExtraMenu as ExtraMenu).AddItem(Messages.Get("Exit"), "Exit", false, true);
+                    _ExtraMenu.MenuName = "File";
+                    _ExtraMenu.AddItem(Messages.Get("Attachments"), "Attachments", true, buttonEnabled);
+                    _ExtraMenu.AddItem("-", "", false, true);
+                    _ExtraMenu.AddItem(Messages.Get("Print"), "Print", true, buttonEnabled);
+                    _ExtraMenu.AddItem(Messages.Get("Print Preview"), "Print Preview", false, buttonEnabled);
+                    _ExtraMenu.AddItem("-", "", false, true);
+                    _ExtraMenu.AddItem(Messages.Get("Finish Multiple"), "Finish Multiple", false, true);
+                    _ExtraMenu.AddItem("-", "", false, true);
+                    _ExtraMenu.AddItem("Logout", "Logout", false, !buttonEnabled);
+                    _ExtraMenu.AddItem(Messages.Get("Exit"), "Exit", false, true);
 
                     // The menu opens 20 px left of the pointer, in screen terms (pointer X within
                     // the window plus the window's Left).
@@ -325,7 +325,7 @@ namespace TalroVel.MiForms.Client
                     _ExtraMenu.Top = this.Top - _ExtraMenu.ActualHeight;
 
                     _ExtraMenu.MouseLeave += new MouseEventHandler(_ExtraMenu_MouseLeave);
-                    (_ExtraMenu as ExtraMenu).MenuItemChosen += new EventHandler(_ExtraMenu_MenuItemChosen);
+                    _ExtraMenu.MenuItemChosen += new EventHandler(_ExtraMenu_MenuItemChosen);
                 }
             }
         }
@@ -334,7 +334,7 @@ namespace TalroVel.MiForms.Client
         {
             if (this.ActualHeight == 60)
             {
-                if (_ExtraMenu != null && (_ExtraMenu as ExtraMenu).MenuName != "View")
+                if (_ExtraMenu != null && _ExtraMenu.MenuName != "View")
                 {
                     _ExtraMenu.Close();
 
@@ -344,24 +344,24 @@ namespace TalroVel.MiForms.Client
                 if (_ExtraMenu == null)
                 {
                     _ExtraMenu = new ExtraMenu();
-                    (_ExtraMenu as ExtraMenu).MenuName = "View";
+                    _ExtraMenu.MenuName = "View";
 
                     if (MFC.ShowValidationWindow || MFC.ShowValidationWindow)
                     {
-                        (_ExtraMenu as ExtraMenu).AddItem(Messages.Get("Hide") + " " + Messages.Get("Data Review"), "Data Review", false, true);
+                        _ExtraMenu.AddItem(Messages.Get("Hide") + " " + Messages.Get("Data Review"), "Data Review", false, true);
                     }
                     else
                     {
-                        (_ExtraMenu as ExtraMenu).AddItem(Messages.Get("Show") + " " + Messages.Get("Data Review"), "Data Review", false, true);
+                        _ExtraMenu.AddItem(Messages.Get("Show") + " " + Messages.Get("Data Review"), "Data Review", false, true);
                     }
 
                     if (MFC.DisplayRenderType == RenderType.FieldValues)
                     {
-                        (_ExtraMenu as ExtraMenu).AddItem(Messages.Get("Show") + " " + Messages.Get("Ink"), "ToggleInk", false, true);
+                        _ExtraMenu.AddItem(Messages.Get("Show") + " " + Messages.Get("Ink"), "ToggleInk", false, true);
                     }
                     else
                     {
-                        (_ExtraMenu as ExtraMenu).AddItem(Messages.Get("Show") + " " + Messages.Get("Field Values"), "ToggleInk", false, true);
+                        _ExtraMenu.AddItem(Messages.Get("Show") + " " + Messages.Get("Field Values"), "ToggleInk", false, true);
                     }
 
                     _ExtraMenu.Left = e.GetPosition(null).X + this.Left - 20;
@@ -371,7 +371,7 @@ namespace TalroVel.MiForms.Client
 
                     _ExtraMenu.MouseLeave += new MouseEventHandler(_ExtraMenu_MouseLeave);
 
-                    (_ExtraMenu as ExtraMenu).MenuItemChosen += new EventHandler(_ExtraMenu_MenuItemChosen);
+                    _ExtraMenu.MenuItemChosen += new EventHandler(_ExtraMenu_MenuItemChosen);
                 }
             }
         }
@@ -380,7 +380,7 @@ namespace TalroVel.MiForms.Client
         {
             if (this.ActualHeight == 60)
             {
-                if (_ExtraMenu != null && (_ExtraMenu as ExtraMenu).MenuName != "Tools")
+                if (_ExtraMenu != null && _ExtraMenu.MenuName != "Tools")
                 {
                     _ExtraMenu.Close();
 
@@ -390,35 +390,35 @@ namespace TalroVel.MiForms.Client
                 if (_ExtraMenu == null)
                 {
                     _ExtraMenu = new ExtraMenu();
-                    (_ExtraMenu as ExtraMenu).MenuName = "Tools";
+                    _ExtraMenu.MenuName = "Tools";
 
                     if (Globals.SuperPrefs.GetBool("Network_UseServer"))
                     {
-                        (_ExtraMenu as ExtraMenu).AddItem(Messages.Get("Synchronize with Server"), "Synchronize with Server", false, true);
+                        _ExtraMenu.AddItem(Messages.Get("Synchronize with Server"), "Synchronize with Server", false, true);
                     }
                     else
                     {
-                        (_ExtraMenu as ExtraMenu).AddItem(Messages.Get("Synchronize with Server"), "Synchronize with Server", false, false);
+                        _ExtraMenu.AddItem(Messages.Get("Synchronize with Server"), "Synchronize with Server", false, false);
                     }
 
-                    (_ExtraMenu as ExtraMenu).AddItem("Options", "Options", false, true);
+                    _ExtraMenu.AddItem("Options", "Options", false, true);
 
                     if (Globals.AllowNetworkSetup())
                     {
                         // Network Setup is offered but disabled while any forms are open.
                         if (this.Forms.Count > 0)
                         {
-                            (_ExtraMenu as ExtraMenu).AddItem(Messages.Get("Network Setup"), "Network Setup", false, false);
+                            _ExtraMenu.AddItem(Messages.Get("Network Setup"), "Network Setup", false, false);
                         }
                         else
                         {
-                            (_ExtraMenu as ExtraMenu).AddItem(Messages.Get("Network Setup"), "Network Setup", false, true);
+                            _ExtraMenu.AddItem(Messages.Get("Network Setup"), "Network Setup", false, true);
                         }
                     }
 
                     if (Globals.AllowPasswordChange())
                     {
-                        (_ExtraMenu as ExtraMenu).AddItem(Messages.Get("Change Password"), "Change Password", false, true);
+                        _ExtraMenu.AddItem(Messages.Get("Change Password"), "Change Password", false, true);
                     }
 
                     _ExtraMenu.Left = e.GetPosition(null).X + this.Left - 20;
@@ -428,7 +428,7 @@ namespace TalroVel.MiForms.Client
 
                     _ExtraMenu.MouseLeave += new MouseEventHandler(_ExtraMenu_MouseLeave);
 
-                    (_ExtraMenu as ExtraMenu).MenuItemChosen += new EventHandler(_ExtraMenu_MenuItemChosen);
+                    _ExtraMenu.MenuItemChosen += new EventHandler(_ExtraMenu_MenuItemChosen);
                 }
             }
         }
@@ -437,7 +437,7 @@ namespace TalroVel.MiForms.Client
         {
             if (this.ActualHeight == 60)
             {
-                if (_ExtraMenu != null && (_ExtraMenu as ExtraMenu).MenuName != "Help")
+                if (_ExtraMenu != null && _ExtraMenu.MenuName != "Help")
                 {
                     _ExtraMenu.Close();
 
@@ -447,15 +447,15 @@ namespace TalroVel.MiForms.Client
                 if (_ExtraMenu == null)
                 {
                     _ExtraMenu = new ExtraMenu();
-                    (_ExtraMenu as ExtraMenu).MenuName = "Help";
+                    _ExtraMenu.MenuName = "Help";
 
-                    (_ExtraMenu as ExtraMenu).AddItem("Contents", "Contents", false, true);
-                    (_ExtraMenu as ExtraMenu).AddItem("Index", "Index", false, true);
-                    (_ExtraMenu as ExtraMenu).AddItem("Search", "Search", false, true);
-                    (_ExtraMenu as ExtraMenu).AddItem("Recognition Tips", "Recognition Tips", false, true);
-                    (_ExtraMenu as ExtraMenu).AddItem("About", "About", false, true);
+                    _ExtraMenu.AddItem("Contents", "Contents", false, true);
+                    _ExtraMenu.AddItem("Index", "Index", false, true);
+                    _ExtraMenu.AddItem("Search", "Search", false, true);
+                    _ExtraMenu.AddItem("Recognition Tips", "Recognition Tips", false, true);
+                    _ExtraMenu.AddItem("About", "About", false, true);
 
-                    (_ExtraMenu as ExtraMenu).AddItem("-", "", false, true);
+                    _ExtraMenu.AddItem("-", "", false, true);
 
                     bool buttonEnabled = false;
                     if (_ActiveForm != null)
@@ -463,9 +463,9 @@ namespace TalroVel.MiForms.Client
                         buttonEnabled = true;
                     }
 
-                    (_ExtraMenu as ExtraMenu).AddItem("Script Log", "Script Log", false, buttonEnabled);
+                    _ExtraMenu.AddItem("Script Log", "Script Log", false, buttonEnabled);
 
-                    (_ExtraMenu as ExtraMenu).AddItem("Process Digital Pen Ink", "Process Digital Pen Ink", false, true);
+                    _ExtraMenu.AddItem("Process Digital Pen Ink", "Process Digital Pen Ink", false, true);
 
                     _ExtraMenu.Left = e.GetPosition(null).X + this.Left - 20;
                     _ExtraMenu.Show();
@@ -474,7 +474,7 @@ namespace TalroVel.MiForms.Client
 
                     _ExtraMenu.MouseLeave += new MouseEventHandler(_ExtraMenu_MouseLeave);
 
-                    (_ExtraMenu as ExtraMenu).MenuItemChosen += new EventHandler(_ExtraMenu_MenuItemChosen);
+                    _ExtraMenu.MenuItemChosen += new EventHandler(_ExtraMenu_MenuItemChosen);
                 }
             }
         }
