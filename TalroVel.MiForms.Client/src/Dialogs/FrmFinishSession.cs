@@ -310,10 +310,10 @@ namespace TalroVel.MiForms.Client.Dialogs
 				// the datapaths that were previously run.)
 				datapathResults = _ClientForm.LoadedForm.Form.Validator.ExportResults;
 
-				foreach (ExportResult result2 in datapathResults)
+				foreach (ExportResult exportResult in datapathResults)
 				{
 					// if the datapath failed...
-					if (!result2.Success)
+					if (!exportResult.Success)
 					{
 						// If the datapath was run locally, notify the user and stop processing.
 						bool serverFailure = false;
@@ -322,7 +322,7 @@ namespace TalroVel.MiForms.Client.Dialogs
 						    // Result IDs are matched to datapath names ordinally. Only failures of
 						    // datapaths that are not server-scoped clear bOKToContinue; all
 						    // results are still handed to client for logging.
-						    if( 0 != String.Compare(result2.ID, dataPath.Name, StringComparison.Ordinal)) continue;
+						    if( 0 != String.Compare(exportResult.ID, dataPath.Name, StringComparison.Ordinal)) continue;
 
 						    if (dataPath.Scope != TalroVel.MiForms.DataPathScope.Server) continue;
 						    serverFailure = true;
@@ -331,30 +331,30 @@ namespace TalroVel.MiForms.Client.Dialogs
 
 						if (!serverFailure)
 						{
-							Globals.Logger.LogMessage("Finishing Session -- Datapath Failed: " + result2.DataPathName);
-							Globals.Logger.LogMessage("Finishing Session -- Datapath Failure Message: " + result2.DescriptionShort);
+							Globals.Logger.LogMessage("Finishing Session -- Datapath Failed: " + exportResult.DataPathName);
+							Globals.Logger.LogMessage("Finishing Session -- Datapath Failure Message: " + exportResult.DescriptionShort);
 
-							if (!string.IsNullOrEmpty(result2.Description))
+							if (!string.IsNullOrEmpty(exportResult.Description))
 							{
-								Globals.Logger.LogMessage("  More Information: " + result2.Description);
+								Globals.Logger.LogMessage("  More Information: " + exportResult.Description);
 							}
-							if (!string.IsNullOrEmpty(result2.ResultMessage))
+							if (!string.IsNullOrEmpty(exportResult.ResultMessage))
 							{
-								Globals.Logger.LogMessage("  Detailed Error: " + result2.ResultMessage);
+								Globals.Logger.LogMessage("  Detailed Error: " + exportResult.ResultMessage);
 							}
 							bOKToContinue = false;
 						}
 					}
 					else
 					{
-						Globals.Logger.LogMessage("Finishing Session -- Datapath Succeeded: " + result2.DataPathName); 
+						Globals.Logger.LogMessage("Finishing Session -- Datapath Succeeded: " + exportResult.DataPathName); 
 						// Set as soon as any datapath result succeeds, even if others failed.
 						_ClientForm.SessionRecord.DatapathsRun = true;
 					}
 
 					// Add information for later logging
-					DataPath dp = DataPaths.ContainsKey(result2.ID) ? DataPaths[result2.ID] : null;
-					client.Add(Tuple.Create(result2, dp));
+					DataPath dp = DataPaths.ContainsKey(exportResult.ID) ? DataPaths[exportResult.ID] : null;
+					client.Add(Tuple.Create(exportResult, dp));
 				}
 
 				if (!result)
