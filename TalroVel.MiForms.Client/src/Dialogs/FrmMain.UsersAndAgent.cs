@@ -486,10 +486,10 @@ namespace TalroVel.MiForms.Client.Dialogs
                     }
 
                     // load all our pending anoto files that can be processed
-                    object[] args2 = new object[1] { false };
+                    object[] processAnotoFilesArgs = new object[1] { false };
                     // Invoke marshals ProcessAnotoFiles onto the UI thread and blocks this thread
                     // until it finishes.
-                    this.Invoke(new ProcessAnotoFilesDelegate(this.ProcessAnotoFiles), args2);
+                    this.Invoke(new ProcessAnotoFilesDelegate(this.ProcessAnotoFiles), processAnotoFilesArgs);
             }
 
             /// <summary>
