@@ -209,10 +209,10 @@ namespace TalroVel.MiForms.Client.Dialogs
 				{
 					File.Delete(fname);
 				}
-				catch (Exception e2)
+				catch (Exception ex)
 				{
 					Globals.Logger.LogMessage("Could not delete temporary file.");
-					Globals.Logger.LogException(e2);
+					Globals.Logger.LogException(ex);
 				}
 				if (lotempform == null)
 				{
@@ -258,9 +258,9 @@ namespace TalroVel.MiForms.Client.Dialogs
                                                                                                                        this,
                                                                                                                        TalroVel.MiForms.Client.Resources.Messages.Get("Err_SyncTemplates_ServerError"),
                                                                                                                        false, false, form.FormID, form.Revision, nPageNum, highestRes);
-                    System.Threading.Tasks.Task t1 = new System.Threading.Tasks.Task(LambdaGetBackgroundImageTemplatePageBit);
-                    t1.Start();
-                    t1.Wait();
+                    System.Threading.Tasks.Task pageImageTask = new System.Threading.Tasks.Task(LambdaGetBackgroundImageTemplatePageBit);
+                    pageImageTask.Start();
+                    pageImageTask.Wait();
 
                     if (!serverResponse.Success)
 					{
