@@ -184,9 +184,9 @@ namespace TalroVel.MiForms.Client.Dialogs
 
             foreach (FormPage xFormPage in _Form.Pages)
             {
-                foreach (FormControl obj in xFormPage.Controls)
+                foreach (FormControl control in xFormPage.Controls)
                 {
-                    var picklist = obj as Picklist;
+                    var picklist = control as Picklist;
                     if (picklist != null)
                     {
                         // A picklist is included when it is not KeepAlive or holds no values yet.
