@@ -46,11 +46,11 @@ namespace TalroVel.MiForms.Client
 					{
 						Globals.Logger.LogMessage("Future deployment time realized for template: " + record.FileName);
 						Encryption E = new Encryption(Globals.Logger);
-						string tempStr = E.ReadStringFromFile(Globals.TemplateDir + record.FileName);
+						string templateXml = E.ReadStringFromFile(Globals.TemplateDir + record.FileName);
 						// The decrypted text goes to a fixed temporary file because ImportTemplate
 						// takes a file path.
 						TextWriter TW = File.CreateText(Globals.BaseDir + "future.mft");
-						TW.WriteLine(tempStr);
+						TW.WriteLine(templateXml);
 						TW.Close();
 
 						FormManager FM = new FormManager(Globals.Logger);
