@@ -129,15 +129,15 @@ namespace TalroVel.MiForms.Client.Dialogs
         {
             if (_Form != null)
             {
-                var sTemp = new StringBuilder();
-                sTemp.Append("Script Log (");
-                sTemp.Append(_Form.Form.Name);
-                sTemp.Append(" - ");
-                sTemp.Append(_Form.Form.GetSessionDescriptor());
-                sTemp.Append(" )");
-                if (string.Compare(sTemp.ToString(), Text, StringComparison.Ordinal) != 0)
+                var title = new StringBuilder();
+                title.Append("Script Log (");
+                title.Append(_Form.Form.Name);
+                title.Append(" - ");
+                title.Append(_Form.Form.GetSessionDescriptor());
+                title.Append(" )");
+                if (string.Compare(title.ToString(), Text, StringComparison.Ordinal) != 0)
                 {
-                    Text = sTemp.ToString();
+                    Text = title.ToString();
                 }
 
                 if (string.Compare(tbLog.Text, _Form.ScriptLog, StringComparison.Ordinal) != 0)
