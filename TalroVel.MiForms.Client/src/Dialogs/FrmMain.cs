@@ -100,7 +100,7 @@ namespace TalroVel.MiForms.Client.Dialogs
         /// </summary>
         public void GetHostInfo(ref MsHtmHstInterop._DOCHOSTUIINFO pInfo)
         {
-            bool bOnSplashPage = _bOnSplashPage;
+            bool bWasOnSplashPage = _bOnSplashPage;
             CheckURLForSplash(webBrowser.Document.Url.ToString());
             // Scrollbars are turned off only on the splash page. Every page keeps the flat border
             // and themed look.
@@ -123,7 +123,7 @@ namespace TalroVel.MiForms.Client.Dialogs
 
             // A change in the splash flag means the scrollbar setting has changed, so the tab
             // strip's position must be recalculated.
-            if (bOnSplashPage != _bOnSplashPage)
+            if (bWasOnSplashPage != _bOnSplashPage)
             {
                 RepositionTabStrip();
             }
