@@ -135,9 +135,9 @@ namespace TalroVel.MiForms.Client
                     else
                     {
                         var formTemplates = response.FormTemplates;
-                        var importFinal = new FrmDownloadTemplates();
-                        importFinal.ShowDialog();
-                        if (!importFinal.Cancelled)
+                        var frmDownloadTemplates = new FrmDownloadTemplates();
+                        frmDownloadTemplates.ShowDialog();
+                        if (!frmDownloadTemplates.Cancelled)
                             RefreshTemplates();
 
                         foreach (var form in formTemplates)
