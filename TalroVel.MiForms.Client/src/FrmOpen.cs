@@ -2573,16 +2573,16 @@ namespace TalroVel.MiForms.Client
 				MsgBox.ShowAlert(this, Messages.Get("Err_Open_NoSessionsSelected"));
 				return;
 			}
-			bool show = false;
+			bool anyLockedByUser = false;
 			foreach (RemoteSessionRecord record in list)
 			{
 				if (record.Locked && (string.Compare(record.LockUser, Globals.Username, StringComparison.OrdinalIgnoreCase) == 0))
 				{
-					show = true;
+					anyLockedByUser = true;
 					break;
 				}
 			}
-			if (!show)
+			if (!anyLockedByUser)
 			{
 				MsgBox.ShowAlert(this, Messages.Get("Err_Open_NoLockedSessions"));
 				return;
@@ -2900,10 +2900,10 @@ namespace TalroVel.MiForms.Client
 						}
 					}
 				}
-				Form Session = loadedForm.Form;
+				Form localSession = loadedForm.Form;
 				// fsessionPrevious receives the merge. The result is written to mergedSession.mfs
 				// and loaded back, so SaveSession gets a LoadedForm.
-				fsessionPrevious.Merge(Session, true);
+				fsessionPrevious.Merge(localSession, true);
 				string mergedFile = Path.Combine(Globals.AnotoDir, "mergedSession.mfs");
 				fsessionPrevious.WriteXMLFile(mergedFile);
 				LoadedForm loadedFormMerged = Globals.Component.LoadFormFromFile(mergedFile);
