@@ -135,7 +135,7 @@ namespace TalroVel.MiForms
 
     protected void HandleStroke(PendingStroke xPendingStroke)
     {
-      Stroke xctlStroke = xPendingStroke.Stroke;
+      Stroke xStroke = xPendingStroke.Stroke;
       if (xPendingStroke.Type == PendingStroke.PendingStrokeType.Ink)
       {
         //check for a form control
@@ -143,15 +143,15 @@ namespace TalroVel.MiForms
         // Highlighter strokes are never attached to a control; they fall through to the page.
         if (!CurrentPen.HighlighterMode) //don't allow interaction with form objects if we are striking with highlighter
         {
-          xctlHit = ActiveForm.Form.HitTestStroke(ActiveForm.CurrentPage - 1, xctlStroke, false, false);
+          xctlHit = ActiveForm.Form.HitTestStroke(ActiveForm.CurrentPage - 1, xStroke, false, false);
         }
 
         //check for a region
         foreach (FormControl xctlSub in ((FormPage)ActiveForm.Form.Pages[(ActiveForm.CurrentPage - 1)]).Controls)
         {
-          if (xctlSub is Region xRegion && xRegion.Visible && xRegion.StrokeInRegion(xctlStroke))
+          if (xctlSub is Region xRegion && xRegion.Visible && xRegion.StrokeInRegion(xStroke))
           {
-            DeleteTabletStroke(xctlStroke.TabletStroke);
+            DeleteTabletStroke(xStroke.TabletStroke);
             if (!NoDisplayMode)
               return;
           }
@@ -174,15 +174,15 @@ namespace TalroVel.MiForms
           // The ink on a locked control is discarded, and that control is not redrawn.
           if (xctlHit.Locked)
           {
-            DeleteTabletStroke(xctlStroke.TabletStroke);
+            DeleteTabletStroke(xStroke.TabletStroke);
             return;
           }
           try
           {
             // The tablet stroke is deleted only after AddInk succeeds; if AddInk throws, the error
             // is logged and the tablet stroke stays.
-            xctlHit.AddInk(xctlStroke);
-            DeleteTabletStroke(xctlStroke.TabletStroke);
+            xctlHit.AddInk(xStroke);
+            DeleteTabletStroke(xStroke.TabletStroke);
           }
           catch (Exception ex)
           {
@@ -200,7 +200,7 @@ namespace TalroVel.MiForms
               if (m_xRecoGroup != null && !object.Equals(m_xRecoGroup, xctlHit.Parent))
               {
                 //process timer events in order to prevent it from stepping on itself
-                m_xCTextFieldRecoTimer.Change(-1, -1);
+                m_xCTextFieldRecoTimer.Change(Timeout.Infinite, Timeout.Infinite);
                 if (m_xRecoBox != null)
                   RecognizeCTextBox(m_xRecoBox);
                 m_xRecoBox = null;
@@ -247,7 +247,7 @@ namespace TalroVel.MiForms
                 // This is a one-shot timer: the period of -1 means it fires once, and each new
                 // stroke restarts the countdown, so recognition runs only after the pen has paused
                 // for the interval.
-                m_xCTextFieldRecoTimer.Change(m_nCTextFieldRecoTimerInterval, -1);  //start reco timer here
+                m_xCTextFieldRecoTimer.Change(m_nCTextFieldRecoTimerInterval, Timeout.Infinite);  //start reco timer here
               }
             }
 
@@ -268,7 +268,7 @@ namespace TalroVel.MiForms
                 if (m_xRecoFreeform != null && !object.Equals(m_xRecoFreeform, xctlHit))
                 {
                   //process timer events in order to prevent it from stepping on itself
-                  m_xFreeformRecoTimer.Change(-1, -1);
+                  m_xFreeformRecoTimer.Change(Timeout.Infinite, Timeout.Infinite);
                   RecognizeFreeform(m_xRecoFreeform, false);
                   m_xRecoFreeform = null;
                 }
@@ -277,16 +277,16 @@ namespace TalroVel.MiForms
                 // As with character fields, the one-shot timer restarts on each stroke and is not
                 // started in the None or DigitalPenBatched modes.
                 if (xctlHit.ParentForm.FreeformRecognitionBehavior != FreeformRecognitionBehavior.None & xctlHit.ParentForm.FreeformRecognitionBehavior != FreeformRecognitionBehavior.DigitalPenBatched)
-                  m_xFreeformRecoTimer.Change(m_nFreeformRecoTimerInterval, -1);
+                  m_xFreeformRecoTimer.Change(m_nFreeformRecoTimerInterval, Timeout.Infinite);
               }
             }
           }
           else if (xctlHit.GetType().IsSubclassOf(typeof(Hotspot)))
           {
-            if (xctlStroke.TabletStroke != null)
+            if (xStroke.TabletStroke != null)
             {
               // Only the tablet copy is deleted; the stroke itself stays attached to the hotspot.
-              DeleteTabletStroke(xctlStroke.TabletStroke);  //Clean up the Tablet-Stroke since it was added to a formcontrol. We don't delete the Stroke itself as GFS expects it.
+              DeleteTabletStroke(xStroke.TabletStroke);  //Clean up the Tablet-Stroke since it was added to a formcontrol. We don't delete the Stroke itself as GFS expects it.
             }
           }
 
@@ -303,11 +303,11 @@ namespace TalroVel.MiForms
           // On a locked page the stroke is discarded and the page ink is not refreshed.
           if (xpgActivePage.Locked)
           {
-            DeleteTabletStroke(xctlStroke.TabletStroke);
+            DeleteTabletStroke(xStroke.TabletStroke);
           }
           else
           {
-            xpgActivePage.AddInk(xctlStroke);
+            xpgActivePage.AddInk(xStroke);
 
             // Redraw
             if (!_bNoDisplayMode)
