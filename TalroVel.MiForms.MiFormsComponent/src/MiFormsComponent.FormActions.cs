@@ -368,7 +368,7 @@ namespace TalroVel.MiForms
 		{
 			// A deep copy is queued so that later changes by the caller to its own stroke do not
 			// affect the queued stroke.
-			Stroke xCopy = Stroke.DeepCopy(xStroke) as Stroke;
+			Stroke xCopy = Stroke.DeepCopy(xStroke);
 			if (!_bNoDisplayMode) AddTabletStroke(xCopy);
 
 		    bool bResult = true;
@@ -399,8 +399,8 @@ namespace TalroVel.MiForms
             if (ActiveForm == null) return false;
             // CurrentPage is 1-based and HitTestStroke takes a 0-based page index.
             FormControl xHit = ActiveForm.Form.HitTestStroke(ActiveForm.CurrentPage - 1, xStroke, false, false);
-            Hotspot yHit = xHit as Hotspot;
-            if (yHit != null && yHit.Type == HotspotType.FormID)
+            Hotspot xHitHotspot = xHit as Hotspot;
+            if (xHitHotspot != null && xHitHotspot.Type == HotspotType.FormID)
                 return true;
             return false;
 		}
@@ -419,11 +419,11 @@ namespace TalroVel.MiForms
 			{
 				foreach (InkData xFormData in xPage.InkData)
                 {
-					foreach (Stroke xAscendingStroke in xFormData.Strokes)
+					foreach (Stroke xHeldStroke in xFormData.Strokes)
                     {
 						// Strokes are matched by reference, so only the exact instance held by the
 						// form is found, not an equal copy.
-						if (xStroke == xAscendingStroke)
+						if (xStroke == xHeldStroke)
                         {
 							xData = xFormData;
 							break;
@@ -438,11 +438,11 @@ namespace TalroVel.MiForms
 				{
 					foreach (FormControl xControl in xPage.Controls)
 					{
-						foreach (Stroke xAscendingStroke in xControl.AllInk()) 
+						foreach (Stroke xHeldStroke in xControl.AllInk()) 
 						{
-							if (xStroke == xAscendingStroke) 
+							if (xStroke == xHeldStroke) 
 							{
-								xData = xAscendingStroke.InkData;
+								xData = xHeldStroke.InkData;
 								break;
 							}
 						}
@@ -452,11 +452,11 @@ namespace TalroVel.MiForms
 							CTextField xTextField = (CTextField) xControl;
 							foreach (CTextBox xBox in xTextField.Boxes) 
 							{
-								foreach (Stroke xAscendingStroke in xBox.AllInk()) 
+								foreach (Stroke xHeldStroke in xBox.AllInk()) 
 								{
-									if (xStroke == xAscendingStroke) 
+									if (xStroke == xHeldStroke) 
 									{
-										xData = xAscendingStroke.InkData;
+										xData = xHeldStroke.InkData;
 										break;
 									}
 								}
@@ -472,11 +472,11 @@ namespace TalroVel.MiForms
 							CheckboxGroup xCBoxes = (CheckboxGroup) xControl;
 							foreach (Checkbox xBox in xCBoxes.Boxes) 
 							{
-								foreach (Stroke xAscendingStroke in xBox.AllInk()) 
+								foreach (Stroke xHeldStroke in xBox.AllInk()) 
 								{
-									if (xStroke == xAscendingStroke) 
+									if (xStroke == xHeldStroke) 
 									{
-										xData = xAscendingStroke.InkData;
+										xData = xHeldStroke.InkData;
 										break;
 									}
 								}
@@ -862,9 +862,7 @@ namespace TalroVel.MiForms
         /// <returns>An empty form.</returns>
         public Form CreateForm()
         {
-            Form xForm = new Form();
-
-            return xForm;
+            return new Form();
         }
 
         private void AddTabletStroke(Stroke xStroke)
