@@ -815,8 +815,7 @@ namespace TalroVel.MiForms
                 // update validation window
                 if (_bShowValidationWindow)
                 {
-                    bool bAllFields = ShowAllFieldsTree;
-                    if (bAllFields)
+                    if (ShowAllFieldsTree)
                         InvokeChangeAllFields();
                 }
 
@@ -1276,10 +1275,10 @@ namespace TalroVel.MiForms
                             // loaded form is not loaded again.
                             if(session.Form == null)
                             {
-                                string strOutputString = "";
-                                strOutputString = System.Text.Encoding.UTF8.GetString(a.BinaryData);
+                                string strSubformXML = "";
+                                strSubformXML = System.Text.Encoding.UTF8.GetString(a.BinaryData);
                                 Form newform = new Form();
-                                newform.Load(strOutputString);
+                                newform.Load(strSubformXML);
                                 session.SetForm(newform);
                             }
                             if(session.LoadedForm == null)
