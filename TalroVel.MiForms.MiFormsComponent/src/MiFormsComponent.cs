@@ -862,8 +862,8 @@ namespace TalroVel.MiForms
 			// this will only be called once per MiFormsComponent object instance, but multiple instances may be instantiated,
 			// especially for server applications
 			// this lock ensures that only one instance will do the actual recognizer resources initializations
-			Mutex re = new Mutex(false, "MiFormsComponent.RecoInit");
-			re.WaitOne();
+			Mutex xRecoInitMutex = new Mutex(false, "MiFormsComponent.RecoInit");
+			xRecoInitMutex.WaitOne();
 			try
 			{
 				if (_RecognizerMS == null)
@@ -899,7 +899,7 @@ namespace TalroVel.MiForms
 			}
 			finally
 			{
-				re.ReleaseMutex();
+				xRecoInitMutex.ReleaseMutex();
 			}
 		}
 		#endregion Protected Methods - Initialization - full component inits
