@@ -227,7 +227,7 @@ namespace TalroVel.MiForms
 				if(valTupleItem != null)
 				{
 					retval = valTupleItem.Value;
-					Tuple = tuple as PicklistValueTuple;
+					Tuple = tuple;
 				}
 				else
 				{
@@ -732,10 +732,10 @@ namespace TalroVel.MiForms
 			// The point size is truncated to a whole number, so 10.5 is written as "10".
 			xXMLWriter.WriteAttributeString("TYPESIZE", ((uint)_Font.SizeInPoints).ToString());
 			xXMLWriter.WriteAttributeString("COLOR", _ForeColor.R + "," + _ForeColor.G + "," + _ForeColor.B);
-            xXMLWriter.WriteAttributeString("BOLD", XMLBuilder.BoolToYesNo((bool)_Font.Bold));
-            xXMLWriter.WriteAttributeString("ITALICS", XMLBuilder.BoolToYesNo((bool)_Font.Italic));
-            xXMLWriter.WriteAttributeString("STRIKE", XMLBuilder.BoolToYesNo((bool)_Font.Strikeout));
-            xXMLWriter.WriteAttributeString("UNDERLINE", XMLBuilder.BoolToYesNo((bool)_Font.Underline));
+            xXMLWriter.WriteAttributeString("BOLD", XMLBuilder.BoolToYesNo(_Font.Bold));
+            xXMLWriter.WriteAttributeString("ITALICS", XMLBuilder.BoolToYesNo(_Font.Italic));
+            xXMLWriter.WriteAttributeString("STRIKE", XMLBuilder.BoolToYesNo(_Font.Strikeout));
+            xXMLWriter.WriteAttributeString("UNDERLINE", XMLBuilder.BoolToYesNo(_Font.Underline));
 			xXMLWriter.WriteAttributeString("ENABLE_FREE_TEXT", XMLBuilder.BoolToYesNo(EnableFreeText));
 			xXMLWriter.WriteAttributeString("ENABLE_FILTER", XMLBuilder.BoolToYesNo(EnableFilter));
             // A strategy that is neither value is written as an empty string, which AddAttribute
