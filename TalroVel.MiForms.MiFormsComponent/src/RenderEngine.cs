@@ -156,8 +156,8 @@ namespace TalroVel.MiForms
       BackgroundImage xBackgroundToRender = null;
       BackgroundImage xOriginalBackground = null;     // if nothing matches - just pick the original image
 
-      double dLowestResDiff = -1.0;
-      double dOriginalDiff = -1.0;
+      double dOriginalResolution = -1.0;
+      double dRenderResDiff = -1.0;
 
       foreach (BackgroundImage xBGImage in xPage.BackgroundImages)
       {
@@ -190,20 +190,20 @@ namespace TalroVel.MiForms
 
           // Tracks the highest resolution seen as the fallback. The -1 start means the first
           // candidate always sets it.
-          if (xBGImage.Resolution > dLowestResDiff)
+          if (xBGImage.Resolution > dOriginalResolution)
           {
             xOriginalBackground = xBGImage;
-            dLowestResDiff = xBGImage.Resolution;
+            dOriginalResolution = xBGImage.Resolution;
           }
 
           if (xBGImage.Resolution >= DPC)
           {
             // The -1 sentinel means nothing at or above DPC has been found yet. Otherwise this
             // keeps the closest match from above.
-            if (dOriginalDiff == -1.0 || ((xBGImage.Resolution - DPC) < dOriginalDiff))
+            if (dRenderResDiff == -1.0 || ((xBGImage.Resolution - DPC) < dRenderResDiff))
             {
               xBackgroundToRender = xBGImage;
-              dOriginalDiff = xBGImage.Resolution - DPC;
+              dRenderResDiff = xBGImage.Resolution - DPC;
             }
           }
         }
@@ -424,23 +424,23 @@ namespace TalroVel.MiForms
       String[] words = strText.Split(' ');
       if (words.Length > 1)
       {
-        String cWord = "";
+        String strLine = "";
         for (int j = 0; j < words.Length; j++)
         {
-          String gWord = cWord + words[j];
-          SizeF stringSize = xGraphics.MeasureString(gWord.TrimEnd(' '), xFont, new PointF(0, 0), strFormat);
+          String strTrialLine = strLine + words[j];
+          SizeF stringSize = xGraphics.MeasureString(strTrialLine.TrimEnd(' '), xFont, new PointF(0, 0), strFormat);
           if (stringSize.Width > nWidth)
           {
-            strBuilder.Append(cWord);
+            strBuilder.Append(strLine);
             strBuilder.Append("\n");
-            cWord = words[j] + " ";
+            strLine = words[j] + " ";
           }
           else
           {
-            cWord = cWord + words[j] + " ";
+            strLine = strLine + words[j] + " ";
           }
         }
-        strBuilder.Append(cWord);
+        strBuilder.Append(strLine);
       }
       else
       {
@@ -1387,16 +1387,16 @@ namespace TalroVel.MiForms
       // rectangle in the background image.
       double scaleFactor = xPageBitmap.Width / xPage.Size.Width;
 
-      Bitmap _Bitmap = new Bitmap((int)Math.Round(xRegion.Size.Width * DPCX), (int)Math.Round(xRegion.Size.Height * DPCY));
-      _Bitmap.SetResolution((float)(DPCX * 2.54), (float)(DPCY * 2.54));
-      Graphics g = Graphics.FromImage(_Bitmap);
+      Bitmap xRegionBitmap = new Bitmap((int)Math.Round(xRegion.Size.Width * DPCX), (int)Math.Round(xRegion.Size.Height * DPCY));
+      xRegionBitmap.SetResolution((float)(DPCX * 2.54), (float)(DPCY * 2.54));
+      Graphics g = Graphics.FromImage(xRegionBitmap);
       g.PageUnit = GraphicsUnit.Pixel;
 
-      Point RealUpperLeft = new Point(xRegion.Location.X * (double)scaleFactor, xRegion.Location.Y * (double)scaleFactor);
-      Point RealLowerRight = new Point(xRegion.Size.Width * (double)scaleFactor, xRegion.Size.Height * (double)scaleFactor);
+      Point RealUpperLeft = new Point(xRegion.Location.X * scaleFactor, xRegion.Location.Y * scaleFactor);
+      Point RealLowerRight = new Point(xRegion.Size.Width * scaleFactor, xRegion.Size.Height * scaleFactor);
 
       System.Drawing.Rectangle clipSrc = new System.Drawing.Rectangle((int)RealUpperLeft.X, (int)RealUpperLeft.Y, (int)RealLowerRight.X, (int)RealLowerRight.Y);
-      System.Drawing.Rectangle clipDest = new System.Drawing.Rectangle(0, 0, _Bitmap.Size.Width - 1, _Bitmap.Size.Height - 1);
+      System.Drawing.Rectangle clipDest = new System.Drawing.Rectangle(0, 0, xRegionBitmap.Size.Width - 1, xRegionBitmap.Size.Height - 1);
 
       g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
 
@@ -1441,7 +1441,7 @@ namespace TalroVel.MiForms
           }
         }
       }
-      return _Bitmap;
+      return xRegionBitmap;
     }
 
     /// <summary>
@@ -1463,17 +1463,17 @@ namespace TalroVel.MiForms
       Point RealUpperLeft = Convert_RealToDrawingPixel(xPage.Size, xBitmapPixelSize, xRegion.Location);
       Point RealLowerRight = Convert_RealToDrawingPixel(xPage.Size, xBitmapPixelSize, xRegion.Size);
 
-      Bitmap _Bitmap = new Bitmap((int)Math.Round(RealLowerRight.X), (int)Math.Round(RealLowerRight.Y));
+      Bitmap xRegionBitmap = new Bitmap((int)Math.Round(RealLowerRight.X), (int)Math.Round(RealLowerRight.Y));
       // DPC is dots per centimetre, so multiplying by 2.54 gives DPI. For example, 118.11 gives
       // 300.
-      _Bitmap.SetResolution((float)(DPC * 2.54), (float)(DPC * 2.54));
-      Graphics g = Graphics.FromImage(_Bitmap);
+      xRegionBitmap.SetResolution((float)(DPC * 2.54), (float)(DPC * 2.54));
+      Graphics g = Graphics.FromImage(xRegionBitmap);
       System.Drawing.Rectangle clipSrc = new System.Drawing.Rectangle((int)RealUpperLeft.X, (int)RealUpperLeft.Y, (int)(RealLowerRight.X + RealUpperLeft.X), (int)(RealLowerRight.Y + RealUpperLeft.Y));
 
       g.DrawImage(xPageBitmap, 0, 0, clipSrc, GraphicsUnit.Pixel);
       xPageBitmap.Dispose();
 
-      return _Bitmap;
+      return xRegionBitmap;
     }
 
     /// <summary>
@@ -1497,15 +1497,15 @@ namespace TalroVel.MiForms
       RealLowerRight.X = xRegion.Size.Width * xPageGraphics.DpiX / 2.54;
       RealLowerRight.Y = xRegion.Size.Height * xPageGraphics.DpiY / 2.54;
 
-      Bitmap _Bitmap = new Bitmap((int)Math.Round(RealLowerRight.X), (int)Math.Round(RealLowerRight.Y));
-      _Bitmap.SetResolution((float)(xPageGraphics.DpiX), (float)(xPageGraphics.DpiY));
-      Graphics g = Graphics.FromImage(_Bitmap);
+      Bitmap xRegionBitmap = new Bitmap((int)Math.Round(RealLowerRight.X), (int)Math.Round(RealLowerRight.Y));
+      xRegionBitmap.SetResolution(xPageGraphics.DpiX, xPageGraphics.DpiY);
+      Graphics g = Graphics.FromImage(xRegionBitmap);
       System.Drawing.Rectangle clipSrc = new System.Drawing.Rectangle((int)RealUpperLeft.X, (int)RealUpperLeft.Y, (int)(RealLowerRight.X + RealUpperLeft.X), (int)(RealLowerRight.Y + RealUpperLeft.Y));
 
       g.DrawImage(xPageBitmap, 0, 0, clipSrc, GraphicsUnit.Pixel);
       xPageGraphics.Dispose();
 
-      return _Bitmap;
+      return xRegionBitmap;
     }
 
     public System.Drawing.Bitmap RenderField(FormControl xControl, double DPC)
