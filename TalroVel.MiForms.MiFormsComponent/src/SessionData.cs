@@ -213,7 +213,7 @@ namespace TalroVel.MiForms
 		/// <returns>success or failure as bool</returns>
         internal override bool BuildXML(ref XmlTextWriterMF xXMLWriter, bool bMergeableVersion)
 		{
-			// CDB:3330 - Only log if flagged
+			// Only log if flagged
 			if (!_IncludeInXML)
 				return true;
 
@@ -732,7 +732,7 @@ namespace TalroVel.MiForms
 		/// <returns>success or failure as bool</returns>
         internal override bool BuildXML(ref XmlTextWriterMF xXMLWriter, bool bMergeableVersion)
 		{
-			// CDB:3330 - Only log if flagged
+			// Only log if flagged
 			if (!_IncludeInXML)
 				return true;
 
