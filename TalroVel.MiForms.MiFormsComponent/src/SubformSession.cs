@@ -180,13 +180,13 @@ namespace TalroVel.MiForms
         /// </summary>
         internal override void MergeFrom(FormObject xObj)
         {
-            SubformSession _SubformItem = xObj as SubformSession;
-            if (_SubformItem != null)
+            SubformSession xSubformSession = xObj as SubformSession;
+            if (xSubformSession != null)
             {
-                _FormID = _SubformItem.FormID;
-                _FormName = _SubformItem.FormName;
-                _AttachmentID = _SubformItem.AttachmentID;
-                _SubformIdentity = _SubformItem.SubformIdentity;
+                _FormID = xSubformSession.FormID;
+                _FormName = xSubformSession.FormName;
+                _AttachmentID = xSubformSession.AttachmentID;
+                _SubformIdentity = xSubformSession.SubformIdentity;
             }
         }
 
