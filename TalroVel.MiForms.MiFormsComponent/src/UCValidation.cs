@@ -161,7 +161,7 @@ namespace TalroVel.MiForms
 						xErrorNode.ForeColor = bCritical ? System.Drawing.Color.Red : System.Drawing.Color.DarkOrange;
 						foreach (string strField in xError.RelevantFields)
 						{
-							FormControl xControl = xForm.GetFormControlByName(strField.Trim()) as FormControl;
+							FormControl xControl = xForm.GetFormControlByName(strField.Trim());
 							if (xControl != null)
 							{
 								TreeNode xFieldNode = xErrorNode.Nodes.Add(FieldText(xControl));
