@@ -28,11 +28,9 @@ namespace TalroVel.MiForms
 			{
 				_strFileName = (String)xParent._AttributeHash["DATABASENAME"];
 			}
-			String strAttachmentID = "";
 			if(xParent._AttributeHash.ContainsKey("ATTACHMENT_ID"))
 			{
-				strAttachmentID = (String)xParent._AttributeHash["ATTACHMENT_ID"];
-				_strAttachmentID = strAttachmentID;
+				_strAttachmentID = (String)xParent._AttributeHash["ATTACHMENT_ID"];
 			}
 		}
 
