@@ -31,23 +31,15 @@ namespace TalroVel.MiForms
 
 		internal static string ColorToRGB(System.Drawing.Color color)
 		{
-			string sRGB;
-
 			// Alpha is dropped: Color.FromArgb(128, 10, 20, 30) gives "10,20,30".
-			sRGB = Convert.ToString(color.R) + "," + Convert.ToString(color.G) + "," + Convert.ToString(color.B);
-
-			return sRGB;
+			return Convert.ToString(color.R) + "," + Convert.ToString(color.G) + "," + Convert.ToString(color.B);
 		}
 
 		internal static string ColorToRGBA(System.Drawing.Color color)
 		{
-			string sRGBA;
-
 			// Alpha goes last, e.g. "10,20,30,128"; ARGBStringToColor reads it back from the
 			// fourth part.
-			sRGBA = Convert.ToString(color.R) + "," + Convert.ToString(color.G) + "," + Convert.ToString(color.B) + "," + Convert.ToString(color.A);
-
-			return sRGBA;
+			return Convert.ToString(color.R) + "," + Convert.ToString(color.G) + "," + Convert.ToString(color.B) + "," + Convert.ToString(color.A);
 		}
 		#endregion
 
