@@ -54,15 +54,15 @@ namespace TalroVel.MiForms.DataPaths
             //---------------------
             // OPEN DATA CONNECTION
             //---------------------
-            OdbcConnection oleConn = null;
+            OdbcConnection odbcConn = null;
             {
                 try
                 {
                     // The DSN, user and password are concatenated straight into the connection
                     // string, so a ";" inside any of them splits into another connection
                     // attribute.
-                    oleConn = new OdbcConnection("DSN=" + xDataPath.DatabaseName + ";UID=" + xDataPath.Username + ";PWD=" + xDataPath.Password + ";");
-                    oleConn.Open();
+                    odbcConn = new OdbcConnection("DSN=" + xDataPath.DatabaseName + ";UID=" + xDataPath.Username + ";PWD=" + xDataPath.Password + ";");
+                    odbcConn.Open();
                 }
 
                 // This catches *any* remaining error yet to be trapped, as ODBC
@@ -131,10 +131,10 @@ namespace TalroVel.MiForms.DataPaths
 
                     try
                     {
-                        OdbcCommand oleCmd = new OdbcCommand(sbSQL.ToString(), oleConn);
+                        OdbcCommand odbcCmd = new OdbcCommand(sbSQL.ToString(), odbcConn);
                         foreach (string value in uniqueValues)
-                            oleCmd.Parameters.AddWithValue("?", (object)value ?? DBNull.Value);
-                        OdbcDataReader dr = oleCmd.ExecuteReader();
+                            odbcCmd.Parameters.AddWithValue("?", (object)value ?? DBNull.Value);
+                        OdbcDataReader dr = odbcCmd.ExecuteReader();
                         if (dr.HasRows)
                         {
                             er.Success = false;
@@ -142,7 +142,7 @@ namespace TalroVel.MiForms.DataPaths
                             er.ResultMessage = String.Format(DataPathExportModule.rm.GetString ("Data to insert was not unique."), sbSQL.ToString());
                         }
                         dr.Close();
-                        oleCmd.Dispose();
+                        odbcCmd.Dispose();
                     }
                     // This catches *any* remaining error yet to be trapped, as ODBC
                     // can throw hundreds of error possibilities.
@@ -288,19 +288,19 @@ namespace TalroVel.MiForms.DataPaths
 
                 try
                 {
-                    OdbcCommand oleCmd = new OdbcCommand(sbSQL.ToString(), oleConn);
+                    OdbcCommand odbcCmd = new OdbcCommand(sbSQL.ToString(), odbcConn);
                     foreach (string value in insertValues)
-                        oleCmd.Parameters.AddWithValue("?", (object)value ?? DBNull.Value);
+                        odbcCmd.Parameters.AddWithValue("?", (object)value ?? DBNull.Value);
 
-                    int i = oleCmd.ExecuteNonQuery();
+                    int rowsAffected = odbcCmd.ExecuteNonQuery();
 
-                    if (i == 0)
+                    if (rowsAffected == 0)
                     {
                         er.Success = false;
                         er.ResultMessage = String.Format(DataPathExportModule.rm.GetString ("Error inserting data -- no rows updated."), sbSQL.ToString());
                     }
 
-                    oleCmd.Dispose();
+                    odbcCmd.Dispose();
 
                 }
                 // This catches *any* remaining error yet to be trapped, as ODBC
@@ -326,11 +326,11 @@ namespace TalroVel.MiForms.DataPaths
             // --------------------------
             // CLOSE CONNECTION
             // --------------------------
-            if (oleConn != null && oleConn.State == System.Data.ConnectionState.Open)
+            if (odbcConn != null && odbcConn.State == System.Data.ConnectionState.Open)
             {
                 try
                 {
-                    oleConn.Close();
+                    odbcConn.Close();
                 }
                 catch (System.Exception ex)
                 {

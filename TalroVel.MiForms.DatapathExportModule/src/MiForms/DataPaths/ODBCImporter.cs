@@ -39,11 +39,11 @@ namespace TalroVel.MiForms.DataPaths
 			ArrayList xResult = null;
 
 				// Read data from database and output it to file.
-				OdbcConnection oleConn = new OdbcConnection("DSN=" + xDataPath.DatabaseName + ";UID=" + xDataPath.Username + ";PWD=" + xDataPath.Password + ";");
+				OdbcConnection odbcConn = new OdbcConnection("DSN=" + xDataPath.DatabaseName + ";UID=" + xDataPath.Username + ";PWD=" + xDataPath.Password + ";");
 
                 try
                 {
-                    oleConn.Open();
+                    odbcConn.Open();
                 }
                 catch (System.Exception ex)
                 {
@@ -78,19 +78,19 @@ namespace TalroVel.MiForms.DataPaths
 					    sSQL += " ORDER BY " + xDataPath.OrderBy;
 				    }
 
-				    OdbcDataAdapter oleAdapter = new OdbcDataAdapter(sSQL, oleConn);
-				    DataSet oleDS = new DataSet();
-				    oleAdapter.Fill(oleDS);
+				    OdbcDataAdapter odbcAdapter = new OdbcDataAdapter(sSQL, odbcConn);
+				    DataSet dataSet = new DataSet();
+				    odbcAdapter.Fill(dataSet);
 
 				    xResult = new ArrayList();
 
-				    if (oleDS.Tables.Count > 0)
+				    if (dataSet.Tables.Count > 0)
 				    {
-					    DataTable oleDT = oleDS.Tables[0];
-					    foreach(DataRow oleDR in oleDT.Rows)
+					    DataTable dataTable = dataSet.Tables[0];
+					    foreach(DataRow dataRow in dataTable.Rows)
 					    {
 						    ArrayList xLine = new ArrayList();
-						    foreach(object dcValue in oleDR.ItemArray)
+						    foreach(object dcValue in dataRow.ItemArray)
 						    {
 							    if (dcValue is System.DBNull)
 							    {
@@ -107,12 +107,12 @@ namespace TalroVel.MiForms.DataPaths
 					    }
 				    }
 
-				    oleConn.Close();
+				    odbcConn.Close();
                 }
                 catch (System.Exception ex)
                 {
                     Console.WriteLine(ex.Message);
-                    oleConn.Close();
+                    odbcConn.Close();
                     return null;
                 }
                 finally
