@@ -420,9 +420,9 @@ namespace TalroVel.MiForms.DataPaths
 
                     // The number of affected rows; zero means nothing was written even though no
                     // exception was thrown.
-                    int i = oleCmd.ExecuteNonQuery();
+                    int rowsAffected = oleCmd.ExecuteNonQuery();
 
-                    if (i == 0)
+                    if (rowsAffected == 0)
                     {
                         er.Success = false;
                         er.ResultMessage = String.Format(DataPathExportModule.rm.GetString ("Error inserting data -- no rows updated."), sbSQL.ToString());
