@@ -728,10 +728,10 @@ namespace TalroVel.MiForms.DataPaths
             List<Field> fields = GetSectionFields(jForm, section);
 
             #region Get section row count
-            Page p3 = new Page(pdfDoc);
-            pdfDoc.Pages.Add(p3);
-            PrimitiveComposer composer3 = new PrimitiveComposer(p3);
-            BlockComposer blockComposer3 = new BlockComposer(composer3);
+            Page scratchPage = new Page(pdfDoc);
+            pdfDoc.Pages.Add(scratchPage);
+            PrimitiveComposer composer = new PrimitiveComposer(scratchPage);
+            BlockComposer blockComposer = new BlockComposer(composer);
 
             // Column width for MaxColumns = 4 is 540 / 4 = 135 points; a field spanning 2 columns
             // gets 2 * 135 * 0.95 = 256.5 points.
@@ -741,7 +741,7 @@ namespace TalroVel.MiForms.DataPaths
 
             int maxRow = 0;
 
-            float deltaY = AddSectionHeader(pdfDoc, blockComposer3, section, 0);
+            float deltaY = AddSectionHeader(pdfDoc, blockComposer, section, 0);
 
             foreach (Field f in fields)
             {
@@ -758,7 +758,7 @@ namespace TalroVel.MiForms.DataPaths
                     // Measuring pass: every field is drawn at (0,0) on the scratch page so the
                     // tallest height of each row and sub-row is known before the real pages are
                     // laid out.
-                    float auxDeltaY = this.RenderField(pdfDoc, composer3, blockComposer3, attachments, jForm, f, 0, 0, w, PAGE_HEIGHT, rdField.SubRow);
+                    float auxDeltaY = this.RenderField(pdfDoc, composer, blockComposer, attachments, jForm, f, 0, 0, w, PAGE_HEIGHT, rdField.SubRow);
                     // Row definitions are shared per (Row, SubRow): fields on the same row merge
                     // into one entry whose MaxHeight is the tallest of them.
                     RowDefinition rd = rowDefinitionControl.Where(r => r.Row == rdField.Row && r.SubRow == rdField.SubRow).FirstOrDefault();
@@ -777,8 +777,8 @@ namespace TalroVel.MiForms.DataPaths
             // The page was added only so field heights could be measured by drawing them at the
             // origin; removing it leaves the real layout untouched, but anything drawn on it is
             // discarded along with it.
-            pdfDoc.Pages.Remove(p3);
-            composer3 = null;
+            pdfDoc.Pages.Remove(scratchPage);
+            composer = null;
             #endregion
 
             Page p = pdfLocation.Page;
@@ -794,9 +794,9 @@ namespace TalroVel.MiForms.DataPaths
                 // header.
                 if (location + deltaY < MARGIN_TOP + PAGE_HEIGHT - (2 * MARGIN_BOTTOM))
                 {
-                    composer3 = new PrimitiveComposer(p);
-                    blockComposer3 = new BlockComposer(composer3);
-                    location += AddSectionHeader(pdfDoc, blockComposer3, section, location) + ROW_SPACE;
+                    composer = new PrimitiveComposer(p);
+                    blockComposer = new BlockComposer(composer);
+                    location += AddSectionHeader(pdfDoc, blockComposer, section, location) + ROW_SPACE;
                     sectionHeaderRendered = true;
                 }
                 else
@@ -823,9 +823,9 @@ namespace TalroVel.MiForms.DataPaths
                         {
                             // The composer of the finished page must be flushed before moving on,
                             // or its drawing commands are not written to that page.
-                            if (composer3 != null)
+                            if (composer != null)
                             {
-                                composer3.Flush();
+                                composer.Flush();
                             }
 
                             p = new Page(pdfDoc);
@@ -833,13 +833,13 @@ namespace TalroVel.MiForms.DataPaths
 
                             location = MARGIN_TOP;
 
-                            composer3 = new PrimitiveComposer(p);
-                            blockComposer3 = new BlockComposer(composer3);
+                            composer = new PrimitiveComposer(p);
+                            blockComposer = new BlockComposer(composer);
                             // The header goes at the top of the first page only when it was not
                             // already placed on the previous section's page.
                             if (!sectionHeaderRendered)
                             {
-                                location += AddSectionHeader(pdfDoc, blockComposer3, section, location) + ROW_SPACE;
+                                location += AddSectionHeader(pdfDoc, blockComposer, section, location) + ROW_SPACE;
                                 sectionHeaderRendered = true;
                             }
                         }
@@ -850,7 +850,7 @@ namespace TalroVel.MiForms.DataPaths
                                 float x = ((f.Geometry.Column - 1) * colWidth) + MARGIN_LEFT;
                                 float w = (f.Geometry.ColumnWidth * colWidth) * COLUMN_WIDTH_PERCENTAGE;
 
-                                RenderField(pdfDoc, composer3, blockComposer3, attachments, jForm, f, x, location, w, PAGE_HEIGHT - location, d.SubRow);
+                                RenderField(pdfDoc, composer, blockComposer, attachments, jForm, f, x, location, w, PAGE_HEIGHT - location, d.SubRow);
                             }
                         }
 
@@ -883,15 +883,15 @@ namespace TalroVel.MiForms.DataPaths
                     location = MARGIN_TOP;
                 }
 
-                composer3 = new PrimitiveComposer(p);
-                blockComposer3 = new BlockComposer(composer3);
-                location += AddSectionHeader(pdfDoc, blockComposer3, section, location) + ROW_SPACE;
+                composer = new PrimitiveComposer(p);
+                blockComposer = new BlockComposer(composer);
+                location += AddSectionHeader(pdfDoc, blockComposer, section, location) + ROW_SPACE;
                 sectionHeaderRendered = true;
             }
 
-            // composer3 is non-null at this point because either a row or the header block above
+            // composer is non-null at this point because either a row or the header block above
             // always created one.
-            composer3.Flush();
+            composer.Flush();
 
             return new PageLocation() { Page = p, Location = location };
         }
