@@ -254,12 +254,12 @@ namespace TalroVel.MiForms.DataPaths
                     AddAttribute(xImage, "CAPTION", imgData.Caption);
                     foreach (ImageTag xTag in imgData.Tags)
                     {
-                        XmlElement XTag = _XMLDoc.CreateElement("TAG");
-                        AddAttribute(XTag, "DATE", xTag.Date.ToString("MM/dd/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
-                        AddAttribute(XTag, "TYPE", xTag.Type);
-                        AddAttribute(XTag, "USER", xTag.User);
-                        AddAttribute(XTag, "VALUE", xTag.Value);
-                        xImage.AppendChild(XTag);
+                        XmlElement xTagNode = _XMLDoc.CreateElement("TAG");
+                        AddAttribute(xTagNode, "DATE", xTag.Date.ToString("MM/dd/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
+                        AddAttribute(xTagNode, "TYPE", xTag.Type);
+                        AddAttribute(xTagNode, "USER", xTag.User);
+                        AddAttribute(xTagNode, "VALUE", xTag.Value);
+                        xImage.AppendChild(xTagNode);
                     }
                     // Inline attachment content is used as it is. Otherwise the image bytes are
                     // found by AttachmentID among the parent form's attachments and
