@@ -605,10 +605,10 @@ namespace TalroVel.MiForms.DataPaths
 				imgresizedw = imgresizedh * widthPoint;
 			}   
 			PointF pdfpoint = MFToPDF(xia.Position, xpage);
-			float x = pdfpoint.X + (float)((imgw - imgresizedw) / 2f);
+			float x = pdfpoint.X + (imgw - imgresizedw) / 2f;
 			// MFToPDF gives the box's top edge; the image anchors at its bottom-left, so subtract
 			// the box height and add half the spare height.
-			float y = pdfpoint.Y - imgh + (float)((imgh - imgresizedh) / 2f);
+			float y = pdfpoint.Y - imgh + (imgh - imgresizedh) / 2f;
 			img.SetAbsolutePosition(x, y);
 
 			cb.AddImage(img);
@@ -871,7 +871,7 @@ namespace TalroVel.MiForms.DataPaths
 							{
 								// Text is placed at the control's bottom-left in points, so each
 								// search hit lies over the control on the page image.
-								cb.ShowTextAligned(0, GetCaptionOrName(xctl) + ": " + cbx.Value,
+								cb.ShowTextAligned(PdfContentByte.ALIGN_LEFT, GetCaptionOrName(xctl) + ": " + cbx.Value,
 									(float)(cbx.Position.X / 2.54 * 72.0), (float)((xPage.Size.Height - cbx.Position.Y - cbx.Size.Height) / 2.54 * 72.0), 0);
 
 							}
@@ -879,14 +879,14 @@ namespace TalroVel.MiForms.DataPaths
 					}
 					else
 					{
-						cb.ShowTextAligned(0, GetCaptionOrName(xctl) + ": " + xctl.Value,
+						cb.ShowTextAligned(PdfContentByte.ALIGN_LEFT, GetCaptionOrName(xctl) + ": " + xctl.Value,
 							(float)(xctl.Position.X / 2.54 * 72.0), (float)((xPage.Size.Height - xctl.Position.Y - xctl.Size.Height) / 2.54 * 72.0), 0);
 
 					}
 				}
 				else
 				{
-					cb.ShowTextAligned(0, GetCaptionOrName(xctl) + ": " + xctl.Value,
+					cb.ShowTextAligned(PdfContentByte.ALIGN_LEFT, GetCaptionOrName(xctl) + ": " + xctl.Value,
 						(float)(xctl.Position.X / 2.54 * 72.0), (float)((xPage.Size.Height - xctl.Position.Y - xctl.Size.Height) / 2.54 * 72.0), 0);
 				}
 			}
