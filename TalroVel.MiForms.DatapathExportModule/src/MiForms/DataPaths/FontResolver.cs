@@ -28,7 +28,7 @@ namespace TalroVel.MiForms.DataPaths
 			try
 			{
 				// If the shell call leaves the buffer empty, the path is built from %WinDir% instead.
-				bool bRes=SHGetSpecialFolderPath(IntPtr.Zero,xsb,0x0014,false);
+				bool bRes=SHGetSpecialFolderPath(IntPtr.Zero,xsb,(int)Environment.SpecialFolder.Fonts,false);
 			}
 			catch (DllNotFoundException)
 			{
