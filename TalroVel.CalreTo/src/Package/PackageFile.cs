@@ -63,15 +63,15 @@ namespace TalroVel.CalreTo.Package
         {
             get
             {
-                return _pacakgeFormat;
+                return _packageFormat;
             }
 
             internal set
             {
-                _pacakgeFormat = value;
+                _packageFormat = value;
             }
         }
-        private PackageFileFormat _pacakgeFormat = new PackageFileFormat("1.0");
+        private PackageFileFormat _packageFormat = new PackageFileFormat("1.0");
 
         /// <summary>
         /// App User ID
