@@ -131,8 +131,7 @@ namespace TalroVel.CalreTo.DataReplication.ClientApi
             {
                 // Passing a null token keeps each agent's existing token; ToList runs the upserts
                 // before the database is disposed.
-                var agents = db.Agents.Read().Select(agent => upsertAgent(agent.UserName, agent.BaseUrl, null));
-                return agents.ToList();
+                return db.Agents.Read().Select(agent => upsertAgent(agent.UserName, agent.BaseUrl, null)).ToList();
             }
         }
 
