@@ -88,8 +88,7 @@ namespace TalroVel.ElroVel.DataPaths.PDF
 				string returnString = objMaxLen.ToString();
 				// An entry that does not parse as an integer yields 0.
 				try{
-					int returnVal = int.Parse(returnString);
-					return returnVal;
+					return int.Parse(returnString);
 				}
 				catch {
 					return 0;
