@@ -472,20 +472,20 @@ namespace TalroVel.MiForms
 		internal override bool WriteXMLChildren(ref XmlTextWriterMF	xXMLWriter, 
 													bool				bMergeableVersion)
 		{
-			// bError is actually a success flag: true means writing went well. Guesses stop being
+			// bSuccess is true while writing goes well. Guesses stop being
 			// written after the first failure.
-			bool bError;
+			bool bSuccess;
 
-			bError = base.WriteXMLChildren(ref xXMLWriter, bMergeableVersion);
+			bSuccess = base.WriteXMLChildren(ref xXMLWriter, bMergeableVersion);
 
-			if (bError)
+			if (bSuccess)
 			{
 				foreach (RecoGuess rg in this._RecoGuesses)
-					if( bError == true )
-						bError = rg.BuildXML(ref xXMLWriter, bMergeableVersion);
+					if( bSuccess == true )
+						bSuccess = rg.BuildXML(ref xXMLWriter, bMergeableVersion);
 			}
 
-			return bError;
+			return bSuccess;
 		}
 
 		internal override bool BuildXML(ref XmlTextWriterMF	xXMLWriter, 
@@ -495,19 +495,19 @@ namespace TalroVel.MiForms
 			// Excluded boxes write nothing but still report success, so the parent keeps writing.
 			if (!_IncludeInXML) return true;
 
-			bool				bError;
+			bool				bSuccess;
 
 			xXMLWriter.WriteStartElement("CTEXT");
 
 			// attributes
-			bError = WriteXMLAttributes(ref xXMLWriter, bMergeableVersion);
+			bSuccess = WriteXMLAttributes(ref xXMLWriter, bMergeableVersion);
 
 			// children
-			if (bError)
-				bError = WriteXMLChildren(ref xXMLWriter, bMergeableVersion);
+			if (bSuccess)
+				bSuccess = WriteXMLChildren(ref xXMLWriter, bMergeableVersion);
 
 			xXMLWriter.WriteEndElement();
-			return bError;
+			return bSuccess;
 		}
 
 		internal override FormObject CreateChild(String strObjectType)
