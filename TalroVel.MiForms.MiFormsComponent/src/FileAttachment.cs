@@ -205,19 +205,19 @@ namespace TalroVel.MiForms
         {
             // Each attached file is written only while every earlier write has succeeded. The
             // first failure stops the remaining files and is returned.
-            bool bParent = base.WriteXMLChildren(ref xXMLWriter, bMergeableVersion);
+            bool bSuccess = base.WriteXMLChildren(ref xXMLWriter, bMergeableVersion);
             // write all data elements - If any                     
-            if (bParent)
+            if (bSuccess)
             {
                 foreach (FileData d in _FileData)
                 {
-                    if (bParent)
+                    if (bSuccess)
                     {
-                        bParent = d.BuildXML(ref xXMLWriter, bMergeableVersion);
+                        bSuccess = d.BuildXML(ref xXMLWriter, bMergeableVersion);
                     }
                 }
             }
-            return bParent;
+            return bSuccess;
         }
         internal override bool BuildXML(ref XmlTextWriterMF xXMLWriter, bool bMergeableVersion)
         {
@@ -226,17 +226,17 @@ namespace TalroVel.MiForms
             if (!_IncludeInXML) return true;
 
             xXMLWriter.WriteStartElement("FILE_ATTACHMENT");
-            bool bParent = WriteXMLAttributes(ref xXMLWriter, bMergeableVersion);
+            bool bSuccess = WriteXMLAttributes(ref xXMLWriter, bMergeableVersion);
 
-            if (bParent)
+            if (bSuccess)
             {
-                bParent = WriteXMLChildren(ref xXMLWriter, bMergeableVersion);
+                bSuccess = WriteXMLChildren(ref xXMLWriter, bMergeableVersion);
             }
             // The element is always closed, even when writing the attributes or children failed,
             // so the XML stays well formed.
             xXMLWriter.WriteEndElement();
 
-            return bParent;
+            return bSuccess;
         }
         internal override FormObject CreateChild(string strObjectType)
         {
