@@ -281,27 +281,27 @@ namespace TalroVel.MiForms
             // Otherwise the default Arial 12 stays, and style flags read alone are ignored.
             if (_nTypeSize > 0 && !string.IsNullOrEmpty(_strTypeFace))
             {
-                System.Drawing.FontStyle strStyle = System.Drawing.FontStyle.Regular;
+                System.Drawing.FontStyle xStyle = System.Drawing.FontStyle.Regular;
                 if (_Bold)
                 {
-                    strStyle |= System.Drawing.FontStyle.Bold;
+                    xStyle |= System.Drawing.FontStyle.Bold;
                 }
                 if (_Italics)
                 {
-                    strStyle |= System.Drawing.FontStyle.Italic;
+                    xStyle |= System.Drawing.FontStyle.Italic;
                 }
                 if (_Strike)
                 {
-                    strStyle |= System.Drawing.FontStyle.Strikeout;
+                    xStyle |= System.Drawing.FontStyle.Strikeout;
                 }
                 if (_Underline)
                 {
-                    strStyle |= System.Drawing.FontStyle.Underline;
+                    xStyle |= System.Drawing.FontStyle.Underline;
                 }
 
                 // The style flags are ORed together, so BOLD and UNDERLINE both set give Bold |
                 // Underline.
-                _RenderFont = new System.Drawing.Font(_strTypeFace, _nTypeSize, strStyle);
+                _RenderFont = new System.Drawing.Font(_strTypeFace, _nTypeSize, xStyle);
             }
 
             return this;
