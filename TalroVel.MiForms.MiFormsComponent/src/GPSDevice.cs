@@ -203,17 +203,17 @@ public class GPSDevice : MarshalByRefObject
 	/// </summary>
 	public void StopReadings( FormControl xControl )
 	{
-		ArrayList oDy = new ArrayList();
+		ArrayList oDelete = new ArrayList();
 
 		foreach ( GPSReadingEntry xEntry in _ReadingEntries )
 		{
 			if ( xEntry.Target == xControl )
 			{
-				oDy.Add(xEntry);
+				oDelete.Add(xEntry);
 			}
 		}
 
-		foreach ( GPSReadingEntry xEntry in oDy )
+		foreach ( GPSReadingEntry xEntry in oDelete )
 		{
 			_ReadingEntries.Remove( xEntry );
 		}
@@ -229,17 +229,17 @@ public class GPSDevice : MarshalByRefObject
 	/// </summary>
 	public void StopReadings( Form xForm )
 	{
-		ArrayList oDy = new ArrayList();
+		ArrayList oDelete = new ArrayList();
 
 		foreach ( GPSReadingEntry xEntry in _ReadingEntries )
 		{
 			if ( xEntry.Target.ParentForm == xForm )
 			{
-				oDy.Add(xEntry);
+				oDelete.Add(xEntry);
 			}
 		}
 
-		foreach ( GPSReadingEntry xEntry in oDy )
+		foreach ( GPSReadingEntry xEntry in oDelete )
 		{
 			_ReadingEntries.Remove( xEntry );
 		}
@@ -600,7 +600,7 @@ public class GPSDevice : MarshalByRefObject
 			// compared in ms. LastReading starts at 0, so the first sentence is always written.
 			long lNow = DateTime.Now.Ticks;
 			long lDeltaTicks = lNow - xEntry.LastReading;
-			long lDeltaMS = lDeltaTicks / 10000;
+			long lDeltaMS = lDeltaTicks / TimeSpan.TicksPerMillisecond;
 
 			if ( lDeltaMS < xEntry.Interval )
 				continue;
