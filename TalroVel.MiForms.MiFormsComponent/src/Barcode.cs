@@ -396,10 +396,10 @@ namespace TalroVel.MiForms
 		/// </summary>
 		internal override void MergeFrom(FormObject xObj)
 		{
-			Barcode Temp = xObj as Barcode;
-			if(Temp != null)
+			Barcode xBarcode = xObj as Barcode;
+			if(xBarcode != null)
 			{
-				Geometry = TalroVel.MiForms.Geometry.Clone (Temp.Geometry);
+				Geometry = TalroVel.MiForms.Geometry.Clone (xBarcode.Geometry);
 
 				// The highlight rectangle is re-synced to the geometry just cloned, so it follows
 				// the merged position and size.
@@ -409,24 +409,24 @@ namespace TalroVel.MiForms
 				_HighlightRectangle.Size.Width = Size.Width;
 				_HighlightRectangle.Size.Height = Size.Height;
 
-				m_nTabOrder = Temp.TabOrder;
+				m_nTabOrder = xBarcode.TabOrder;
 
-				m_strDescription = Temp.Description;
-				m_strCaption = Temp.Caption;
-				m_bMultipleInput = Temp.MultipleInput;
-				m_strDataSeparator = Temp.DataSeparator;
+				m_strDescription = xBarcode.Description;
+				m_strCaption = xBarcode.Caption;
+				m_bMultipleInput = xBarcode.MultipleInput;
+				m_strDataSeparator = xBarcode.DataSeparator;
 
-				WebLayout.AutoCapitalization = Temp.WebLayout.AutoCapitalization;
-				WebLayout.AutoCorrect = Temp.WebLayout.AutoCorrect;
-				WebLayout.AutoExpand = Temp.WebLayout.AutoExpand;
-				WebLayout.CaptionDisplay = Temp.WebLayout.CaptionDisplay;
-				WebLayout.DescriptionDisplay = Temp.WebLayout.DescriptionDisplay;
-				WebLayout.DisplayTextBox = Temp.WebLayout.DisplayTextBox;
-				WebLayout.WebDescription = Temp.WebLayout.WebDescription;
-				WebLayout.WebGroup = Temp.WebLayout.WebGroup;
+				WebLayout.AutoCapitalization = xBarcode.WebLayout.AutoCapitalization;
+				WebLayout.AutoCorrect = xBarcode.WebLayout.AutoCorrect;
+				WebLayout.AutoExpand = xBarcode.WebLayout.AutoExpand;
+				WebLayout.CaptionDisplay = xBarcode.WebLayout.CaptionDisplay;
+				WebLayout.DescriptionDisplay = xBarcode.WebLayout.DescriptionDisplay;
+				WebLayout.DisplayTextBox = xBarcode.WebLayout.DisplayTextBox;
+				WebLayout.WebDescription = xBarcode.WebLayout.WebDescription;
+				WebLayout.WebGroup = xBarcode.WebLayout.WebGroup;
 
-				m_xData = ParentForm.MergeAndSortData(m_xData,Temp.Data);
-				m_xInkData = ParentForm.MergeAndSortInkData(m_xInkData,Temp.InkData);				
+				m_xData = ParentForm.MergeAndSortData(m_xData,xBarcode.Data);
+				m_xInkData = ParentForm.MergeAndSortInkData(m_xInkData,xBarcode.InkData);				
 			}
 		}
 
