@@ -791,36 +791,36 @@ namespace TalroVel.MiForms
         /// </summary>
         internal override void MergeFrom(FormObject xObj)
         {
-            ImageAnnotation stat = xObj as ImageAnnotation;
-            if (stat != null)
+            ImageAnnotation xAnnotation = xObj as ImageAnnotation;
+            if (xAnnotation != null)
             {
-                this.Geometry = TalroVel.MiForms.Geometry.Clone(stat.Geometry);
+                this.Geometry = TalroVel.MiForms.Geometry.Clone(xAnnotation.Geometry);
                 // The highlight rectangle is synced to the geometry just cloned above. It must
                 // follow the Geometry assignment.
                 this._HighlightRectangle.Location.X = this.Position.X;
                 this._HighlightRectangle.Location.Y = this.Position.Y;
                 this._HighlightRectangle.Size.Width = this.Size.Width;
                 this._HighlightRectangle.Size.Height = this.Size.Height;
-                this.m_nTabOrder = stat.TabOrder;
-                this.m_strDescription = stat.Description;
-                this.m_strCaption = stat.Caption;
-                this.m_nMaxWidth = stat.MaxWidth;
-                this.m_nMaxHeight = stat.MaxHeight;
-                this.m_bShowButtons = stat.ShowButtons;
-                this._AllowsMultipleImages = stat.AllowsMultipleImages;
-                this._SaveToPhotoAlbum = stat.SaveToPhotoAlbum;
-                this.WebLayout.AutoCapitalization = stat.WebLayout.AutoCapitalization;
-                this.WebLayout.AutoCorrect = stat.WebLayout.AutoCorrect;
-                this.WebLayout.AutoExpand = stat.WebLayout.AutoExpand;
-                this.WebLayout.CaptionDisplay = stat.WebLayout.CaptionDisplay;
-                this.WebLayout.DescriptionDisplay = stat.WebLayout.DescriptionDisplay;
-                this.WebLayout.DisplayTextBox = stat.WebLayout.DisplayTextBox;
-                this.WebLayout.WebDescription = stat.WebLayout.WebDescription;
-                this.WebLayout.WebGroup = stat.WebLayout.WebGroup;
-                this.m_xData = ParentForm.MergeAndSortData(m_xData, stat.Data);
-                this.m_xInkData = ParentForm.MergeAndSortInkData(m_xInkData, stat.InkData);
-                this._ImageData = ParentForm.MergeAndSortImageData(_ImageData, stat.ImageData);
-                this._FilterTags = stat.FilterTagsRW;
+                this.m_nTabOrder = xAnnotation.TabOrder;
+                this.m_strDescription = xAnnotation.Description;
+                this.m_strCaption = xAnnotation.Caption;
+                this.m_nMaxWidth = xAnnotation.MaxWidth;
+                this.m_nMaxHeight = xAnnotation.MaxHeight;
+                this.m_bShowButtons = xAnnotation.ShowButtons;
+                this._AllowsMultipleImages = xAnnotation.AllowsMultipleImages;
+                this._SaveToPhotoAlbum = xAnnotation.SaveToPhotoAlbum;
+                this.WebLayout.AutoCapitalization = xAnnotation.WebLayout.AutoCapitalization;
+                this.WebLayout.AutoCorrect = xAnnotation.WebLayout.AutoCorrect;
+                this.WebLayout.AutoExpand = xAnnotation.WebLayout.AutoExpand;
+                this.WebLayout.CaptionDisplay = xAnnotation.WebLayout.CaptionDisplay;
+                this.WebLayout.DescriptionDisplay = xAnnotation.WebLayout.DescriptionDisplay;
+                this.WebLayout.DisplayTextBox = xAnnotation.WebLayout.DisplayTextBox;
+                this.WebLayout.WebDescription = xAnnotation.WebLayout.WebDescription;
+                this.WebLayout.WebGroup = xAnnotation.WebLayout.WebGroup;
+                this.m_xData = ParentForm.MergeAndSortData(m_xData, xAnnotation.Data);
+                this.m_xInkData = ParentForm.MergeAndSortInkData(m_xInkData, xAnnotation.InkData);
+                this._ImageData = ParentForm.MergeAndSortImageData(_ImageData, xAnnotation.ImageData);
+                this._FilterTags = xAnnotation.FilterTagsRW;
             }
         }
 
@@ -1136,9 +1136,9 @@ namespace TalroVel.MiForms
                 ControlNeedsRedraw(this, null);
             if (bChange && (DataChanged != null))
             {
-                DataChangedEventArgs _e = new DataChangedEventArgs();
-                _e.Data = xData;
-                DataChanged(this, _e);
+                DataChangedEventArgs xArgs = new DataChangedEventArgs();
+                xArgs.Data = xData;
+                DataChanged(this, xArgs);
             }
         }
 
