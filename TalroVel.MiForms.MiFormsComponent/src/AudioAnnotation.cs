@@ -496,13 +496,13 @@ namespace TalroVel.MiForms
                 if (selectedIndex > -1)
                 {
                     Data audio = new Data();
-                    String temp;
+                    String strTag;
 
                     // The list item's text is its ListBoxItem prefix plus the shown name. Only the
                     // first 31 characters after the prefix are compared with the Data Tag, so an
                     // item shorter than 31 characters throws here.
-                    temp = selectedItem.ToString().Replace("System.Windows.Controls.ListBoxItem: ", "");
-                    temp = temp.Substring(0, 31);
+                    strTag = selectedItem.ToString().Replace("System.Windows.Controls.ListBoxItem: ", "");
+                    strTag = strTag.Substring(0, 31);
 
                     foreach (Data xData in m_xData)
                     {
@@ -511,9 +511,9 @@ namespace TalroVel.MiForms
                             // When no entry matches, audio stays the empty Data created above. The
                             // attachment search below then has no real ID to match, and nothing
                             // plays.
-                            if (xData.Tag == temp)
+                            if (xData.Tag == strTag)
                             {
-                                audio = xData as Data;
+                                audio = xData;
                                 break;
                             }
                         }
@@ -552,7 +552,7 @@ namespace TalroVel.MiForms
                         {
                             if (xValue.Name == strName)
                             {
-                                audio = xValue as AttachmentData;
+                                audio = xValue;
                             }
                         }
                     }
@@ -624,20 +624,20 @@ namespace TalroVel.MiForms
             if (selectedIndex > -1)
             {
                 Data audio = new Data();
-                String temp;
+                String strTag;
 
-                temp = selectedItem.ToString().Replace("System.Windows.Controls.ListBoxItem: ", "");
+                strTag = selectedItem.ToString().Replace("System.Windows.Controls.ListBoxItem: ", "");
                 // The same 31-character match as in HandlePlay. If nothing matches, name stays
                 // empty and Delete is called with an empty name.
-                temp = temp.Substring(0, 31);
+                strTag = strTag.Substring(0, 31);
 
                 foreach (Data xData in m_xData)
                 {
                     if (xData.EntryMode == DataEntryMode.Audio)
                     {
-                        if (xData.Tag == temp)
+                        if (xData.Tag == strTag)
                         {
-                            audio = xData as Data;
+                            audio = xData;
                             break;
                         }
                     }
@@ -682,8 +682,8 @@ namespace TalroVel.MiForms
                         {
                             if (xValue.Name == strName)
                             {
-                                audio = xValue as AttachmentData;
-                                data = xData as Data;
+                                audio = xValue;
+                                data = xData;
                             }
                         }
                     }
@@ -712,7 +712,7 @@ namespace TalroVel.MiForms
         {
             // Returns the names of this control's audio attachments, in the same order as the Data
             // list. The list is empty when there are no recordings.
-            ArrayList m_xTempList = new ArrayList();
+            ArrayList xRecordingNames = new ArrayList();
 
             foreach (Data xData in m_xData)
             {
@@ -722,13 +722,13 @@ namespace TalroVel.MiForms
                     {
                         if (xData.Value == xValue.ID)
                         {
-                            m_xTempList.Add(xValue.Name);
+                            xRecordingNames.Add(xValue.Name);
                         }
                     }
                 }
             }
 
-            return m_xTempList;
+            return xRecordingNames;
         }
 
         internal override void MergeFrom(FormObject xObj)
