@@ -206,8 +206,8 @@ namespace TalroVel.MiForms
                 RegistryKey k = key.OpenSubKey(@"MIME\Database\Content Type\" + subkey);
                 try
                 {
-                    var obj = k.GetValue("Extension");
-                    if (obj != null)
+                    var oExtension = k.GetValue("Extension");
+                    if (oExtension != null)
                         extension = k.GetValue("Extension").ToString().ToLower();
                     else
                         extension = "";
