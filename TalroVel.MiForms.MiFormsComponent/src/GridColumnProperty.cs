@@ -135,13 +135,13 @@ namespace TalroVel.MiForms
 
             #region SERIALIZE PICKLIST ITEMS
             //SERIALIZE PICKLIST ITEMS
-            XmlSerializer x1 = new XmlSerializer(_PicklistItems.GetType());
+            XmlSerializer xSerializer = new XmlSerializer(_PicklistItems.GetType());
             // The picklist is stored as a whole XML document held inside a single attribute
             // string; the writer escapes it as attribute text and AddAttribute deserializes it
             // with the same List<string> serializer.
             using (StringWriter sw = new StringWriter())
             {
-                x1.Serialize(sw, PicklistItems);
+                xSerializer.Serialize(sw, PicklistItems);
                 xXMLWriter.WriteAttributeString("PICKLIST_ITEMS", sw.ToString());
 
             }
@@ -212,11 +212,11 @@ namespace TalroVel.MiForms
                     // Replaces the whole list rather than adding to it, so a repeated
                     // PICKLIST_ITEMS attribute keeps only the last value, and a reference taken
                     // earlier from PicklistItems no longer sees this list.
-                    XmlSerializer x = new XmlSerializer(_PicklistItems.GetType());
+                    XmlSerializer xSerializer = new XmlSerializer(_PicklistItems.GetType());
 
                     using (TextReader tr = new StringReader(strValue))
                     {
-                        _PicklistItems = (List<string>)x.Deserialize(tr);
+                        _PicklistItems = (List<string>)xSerializer.Deserialize(tr);
                     }
 
                     break;
