@@ -21,11 +21,9 @@ namespace TalroVel.MiForms
                 _strFileName = (string)xParent._AttributeHash["DATABASENAME"];
             }
 
-            string strVal = "";
             if (xParent._AttributeHash.ContainsKey("ATTACHMENT_ID"))
             {
-                strVal = (string)xParent._AttributeHash["ATTACHMENT_ID"];
-                _strAttachmentID = strVal;
+                _strAttachmentID = (string)xParent._AttributeHash["ATTACHMENT_ID"];
             }
 	    }
 
