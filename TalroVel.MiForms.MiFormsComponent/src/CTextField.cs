@@ -589,21 +589,21 @@ namespace TalroVel.MiForms
 		/// </summary>
 		internal override int HitTest(Stroke xStroke, System.Drawing.Rectangle xStrokeBoundingRect, bool eraseTest, bool touchTest, ref FormControl xSubControl)
 		{
-			int returnCode = 0;
-			int retcode = 0;
-			CTextBox subControl = null;
+			int nHitWeight = 0;
+			int nBoxHit = 0;
+			CTextBox xBestHit = null;
 
 			foreach (CTextBox xBox in m_xBoxes)
 			{
-				retcode = xBox.HitTest(xStroke, xStrokeBoundingRect, eraseTest, touchTest, ref xSubControl);
-				if (retcode > returnCode)
+				nBoxHit = xBox.HitTest(xStroke, xStrokeBoundingRect, eraseTest, touchTest, ref xSubControl);
+				if (nBoxHit > nHitWeight)
 				{
-					subControl = xBox;
-					returnCode = retcode;
+					xBestHit = xBox;
+					nHitWeight = nBoxHit;
 				}
 			}
-			xSubControl = subControl;
-			return returnCode;
+			xSubControl = xBestHit;
+			return nHitWeight;
 		}
 
 		internal bool ValidateDateTime(bool bFireEvents)
