@@ -1107,13 +1107,13 @@ namespace TalroVel.MiForms
 				}
 				else if (strName == "POSITION")
 				{
-					String[] strTest = strValue.Split(
+					String[] strParts = strValue.Split(
 						',');
 
-					if (strTest.Length == 2)
+					if (strParts.Length == 2)
 					{
-						this.Geometry.X = Culture.ConvertToDouble(strTest[0]);
-						this.Geometry.Y = Culture.ConvertToDouble(strTest[1]);
+						this.Geometry.X = Culture.ConvertToDouble(strParts[0]);
+						this.Geometry.Y = Culture.ConvertToDouble(strParts[1]);
 
 						// The highlight rectangle follows the loaded position and size, so
 						// POSITION and SIZE must not be followed by a separate highlight setting
@@ -1124,13 +1124,13 @@ namespace TalroVel.MiForms
 				}
 				else if (strName == "SIZE")
 				{
-					String[] strTest = strValue.Split(
+					String[] strParts = strValue.Split(
 						',');
 
-					if (strTest.Length == 2)
+					if (strParts.Length == 2)
 					{
-						this.Geometry.Width = Culture.ConvertToDouble(strTest[0]);
-						this.Geometry.Height = Culture.ConvertToDouble(strTest[1]);
+						this.Geometry.Width = Culture.ConvertToDouble(strParts[0]);
+						this.Geometry.Height = Culture.ConvertToDouble(strParts[1]);
 
 						_HighlightRectangle.Size.Width = this.Geometry.Width;
 						_HighlightRectangle.Size.Height = this.Geometry.Height;
