@@ -64,12 +64,12 @@ namespace TalroVel.MiForms
                 mch = Regex.Match(strcharset, @"([^\\])-(.)");
                 while (mch.Success)
                 {
-                    string str = null;
+                    string strMatch = null;
                     string strRange = null;
                     int nFrom = 0;
                     int nTo = 0;
 
-                    str = mch.Groups[0].Value;
+                    strMatch = mch.Groups[0].Value;
                     char c1 = mch.Groups[1].Value.ToCharArray()[0];
                     char c2 = mch.Groups[2].Value.ToCharArray()[0];
 
@@ -88,7 +88,7 @@ namespace TalroVel.MiForms
 
                     // Replace swaps every copy of the same range text at once. The search then
                     // starts again on the rewritten string.
-                    strcharset = strcharset.Replace(str, strRange);
+                    strcharset = strcharset.Replace(strMatch, strRange);
                     mch = Regex.Match(strcharset, @"([^\\])-(.)");
                 }
 
