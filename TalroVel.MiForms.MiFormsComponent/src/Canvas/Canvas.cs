@@ -1190,14 +1190,14 @@ namespace TalroVel.MiForms.Canvas
                     {
                         icPage.EditingMode = System.Windows.Controls.InkCanvasEditingMode.None;
                         {
-                            var withBlock = new TouchDataEventArgs(stroke);
+                            var touchArgs = new TouchDataEventArgs(stroke);
                             // The touch is counted here and touchHandled is set, so the closing
                             // increment does not count it a second time. The matching TouchUp
                             // decrement brings the count back down.
                             _touchDownCount += 1;
                             LogTouch(true, "canPage_TouchDown is not handling a freeform: " + hitControl.Name);
                             touchHandled = true;
-                            TouchData(this, withBlock);
+                            TouchData(this, touchArgs);
                             if (!(hitControl is TalroVel.MiForms.Hotspot))
                             {
                                 // A hotspot touch is left unhandled so it keeps routing to the
@@ -1545,8 +1545,7 @@ namespace TalroVel.MiForms.Canvas
                     {
                         if (freeFormControl is null && !(DataErase is null))
                         {
-                            var withBlock = new DataEraseEventArgs(cabStroke);
-                            DataErase(this, withBlock);
+                            DataErase(this, new DataEraseEventArgs(cabStroke));
                         }
 
                         return;
@@ -1561,8 +1560,7 @@ namespace TalroVel.MiForms.Canvas
                         {
                             icPage.EditingMode = System.Windows.Controls.InkCanvasEditingMode.None;
                             {
-                                var withBlock = new MouseDataEventArgs(cabStroke);
-                                MouseData(this, withBlock);
+                                MouseData(this, new MouseDataEventArgs(cabStroke));
                             }
                         }
                     }
@@ -1602,8 +1600,7 @@ namespace TalroVel.MiForms.Canvas
                     var freeFormControl = hitControl as TalroVel.MiForms.Freeform;
                     if (hitControl is object && freeFormControl is null && !(DataErase is null))
                     {
-                        var withBlock = new DataEraseEventArgs(cabStroke);
-                        DataErase(this, withBlock);
+                        DataErase(this, new DataEraseEventArgs(cabStroke));
                     }
                 }
 
@@ -1696,8 +1693,7 @@ namespace TalroVel.MiForms.Canvas
                 cabStroke.Width = icPage.DefaultDrawingAttributes.Width * PEN_WIDTH_DIVISOR;
                 if (DataErase is object)
                 {
-                    var withBlock = new DataEraseEventArgs(cabStroke);
-                    DataErase(this, withBlock);
+                    DataErase(this, new DataEraseEventArgs(cabStroke));
                 }
             }
         }
@@ -1762,8 +1758,7 @@ namespace TalroVel.MiForms.Canvas
                 _Ink.Add(canvasInkStroke);
                 if (StrokeCollected is object)
                 {
-                    var withBlock = new StrokeCollectedEventArgs(cabStroke);
-                    StrokeCollected(this, withBlock);
+                    StrokeCollected(this, new StrokeCollectedEventArgs(cabStroke));
                 }
             }
         }
@@ -1834,14 +1829,14 @@ namespace TalroVel.MiForms.Canvas
                     }
                 }
 
-                var withBlock = new StrokeErasedEventArgs(ms, fc, _FormPage);
+                var erasedArgs = new StrokeErasedEventArgs(ms, fc, _FormPage);
                 // The record is marked deleted with the time and user rather than removed. Its
                 // link to the WPF stroke is cleared before handlers run.
                 ms.Deleted = true;
                 ms.DeletedDate = DateTime.Now;
                 ms.DeletingUser = _FormPage.ParentForm.CurrentCredentials.Username;
                 ms.TabletStroke = null;
-                StrokeErased(this, withBlock);
+                StrokeErased(this, erasedArgs);
             }
         }
 
@@ -1985,8 +1980,8 @@ namespace TalroVel.MiForms.Canvas
                         // hidden.
                         for (int pageIndex = Component.ActiveForm.CurrentPage; pageIndex < Component.ActiveForm.Form.Pages.Count; pageIndex++)
                         {
-                            var form = Component.ActiveForm.Form.Pages[pageIndex] as FormPage;
-                            if (!(form.Hidden))
+                            var page = Component.ActiveForm.Form.Pages[pageIndex] as FormPage;
+                            if (!(page.Hidden))
                             {
                                 btnPageNext.Height = this.ActualHeight;
                                 btnPageNext.Visibility = System.Windows.Visibility.Visible;
@@ -2050,8 +2045,8 @@ namespace TalroVel.MiForms.Canvas
                     // page 2, then page 1.
                     for (int pageIndex = Component.ActiveForm.CurrentPage - 1; pageIndex > 0; pageIndex -= 1)
                     {
-                        var form = Component.ActiveForm.Form.Pages[pageIndex - 1] as FormPage;
-                        if (!(form.Hidden))
+                        var page = Component.ActiveForm.Form.Pages[pageIndex - 1] as FormPage;
+                        if (!(page.Hidden))
                         {
                             btnPagePrev.Height = this.ActualHeight;
                             btnPagePrev.Visibility = System.Windows.Visibility.Visible;
@@ -2136,8 +2131,8 @@ namespace TalroVel.MiForms.Canvas
             // 4. If every later page is hidden, nothing happens.
             for (int pageIndex = Component.ActiveForm.CurrentPage; pageIndex < Component.ActiveForm.Form.Pages.Count; pageIndex++)
             {
-                var form = Component.ActiveForm.Form.Pages[pageIndex] as FormPage;
-                if (!(form.Hidden))
+                var page = Component.ActiveForm.Form.Pages[pageIndex] as FormPage;
+                if (!(page.Hidden))
                 {
                     Component.GotoPage(Component.ActiveForm, pageIndex + 1);
                     break;
@@ -2159,8 +2154,8 @@ namespace TalroVel.MiForms.Canvas
             // number of the nearest earlier page that is not hidden.
             for (int pageIndex = Component.ActiveForm.CurrentPage - 1; pageIndex > 0; pageIndex -= 1)
             {
-                var form = Component.ActiveForm.Form.Pages[pageIndex - 1] as FormPage;
-                if (!(form.Hidden))
+                var page = Component.ActiveForm.Form.Pages[pageIndex - 1] as FormPage;
+                if (!(page.Hidden))
                 {
                     Component.GotoPage(Component.ActiveForm, pageIndex);
                     return;
