@@ -353,12 +353,12 @@ namespace TalroVel.MiForms.Canvas
                 IBaseFilter camSource = null;
                 // Builds a throwaway DirectShow graph just to read the formats offered by the
                 // capture pin; any failure returns only 640x480.
-                IFilterGraph2 filter = new FilterGraph() as IFilterGraph2;
-                filter.AddSourceFilterForMoniker(vidDev.Mon, null, vidDev.Name, out camSource);
+                IFilterGraph2 filterGraph = new FilterGraph() as IFilterGraph2;
+                filterGraph.AddSourceFilterForMoniker(vidDev.Mon, null, vidDev.Name, out camSource);
                 IPin pCaptureOut = DsFindPin.ByCategory(camSource, PinCategory.Capture, 0);
 
                 var resolutions = new List<string>();
-                var v = new VideoInfoHeader();
+                var videoInfo = new VideoInfoHeader();
 
                 IEnumMediaTypes mediaTypes;
                 pCaptureOut.EnumMediaTypes(out mediaTypes);
@@ -368,13 +368,13 @@ namespace TalroVel.MiForms.Canvas
 
                 while (infos[0] != null)
                 {
-                    Marshal.PtrToStructure(infos[0].formatPtr, v);
+                    Marshal.PtrToStructure(infos[0].formatPtr, videoInfo);
 
                     // Formats with an empty bitmap header or zero bit depth carry no usable size
                     // and are skipped.
-                    if (v.BmiHeader.Size != 0 && v.BmiHeader.BitCount != 0)
+                    if (videoInfo.BmiHeader.Size != 0 && videoInfo.BmiHeader.BitCount != 0)
                     {
-                        resolutions.Add(v.BmiHeader.Width + "x" + v.BmiHeader.Height);
+                        resolutions.Add(videoInfo.BmiHeader.Width + "x" + videoInfo.BmiHeader.Height);
                     }
 
                     mediaTypes.Next(1, infos, none);
