@@ -113,20 +113,20 @@ namespace TalroVel.MiForms.Canvas.Controls
                 return g;
             }
 
-            TalroVel.MiForms.CheckboxGroup t = formControl as TalroVel.MiForms.CheckboxGroup;
-            if (t != null)
+            TalroVel.MiForms.CheckboxGroup checkboxGroup = formControl as TalroVel.MiForms.CheckboxGroup;
+            if (checkboxGroup != null)
             {
                 CheckBoxGroup g = new CheckBoxGroup();
-                g.FormControl = t;
+                g.FormControl = checkboxGroup;
                 g.Create();
                 return g;
             }
 
-            TalroVel.MiForms.Freeform r = formControl as TalroVel.MiForms.Freeform;
-            if (r != null)
+            TalroVel.MiForms.Freeform freeform = formControl as TalroVel.MiForms.Freeform;
+            if (freeform != null)
             {
                 Freeform g = new Freeform();
-                g.FormControl = r;
+                g.FormControl = freeform;
                 g.Create();
                 return g;
             }
@@ -141,11 +141,11 @@ namespace TalroVel.MiForms.Canvas.Controls
             }
 
 
-            TalroVel.MiForms.Hotspot setPoint = formControl as TalroVel.MiForms.Hotspot;
-            if (setPoint != null)
+            TalroVel.MiForms.Hotspot hotspot = formControl as TalroVel.MiForms.Hotspot;
+            if (hotspot != null)
             {
                 CanvasFormControl g = new CanvasFormControl();
-                g.FormControl = setPoint;
+                g.FormControl = hotspot;
                 g.Create();
                 return g;
             }
