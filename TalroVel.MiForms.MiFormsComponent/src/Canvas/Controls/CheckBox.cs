@@ -135,8 +135,8 @@ namespace TalroVel.MiForms.Canvas.Controls
                             // ticked box in ink entry mode.
                             if (mBox.CurrentData.EntryMode == DataEntryMode.Ink && mBox.InkData.Count > 0)
                             {
-                                InkData _Ink = (InkData)mBox.InkData[mBox.InkData.Count - 1];
-                                foreach (Stroke mStroke in _Ink.Strokes)
+                                InkData newestInk = (InkData)mBox.InkData[mBox.InkData.Count - 1];
+                                foreach (Stroke mStroke in newestInk.Strokes)
                                 {
                                     CanvasInkStroke mCanvasStroke = new CanvasInkStroke();
                                     mCanvasStroke.MFStroke = mStroke;
