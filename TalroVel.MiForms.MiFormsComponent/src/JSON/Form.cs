@@ -137,11 +137,11 @@ namespace TalroVel.MiForms.JSON
     /// subclass. Any type not listed here, such as the Outlook paths, falls back to a plain
     /// DataPath with no specific fields that keeps the form model's Type.
     /// </summary>
-    private List<DataPath>     HandleDataPaths(System.Collections.ArrayList DataPaths)
+    private List<DataPath>     HandleDataPaths(System.Collections.ArrayList miDataPaths)
     {
       List<DataPath> result = new List<DataPath>();
 
-      foreach (MiForms.DataPath d in DataPaths)
+      foreach (MiForms.DataPath d in miDataPaths)
       {
         DataPath dp = null;
 
@@ -1220,26 +1220,26 @@ namespace TalroVel.MiForms.JSON
             MiForms.Grid msgrid                     = (MiForms.Grid)k;
 
             //Take the datatable if there is one.
-            DataTable temp                          = msgrid.RawValue as DataTable;
+            DataTable table                         = msgrid.RawValue as DataTable;
             // Only a DataTable raw value is exported. Any other raw value leaves Data null and
             // Value untouched here.
-            if (temp != null)
+            if (table != null)
             {
               // The literal "DataTable" is stored as the field value. The generic block then keeps
               // it because Value is already non-empty.
               grid.Value                            = "DataTable";
               grid.SelectedRowIndex                 = msgrid.SelectedRowIndex;
               grid.Data                             = new GridData {Columns = new List<string>()};
-              foreach (DataColumn column in temp.Columns)
+              foreach (DataColumn column in table.Columns)
               {
                 grid.Data.Columns.Add(column.ColumnName);
               }
               grid.Data.Rows                        = new List<List<string>>();
-              foreach (DataRow row in temp.Rows)
+              foreach (DataRow row in table.Rows)
               {
                 List<string> r                      = new List<string>();
                 grid.Data.Rows.Add(r);
-                foreach (DataColumn column in temp.Columns)
+                foreach (DataColumn column in table.Columns)
                 {
                   // Every cell becomes its ToString text. A DBNull cell becomes an empty string,
                   // and the column order follows the table.
@@ -1982,8 +1982,8 @@ namespace TalroVel.MiForms.JSON
           // when there are no sessions.
           if (miField.ParentForm.SessionData.Count > 0)
           {
-            MiForms.SessionData jSessionData      = (MiForms.SessionData)miField.ParentForm.SessionData[miField.ParentForm.SessionData.Count - 1];
-            user                                  = jSessionData.Credentials.Username;
+            MiForms.SessionData latestSession     = (MiForms.SessionData)miField.ParentForm.SessionData[miField.ParentForm.SessionData.Count - 1];
+            user                                  = latestSession.Credentials.Username;
           }
           MiForms.Data d                          = new MiForms.Data
           {
@@ -2564,13 +2564,13 @@ namespace TalroVel.MiForms.JSON
 
                   for (int i = 0; i < jsonPicklist.Chain.Count; i++)
                   {
-                    MiForms.DataMap map2            = new MiForms.DataMap
+                    MiForms.DataMap map             = new MiForms.DataMap
                                                       {
                                                         SeqNumber = (uint)i,
                                                         MiField = jsonPicklist.Chain[i],
                                                         CustField = jsonPicklist.Chain[i]
                                                       };
-                    dataPath.AddDataMap(map2);
+                    dataPath.AddDataMap(map);
                   }
                   msPicklist.AddDataPath(dataPath);
                 }
@@ -2593,53 +2593,53 @@ namespace TalroVel.MiForms.JSON
               }
               else if (field is InkEdit)
               {
-                InkEdit msInkEdit                   = (InkEdit)field;
+                InkEdit jsonInkEdit                 = (InkEdit)field;
                 MiForms.InkEdit miInkEdit           = (MiForms.InkEdit)control;
-                if (msInkEdit.BackColor != null)
+                if (jsonInkEdit.BackColor != null)
                 {
-                  miInkEdit.BackColor               = Utils.ColorFromHex(msInkEdit.BackColor).ToSystemColor();
+                  miInkEdit.BackColor               = Utils.ColorFromHex(jsonInkEdit.BackColor).ToSystemColor();
                 }
-                if (msInkEdit.FontFace != null && msInkEdit.FontSize > 0.0)
+                if (jsonInkEdit.FontFace != null && jsonInkEdit.FontSize > 0.0)
                 {
-                  miInkEdit.Font                    = new System.Drawing.Font(msInkEdit.FontFace, 
-                                                                              (float)msInkEdit.FontSize,
-                                                                              GetFontStyle(msInkEdit.FontBold,
-                                                                                           msInkEdit.FontItalic,
-                                                                                           msInkEdit.FontUnderline,
-                                                                                           msInkEdit.FontStrike));
+                  miInkEdit.Font                    = new System.Drawing.Font(jsonInkEdit.FontFace, 
+                                                                              (float)jsonInkEdit.FontSize,
+                                                                              GetFontStyle(jsonInkEdit.FontBold,
+                                                                                           jsonInkEdit.FontItalic,
+                                                                                           jsonInkEdit.FontUnderline,
+                                                                                           jsonInkEdit.FontStrike));
                 }
-                if (msInkEdit.ForeColor != null)
+                if (jsonInkEdit.ForeColor != null)
                 {
-                  miInkEdit.ForeColor               = Utils.ColorFromHex(msInkEdit.ForeColor).ToSystemColor();
+                  miInkEdit.ForeColor               = Utils.ColorFromHex(jsonInkEdit.ForeColor).ToSystemColor();
                 }
-                miInkEdit.InkEnabled                = msInkEdit.InkEnabled;
-                miInkEdit.Lexicon                   = msInkEdit.Lexicon;
-                miInkEdit.SingeLine                 = msInkEdit.SingleLine;
+                miInkEdit.InkEnabled                = jsonInkEdit.InkEnabled;
+                miInkEdit.Lexicon                   = jsonInkEdit.Lexicon;
+                miInkEdit.SingeLine                 = jsonInkEdit.SingleLine;
 
-                miInkEdit.WebLayout = msInkEdit.WebLayout;
+                miInkEdit.WebLayout = jsonInkEdit.WebLayout;
                 UpdateData(control, field, updateFromCreate);
               }
               else if (field is Freeform)
               {
-                Freeform msFreeform         = (Freeform)field;
+                Freeform jsonFreeform       = (Freeform)field;
                 MiForms.Freeform freeform   = (MiForms.Freeform)control;
-                freeform.AutoRecognize      = msFreeform.AutoRecognize;
-                freeform.CustomLexiconName  = msFreeform.CustomLexiconName;
-                freeform.Lexicon            = msFreeform.Lexicon;
-                if (msFreeform.FontFace != null && msFreeform.FontSize > 0.0)
+                freeform.AutoRecognize      = jsonFreeform.AutoRecognize;
+                freeform.CustomLexiconName  = jsonFreeform.CustomLexiconName;
+                freeform.Lexicon            = jsonFreeform.Lexicon;
+                if (jsonFreeform.FontFace != null && jsonFreeform.FontSize > 0.0)
                 {
-                  freeform.RenderFont       = new System.Drawing.Font(msFreeform.FontFace, 
-                                                                              (float)msFreeform.FontSize,
-                                                                              GetFontStyle(msFreeform.Bold,
-                                                                                           msFreeform.Italic,
-                                                                                           msFreeform.Underline,
-                                                                                           msFreeform.Strikeout));
+                  freeform.RenderFont       = new System.Drawing.Font(jsonFreeform.FontFace, 
+                                                                              (float)jsonFreeform.FontSize,
+                                                                              GetFontStyle(jsonFreeform.Bold,
+                                                                                           jsonFreeform.Italic,
+                                                                                           jsonFreeform.Underline,
+                                                                                           jsonFreeform.Strikeout));
                 }
-                freeform.WebLayout                = msFreeform.WebLayout;
-                freeform.Type                     = (FreeformType)msFreeform.Type;
+                freeform.WebLayout                = jsonFreeform.WebLayout;
+                freeform.Type                     = (FreeformType)jsonFreeform.Type;
                 // Freeform data reads from the JSON freeform, and its ink is rebuilt relative to
                 // the control position.
-                UpdateData(control, msFreeform, updateFromCreate);
+                UpdateData(control, jsonFreeform, updateFromCreate);
                 UpdateInkData(control, field);
               }
               else if (field is DynamicLabel)
