@@ -39,12 +39,9 @@ namespace TalroVel.MiForms.Scripting
 				m_xType = this.GetType();
 			}
 
-			object rc = null;
-
 			try
 			{
-				rc = m_xType.InvokeMember( lcMethod, BindingFlags.InvokeMethod, null, this, Parameters );
-				return rc;
+				return m_xType.InvokeMember( lcMethod, BindingFlags.InvokeMethod, null, this, Parameters );
 
 			}
 			catch( Exception e )
@@ -57,7 +54,7 @@ namespace TalroVel.MiForms.Scripting
 		//relative path to all files contained in the file path
 		protected string _RelatedFilesPath = "";
 
-		private LogMessageEventHandler bt = null;
+		private LogMessageEventHandler _LogMessageHandlers = null;
 		/// <summary>
 		/// Lock-free add and remove: the combined delegate is stored only if the field still holds
 		/// the list it was built from; otherwise the loop retries with the newer list, so
@@ -68,7 +65,7 @@ namespace TalroVel.MiForms.Scripting
 			add
 			{
 				LogMessageEventHandler htPrevious;
-				LogMessageEventHandler htCurrent = bt;
+				LogMessageEventHandler htCurrent = _LogMessageHandlers;
 
 				do
 				{
@@ -77,14 +74,14 @@ namespace TalroVel.MiForms.Scripting
 
 					LogMessageEventHandler htNewMulticast = (LogMessageEventHandler)System.Delegate.Combine(htCurrent, value);
 
-					htCurrent = System.Threading.Interlocked.CompareExchange<LogMessageEventHandler>(ref bt, htNewMulticast, htCurrent);
+					htCurrent = System.Threading.Interlocked.CompareExchange<LogMessageEventHandler>(ref _LogMessageHandlers, htNewMulticast, htCurrent);
 				}
 				while (htCurrent != htPrevious);
 			}
 			remove
 			{
 				LogMessageEventHandler htPrevious;
-				LogMessageEventHandler htCurrent = bt;
+				LogMessageEventHandler htCurrent = _LogMessageHandlers;
 
 				do
 				{
@@ -92,7 +89,7 @@ namespace TalroVel.MiForms.Scripting
 					System.Threading.Thread.MemoryBarrier();
 					LogMessageEventHandler htNewMulticast = (LogMessageEventHandler)System.Delegate.Remove(htCurrent, value);
 
-					htCurrent = System.Threading.Interlocked.CompareExchange<LogMessageEventHandler>(ref bt, htNewMulticast, htCurrent);
+					htCurrent = System.Threading.Interlocked.CompareExchange<LogMessageEventHandler>(ref _LogMessageHandlers, htNewMulticast, htCurrent);
 				}
 				while(htCurrent!=htPrevious);
 			}
@@ -267,11 +264,11 @@ namespace TalroVel.MiForms.Scripting
 		public void LogMessage( string strMsg )
 		{
 			// Messages are dropped when there are no subscribers.
-			if( bt != null )
+			if( _LogMessageHandlers != null )
 			{
 				LogMessageEventArgs xArgs = new LogMessageEventArgs();
 				xArgs.Message = strMsg;
-				bt.Invoke( this, xArgs );
+				_LogMessageHandlers.Invoke( this, xArgs );
 			}
 		}
 
@@ -440,7 +437,7 @@ namespace TalroVel.MiForms.Scripting
 			{
 				if( _MethodToEventHash.ContainsKey( eventType.ToString() + xName ) )
 				{
-					return (string)(_MethodToEventHash[ eventType.ToString() + xName ]);
+					return _MethodToEventHash[ eventType.ToString() + xName ];
 				}
 
 				if( _Methods == null )
@@ -454,7 +451,7 @@ namespace TalroVel.MiForms.Scripting
 					// lookup scans all methods.
 					if( _MethodAttrHash.ContainsKey( mi ) )
 					{
-						atts = (Attribute[])_MethodAttrHash[ mi ];
+						atts = _MethodAttrHash[ mi ];
 					}
 					else
 					{
