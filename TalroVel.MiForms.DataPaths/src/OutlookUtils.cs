@@ -19,7 +19,6 @@ namespace TalroVel.MiForms.DataPaths
         public static void SetAttachments(ref object xSafeMailItem, ArrayList xImages, ref StringBuilder xsb)
         {
 
-            int i = 0;
             object addResult;
             string path;
             string filename;
@@ -45,17 +44,12 @@ namespace TalroVel.MiForms.DataPaths
                 msg = RuntimeHelpers.GetObjectValue(addResult);
                 Marshal.ReleaseComObject(RuntimeHelpers.GetObjectValue(msg));
                 msg = null;
-                // Counts images added so far.
-                i = checked(i + 1);
                 object attachment;
                 object field;
                 // The attachment just added is the last one, so its 1-based index is the current
                 // count of attachments, whatever the item held before the loop.
                 object[] itemArguments = new object[] { RuntimeHelpers.GetObjectValue(NewLateBinding.LateGet(attachments, null, "Count", new object[0], null, null, null)) };
-                bool[] itemCopyBack = new bool[] { false };
-                object itemResult = NewLateBinding.LateGet(attachments, null, "item", itemArguments, null, null, itemCopyBack);
-                if (itemCopyBack[0])
-                    i = (int)Conversions.ChangeType(RuntimeHelpers.GetObjectValue(itemArguments[0]), typeof(int));
+                object itemResult = NewLateBinding.LateGet(attachments, null, "item", itemArguments, null, null, null);
                 attachment = RuntimeHelpers.GetObjectValue(itemResult);
                 // 0x3712001E is the attachment's content id
                 object[] fieldArguments = new object[] { 923926558 };
