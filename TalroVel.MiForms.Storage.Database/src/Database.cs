@@ -277,10 +277,11 @@ namespace TalroVel.MiForms.Storage.Database
 			string strNew = _strFile + ".new." + date.Ticks.ToString();
 			while(!bSuccess)
 			{
+				FileStream		fFile = null;
 				try
 				{
 					System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(_strFile));
-					FileStream		fFile = System.IO.File.Create(strNew, 1024000, FileOptions.WriteThrough);
+					fFile = System.IO.File.Create(strNew, 1024000, FileOptions.WriteThrough);
 					XmlTextWriter	XMLWriter = new XmlTextWriter(fFile, null);
 					XMLWriter.Formatting = Formatting.Indented;
 					XMLWriter.WriteStartElement("MiFormsDatabase");
@@ -311,6 +312,9 @@ namespace TalroVel.MiForms.Storage.Database
 				}
 				catch
 				{
+					if(fFile != null)
+						fFile.Close();
+
 					//If the file failed to write out 5 times, we throw the error
 					if(iFails == 5)
 						throw;
@@ -383,8 +387,8 @@ namespace TalroVel.MiForms.Storage.Database
 
 		/// <summary>
 		/// Close(true) on a closed database skips commit but still clears records. After a
-		/// successful commit, _bOpen is left true and _Records is null, so a later ReOpen hits a
-		/// null list and Open returns false.
+		/// successful commit the database is closed with an empty record list, so it can be opened
+		/// again. Closed records no longer trigger commits.
 		/// </summary>
 		public bool Close(bool bCommit)
 		{
@@ -393,15 +397,20 @@ namespace TalroVel.MiForms.Storage.Database
 				bool bSuccess = Commit();
 				if(bSuccess)
 				{
+					foreach(MiFormsDatabaseRecord xRec in _Records)
+						xRec.ValueChanged -= _RecordValueChangedEH;
 					_Records.Clear();
-					_Records = null;
+					_Records = new ArrayList();
+					_bOpen = false;
 				}
 				return bSuccess;
 			}
 			else
 			{
+				foreach(MiFormsDatabaseRecord xRec in _Records)
+					xRec.ValueChanged -= _RecordValueChangedEH;
 				_Records.Clear();
-				_Records = null;
+				_Records = new ArrayList();
 				_bOpen = false;
 				return true;
 			}
@@ -411,6 +420,7 @@ namespace TalroVel.MiForms.Storage.Database
 		{
 			if (_Records.Contains(xRec))
 			{
+				xRec.ValueChanged -= _RecordValueChangedEH;
 				_Records.Remove(xRec);
 
 				if(_bAutoCommit)
@@ -424,6 +434,8 @@ namespace TalroVel.MiForms.Storage.Database
 		/// </summary>
 		public void RemoveRecords(int start, int count)
 		{
+			foreach(MiFormsDatabaseRecord xRec in _Records.GetRange(start, count))
+				xRec.ValueChanged -= _RecordValueChangedEH;
 			_Records.RemoveRange(start, count);
 
 			if(_bAutoCommit)
@@ -548,7 +560,7 @@ namespace TalroVel.MiForms.Storage.Database
 
 		/// <summary>
 		/// Names with no matching property, and read-only ones such as MessageXMLFormatted, are
-		/// ignored. Types not listed, such as float, are never restored from the file. Any priority
+		/// ignored. Types not listed are never restored from the file. Any priority
 		/// other than High or Normal, case-insensitive, reads as Low.
 		/// </summary>
 		internal void SetValue(string strName, string strValue)
@@ -559,6 +571,8 @@ namespace TalroVel.MiForms.Storage.Database
 
 			if(pi.PropertyType == typeof(double))
 				pi.SetValue(this, Culture.ConvertToDouble(strValue), null);
+			else if(pi.PropertyType == typeof(float))
+				pi.SetValue(this, Convert.ToSingle(strValue, System.Globalization.CultureInfo.InvariantCulture), null);
 			else if(pi.PropertyType == typeof(string))
 				pi.SetValue(this, strValue, null);
 			else if(pi.PropertyType == typeof(bool))

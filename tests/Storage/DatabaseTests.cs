@@ -93,6 +93,36 @@ namespace TalroVel.Tests.Storage
 		}
 
 		[Fact]
+		public void ClosedOrRemovedRecords_NoLongerCommit_AndDatabaseReopens()
+		{
+			var db = new UserDatabase("User", File("users.xml"));
+			var ann = new UserRecord { UserName = "ann" };
+			var bob = new UserRecord { UserName = "bob" };
+			db.AddRecord(ann);
+			db.AddRecord(bob);
+			db.RemoveRecord(ann);
+			Assert.True(db.Close());
+			System.IO.File.Delete(File("users.xml"));
+			ann.UserName = "ann2";
+			bob.UserName = "bob2";
+			Assert.False(System.IO.File.Exists(File("users.xml")));
+			Assert.Equal(0, db.NumRecords);
+			Assert.True(db.Open(File("users.xml")));
+			Assert.True(db.ReOpen());
+		}
+
+		class LooseRecord : MiFormsDatabaseRecord { public object Extra { get; set; } }
+
+		[Fact]
+		public void FailedCommit_LeavesNoNewFileOpen()
+		{
+			var db = new MiFormsDatabase("Generic", File("generic.xml"));
+			Assert.ThrowsAny<Exception>(() => db.AddRecord(new LooseRecord()));
+			foreach (var f in Directory.GetFiles(_Dir, "generic.xml.new.*"))
+				System.IO.File.Open(f, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
+		}
+
+		[Fact]
 		public void DamagedFile_IsReportedOnOpen()
 		{
 			System.IO.File.WriteAllText(File("agentlog.xml"), "<MiFormsDatabase Name=\"AgentLog\"><Record Type=\"AgentLog\"><Message>x</Mess");
