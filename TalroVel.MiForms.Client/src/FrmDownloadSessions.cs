@@ -136,6 +136,7 @@ namespace TalroVel.MiForms.Client
 
 
                 ServerResponse response = null;
+                bool bLockedHere = false;
 
                 lblSub.Text = Resources.Messages.Get("DownloadSessions_LockingSession");
                 lblSub.Update();
@@ -154,6 +155,7 @@ namespace TalroVel.MiForms.Client
                         session.Locked = true;
                         session.LockUser = Globals.Username;
                         session.LockDate = DateTime.Now;
+                        bLockedHere = true;
                     }
                     else
                     {
@@ -191,6 +193,12 @@ namespace TalroVel.MiForms.Client
                     Globals.Logger.LogMessage("ERROR: Downloading a session failed. Session ID: " + session.SessionID);
                     if (response.Error.Exception != null)
                         Globals.Logger.LogMessage(response.Error.Exception.Message);
+                    // A lock taken above is given back, since no local copy is made.
+                    if (bLockedHere)
+                    {
+                        NetworkUtil.NetworkRequest(NetworkUtil.Method.UnlockSession, this, Resources.Messages.Get("Err_Open_Unlock"), false, false, session.SessionID);
+                        session.Locked = false;
+                    }
                     continue;
                 }
 
@@ -269,6 +277,12 @@ namespace TalroVel.MiForms.Client
                         Globals.Logger.LogMessage("ERROR: Downloading a session failed. Session ID: " + session.SessionID);
                         if (response.Error.Exception != null)
                             Globals.Logger.LogMessage(response.Error.Exception.Message);
+                        // A lock taken above is given back, since no local copy is made.
+                        if (bLockedHere)
+                        {
+                            NetworkUtil.NetworkRequest(NetworkUtil.Method.UnlockSession, this, Resources.Messages.Get("Err_Open_Unlock"), false, false, session.SessionID);
+                            session.Locked = false;
+                        }
                         continue;
                     }
                 }

@@ -124,6 +124,15 @@ namespace TalroVel.Tests.Client
 			Assert.Equal("Pump 7", stored.Descriptor);
 			Assert.False(stored.ReadOnly);
 			Assert.Contains("S-77", new TalroVel.MiForms.Storage.Encryption(null, "anna").ReadStringFromFile(Globals.SessionDir + stored.FileName));
+
+			// G9's template is bob's alone, so S-9 can't be downloaded: its lock is given back.
+			RemoteSessionRecord failed = new RemoteSessionRecord { SessionID = seen[1].SessionID, FormID = seen[1].FormID, FormRevision = seen[1].FormRevision };
+			dlg = new FrmDownloadSessions();
+			dlg.Sessions = new List<RemoteSessionRecord> { failed };
+			Assert.True(dlg.DownloadSessions(false));
+			Assert.False(failed.Locked);
+			Assert.Equal("", NetworkUtil.NetworkRequest(NetworkUtil.Method.GetActiveSessionsForUser, null, "", false, false).Sessions[1].LockUser);
+			Assert.Equal(1, Globals.SessionDatabase.NumRecords);
 		}
 
 		[Fact]
