@@ -115,14 +115,22 @@ namespace TalroVel.Tests.DataPaths
 			string strControls = "";
 			foreach (string strName in new[] { "FileOID", "Description_ODM", "StudyOID", "MetaDataVersionOID", "StudyEventOID", "FormOID" })
 				strControls += "    <HIDDEN NAME=\"" + strName + "\"><DATA>" + strName + "-1</DATA></HIDDEN>\n";
+			string strMap = "    <DATAMAP MI_FIELD=\"Name\" GROUP_ID=\"DEMOG\" />\n  </DATAPATH>\n";
 			LoadedForm xLoaded = Load(
-				"  <DATAPATH NAME=\"odm\" TYPE=\"CDISC\" SCOPE=\"CLIENT\" DATABASENAME=\"" + m_strDir + "\">\n" +
-				"    <DATAMAP MI_FIELD=\"Name\" GROUP_ID=\"DEMOG\" />\n" +
-				"  </DATAPATH>\n", strControls);
+				"  <DATAPATH NAME=\"odm\" TYPE=\"CDISC\" SCOPE=\"CLIENT\" DATABASENAME=\"" + m_strDir + "\">\n" + strMap +
+				"  <DATAPATH NAME=\"file\" TYPE=\"CDISC\" SCOPE=\"CLIENT\" DATABASENAME=\"" + m_strDir + "/sub/odm.xml\">\n" + strMap +
+				"  <DATAPATH NAME=\"attached\" TYPE=\"CDISC\" SCOPE=\"CLIENT\" DATABASENAME=\"" + m_strDir + "\" ATTACHMENT_ID=\"A1\">\n" + strMap +
+				"  <ATTACHMENT_DATA ID=\"A1\" />\n", strControls);
 
-			ExportResult xResult = (ExportResult)Assert.Single(new DataPathExportModule().ExportAllDataPaths(xLoaded, true, false, true, false));
+			ArrayList aResults = new DataPathExportModule().ExportAllDataPaths(xLoaded, true, false, true, false);
 
+			Assert.Equal(3, aResults.Count);
+			ExportResult xResult = (ExportResult)aResults[0];
 			Assert.True(xResult.Success, xResult.ResultMessage);
+			// A file path with forward slashes is written there; an attachment with no contents fails the path.
+			Assert.True(((ExportResult)aResults[1]).Success, ((ExportResult)aResults[1]).ResultMessage);
+			Assert.Equal(File.ReadAllText(Path.Combine(m_strDir, "Intake.xml")).Length, File.ReadAllText(Path.Combine(m_strDir, "sub", "odm.xml")).Length);
+			Assert.False(((ExportResult)aResults[2]).Success);
 			System.Xml.XmlDocument xDoc = new System.Xml.XmlDocument();
 			xDoc.Load(Path.Combine(m_strDir, "Intake.xml"));
 			System.Xml.XmlNamespaceManager xNs = new System.Xml.XmlNamespaceManager(xDoc.NameTable);

@@ -93,7 +93,7 @@ namespace TalroVel.MiForms.DataPaths
         /// <summary>
         /// Export takes the target path and attachment ID from the data path, writes the XML file,
         /// then builds the result. WriteXML reports its own failures in message boxes and returns
-        /// normally, so the result built here does not reflect whether the file was written.
+        /// normally; the result built here tells whether the file was written.
         /// </summary>
         public TalroVel.MiForms.ExportResult Export()
         {
@@ -245,10 +245,10 @@ namespace TalroVel.MiForms.DataPaths
                 {
                     string loc_trim = loc.Remove(locLength);
                     FileName = loc_trim + ".xml";
-                    // The folder part is everything before the last backslash. A file path with no
-                    // backslash makes LastIndexOf return -1, and Remove then throws outside the
-                    // try block below.
-                    t_loc = loc_trim.Remove(loc_trim.LastIndexOf('\\'));
+                    // The folder part is everything before the last backslash or slash. A file name
+                    // with neither is written in the current folder.
+                    int iFolderEnd = loc_trim.LastIndexOfAny(new char[] { '\\', '/' });
+                    t_loc = iFolderEnd < 0 ? Directory.GetCurrentDirectory() : loc_trim.Remove(iFolderEnd);
                 }
 
                 try
@@ -450,6 +450,7 @@ namespace TalroVel.MiForms.DataPaths
             }
             catch (Exception ex)
             {
+                _Exception = ex;
                 System.Windows.Forms.MessageBox.Show(ex.Message, "Export Failure", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Exclamation);
             }
         }
@@ -534,21 +535,22 @@ namespace TalroVel.MiForms.DataPaths
         }
 
         /// <summary>
-        /// success is never set to false, so the result always reports success. An exception from
-        /// DetachAttachment is only stored, and the temporary file path is discarded.
+        /// The result fails when the XML file could not be written or DetachAttachment throws. The
+        /// temporary file path is discarded.
         /// </summary>
         public TalroVel.MiForms.ExportResult ProcessExportResult()
         {
             TalroVel.MiForms.ExportResult er = new TalroVel.MiForms.ExportResult();
             string strMessage = "";
             // Allow the body data to go
-            bool success = true;
+            bool success = _Exception == null;
             try
             {
                 DetachAttachment();
             }
             catch (System.Exception ex)
             { 
+                success = false;
                 _Exception = ex;
                 strMessage = DataPathExportModule.rm.GetString("Err_CDISC_Generic");
             }
