@@ -30,10 +30,13 @@ namespace TalroVel.MiForms.DataPaths
                 string domain = xDataPath.ImpersonationDomain;
                 string password = xDataPath.ImpersonationPassword;
 
-                // A failed logon only logs a message, and the import still runs under the current
-                // account.
+                // A failed logon logs a message and fails the import (null), so it never runs
+                // under the current account.
                 if (! startImpersonation (username, domain, password))
+                {
                     Console.WriteLine ("Impersonation failed.");
+                    return null;
+                }
             }
 
 			ArrayList xResult = null;
