@@ -95,8 +95,7 @@ namespace TalroVel.ElroVel.DataPaths.PDF
 				}
 			}
 			set{
-				string text = value.ToString();
-				PdfString val = new PdfString(false, ref text);
+				PdfNumber val = new PdfNumber(value);
 				FieldDictionary.SetElement(new PdfName("/MaxLen"),val);
 			}
 		}
