@@ -53,10 +53,10 @@ namespace TalroVel.CalreTo.DataReplication.ClientApi.Internal.Services
             {
                 DateTime? nextSyncDate = await SyncService.RunPendingUpdates(db, UpdateContext);
 
-                // With no next sync date the wait is the maximum; otherwise it is the time since
+                // With no next sync date the wait is the maximum; otherwise it is the time until
                 // that date, clamped to Min..MaxPollInterval. For example, a date 10 s ago with
                 // limits of 30 s and 300 s gives a 30 s wait.
-                TimeSpan interval = (nextSyncDate == null ? Config.MaxPollInterval : DateTime.UtcNow - nextSyncDate.Value);
+                TimeSpan interval = (nextSyncDate == null ? Config.MaxPollInterval : nextSyncDate.Value - DateTime.UtcNow);
 
                 if (interval < Config.MinPollInterval)
                     interval = Config.MinPollInterval;
