@@ -21,16 +21,18 @@ namespace TalroVel.MiForms.Client.Controls
         }
 
         /// <summary>
-        /// Runs for every manipulation delta, not once per gesture. Only the sign of vertical
-        /// velocity is checked, and zero takes the second branch.
+        /// The first manipulation delta completes the gesture, so it is reported once. Only the
+        /// sign of vertical velocity is checked (positive is downward), and zero takes the second
+        /// branch.
         /// </summary>
         private void TouchSwipe_ManipulationDelta(object sender, ManipulationDeltaEventArgs e)
         {
+            e.Complete();
             if (e.Velocities.LinearVelocity.Y > 0)
             {
-                MessageBox.Show("Swipe up");
-            }else
                 MessageBox.Show("Swipe down");
+            }else
+                MessageBox.Show("Swipe up");
         }
     }
 }
