@@ -765,8 +765,8 @@ namespace TalroVel.MiForms.Client.Dialogs {
 			if(this._bOverridePrintPrefs) {
 				// This skips forward past pages that SignalPagePrint rejects. The loop stops at
 				// Pages.Count+1, which means no printable page is left from here on.
-				while(!this._mfc.SignalPagePrint(this._ActiveForm.LoadedForm, this._nPageToPrint, this._xPrintRenderSettings)
-					&& this._nPageToPrint <= _ActiveForm.LoadedForm.Form.Pages.Count) {
+				while(this._nPageToPrint <= _ActiveForm.LoadedForm.Form.Pages.Count
+					&& !this._mfc.SignalPagePrint(this._ActiveForm.LoadedForm, this._nPageToPrint, this._xPrintRenderSettings)) {
 					this._nPageToPrint += 1;
 				}
 			} else {
@@ -778,8 +778,8 @@ namespace TalroVel.MiForms.Client.Dialogs {
 				else
 					printOptions = RenderType.FieldValues;
 
-				while(!this._mfc.SignalPagePrint(this._ActiveForm.LoadedForm, this._nPageToPrint, printOptions)
-					&& this._nPageToPrint <= _ActiveForm.LoadedForm.Form.Pages.Count) {
+				while(this._nPageToPrint <= _ActiveForm.LoadedForm.Form.Pages.Count
+					&& !this._mfc.SignalPagePrint(this._ActiveForm.LoadedForm, this._nPageToPrint, printOptions)) {
 					this._nPageToPrint += 1;
 				}
 			}
@@ -828,6 +828,14 @@ namespace TalroVel.MiForms.Client.Dialogs {
 					xRender.Type = RenderType.FieldValues;
 			}
 			Bitmap bmp;
+
+			// The pages after the last one printed were all rejected: nothing is left to draw.
+			if (_nPageToPrint > _ActiveForm.LoadedForm.Form.Pages.Count)
+			{
+				e.HasMorePages = false;
+				_nPageToPrint = 1;				// starting page to print next time
+				return;
+			}
 
 			FormPage fpPage = (FormPage) _ActiveForm.LoadedForm.Form.Pages[_nPageToPrint - 1];
 			double dImagesDPI = 0;
