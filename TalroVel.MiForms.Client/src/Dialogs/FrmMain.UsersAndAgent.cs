@@ -773,21 +773,27 @@ namespace TalroVel.MiForms.Client.Dialogs
                                                             if (!bFound)
                                                             {
                                                                     // Importing writes the session back into the session
-                                                                    // folder and database, which is why the .mfse file,
-                                                                    // thumbnail and temp copy are deleted after.
-                                                                    fm.ImportSession(Globals.Component, Globals.SessionDatabase, Globals.SessionDir, Globals.SessionThumbnailDir, Globals.Username, strTempMFSFile, Globals.TemplateDatabase, Globals.BackgroundImagesDir, null, false, Globals.AllowEncryption);
+                                                                    // folder and database, which is why the old .mfse file
+                                                                    // and thumbnail are deleted after, unless the import
+                                                                    // wrote it under the same name (the database's last
+                                                                    // record).
+                                                                    if (fm.ImportSession(Globals.Component, Globals.SessionDatabase, Globals.SessionDir, Globals.SessionThumbnailDir, Globals.Username, strTempMFSFile, Globals.TemplateDatabase, Globals.BackgroundImagesDir, null, false, Globals.AllowEncryption))
+                                                                    {
+                                                                            SessionRecord imported = (SessionRecord)Globals.SessionDatabase.GetRecord(Globals.SessionDatabase.NumRecords - 1);
+                                                                            if (Path.GetFileName(strFile) != imported.FileName)
+                                                                            {
+                                                                                File.Delete(strFile);
+                                                                                // The Substring keeps the leading backslash, giving
+                                                                                // a doubled separator that Windows path handling
+                                                                                // accepts.
+                                                                                File.Delete(Globals.SessionThumbnailDir + "\\" + strFile.Substring(strFile.LastIndexOf(@"\")).Replace(".mfse", ".png"));
+                                                                            }
+                                                                    }
 
                                                             }
 
                                                     }
 
-                                                    // These deletes run for every file in the session
-                                                    // folder, not only .mfse ones.
-                                                    File.Delete(strFile);
-                                                    // The Substring keeps the leading backslash, giving
-                                                    // a doubled separator that Windows path handling
-                                                    // accepts.
-                                                    File.Delete(Globals.SessionThumbnailDir + "\\" + strFile.Substring(strFile.LastIndexOf(@"\")).Replace(".mfse", ".png"));
                                                     File.Delete(strTempMFSFile);
 
                                             }
