@@ -400,7 +400,6 @@ namespace TalroVel.MiForms.Storage.Database
 					foreach(MiFormsDatabaseRecord xRec in _Records)
 						xRec.ValueChanged -= _RecordValueChangedEH;
 					_Records.Clear();
-					_Records = new ArrayList();
 					_bOpen = false;
 				}
 				return bSuccess;
@@ -410,7 +409,6 @@ namespace TalroVel.MiForms.Storage.Database
 				foreach(MiFormsDatabaseRecord xRec in _Records)
 					xRec.ValueChanged -= _RecordValueChangedEH;
 				_Records.Clear();
-				_Records = new ArrayList();
 				_bOpen = false;
 				return true;
 			}
