@@ -193,12 +193,8 @@ namespace TalroVel.MiForms.Client
                     Globals.Logger.LogMessage("ERROR: Downloading a session failed. Session ID: " + session.SessionID);
                     if (response.Error.Exception != null)
                         Globals.Logger.LogMessage(response.Error.Exception.Message);
-                    // A lock taken above is given back, since no local copy is made.
                     if (bLockedHere)
-                    {
-                        NetworkUtil.NetworkRequest(NetworkUtil.Method.UnlockSession, this, Resources.Messages.Get("Err_Open_Unlock"), false, false, session.SessionID);
-                        session.Locked = false;
-                    }
+                        GiveBackLock(session);
                     continue;
                 }
 
@@ -277,12 +273,8 @@ namespace TalroVel.MiForms.Client
                         Globals.Logger.LogMessage("ERROR: Downloading a session failed. Session ID: " + session.SessionID);
                         if (response.Error.Exception != null)
                             Globals.Logger.LogMessage(response.Error.Exception.Message);
-                        // A lock taken above is given back, since no local copy is made.
                         if (bLockedHere)
-                        {
-                            NetworkUtil.NetworkRequest(NetworkUtil.Method.UnlockSession, this, Resources.Messages.Get("Err_Open_Unlock"), false, false, session.SessionID);
-                            session.Locked = false;
-                        }
+                            GiveBackLock(session);
                         continue;
                     }
                 }
@@ -374,6 +366,15 @@ namespace TalroVel.MiForms.Client
             Close();
 
             return true;
+        }
+
+        /// <summary>
+        /// Unlocks a session that this download locked, since no local copy is made of it.
+        /// </summary>
+        private void GiveBackLock(RemoteSessionRecord session)
+        {
+            NetworkUtil.NetworkRequest(NetworkUtil.Method.UnlockSession, this, Resources.Messages.Get("Err_Open_Unlock"), false, false, session.SessionID);
+            session.Locked = false;
         }
 
         private void HandleDownloadTimer(object state)
