@@ -775,19 +775,15 @@ namespace TalroVel.MiForms.Client.Dialogs
                                                                     // Importing writes the session back into the session
                                                                     // folder and database, which is why the old .mfse file
                                                                     // and thumbnail are deleted after, unless the import
-                                                                    // wrote it under the same name (the database's last
-                                                                    // record).
-                                                                    if (fm.ImportSession(Globals.Component, Globals.SessionDatabase, Globals.SessionDir, Globals.SessionThumbnailDir, Globals.Username, strTempMFSFile, Globals.TemplateDatabase, Globals.BackgroundImagesDir, null, false, Globals.AllowEncryption))
+                                                                    // wrote it under the same name.
+                                                                    SessionRecord imported = fm.ImportSession(Globals.SessionDatabase, Globals.SessionDir, Globals.SessionThumbnailDir, Globals.Username, strTempMFSFile, Globals.TemplateDatabase, Globals.BackgroundImagesDir, null, false, Globals.AllowEncryption);
+                                                                    if (imported != null && Path.GetFileName(strFile) != imported.FileName)
                                                                     {
-                                                                            SessionRecord imported = (SessionRecord)Globals.SessionDatabase.GetRecord(Globals.SessionDatabase.NumRecords - 1);
-                                                                            if (Path.GetFileName(strFile) != imported.FileName)
-                                                                            {
-                                                                                File.Delete(strFile);
-                                                                                // The Substring keeps the leading backslash, giving
-                                                                                // a doubled separator that Windows path handling
-                                                                                // accepts.
-                                                                                File.Delete(Globals.SessionThumbnailDir + "\\" + strFile.Substring(strFile.LastIndexOf(@"\")).Replace(".mfse", ".png"));
-                                                                            }
+                                                                        File.Delete(strFile);
+                                                                        // The Substring keeps the leading backslash, giving
+                                                                        // a doubled separator that Windows path handling
+                                                                        // accepts.
+                                                                        File.Delete(Globals.SessionThumbnailDir + "\\" + strFile.Substring(strFile.LastIndexOf(@"\")).Replace(".mfse", ".png"));
                                                                     }
 
                                                             }
