@@ -1382,7 +1382,8 @@ namespace TalroVel.MiForms
       BackgroundImage xBackgroundToRender = FindCorrectBackground(xPage, Math.Max(DPCX, DPCY), true);
       if (xBackgroundToRender == null) { return null; }
 
-      Bitmap xPageBitmap = new Bitmap(xBackgroundToRender.ImageFile);
+      // A background kept only as contents, with no file name, is read from its base-64 text.
+      Bitmap xPageBitmap = !string.IsNullOrEmpty(xBackgroundToRender.ImageFile) ? new Bitmap(xBackgroundToRender.ImageFile) : new Bitmap(new MemoryStream(Convert.FromBase64String(xBackgroundToRender.Contents)));
       // Background pixels per page unit. Multiplying region coordinates by this gives the source
       // rectangle in the background image.
       double scaleFactor = xPageBitmap.Width / xPage.Size.Width;
@@ -1561,7 +1562,8 @@ namespace TalroVel.MiForms
           BackgroundImage xBackgroundToRender = FindCorrectBackground(xPage, DPC, false);
           if (xBackgroundToRender == null) { return null; }
 
-          Bitmap xPageBitmap = new Bitmap(xBackgroundToRender.ImageFile);
+          // A background kept only as contents, with no file name, is read from its base-64 text.
+          Bitmap xPageBitmap = !string.IsNullOrEmpty(xBackgroundToRender.ImageFile) ? new Bitmap(xBackgroundToRender.ImageFile) : new Bitmap(new MemoryStream(Convert.FromBase64String(xBackgroundToRender.Contents)));
 
           Graphics g = Graphics.FromImage(xPageBitmap);
 
