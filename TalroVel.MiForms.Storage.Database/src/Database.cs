@@ -396,12 +396,7 @@ namespace TalroVel.MiForms.Storage.Database
 			{
 				bool bSuccess = Commit();
 				if(bSuccess)
-				{
-					foreach(MiFormsDatabaseRecord xRec in _Records)
-						xRec.ValueChanged -= _RecordValueChangedEH;
-					_Records.Clear();
-					_bOpen = false;
-				}
+					Close(false);
 				return bSuccess;
 			}
 			else
