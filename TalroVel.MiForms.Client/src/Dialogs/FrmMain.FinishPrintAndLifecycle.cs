@@ -811,6 +811,14 @@ namespace TalroVel.MiForms.Client.Dialogs {
 			}
 		}
 		private void printDocument_PrintPage(object sender, System.Drawing.Printing.PrintPageEventArgs e) {
+			// The pages after the last one printed were all rejected: nothing is left to draw.
+			if (_nPageToPrint > _ActiveForm.LoadedForm.Form.Pages.Count)
+			{
+				e.HasMorePages = false;
+				_nPageToPrint = 1;				// starting page to print next time
+				return;
+			}
+
 			Graphics g = e.Graphics;
 
 			RenderEngine xRender = new RenderEngine();
@@ -828,14 +836,6 @@ namespace TalroVel.MiForms.Client.Dialogs {
 					xRender.Type = RenderType.FieldValues;
 			}
 			Bitmap bmp;
-
-			// The pages after the last one printed were all rejected: nothing is left to draw.
-			if (_nPageToPrint > _ActiveForm.LoadedForm.Form.Pages.Count)
-			{
-				e.HasMorePages = false;
-				_nPageToPrint = 1;				// starting page to print next time
-				return;
-			}
 
 			FormPage fpPage = (FormPage) _ActiveForm.LoadedForm.Form.Pages[_nPageToPrint - 1];
 			double dImagesDPI = 0;
